@@ -1,0 +1,11 @@
+namespace JALNERO.Core
+{
+    /// <summary>
+    /// Hull is the zero value and so the default bar.
+    /// </summary>
+    public enum Bars
+    {
+        Hull,
+        Energy
+    }
+}

@@ -1,0 +1,12 @@
+namespace JALNERO.Core.Data
+{
+    /// <summary>
+    /// No is zero, so an unset value means No.
+    /// </summary>
+    public enum PersistAfterMission
+    {
+        No,
+        IfInHyperSpace,
+        Yes
+    }
+}

@@ -1,0 +1,14 @@
+using JALNERO.Core.Data.DFScript;
+using JALNERO.Core.DFScript.Missions;
+
+namespace JALNERO.Core.Events.Args
+{
+    /// <summary>
+    /// Pairs a mission with the script command that holds its message content.
+    /// </summary>
+    public class MissionMessageArgs : System.EventArgs
+    {
+        public Mission mission { get; set; }
+        public DFScriptController.CommandData missionMessageData { get; set; }
+    }
+}

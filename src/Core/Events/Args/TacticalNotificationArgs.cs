@@ -1,0 +1,12 @@
+using JALNERO.UI.Tactical;
+
+namespace JALNERO.Core.Events.Args
+{
+    /// <summary>
+    /// Carries the data for one tactical notification.
+    /// </summary>
+    public class TacticalNotificationArgs : System.EventArgs
+    {
+        public TacticalNotifications.TacticalNotificationData notification { get; set; }
+    }
+}

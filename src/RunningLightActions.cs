@@ -1,0 +1,9 @@
+/// <summary>
+/// Flash is the zero value and so the default action.
+/// </summary>
+public enum RunningLightActions
+{
+    Flash,
+    Steady,
+    Fade
+}

@@ -1,0 +1,45 @@
+using JALNERO.UI.GameInput;
+using JALNERO.Core.Starmap;
+using JALNERO.Core.GameState.Stock;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using DF3rdPartyTools.DebugTools;
+
+namespace JALNERO.UI.CampaignManager.Starmap.HubData
+{
+    /// <summary>
+    /// The drop zone that splits off a dragged ship into a new fleet at the same system.
+    /// </summary>
+    public class FleetDropper : MonoBehaviour, IDropHandler
+    {
+        public FactionContainer factionContainer;
+        public void OnDrop(PointerEventData data)
+        {
+            GameObject dropped = FleetItemDragHandler.itemBeingDragged;
+            Debug.Log(dropped);
+
+            FleetItem droppedFleetItem = dropped.gameObject.GetComponent<FleetItem>();
+
+            var newFleet = new StarFleet(droppedFleetItem.getLocation(), droppedFleetItem.getFaction());
+
+            // The ship is taken from its source fleet by type and by the item's count, not by the
+            // exact ShipStock instance. Since count is always 1 for real ships, one ship of that
+            // type moves.
+            List<ShipStock> ship = droppedFleetItem.factionFleet.fleet.GetByType(droppedFleetItem.getCount(), droppedFleetItem.getShipData());
+
+
+            newFleet.Add(ship);
+
+            // The source entry is rebuilt before the new fleet's entry is added.
+            droppedFleetItem.factionFleet.init();
+
+
+            factionContainer.addFleet(newFleet);
+
+            factionContainer.UpdateButtons();
+
+            this.transform.parent.gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace JALNERO.UI.Common.BarStats
+{
+    internal interface IStatItem
+    {
+        /// <summary>
+        /// Configured from a StatData through init.
+        /// </summary>
+        void init(StatData statData);
+    }
+}
