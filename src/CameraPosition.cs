@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Playables;
 using JALNERO;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GBInput;

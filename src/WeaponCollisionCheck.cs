@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using JALNERO.Core;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Weapons;
 using UnityEngine;

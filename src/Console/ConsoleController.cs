@@ -4,7 +4,6 @@ using JALNERO.Core.Data;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Core.Tactical.Space;
 using JALNERO.Sys;
 using System;
 using System.Collections.Generic;// Queue
@@ -360,7 +359,7 @@ namespace JALNERO.Console
             // lose uses Failed.
             if (Service<SupervisorService>.GetInstance().getGameMode() == SupervisorService.GameMode.Tactical)
             {
-                Service<SupervisorService>.GetInstance().match.state.getTacticalSystem().GetPlayableMission().setMissionState(DFScript.ConditionCompletionState.Complete);
+                Service<SupervisorService>.GetInstance().match.state.getTacticalSystem().GetPlayableMission().setMissionState(JALNERO.Core.DFScript.ConditionCompletionState.Complete);
                 return;
             }
 			appendLogLine("<color=red>FAIL: This command can only be used during a battle.</color>");
@@ -370,7 +369,7 @@ namespace JALNERO.Console
         {
             if (Service<SupervisorService>.GetInstance().getGameMode() == SupervisorService.GameMode.Tactical)
             {
-                Service<SupervisorService>.GetInstance().match.state.getTacticalSystem().GetPlayableMission().setMissionState(DFScript.ConditionCompletionState.Failed);
+                Service<SupervisorService>.GetInstance().match.state.getTacticalSystem().GetPlayableMission().setMissionState(JALNERO.Core.DFScript.ConditionCompletionState.Failed);
 
                 return;
             }

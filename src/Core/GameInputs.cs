@@ -12,7 +12,7 @@ using JALNERO.Core.Events.Args;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 using JALNERO.Sys;
 using JALNERO.UI;
 using JALNERO.UI.SystemMenus;
@@ -167,22 +167,22 @@ namespace JALNERO.Core {
 
                 if (GBInputManager.get("ScrollUp"))
                 {
-                    managerController.starmap.scrollBy(new Vector2(0, 1) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, ignoreMapMovementSettings: true);
+                    managerController.starmap.scrollBy(new Vector2(0, 1) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, instant: true);
                 }
 
                 if (GBInputManager.get("ScrollDown"))
                 {
-                    managerController.starmap.scrollBy(new Vector2(0, -1) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, ignoreMapMovementSettings: true);
+                    managerController.starmap.scrollBy(new Vector2(0, -1) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, instant: true);
                 }
 
                 if (GBInputManager.get("ScrollLeft"))
                 {
-                    managerController.starmap.scrollBy(new Vector2(-1, 0) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, ignoreMapMovementSettings: true);
+                    managerController.starmap.scrollBy(new Vector2(-1, 0) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, instant: true);
                 }
 
                 if (GBInputManager.get("ScrollRight"))
                 {
-                    managerController.starmap.scrollBy(new Vector2(1, 0) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, ignoreMapMovementSettings: true);
+                    managerController.starmap.scrollBy(new Vector2(1, 0) * starmapCalculatedScrollRate * Time.unscaledDeltaTime, instant: true);
                 }
             }
         }
@@ -707,7 +707,7 @@ namespace JALNERO.Core {
                                     // The attack submode is chosen when the selection is currently
                                     // attacking. The facing is reset so a previous direction is
                                     // not reused.
-                                    MousePointer.SetMode(MouseModes.Move, ShipSelection.IsAttacking() ? MouseSubModes.MoveAttack : MouseSubModes.MoveNormal);
+                                    MousePointer.SetMode(MouseModes.Move, ShipSelection.IsAttacking() ? MouseSubModes.MoveAttack : MouseSubModes.Move);
                                     ShipSelection.moveOrderDirection = Vector3.zero;
                                     
                                     //enable direction modifier
@@ -726,7 +726,7 @@ namespace JALNERO.Core {
                                     if (ops.databaseShip.shipData.isJumpGate)
                                     {
                                         ShipSelection.giveJumpOrders(new List<GameObject>() { ShipSelection.getPointerItem() },
-                                            ops.jumpsTo, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                            ops.jumpsTo, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                 }
                                 break;
@@ -745,12 +745,12 @@ namespace JALNERO.Core {
                                     if (ShipSelection.getPointerItemPart() != null)
                                     {
                                         Debug.Log("part order");
-                                        ShipSelection.givePartOrders(new List<ITargettablePart>() { ShipSelection.getPointerItemPart() }, Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                        ShipSelection.givePartOrders(new List<ITargettablePart>() { ShipSelection.getPointerItemPart() }, Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                     else
                                     {
                                         ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() },
-                                            Job.Attack, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                            Job.Attack, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                 }
                                 break;
@@ -767,7 +767,7 @@ namespace JALNERO.Core {
                                     Debug.Log("part orders - all turrets");
                                     // Targets every turret of the hovered ship as separate part
                                     // orders.
-                                    ShipSelection.givePartOrders(ops.assembler.getTurrets(),Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                    ShipSelection.givePartOrders(ops.assembler.getTurrets(),Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                 }
                                 break;
                             case MouseModes.Capture:
@@ -780,7 +780,7 @@ namespace JALNERO.Core {
                                         break;
                                     }
 
-                                    ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, Job.Capture, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                    ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, Job.Capture, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                 }
                                 break;
                             case MouseModes.Repair:
@@ -796,12 +796,12 @@ namespace JALNERO.Core {
                                     if (ShipSelection.getPointerItemPart() != null)
                                     {
                                         Debug.Log("part order");
-                                        ShipSelection.givePartOrders(new List<ITargettablePart>() { ShipSelection.getPointerItemPart() }, Job.RepairPart, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                        ShipSelection.givePartOrders(new List<ITargettablePart>() { ShipSelection.getPointerItemPart() }, Job.RepairPart, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                     else
                                     {
                                         GameObject hull = ShipSelection.getPointerItem();
-                                        ShipSelection.giveShipRepairOrders(new List<GameObject>() { hull }, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                        ShipSelection.giveShipRepairOrders(new List<GameObject>() { hull }, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                 }
                                 break;
@@ -815,7 +815,7 @@ namespace JALNERO.Core {
                                         break;
                                     }
 
-                                    ShipSelection.giveShipGuardOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                    ShipSelection.giveShipGuardOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                 }
                                 break;
                             case MouseModes.Mine:
@@ -828,7 +828,7 @@ namespace JALNERO.Core {
                                         break;
                                     }
 
-                                    ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, Job.Mine, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                    ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, Job.Mine, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                 }
                                 break;
                             case MouseModes.Move:
@@ -843,14 +843,14 @@ namespace JALNERO.Core {
                                     if (ops.databaseShip.shipData.isSelectable)
                                     {
                                         ShipSelection.givePositionOrders(ops,
-                                            GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                            GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                     }
                                 }
                                 else
                                 {
                                     ShipSelection.givePositionOrders(ShipSelection.moveOrderPosition, 
                                         ShipSelection.moveOrderDirection, 
-                                        GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New, 
+                                        GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New, 
                                         MousePointer.GetSubmode() == MouseSubModes.MoveBackwards);
                                 }
 
@@ -862,7 +862,7 @@ namespace JALNERO.Core {
                                 break;
                             case MouseModes.Dock:
                                 ShipSelection.giveOrders(new List<GameObject>() { ShipSelection.getPointerItem() }, Job.Dock,
-                                    GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                    GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                                 break;
                         }
                     }
@@ -929,7 +929,7 @@ namespace JALNERO.Core {
                         if (ShipSelection.selectedShips.Count > 0)
                         {
                             ShipSelection.giveOrders(ShipSelection.pointerItems, Job.Attack,
-                                GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                                GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                         }
 
                         if (!GBInputManager.get("OrderAttack"))
@@ -952,7 +952,7 @@ namespace JALNERO.Core {
                                 }    
                             }
                             
-                            ShipSelection.givePartOrders(turrets, Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                            ShipSelection.givePartOrders(turrets, Job.AttackPart, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                         }
 
                         if (!GBInputManager.get("OrderAttackTurrets"))
@@ -964,7 +964,7 @@ namespace JALNERO.Core {
                     case MouseModes.Repair:
                         if (ShipSelection.selectedShips.Count > 0)
                         {
-                            ShipSelection.giveShipRepairOrders(ShipSelection.pointerItems, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                            ShipSelection.giveShipRepairOrders(ShipSelection.pointerItems, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                         }
 
                         if (!GBInputManager.get("OrderRepair"))
@@ -976,7 +976,7 @@ namespace JALNERO.Core {
                     case MouseModes.Guard:
                         if (ShipSelection.selectedShips.Count > 0)
                         {
-                            ShipSelection.giveShipGuardOrders(ShipSelection.pointerItems, GBInputManager.get("SelectAdd") ? QueueMethod.OnTop : QueueMethod.New);
+                            ShipSelection.giveShipGuardOrders(ShipSelection.pointerItems, GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
                         }
 
                         if (!GBInputManager.get("OrderGuard"))
@@ -1177,7 +1177,7 @@ namespace JALNERO.Core {
             MousePointer.mouseHoverMode = MouseModes.Ready;
             if (MousePointer.GetMode() == MouseModes.Ready)
             {
-                if (ShipSelection.selectedAbilityTracker.Count > 0 && ShipSelection.selectedAbilityTracker[0].ability.target == TargetTypes.Enemy)
+                if (ShipSelection.selectedAbilityTracker.Count > 0 && ShipSelection.selectedAbilityTracker[0].ability.appliesTo == AbilityData.AppliesTo.Enemy)
                 {
                     //handle abilities pretty much like regular orders
                     MousePointer.mouseHoverMode = getMousePointerForAbility(ShipSelection.selectedAbilityTracker[0].ability, true);
@@ -1234,7 +1234,7 @@ namespace JALNERO.Core {
                     {
                         //selectable means it has positional orders
                         //check if we're inside selection box
-                        if (ShipSelection.areSelected(new List<GameObject> { ShipSelection.getPointerItemOps().gameObject }) == false &&
+                        if (ShipSelection.areSelected(new List<GameObject> { ShipSelection.getPointerItemOps().gameObject }) == 0 &&
                             ShipSelection.canGiveOrders())
                         {
                             MousePointer.mouseHoverMode = MouseModes.Move;

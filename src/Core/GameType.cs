@@ -1,7 +1,7 @@
 namespace JALNERO.Core
 {
     /// <summary>
-    /// The six types of game this instance of DF can run in. 
+    /// The seven types of game this instance of DF can run in. 
     /// Not to be confused with GameContext, which handles loading of the regular game versus demos. 
     /// </summary>
     public enum GameType
@@ -14,6 +14,7 @@ namespace JALNERO.Core
         ScenarioTest,
         UnitTestRandomMap,
         UnitTestHub,
-        TitleScreen
+        TitleScreen,
+        Manager
     }
 }

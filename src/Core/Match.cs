@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using JALNERO.Utility;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.GameState;
 using JALNERO.Core.DFScript.Campaigns;
-using DFCommonUnityServices;
 using JALNERO.Core;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.GameState;
@@ -162,9 +160,9 @@ namespace JALNERO.Core {
 
             for (int i = 0; i < state.factionStates.factionDataCollection.factions.Count; i++) {
                 Data.Faction faction = state.factionStates.factionDataCollection.factions[i];
-                state.factionStates.setAiMovementChance(faction.factionId, faction.aiMovementChance);
-                state.factionStates.setAiStationBuildChance(faction.factionId, faction.aiStationBuildChance);
-                state.factionStates.setAiShipBuildChance(faction.factionId, faction.aiShipBuildChance);
+                state.factionStates.setAiMovementChance(faction.factionId, faction.aiMovementChance, false);
+                state.factionStates.setAiStationBuildChance(faction.factionId, faction.aiStationBuildChance, false);
+                state.factionStates.setAiShipBuildChance(faction.factionId, faction.aiShipBuildChance, false);
             }
 
             applyCommonOptions();
@@ -214,7 +212,7 @@ namespace JALNERO.Core {
             if (state.campaignPackage.campaignData.populateRandomMissions) {
                 for (int n = 0; n < state.starMap.starSystems.Count; n++) {
                     if (state.starMap.starSystems[n].missionData == null) {
-                        state.starMap.starSystems[n].ChooseMission();
+                        state.starMap.starSystems[n].ChooseMission(false);
                         // ChooseMission may leave missionData null, and then the system stays
                         // without a mission.
                         if (state.starMap.starSystems[n].missionData != null) {
@@ -241,7 +239,7 @@ namespace JALNERO.Core {
 
             if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithFacilityStation) {
                 starSystem = state.starMap.getRandomSystemWithStation(state.factionStates.factionDataCollection.getAllies(state.factionStates.localPlayerFaction));
-            } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithLocalPlayerStation) {
+            } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithAlliedStation) {
                 starSystem = state.starMap.getRandomSystemWithStation(new List<Data.Faction>() { state.factionStates.localPlayerFaction });
             } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.NextToAlliedStation) {
                 // Takes the first link of a system holding a player station; this needs such a

@@ -1,13 +1,12 @@
 using JALNERO.Core;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.FormationController;
+using Formations = JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.TacticalAI;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Starmap;
-using JALNERO.UI.Voice;
 using JALNERO.UI.Common;
 using JALNERO.UI.Utility.Line;
 using System;
@@ -366,7 +365,7 @@ namespace JALNERO.Core
             {
                 var m = squadron.members[i];
 
-                if (m.getStatus() == GameState.Stock.ShipStock.Status.Launched)
+                if (m.getStatus() == GameState.Stock.StockItemStatus.Active)
                 {
                     selectedShips.Remove(m.createdGameObject);
                 }
@@ -902,7 +901,7 @@ namespace JALNERO.Core
         {
             Color col = getOutlineColor(st);
 
-            if (st == SelectionTypes.Unset)
+            if (st == SelectionTypes.None)
             {
                 ops.highlightOff();
                 tempOutlinedItems.Remove(ops);
@@ -919,7 +918,7 @@ namespace JALNERO.Core
         {
             Color col = getOutlineColor(st);
 
-            if (st == SelectionTypes.Unset)
+            if (st == SelectionTypes.None)
             {
                 ((IHighlightable)part).highlightOff();
                 tempOutlinedItems.Remove((IHighlightable)part);
@@ -1653,7 +1652,7 @@ namespace JALNERO.Core
             {
                 for (int q = 0; q < selectedShipOps[i].turretControllers.Length; ++q)
                 {
-                    TurretController t = selectedShipOps[i].turretControllers[q];
+                    TurretController t = (TurretController)selectedShipOps[i].turretControllers[q];
 
                     if (t.getTurretData() == td)
                     {
@@ -1669,7 +1668,7 @@ namespace JALNERO.Core
             {
                 for (int q = 0; q < selectedShipOps[i].turretControllers.Length; ++q)
                 {
-                    TurretController t = selectedShipOps[i].turretControllers[q];
+                    TurretController t = (TurretController)selectedShipOps[i].turretControllers[q];
                     t.setOn(status);
                 }
             }

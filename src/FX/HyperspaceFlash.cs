@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.Rendering.PostProcessing;
 using Color = UnityEngine.Color;
 
 namespace JALNERO.FX

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 using Vector3 = System.Numerics.Vector3;
 
 namespace JALNERO.FX

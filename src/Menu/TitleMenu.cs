@@ -1,15 +1,11 @@
 using JALNERO.Core;
 using JALNERO.Core.GBInput;
-using JALNERO.Core.GameState.Serialisable;
 using JALNERO.Core.Supervisor;
 using JALNERO.Inputs;
 using JALNERO.Menu;
 using JALNERO.Sys;
 using JALNERO.UI;
 using JALNERO.UI.SystemMenus;
-using DG.Tweening;
-using Steamworks.Data;
-using Steamworks.ServerList;
 using System.Collections;
 using System.Diagnostics;
 using UnityEngine;
@@ -17,18 +13,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Logic = System.Collections.Hashtable;
-using EOS.Lobby;
-using GBValue.TransmissionObjects;
 using UnityEngine.SceneManagement;
-using DF.OnlineServices.EOS;
-using I = GBValue.TransmissionObjects.I;
-using O = GBValue.TransmissionObjects.O;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.Data;
 using JALNERO.Core.DFScript;
-using JALNERO.Core.Engineering;
-using DF.OnlineServices.UGC;
-using Steamworks;
 using JALNERO.Core.Database;
 
 namespace JALNERO.Menu

@@ -4,7 +4,6 @@ using System.Linq;
 using JALNERO.Core;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Environment;
 using JALNERO.Export.UnitPrefab;
 using UnityEngine;
 using Random = UnityEngine.Random;

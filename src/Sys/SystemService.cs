@@ -10,7 +10,6 @@ using JALNERO.Core.Tactical.TacticalAI;
 using JALNERO.Core.Database;
 using JALNERO.Core.Campaign;
 using System;
-using Steamworks;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.GBInput;
 

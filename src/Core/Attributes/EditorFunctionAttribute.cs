@@ -5,7 +5,7 @@ namespace JALNERO.Core.Attributes
     /// <summary>
     /// A method may carry several of these, each pairing a display name with an internal name.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class, AllowMultiple = true)]
     public class EditorFunctionAttribute : Attribute
     {
         public string functionName;

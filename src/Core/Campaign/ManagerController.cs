@@ -1,5 +1,4 @@
 using System;
-using Cinemachine;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,25 +17,15 @@ using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Starmap;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
-using JALNERO.UI.Popups;
 using JALNERO.UI.Tactical.CampaignMessages;
-using JALNERO.Core.Game;
-using JALNERO.Core.Game.AI.Facility;
-using JALNERO.Core.Game.AI.Facility.Data;
-using JALNERO.Core.Game.AI.Fleet;
-using JALNERO.Core.Game.AI.Fleet.Data;
-using JALNERO.Core.Game.Mission;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Shipyards;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.GameState.Stock.ShipComponent;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Campaign.Notifications;
 using JALNERO.Core.Events.Args;
-using BattleGame;
-using JALNERO.Core.Game.Mission.Objective;
 using JALNERO.Core.GBInput;
 using JALNERO.Core.Database;
 
@@ -243,13 +232,13 @@ namespace JALNERO.Core.Campaign
         {
             // Runs on every entry to the scene, including the return from a battle, so the map and
             // selection state are rebuilt from the match state.
-            StockManager.mapInit();
+            StockManager.mapInit(Service<SupervisorService>.GetInstance().match.state.starMap.starSystems);
 
             starmap.init(Service<SupervisorService>.GetInstance().match.state, StarmapUI.Mode.Campaign);
 
             ShipSelection.init();
 
-            MatchDetails match = Service<SupervisorService>.GetInstance().match;
+            Match match = Service<SupervisorService>.GetInstance().match;
 
             objectives.init(Service<SupervisorService>.GetInstance().match.state.campaign);
             campaignMessageManager.init(Service<SupervisorService>.GetInstance().match.state.campaign);

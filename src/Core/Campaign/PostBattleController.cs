@@ -9,10 +9,9 @@ using JALNERO.Core.GameState.Stock.Shipyards;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Game;
-using JALNERO.Core.Game.Mission;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Data.Ship;
+using JALNERO.UI.CampaignManager;
 
 namespace JALNERO.Core.Campaign
 {
@@ -62,9 +61,9 @@ namespace JALNERO.Core.Campaign
                 temporaryShips.Clear();
                 for (int shipCount = 0; shipCount < ships.Count; shipCount++)
                 {
-                    // Ships of Heavy weight class or above are removed after every battle, as are
+                    // Ordnance (Missile weight class or lighter) is removed after every battle, as are
                     // ships marked temporary.
-                    if (ships[shipCount].temporary || (ships[shipCount].getGameData<ShipData>().weightClass >= ShipDefines.shipWeightClass.Heavy))
+                    if (ships[shipCount].temporary || (ships[shipCount].getGameData<ShipData>().weightClass >= WeightClass.Missile))
                     {
                         temporaryShips.Add(ships[shipCount]);
                     }else{

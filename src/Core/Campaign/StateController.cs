@@ -12,12 +12,7 @@ using JALNERO.Core.Campaign.Notifications;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Game;
-using JALNERO.Core.Game.AI;
-using JALNERO.Core.Game.CampaignCommand;
-using JALNERO.Core.Game.Mission;
 using JALNERO.Core.Events.Args;
-using BattleGame;
 using JALNERO.Core.GBInput;
 
 namespace JALNERO.Core.Campaign

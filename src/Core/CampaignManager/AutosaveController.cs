@@ -2,7 +2,6 @@ using JALNERO.Core.Data.GameState;
 using Defective.JSON;
 using JALNERO.Core.Supervisor;
 using JALNERO.Sys;
-using JALNERO.Sys.Data;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using JALNERO.Core.Attributes;
 using UnityEngine;
-using UnityEngine.Scripting.APIUpdating;
-using AssetPack = JALNERO.Core.Data.ItemTextureDictionaries.AssetPack;
 
 namespace JALNERO.Core.Data
 {

@@ -6,7 +6,6 @@ using Defective.JSON;
 using System.Collections.Generic;
 using System;
 using JALNERO.Core.Data;
-using JALNERO.Core.Systems;
 using JALNERO.Sys;
 using JALNERO.Core.Database.Localization;
 using System.Reflection;
@@ -70,12 +69,12 @@ namespace JALNERO.Core.Data
         
         public override string getCommandPoolNamespace()
         {
-            return "DF.Core.DFScript.Campaigns.Commands";
+            return "JALNERO.Core.DFScript.Campaigns.Commands";
         }
 
         public override string getConditionsPoolNamespace()
         {
-            return "DF.Core.DFScript.Campaigns.Conditions";
+            return "JALNERO.Core.DFScript.Campaigns.Conditions";
         }
 
         // {0} takes the command class name, giving an assembly-qualified type name in DFCore.

@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using JALNERO.Core.DFScript.Locations;
-using JALNERO.Core.DFScript.Items;
-using JALNERO.Core.DFScript.Characters;
-using JALNERO.Core.DFScript.Scenarios;
-using JALNERO.Core.Data.Character;
-using JALNERO.Core.Structs;
 using JALNERO.Core.Starmap;
 using ModIO;
 using UnityEngine;
@@ -44,18 +38,18 @@ namespace JALNERO.Core.Data
 
         /// <summary>
         /// With createNew the folder is built and seeded with default files instead of read, so the
-        /// target folder is expected to be new. Paths are joined with a backslash separator.
+        /// target folder is expected to be new. Paths are joined with System.IO.Path.Combine.
         /// </summary>
         public CampaignPackage(string folderFilename, bool createNew = false)
         {
             path = folderFilename;
-            assetPath = folderFilename + "\\assetFile.dfca";
-            missionPath = folderFilename + "\\missions";
-            starmapPath = folderFilename + "\\stars.starmap";
-            campaignDataPath = folderFilename + "\\main.campaign";
-            techTreeLegacyDataPath = folderFilename + "\\techTree.json";
-            techTreePath = folderFilename + "\\techTrees";
-            factionDataPath = folderFilename + "\\factions.json";
+            assetPath = System.IO.Path.Combine(folderFilename, "assetFile.dfca");
+            missionPath = System.IO.Path.Combine(folderFilename, "missions");
+            starmapPath = System.IO.Path.Combine(folderFilename, "stars.starmap");
+            campaignDataPath = System.IO.Path.Combine(folderFilename, "main.campaign");
+            techTreeLegacyDataPath = System.IO.Path.Combine(folderFilename, "techTree.json");
+            techTreePath = System.IO.Path.Combine(folderFilename, "techTrees");
+            factionDataPath = System.IO.Path.Combine(folderFilename, "factions.json");
 
             if (createNew) {
                 Directory.CreateDirectory(path);
@@ -344,9 +338,9 @@ namespace JALNERO.Core.Data
             DirectoryInfo dir = new DirectoryInfo(path);
             FileInfo[] info = dir.GetFiles("main." + CampaignData.extension, System.IO.SearchOption.AllDirectories);
             List<string> validFolders = new List<string>();
-            for (int i = 0; i < Core.Service<SystemService>.GetInstance().allowedProductionCampaignFolders.Length; i++) {
+            for (int i = 0; i < Service<SystemService>.GetInstance().allowedProductionCampaignFolders.Length; i++) {
                 for (int j = 0; j < info.Length; j++) {
-                    if (Path.GetFileName(info[j].DirectoryName.TrimEnd(Path.DirectorySeparatorChar)) == Service<SystemService>.GetInstance().allowedProductionCampaignFolders[i]) {
+                    if (System.IO.Path.GetFileName(info[j].DirectoryName.TrimEnd(System.IO.Path.DirectorySeparatorChar)) == Service<SystemService>.GetInstance().allowedProductionCampaignFolders[i]) {
                         validFolders.Add(info[j].DirectoryName);
                     }
                 }
@@ -368,9 +362,9 @@ namespace JALNERO.Core.Data
             DirectoryInfo dir = new DirectoryInfo(path);
             FileInfo[] info = dir.GetFiles("main."+CampaignData.extension, System.IO.SearchOption.AllDirectories);
             List<string> validFolders = new List<string>();
-            for (int i = 0; i < Core.Service<SystemService>.GetInstance().allowedDemoCampaignFolders.Length; i++) {
+            for (int i = 0; i < Service<SystemService>.GetInstance().allowedDemoCampaignFolders.Length; i++) {
                 for (int j = 0; j < info.Length; j++) {
-                    if (Path.GetFileName(info[j].DirectoryName.TrimEnd(Path.DirectorySeparatorChar)) == Service<SystemService>.GetInstance().allowedDemoCampaignFolders[i]) {
+                    if (System.IO.Path.GetFileName(info[j].DirectoryName.TrimEnd(System.IO.Path.DirectorySeparatorChar)) == Service<SystemService>.GetInstance().allowedDemoCampaignFolders[i]) {
                         validFolders.Add(info[j].DirectoryName);
                     }
                 }
@@ -384,8 +378,8 @@ namespace JALNERO.Core.Data
         /// </summary>
         private void load(string folderFilename)
         {
-            if (File.Exists(folderFilename+"\\main.campaign")) {
-                List<Defective.JSON.JSONObject> campaignData = GameData.load<CampaignData>(folderFilename+"\\main.campaign");
+            if (File.Exists(System.IO.Path.Combine(folderFilename, "main.campaign"))) {
+                List<Defective.JSON.JSONObject> campaignData = GameData.load<CampaignData>(System.IO.Path.Combine(folderFilename, "main.campaign"));
                 if (campaignData.Count == 0) {
                     Debug.LogError("No data found in main.campaign");
                 } else if (campaignData.Count > 1) {
@@ -400,8 +394,8 @@ namespace JALNERO.Core.Data
 
             refreshTechTrees();
 
-            if (File.Exists(folderFilename+"\\factions.json")) {
-                List<Defective.JSON.JSONObject> factionData = GameData.load<FactionData>(folderFilename+"\\factions.json");
+            if (File.Exists(System.IO.Path.Combine(folderFilename, "factions.json"))) {
+                List<Defective.JSON.JSONObject> factionData = GameData.load<FactionData>(System.IO.Path.Combine(folderFilename, "factions.json"));
                 if (factionData.Count == 0) {
                     Debug.LogError("No data found in factions.json");
                 } else {
@@ -415,8 +409,8 @@ namespace JALNERO.Core.Data
                 this.factionData.prepare();
             }
 
-            if (File.Exists(folderFilename + "\\stars.starmap")) {
-                List<Defective.JSON.JSONObject> starmapData = GameData.load<StarmapData>(folderFilename + "\\stars.starmap");
+            if (File.Exists(System.IO.Path.Combine(folderFilename, "stars.starmap"))) {
+                List<Defective.JSON.JSONObject> starmapData = GameData.load<StarmapData>(System.IO.Path.Combine(folderFilename, "stars.starmap"));
                 if (starmapData.Count == 0) {
                     Debug.LogError("No data found in stars.starmap");
                 } else if (starmapData.Count > 1) {
@@ -528,7 +522,7 @@ namespace JALNERO.Core.Data
             if (killAllMission == null) {
                 Paths paths = new Paths();
                 Dictionary<string, string> campaignPaths = paths.getCampaignPaths(true);
-                List<Defective.JSON.JSONObject> campaignData = GameData.load<MissionData>(campaignPaths["Stock campaigns"]+"\\killallmain.mission");
+                List<Defective.JSON.JSONObject> campaignData = GameData.load<MissionData>(System.IO.Path.Combine(campaignPaths["Stock campaigns"], "killallmain.mission"));
                 if (campaignData.Count == 0) {
                     Debug.LogError("No data found in killallmain.mission");
                 } else if (campaignData.Count > 1) {

@@ -5,16 +5,13 @@ using UnityEngine;
 using UnityEngine.Playables;
 using JALNERO.Core.Data.GameState;
 using JALNERO.Core.Attributes;
-using JALNERO.Networking;
 using JALNERO.UI;
 using JALNERO.UI.Common.BarStats;
-using JALNERO.UI.CrewVeterancy;
 using UnityEngine.UI;
 using System.Reflection;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Data.Localization;
-using JALNERO.Core.Web;
 
 #region Objectives + Campaign
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Attributes;
-using DG.Tweening;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace JALNERO.Core.Data

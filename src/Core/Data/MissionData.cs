@@ -8,7 +8,6 @@ using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Data.Localization;
 using JALNERO.Core.DFScript.Missions.Commands;
 using JALNERO.UI;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 

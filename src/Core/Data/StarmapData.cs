@@ -8,7 +8,7 @@ namespace JALNERO.Core.Data
     using System.Reflection;
 
     [JSONOutputSkip("tradeCost")]
-    [LocalizeCancel("displayName")]
+    [LocalizeCancel(new string[] { "displayName" })]
     public class StarmapData : GameData, IHasLocalizationInterface
     {
         public static Dictionary<string, StarmapData> list = new Dictionary<string, StarmapData>();

@@ -172,7 +172,7 @@ namespace JALNERO.Core.Database
 
 			hullRegenPerSec = temporaryBuffTotal.hullRegenPerSec;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					hullRegenPerSec += modules [idx].moduleData.ability.effect.hullRegenPerSec * modules [idx].moduleData.ability.effect.modifier.getModifier(shipStock.getGameData<ShipData>().weightClass);
 				}
 			}
@@ -184,7 +184,7 @@ namespace JALNERO.Core.Database
 
 			negatedDamageValue = temporaryBuffTotal.negateDamage;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					// Negation takes the strongest single module rather than a sum, so two modules
 					// of 0.3 give 0.3, not 0.6.
 					negatedDamageValue = Mathf.Max(modules [idx].moduleData.ability.effect.negateDamage, negatedDamageValue);
@@ -193,7 +193,7 @@ namespace JALNERO.Core.Database
 
 			// Stance shifts are additive, so Aggressive turns a 0.5 negation into 0.2 and
 			// Defensive turns it into 0.7.
-			if ( shipStock.AIStance != JALNERO.Core.Tactical.Ship.AI.Stances.FreeFire){
+			if ( shipStock.AIStance != JALNERO.Core.Tactical.Ship.AI.Stances.Balanced){
 				if(shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Aggressive){
 					negatedDamageValue += aggressiveDamageNegationChange;
 				}else if(shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Defensive){
@@ -220,7 +220,7 @@ namespace JALNERO.Core.Database
 
 			// If the stance matches none of these three, damageBuff keeps its -1 sentinel going
 			// into the multiply.
-			if (shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.FreeFire) {
+			if (shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Balanced) {
 				damageBuff = 1;
 			}else if(shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Aggressive){
 				damageBuff = aggressiveDamageChange;
@@ -232,7 +232,7 @@ namespace JALNERO.Core.Database
 			// result is 1.2 + 0.1 + 0.05 = 1.35.
 			damageBuff = damageBuff * temporaryBuffTotal.damageBuff;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					damageBuff += modules [idx].moduleData.ability.effect.damageBuff - 1;
 				}
 			}
@@ -245,7 +245,7 @@ namespace JALNERO.Core.Database
 
 			accuracyBuff = temporaryBuffTotal.accuracyBuff;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					accuracyBuff += modules [idx].moduleData.ability.effect.accuracyBuff - 1;
 				}
 			}
@@ -255,7 +255,7 @@ namespace JALNERO.Core.Database
 		}
 		public float getMaxSpeedBuff(){ 
 			if (maxSpeedBuff != -1) { return maxSpeedBuff; } //Cache shortcut
-			if (shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.FreeFire) {
+			if (shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Balanced) {
 				maxSpeedBuff = 1;
 			}else if(shipStock.AIStance == JALNERO.Core.Tactical.Ship.AI.Stances.Aggressive){
 				maxSpeedBuff = aggressiveSpeedChange;
@@ -267,7 +267,7 @@ namespace JALNERO.Core.Database
 			// module's (value - 1). Veterancy is not applied here.
 			maxSpeedBuff = maxSpeedBuff * temporaryBuffTotal.maxSpeedBuff;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					maxSpeedBuff += modules [idx].moduleData.ability.effect.maxSpeedBuff - 1;
 				}
 			}
@@ -279,7 +279,7 @@ namespace JALNERO.Core.Database
 
 			maxTurnSpeedBuff = temporaryBuffTotal.maxTurnSpeedBuff;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					maxTurnSpeedBuff += modules [idx].moduleData.ability.effect.maxTurnSpeedBuff - 1;
 				}
 			}
@@ -292,7 +292,7 @@ namespace JALNERO.Core.Database
 
 			reloadRateBuff = temporaryBuffTotal.reloadTimeBuff;
 			for (int idx = 0; idx < modules.Length; idx++) {
-				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.None) {
+				if (modules [idx].moduleData != null && (int)modules [idx].moduleData.trigger == (int)JALNERO.Core.Data.ModuleData.Trigger.Unset) {
 					reloadRateBuff += modules [idx].moduleData.ability.effect.reloadTimeBuff - 1;
 				}
 			}
@@ -306,7 +306,7 @@ namespace JALNERO.Core.Database
 
 			fireRateBuff = temporaryBuffTotal.rateOfFireBuff;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					fireRateBuff += modules[idx].moduleData.ability.effect.rateOfFireBuff - 1;
 				}
 			}
@@ -321,7 +321,7 @@ namespace JALNERO.Core.Database
 			// multiplier-style buffs that start from 1.
 			magazineBuff = 0;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					magazineBuff += modules[idx].moduleData.ability.effect.magazineBuffPercent;
 				}
 			}
@@ -341,7 +341,7 @@ namespace JALNERO.Core.Database
 			
 			ammoStorageBuff = 0;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					ammoStorageBuff += modules[idx].moduleData.ability.effect.ammoStorageBuffPoints;
 				}
 			}
@@ -358,7 +358,7 @@ namespace JALNERO.Core.Database
 			
 			capacitorBuff = 0;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					capacitorBuff += modules[idx].moduleData.ability.effect.capacitorBuffPercent;
 				}
 			}
@@ -382,7 +382,7 @@ namespace JALNERO.Core.Database
 		public float getHullBuffFromModules(){
 			decimal modsMaxHullBuff = 0;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					modsMaxHullBuff += modules[idx].moduleData.ability.effect.hullBuff - 1;
 				}
 			}
@@ -403,7 +403,7 @@ namespace JALNERO.Core.Database
 			
 			sensorRangeBuff = 0;
 			for(int idx = 0; idx < modules.Length; idx++){
-				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.None){
+				if(modules[idx].moduleData != null && modules[idx].moduleData.trigger == JALNERO.Core.Data.ModuleData.Trigger.Unset){
 					sensorRangeBuff += modules[idx].moduleData.ability.effect.sensorBuffPercent;
 				}
 			}
@@ -414,7 +414,7 @@ namespace JALNERO.Core.Database
 			// range units.
 			return (float)shipStock.getGameData<ShipData>().starmapScanRange + getSensorRangeBuff();
 		}
-		public int getModulePortCount(JALNERO.Core.Data.PortSizes size){
+		public int getModulePortCount(JALNERO.Core.PortSizes size){
 			return cached_modulePortCounts[size];
 		}
 		public int getModulePortCountTotal(){

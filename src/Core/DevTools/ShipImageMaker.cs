@@ -9,7 +9,7 @@ using JALNERO.Core.Tactical.Ship;
 using JALNERO.Export.UnitPrefab;
 using JALNERO.Sys;
 using UnityEngine;
-namespace JALNERO.Core.DevTools
+namespace JALNERO.Core.DevViewers
 {
 	/// <summary>
 	/// Steps through every non-missile ship and station, one asset per five-frame cycle, writing

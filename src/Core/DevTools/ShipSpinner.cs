@@ -13,7 +13,7 @@ using JALNERO.Sys;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace JALNERO.Core.DevTools
+namespace JALNERO.Core.DevViewers
 {
 	/// <summary>
 	/// Showcase viewer: arrow keys step through ships and stations; each model turns slowly and

@@ -12,19 +12,15 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.UI.Tactical.TacticalNotifications;
 using JALNERO.Tactical.UI.Modals;
 using JALNERO.UI.CampaignManager.Modals;
-using JALNERO.Tactical.FleetSpawner;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Data;
-using JALNERO.Core.GameState.Editor;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Campaign.Notifications;
-using JALNERO.Tactical.Camera;
 using JALNERO.Core.DFScript.Missions;
-using JALNERO.Core.Tactical.AI;
 using JALNERO.Core.Tactical.Ship.AI;
 using UnityEngine.EventSystems;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 
 namespace JALNERO.Core.Events
 {

@@ -3,9 +3,8 @@ namespace JALNERO.Core.GameState
 	using UnityEngine;
 	using System.Collections;
 	using System.Collections.Generic;
-	using JALNERO.Core.Grid;
 	using JALNERO.Core.Data;
-	using JALNERO.Core.Data.GameState.StateData;
+	using static JALNERO.Core.Data.GameState.StateData;
 	using JALNERO.Core.GameState.Stock;
 	using System.Linq;
 

@@ -2,9 +2,7 @@ namespace JALNERO.Core.GameState
 { 
 	using UnityEngine;
 	using JALNERO.Core.Data;
-	using JALNERO.Core.Grid;
 	using JALNERO.Core.Attributes;
-	using DFUtils.DataManagement;
 
 	/// <summary>
 	/// These inherited fields are left out of JSON output.

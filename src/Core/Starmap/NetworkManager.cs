@@ -4,12 +4,8 @@ using System.Linq;
 using JALNERO.Core.Data;
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.Args.Global;
-using JALNERO.Core.Events.Args.Local;
-using JALNERO.Core.Extensions;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Model.Movement;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Events;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Interfaces;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
 
@@ -438,7 +437,7 @@ public class StarFleet
                 bool isValidStatus = (newShip.getStatus() != StockItemStatus.Docked &&
                                       newShip.getStatus() != StockItemStatus.Erased &&
                                       newShip.getStatus() != StockItemStatus.Destroyed);
-                bool isNotEditor = Service<SupervisorService>.GetInstance().getGameMode() != GameMode.editor ;
+                bool isNotEditor = Service<SupervisorService>.GetInstance().getGameMode() != SupervisorService.GameMode.editor ;
                 // The new ship takes the first status already in the fleet, except for docked,
                 // erased or destroyed ships and in editor mode.
                 if (isValidStatus && matchStatus && isNotEditor ) {

@@ -9,7 +9,6 @@ using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.GameState.Stock.Shipyards;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
-using DF.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,6 @@ using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.UI.Utility;
-using JALNERO.Utility;
 using UnityEngine;
 
 namespace JALNERO.Core.Starmap

@@ -1,18 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Data.Player;
 using JALNERO.Core.Data;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Start;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Tactical.Utilities;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
-using JALNERO.Core.Data.Ship.Components;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Data.Ship.Module;
 using System;
 using TMPro;
 using JALNERO.Core.GameState;
@@ -245,9 +240,9 @@ namespace JALNERO.Core.Tactical
                     abilityShip.setFaction(match.state.factionStates.localPlayerFaction);
                     abilityShip.allowNewOrders = false;
                     abilityShip.spawnReason = ShipStock.SpawnReason.Ability;
-                    if (abilityToLaunch.start == AbilityData.Start.Arrival) 
+                    if (abilityToLaunch.start == AbilityData.Start.Wormhole) 
                     {
-                        // For Arrival, the ship is queued to jump in from hyperspace rather than
+                        // For Wormhole, the ship is queued to jump in from hyperspace rather than
                         // being placed in the scene directly.
                         abilityShip.jumpQueued = true;
                         abilityShip.setStatus(StockItemStatus.Hyperspace);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.Player;
 using JALNERO.Core.GameState;
 
 namespace JALNERO.Core.Tactical

@@ -4,8 +4,6 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
 using TMPro;
 using JALNERO.Core.Events;
-using JALNERO.Core.Utilities;
-using Michsky.UI.ModernUIPack;
 
 namespace JALNERO.Core.Tactical
 {

@@ -586,7 +586,7 @@ namespace JALNERO.Core.Tactical {
 
             // Gameplay UI comes back after a cutscene only with no mission or a mission still in
             // progress, so it stays hidden once a mission has ended.
-            if (this.currentMission == null || this.currentMission.missionState == MissionState.In_Progress)
+            if (this.currentMission == null || this.currentMission.missionState == DFScript.ConditionCompletionState.Incomplete)
             {
                 MapController.showGameplayUI();
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.Events;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
@@ -129,7 +128,7 @@ namespace JALNERO.Core.Tactical
         {
             // Selecting an item closes the overview so the camera can go back to normal focus on
             // it.
-            if (e.actionType == GameEventArgsCamera.ActionType.SelectItem)
+            if (e.actionType == DFScript.Missions.Conditions.CameraActionType.ItemGroupFocus)
             {
                 if (tacticalOverviewOpen)
                 {

@@ -1,10 +1,8 @@
 using JALNERO.Core;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Tactical.Space;
 using JALNERO.Core.Tactical.Ship;
 using UnityEngine;
-using JALNERO.Core.Tactical.Weapon;
 
 namespace JALNERO.Export.UnitPrefab
 {

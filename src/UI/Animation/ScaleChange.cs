@@ -1,4 +1,3 @@
-using JALNERO.UI.CampaignManager.Animation;
 using UnityEngine;
 
 namespace JALNERO.UI.Animation

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
-using JALNERO.Core.Assets;
 using JALNERO.Core.GBInput;
 using JALNERO.UI.Animation;
 using System;

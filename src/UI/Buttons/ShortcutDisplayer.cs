@@ -1,4 +1,3 @@
-using JALNERO.UI.CampaignManager.Buttons;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

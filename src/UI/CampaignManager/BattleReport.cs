@@ -3,13 +3,11 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using JALNERO.Service;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.GameState.Events;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Common.ItemDrops;
@@ -65,7 +63,7 @@ namespace JALNERO.UI.CampaignManager
 
             // Ships present when the report is created form the baseline that scrapping compares
             // against later.
-            List<ShipStock> allships = location.GetAllShips();
+            List<ShipStock> allships = location.GetAllShips(null);
             startingShips = new Dictionary<Faction, List<ShipStock>>();
             startingShips.Add(match.state.factionStates.localPlayerFaction, new List<ShipStock>());
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using JALNERO.UI.Widgets.Dropdown;
 using UnityEngine;
 using UnityEngine.UI;
-using JALNERO.Service;
 using JALNERO.Core.Data;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;

@@ -2,7 +2,6 @@ using UnityEngine;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using TMPro;
 using UnityEngine.UI;
 

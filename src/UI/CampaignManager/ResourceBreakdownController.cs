@@ -1,5 +1,4 @@
 using JALNERO.Core.Events.Args;
-using JALNERO.Service;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
 using TMPro;

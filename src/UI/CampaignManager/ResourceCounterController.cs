@@ -1,6 +1,5 @@
 using UnityEngine;
 using JALNERO.Core.Events.Args;
-using JALNERO.Service;
 using JALNERO.Core.Supervisor;
 using TMPro;
 

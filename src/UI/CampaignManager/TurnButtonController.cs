@@ -1,7 +1,5 @@
 using JALNERO.Core;
-using JALNERO.Core.Config;
 using JALNERO.Core.Events.Args;
-using JALNERO.UI.CampaignManager.Events.GameEvents.Outgoing;
 using JALNERO.UI.CampaignManager.Notifications;
 using JALNERO.UI.CampaignManager.Starmap;
 using JALNERO.Core.Supervisor;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using JALNERO.Core.Common;
 using JALNERO.Core.Events.Args;
 using TMPro;

@@ -1,16 +1,9 @@
 using JALNERO.Console;
 using JALNERO.Core;
-using JALNERO.Core.Bases;
 using JALNERO.Core.Data;
-using JALNERO.Core.DFModio;
 using JALNERO.Core.Supervisor;
 using JALNERO.Menu;
-using JALNERO.Scenes.MainMenu;
-using JALNERO.Scenes.Meta;
 using JALNERO.Sys;
-using JALNERO.UI.Base;
-using JALNERO.UI.DFModio;
-using JALNERO.UI.EOS;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 using System;
 using TMPro;

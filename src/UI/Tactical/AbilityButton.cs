@@ -176,13 +176,13 @@ namespace JALNERO.UI.Tactical {
     /// </summary>
     public void buttonActivate(object data) {
       if (anyTrackersReady()) {
-        if (abilityTrackers[0].ability.target == AbilityTargetType.PlayerChoice &&
-            abilityTrackers[0].ability.appliesTo != AppliesTo.Self) {
+        if (abilityTrackers[0].ability.start == AbilityData.Start.Target &&
+            abilityTrackers[0].ability.appliesTo != AbilityData.AppliesTo.Self) {
           ShipSelection.selected(abilityTrackers);
           MousePointer.SetMode(
-            GameInputs.getMousePointerForAbility(abilityTrackers[0].ability), MouseSubModes.None, false);
-        } else if (abilityTrackers[0].ability.target == AbilityTargetType.PlayerChoice &&
-                   abilityTrackers[0].ability.appliesTo == AppliesTo.Self) {
+            GameInputs.getMousePointerForAbility(abilityTrackers[0].ability, false), MouseSubModes.None, false);
+        } else if (abilityTrackers[0].ability.start == AbilityData.Start.Target &&
+                   abilityTrackers[0].ability.appliesTo == AbilityData.AppliesTo.Self) {
           for (int i = 0; i < abilityTrackers.Count; i++) {
             abilityTrackers[i].activate();
           }

@@ -1,5 +1,4 @@
 using JALNERO;
-using JALNERO.Core.Effects;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.Tactical.ShipBuild;
 using JALNERO.UI.Tactical.ShipList;

@@ -83,13 +83,13 @@ namespace JALNERO.UI.Tactical {
     }
 
     /// <summary>
-    /// Any state other than Complete or Undetermined shows the fail mark.
+    /// Any state other than Complete or Incomplete shows the fail mark.
     /// </summary>
     public void setChecked(ConditionCompletionState status) {
       if (status == ConditionCompletionState.Complete) {
         checkMark.gameObject.SetActive(true);
         checkMarkFail.gameObject.SetActive(false);
-      } else if (status == ConditionCompletionState.Undetermined) {
+      } else if (status == ConditionCompletionState.Incomplete) {
         checkMark.gameObject.SetActive(false);
         checkMarkFail.gameObject.SetActive(false);
       } else {

@@ -6,7 +6,6 @@ using JALNERO.Core;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Effects.Util;
 using Glide;
 using UnityEngine.UI;
 

@@ -5,16 +5,11 @@ using JALNERO.Core.Starmap;
 using JALNERO.Core.GameState;
 using UnityEngine;
 using JALNERO.Core.Common;
-using JALNERO.Core.Helpers;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Starmap.NetworkManager;
+using static JALNERO.Core.Starmap.NetworkManager;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Console;
-using JALNERO.Core.Campaign.Actions;
 using JALNERO.Core.Database.Stock;
-using JALNERO.Core.Campaign.Display.StarMap;
-using JALNERO.Core.Campaign.CampaignConditions;
-using JALNERO.Core.Campaign.Missions;
 
 namespace JALNERO.Core.Campaign.AI {
     /// <summary>

@@ -1,15 +1,11 @@
-using JALNERO.Core.Campaign.Actions;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Database.Campaign;
-using JALNERO.Core.Database.Missions;
 using JALNERO.Core.Database.Stock;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Helpers;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.NetworkManager;
+using static JALNERO.Core.Starmap.NetworkManager;
 using JALNERO.Console;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,10 +16,6 @@ using UnityEngine.Localization.Settings;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Tables;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.Data.AI;
-using JALNERO.Core.Campaign.CampaignConditions;
-using Cinemachine.Utility;
-using OrbitingDisco;
 using System.Linq;
 using JALNERO.Core.Campaign.AI.Steps;
 
@@ -103,7 +95,7 @@ namespace JALNERO.Core.Campaign.AI {
 
             // One ship can land in several categories, for example a mining station that also has
             // Technology slots.
-            foreach (PreferredShipOrStation pss in f.preferredShipsAndStations) {
+            foreach (ShipDataReference pss in f.preferredShipsAndStations) {
                 ShipData s = GameDataGlobal.find<ShipData>(pss.shipDataPrefabName);
                 // Counts as resourcing if it extracts, can mine, or has an Industrial slot that is
                 // not also a Shipyard slot.
@@ -273,7 +265,7 @@ namespace JALNERO.Core.Campaign.AI {
             float totalFriendlyStrength = 0f;
 
             for (int i = 0; i < neighbours.Count; i++) {
-                temp = neighbours[i].GetNonTravellingShips(); // non transiting ships at each location
+                temp = neighbours[i].GetNonTravellingShips(null); // non transiting ships at each location
                 // Cleared per system, so each system's value is added to the totals once.
                 enemyShips.Clear();
                 friendlyShips.Clear();
@@ -455,7 +447,7 @@ namespace JALNERO.Core.Campaign.AI {
             if (strategicStrings == null) {
                 strategicStrings = new LocalizedStringTable("Strategic");
             }
-            return key.GetTranslatedText(strategicStrings, ifUnavailable);
+            return Localize.GetTranslatedText(key, strategicStrings, ifUnavailable);
         }
 
         /// <summary>

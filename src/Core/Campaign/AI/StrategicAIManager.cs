@@ -4,16 +4,10 @@ using JALNERO.Core.Campaign.AI.Steps;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Economy;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Actions;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Planet;
-using JALNERO.Core.Planet.PlanetarySystem;
 using JALNERO.Core.Starmap;
 using JALNERO.Console;
-using JALNERO.Log;
-using JetBrains.Annotations;
 using UnityEngine;
 using Object = System.Object;
 

@@ -1,5 +1,4 @@
 using JALNERO.Core.Common;
-using JetBrains.Annotations;
 using JALNERO.Console;
 
 namespace JALNERO.Core.Campaign.AI

@@ -10,13 +10,12 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.GameState.Stock.Shipyards;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Campaign.Notifications;
-using JALNERO.Core.Game.AI.Facility.Module;
-using JALNERO.Core.Game.AI.Facility.Data;
 using JALNERO.UI.CampaignManager;
+using JALNERO.Core.Data.Ship;
 
 namespace JALNERO.Core.Campaign.Notifications
 {

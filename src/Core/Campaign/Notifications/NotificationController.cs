@@ -1,7 +1,7 @@
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.NetworkManager;
+using static JALNERO.Core.Starmap.NetworkManager;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

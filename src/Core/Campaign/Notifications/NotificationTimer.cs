@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Game.Mission;
 
 namespace JALNERO.Core.Campaign.Notifications
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.MissionData;
+using static JALNERO.Core.Data.MissionData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;

@@ -1,22 +1,19 @@
-using JALNERO.AI;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.DFScript.DFScriptController;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
 using JALNERO.Core.Data.GameState;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.DFScript.Campaigns.Conditions;
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Core.DFScript.PopUpMessage;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Utils;
 using JALNERO.UI.CampaignManager.Modals;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using static JALNERO.Core.DFScript.Campaigns.CommandScheduler;
-using static JALNERO.Core.DFScript.Campaigns.Conditions.VictoryConditionInfo;
+using static JALNERO.Core.VictoryConditionInfo;
 
 namespace JALNERO.Core.DFScript.Campaigns
 {

@@ -6,8 +6,7 @@ using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.DFScript.DFScriptController;
-using JALNERO.Core.DFScript.PopUpMessage;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
 using JALNERO.Console;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.Core.Supervisor;
@@ -356,12 +355,12 @@ namespace JALNERO.Core.DFScript.Campaigns
                 case "TutorialSetElementHighlight":
                     {
                         TutorialElementType targetType = (TutorialElementType)Enum.Parse(typeof(TutorialElementType), commandData.parameterData.getValue("targetType"));
-                        // A target type other than Element or Hub sends an empty name to the
+                        // A target type other than TutorialElementTag or Hub sends an empty name to the
                         // highlight event.
                         string elementToFind = "";
                         switch (targetType)
                         {
-                            case TutorialElementType.Element:
+                            case TutorialElementType.TutorialElementTag:
                                 elementToFind = commandData.parameterData.getValue("elementName");
                                 break;
                             case TutorialElementType.Hub:

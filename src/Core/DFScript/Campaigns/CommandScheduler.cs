@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Campaigns;
 using UnityEngine;
 using JALNERO.Core.Attributes;
 

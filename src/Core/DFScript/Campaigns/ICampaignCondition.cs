@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 
 namespace JALNERO.Core.DFScript.Campaigns
 {

@@ -11,6 +11,7 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
+using JALNERO.Constants;
 using UnityEngine;
 using Ship = JALNERO.Core.Tactical.Ship;
 
@@ -373,7 +374,7 @@ namespace JALNERO.Core.DFScript.Missions
 					Service<SupervisorService>.GetInstance().match.resetGameSpeed();
 					var cameraFocusTarget = (CameraFocusTarget)Enum.Parse(typeof(CameraFocusTarget), commandData.parameterData.getValue("cameraFocusTarget"), true);
 
-					if (cameraFocusTarget == CameraFocusTarget.MissionItemGroup)
+					if (cameraFocusTarget == CameraFocusTarget.ItemGroup)
 					{
 						var itemGroup = commandData.parameterData.getValue("itemGroup");
 						var missionItemGroup = mission.missionItemGroups[itemGroup];
@@ -470,7 +471,7 @@ namespace JALNERO.Core.DFScript.Missions
 
 						switch (labelTargetType)
 						{
-							case LabelTargetType.MissionItemGroup:
+							case LabelTargetType.ItemGroup:
 								var itemGroups = commandData.parameterData.getValue("itemGroupsToLabel").Split(',').ToArray();
 								for (int i = 0; i < itemGroups.Length; i++)
 								{
@@ -640,7 +641,7 @@ namespace JALNERO.Core.DFScript.Missions
 
 						var targetType = (StandingOrderAttackType)Enum.Parse(typeof(StandingOrderAttackType), commandData.parameterData.getValue("targetType"), true);
 
-						if (targetType == StandingOrderAttackType.MissionItemGroup)
+						if (targetType == StandingOrderAttackType.ItemGroup)
 						{
 							var missionItemGroupToAttack = commandData.parameterData.getValue("itemGroupToAttack");
 							var itemGroupToAttack = mission.missionItemGroups[missionItemGroupToAttack];
@@ -856,7 +857,7 @@ namespace JALNERO.Core.DFScript.Missions
 						var elementName = commandData.parameterData.getValue("elementName");
 						var highlighted = bool.Parse(commandData.parameterData.getValue("highlighted"));
 
-						Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(elementName, highlighted);
+						Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(elementName, highlighted, null);
 					}
 					break;
 				case "TutorialSetElementVisibility":

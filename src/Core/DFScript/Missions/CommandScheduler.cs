@@ -1,5 +1,5 @@
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using JALNERO.Core.Data;
 using JALNERO.Core.Tactical;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.GameState.Stock;
 
 namespace JALNERO.Core.DFScript.Missions

@@ -8,16 +8,16 @@ using JALNERO.Core.Supervisor;
 using JALNERO.UI.Tactical.MissionMessages;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Debugging;
 using JALNERO.Core.GameState;
 using JALNERO.Core.DFScript.Missions.Conditions;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 using JALNERO.Core.DFScript.Missions.Items;
-using JALNERO.Core.Tutorial;
 using JALNERO.Core.Common;
+using ItemDrops = JALNERO.Core.Common.ItemDrops;
+using DropAwards = JALNERO.Core.Common.DropAwards;
 
 namespace JALNERO.Core.DFScript.Missions
 {
@@ -364,7 +364,7 @@ namespace JALNERO.Core.DFScript.Missions
         {
             // This fetches faction states from the supervisor's current match rather than from
             // this.state, so the two must refer to the same match.
-            JALNERO.Core.GameState.FactionStates factions = JALNERO.Core.Supervisor.Service<JALNERO.Core.Supervisor.SupervisorService>.GetInstance().match.state.factionStates;
+            JALNERO.Core.GameState.FactionStates factions = JALNERO.Service<JALNERO.Core.Supervisor.SupervisorService>.GetInstance().match.state.factionStates;
 
 
             for (int i = 0; i < this.location.links.Count; i++)

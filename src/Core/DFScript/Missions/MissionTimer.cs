@@ -1,16 +1,15 @@
 using UnityEngine;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
 
 using JALNERO.Core.DFScript.Common;
 namespace JALNERO.Core.DFScript.Missions
 {
     using Events.Args;
     using Supervisor;
-    using Data.MissionData;
+    using static Data.MissionData;
 
     
     
-    using Missions.Nodes;
     
     /// <summary>
     /// Countdown built from mission time: it stores when it started, not an accumulated elapsed

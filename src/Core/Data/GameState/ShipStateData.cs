@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.UI.Common.HUD.MissionEditor;
 using UnityEngine;
-using JALNERO.Core.Data.Shipyard;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Attributes;
 using JALNERO.Core.DFScript.Missions;

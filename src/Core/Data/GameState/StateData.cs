@@ -9,7 +9,7 @@ using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Ship.Formations;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 
 
 namespace JALNERO.Core.Data.GameState

@@ -213,7 +213,7 @@ namespace JALNERO.Core.Data.Ship
         }
 
         /// <summary>
-        /// Types whose flightMode is Capital. Returns an empty list before init() or when none
+        /// Types whose flightMode is CapitalShip. Returns an empty list before init() or when none
         /// match.
         /// </summary>
         public static List<ShipData> getCapitalShips()
@@ -222,7 +222,7 @@ namespace JALNERO.Core.Data.Ship
             List<ShipData> rows = new List<ShipData>(list.Values);
             for (int i = 0; i < rows.Count; i++)
             {
-                if (rows[i].flightMode == FlightModes.Capital)
+                if (rows[i].flightMode == FlightModes.CapitalShip)
                 {
                     ships.Add(rows[i]);
                 }

@@ -7,6 +7,6 @@ namespace JALNERO.Core.Events.Args
     /// </summary>
     public class TacticalNotificationArgs : System.EventArgs
     {
-        public TacticalNotifications.TacticalNotificationData notification { get; set; }
+        public JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationData notification { get; set; }
     }
 }

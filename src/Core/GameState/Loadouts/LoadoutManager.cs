@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Data.GameState;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Loadouts;
 using UnityEngine;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Starfield.Core;
 using JALNERO.Core.Data.GameState;
 using JALNERO.Core.Tactical;
 using UnityEngine;
 
 using JALNERO.Core.Data;
-using JALNERO.UI.Utils;
 
 namespace JALNERO.Core.GameState.Stock
 {

@@ -7,7 +7,6 @@ using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Starmap;
-using DF.Static;
 
 namespace JALNERO.Core.GameState.Stock
 {

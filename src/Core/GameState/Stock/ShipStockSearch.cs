@@ -1,8 +1,6 @@
 using JALNERO.Core.Starmap;
 using System.Collections.Generic;
 using JALNERO.Core.Data;
-using JALNERO.Core.TimeControl;
-using DF.Static;
 using JALNERO.Core.Supervisor;
 using System.Text;
 

@@ -1,6 +1,5 @@
 using JALNERO.Core.Data;
 using UnityEngine;
-using JALNERO.Core.UI;
 
 
 namespace JALNERO.Core.GameState.Stock

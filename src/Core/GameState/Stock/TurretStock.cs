@@ -1,7 +1,5 @@
 using JALNERO.Core.Data;
 using JALNERO.Core.GameState.Stock.Item.Ship;
-using JALNERO.Core.UI;
-using JALNERO.Core.Utilities;
 using System;
 using UnityEngine;
 

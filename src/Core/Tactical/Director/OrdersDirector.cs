@@ -10,7 +10,7 @@ using JALNERO.Core.GameState;
 
 using UnityEngine;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 
 namespace JALNERO.Core.Tactical.Director
 {
@@ -504,7 +504,7 @@ namespace JALNERO.Core.Tactical.Director
                         // turret on.
                         if (!ai.ops.animationOverridesActive ||
                             (ai.ops.animationOverridesActive &&
-                                ai.ops.animationOverrides.turretAnimation == Animator.true_FALSE.TRUE))
+                                ai.ops.animationOverrides.turretAnimation != AnimationOverrides.TurretAnimationMode.Hold))
                         {
                             if (ai.ops.databaseShip.shipStock.canAttack())
                             {
@@ -554,7 +554,7 @@ namespace JALNERO.Core.Tactical.Director
                 ai.metrics.update();
 
                 // updates the waypont to be the next next one. Saves having to wait until we are already round the corner before dealing with the next waypoint.
-                Waypoint nw = ai.pather.getNextWaypoint();
+                Waypoint nw = ai.pather.getNextWaypoint(false);
                 if (nw != null)
                 {
                     // Once inside the waypoint's approach distance, a new path is forced so the

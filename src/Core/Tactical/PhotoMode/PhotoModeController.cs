@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;
 using JALNERO.Menu;

@@ -159,15 +159,15 @@ namespace JALNERO.Core.Tactical.Ship {
             if (tController.getTarget() == null) {
                 return;
             }
-            // Turrets only fire on their own when the ship's weapon behaviour is Engage, unless an
+            // Turrets only fire on their own when the ship's weapon behaviour is FireAtWill, unless an
             // explicit order target is set.
-            if (ops.databaseShip.shipStock.getWeaponBehaviour() != DataRelations.WeaponBehaviour.Engage && ! tController.isUsingOrderTarget()) {
+            if (ops.databaseShip.shipStock.getWeaponBehaviour() != WeaponBehaviours.FireAtWill && ! tController.isUsingOrderTarget()) {
                 return;
             }
 
             // Under a Hold turret animation override the aim point stays at the origin.
             Vector3 weaponTargetPosition = Vector3.zero;
-            if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation != AnimationOverrides.TurretAnimation.Hold ) { 
+            if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation != AnimationOverrides.TurretAnimationMode.Hold ) { 
                 if (tController.getTargetPoint() == null) {
                     Debug.Log("Null target point for: " + tController.getTarget(), tController.getTarget());
                 }
@@ -193,9 +193,9 @@ namespace JALNERO.Core.Tactical.Ship {
                 // target is predicted beyond range.
                 if (!holdFire && facingTarget && targetLinePicked != FiringDetection.Friendly && distanceToTargetAfterTravel < weaponRange) {
                     if (firePoints.Length > 0) {
-                        // Barrage fires every barrel in one frame, each using a round, stopping
+                        // AllBarrels fires every barrel in one frame, each using a round, stopping
                         // when the magazine runs out; other modes cycle one barrel per shot.
-                        if (tController.getTurretData().fireMode == AssetData.FiringModes.Barage) {
+                        if (tController.getTurretData().fireMode == FireModes.AllBarrels) {
                             for (int i = 0; i < firePoints.Length; i++) {
                                 if (leftInMagazine > 0) {
                                     fire(i, weaponTargetPosition);

@@ -6,12 +6,13 @@ using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.GameState;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 using JALNERO.Core.Data.GameState;
-using JALNERO.Core.Data.GameState.ShipStateData;
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 using JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Core.Data;
+using JALNERO.Core.Tactical.TacticalAI;
 
 namespace JALNERO.Core.Tactical.Ship
 {    
@@ -540,7 +541,7 @@ namespace JALNERO.Core.Tactical.Ship
                 {
                     squadronMembers[i].setPosition(launchPoint.position, launchPoint.rotation);
 
-                    createdGO = squadronMembers[i].addToScene();
+                    createdGO = squadronMembers[i].addToScene(SceneAddMethod.AtPosition);
                     if (i == 0)
                     {
                         squadronMembers[i].ops.formationNode.getMyFormation(FormationType.Squadron).setShape(FormationShapes.Crocodile);

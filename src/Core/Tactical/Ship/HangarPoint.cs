@@ -2,21 +2,13 @@ using UnityEngine;
 using UnityEngine.Events;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.Ship.Formations;
-using JALNERO.Core.Tactical.Hologram;
-using JALNERO.Core.Gateway;
-using JALNERO.Core.Controller;
-using JALNERO.Core.View;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Button;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Core.Tactical.Ship.Firing;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Tactical.Ship.Firing.Missile;
-using JALNERO.Core.GameState.VRGlobalShipStatus;
 using JALNERO.Core.Data;
 
 namespace JALNERO.Core.Tactical.Ship

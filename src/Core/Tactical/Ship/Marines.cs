@@ -1,7 +1,7 @@
 namespace JALNERO.Core.Tactical.Ship {
 	using JALNERO.Core.Data;
-	using JALNERO.Core.Data.GameState.ShipStateData;
-	using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+	using static JALNERO.Core.Data.GameState.ShipStateData;
+	using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 	using JALNERO.Core.Data.Ship;
 	using JALNERO.Core.Events;
 	using JALNERO.Core.GameState;
@@ -39,8 +39,8 @@ namespace JALNERO.Core.Tactical.Ship {
 			//update ~once per second which is about what this reduction in ticket is supposed to take
 			if(updateTicker.tick()) {
 				List<OperationsControl> attackers = getCaptureAttackers();
-				// Capture mode runs a marine tug-of-war, other modes run a timed countdown.
-				if( ops.databaseShip.shipStock.commandDockingMode == DockingCommandMode.Capture ) {
+				// The default docking mode runs a marine tug-of-war, other modes run a timed countdown.
+				if( ops.databaseShip.shipStock.commandDockingMode == DFScript.Missions.CommandDockingModes.Default ) {
 					opposingForce=0;
 					
 					if(attackers.Count>0) {

@@ -2,19 +2,17 @@ using UnityEngine;
 using System.Collections.Generic;
 using JALNERO;
 using JALNERO.Export.UnitPrefab;
-using DF.Utility;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Data.GameState.ShipStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Database;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.Pickups;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Drops;
 using JALNERO.Core.Tactical.Weapons;
@@ -23,10 +21,8 @@ using JALNERO.Core.Tactical.Ship.AI.Pathing;
 using JALNERO.Core.Tactical.Ship.Movement;
 using JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Core.Tactical.TacticalAI;
-using JALNERO.Core.License;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.DFScript.Missions;
-using SydeRa;
 
 namespace JALNERO.Core.Tactical.Ship
 {
@@ -1341,7 +1337,7 @@ namespace JALNERO.Core.Tactical.Ship
 		{
 			if (databaseShip.shipStock.squadron != null)
 			{
-				Selection.ShipSelection.deselectSquadron(databaseShip.shipStock.squadron);
+				ShipSelection.deselectSquadron(databaseShip.shipStock.squadron);
 			}
 
 			formationNode.unregister();
@@ -1417,7 +1413,7 @@ namespace JALNERO.Core.Tactical.Ship
 				return;
 			}
 			TacticalSceneService tss = Service<TacticalSceneService>.GetInstance();
-			if (databaseShip.shipData.explodeType == ShipData.ExplodeTypes.Default)
+			if (databaseShip.shipData.explodeType == ShipData.ExplodeTypes.Capital)
 			{
 				var vList = new List<Vector3>();
 				for (int i = 0; i < explosionCount; i++)

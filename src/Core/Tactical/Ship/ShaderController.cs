@@ -4,7 +4,7 @@ namespace JALNERO.Core.Tactical.Ship {
 	using UnityEngine;
 	using UnityEngine.Rendering;
 	using JALNERO.Core.Supervisor;
-	using JALNERO.Core.Data.GameState.ShipStateData;
+	using static JALNERO.Core.Data.GameState.ShipStateData;
 
 	//This class manages all materials in a gameobject, recording the original shaders and switching between outline,
 	//schematic and temporary material effects at runtime.

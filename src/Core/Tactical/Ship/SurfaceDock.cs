@@ -1,7 +1,7 @@
 namespace JALNERO.Core.Tactical.Ship {
 	using System.Collections.Generic;
 	using System.Linq;
-	using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+	using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 	using JALNERO.Core.GameState;
 
 	public class SurfaceDock : IGameState<SurfaceDockStateData> {

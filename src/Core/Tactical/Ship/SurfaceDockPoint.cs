@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData.SurfaceDockStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData.SurfaceDockStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using UnityEngine;
+using JALNERO.Core.Data;
 
 namespace JALNERO.Core.Tactical.Ship {
     /// <summary>

@@ -3,7 +3,7 @@ using JALNERO;
 using JALNERO.Core.Data;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 
 namespace JALNERO.Core.Tactical.ShipBuild
 {

@@ -1,5 +1,5 @@
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.BuildManagerStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.BuildManagerStateData;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Events;
 using JALNERO.Core.GameState;

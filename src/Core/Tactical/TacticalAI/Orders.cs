@@ -8,7 +8,6 @@ using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using Facepunch.Steamworks;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using UnityEngine;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Data;
 using JALNERO.Core.GameState.Stock;
+using JALNERO.Core.Tactical.Ship.AI;
 
 namespace JALNERO.Core.Tactical.TacticalAI
 {

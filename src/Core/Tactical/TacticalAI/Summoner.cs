@@ -7,24 +7,15 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Data.Ship;
 using UnityEngine;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Economy;
 using JALNERO.Core.Supervisor;
 using System;
 using JALNERO.Core.Data;
-using JALNERO.Core.Points;
 using JALNERO.Core.Tactical.Ship;
-using AC.Creations;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Points.Mission;
-using JALNERO.Core.Supervisor.Services;
 using JALNERO.Core.Events;
-using JALNERO.Core.Events.EventStats;
-using JALNERO.Core.Points.Research;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.EventData;
-using JALNERO.Core.Events.EventStats.Map;
-using JALNERO.Core.Events.EventData.Data;
+using State = JALNERO.Core.GameState.State;
 
 
 

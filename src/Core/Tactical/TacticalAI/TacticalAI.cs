@@ -3,25 +3,16 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using UnityEngine;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Economy;
 using System;
 using System.Linq;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Supervisor.Services;
-using AC.Creations;
-using JALNERO.Core.Points;
 using JALNERO.Core.Events;
-using JALNERO.Core.Events.EventStats;
-using JALNERO.Core.Points.Research;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.EventData;
-using JALNERO.Core.Events.EventStats.Map;
-using JALNERO.Core.Events.EventData.Data;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Points.Mission;
 using JALNERO.Core.Tactical.Ship;
+using State = JALNERO.Core.GameState.State;
 
 namespace JALNERO.Core.Tactical.TacticalAI
 {
@@ -433,8 +424,8 @@ namespace JALNERO.Core.Tactical.TacticalAI
                 {
                     for (int i2 = 0; i2 < visibleShipsByFaction[visibleFactions[i]].Count; i2++)
                     {
-                        // Only space ships count toward the enemy value.
-                        if (visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().flightMode == FlightModes.Space)
+                        // Only non-missile craft count toward the enemy value.
+                        if (visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().flightMode != FlightModes.Missile)
                         {
                             val += ShipStock.getCreditValue(visibleShipsByFaction[visibleFactions[i]][i2]);
                         }
@@ -456,7 +447,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
                 {
                     for (int i2 = 0; i2 < visibleShipsByFaction[visibleFactions[i]].Count; i2++)
                     {
-                        if (visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().flightMode == FlightModes.Space && !visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().isStation)
+                        if (visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().flightMode != FlightModes.Missile && !visibleShipsByFaction[visibleFactions[i]][i2].getGameData<ShipData>().isStation)
                         {
                             val += ShipStock.getCreditValue(visibleShipsByFaction[visibleFactions[i]][i2]);
                         }

@@ -74,13 +74,13 @@ namespace JALNERO.Core.Tactical.Tutorial {
         }
 
         /// <summary>
-        /// Any state other than NotTriggered clears every highlight tied to that condition, and the
+        /// Any state other than Incomplete clears every highlight tied to that condition, and the
         /// entry is dropped so it fires once.
         /// </summary>
         private void triggerChangeHandler(object sender, CampaignConditionArgs e) {
             if (highlightsToClearOnTriggerComplete.ContainsKey(e.campaignCondition.getRefName()) &&
                 e.campaignCondition.getConditionCompletionState() !=
-                CampaignCondition.ConditionCompletionState.NotTriggered) {
+                DFScript.ConditionCompletionState.Incomplete) {
                 foreach (TutorialElement te in highlightsToClearOnTriggerComplete[e.campaignCondition.getRefName()]) {
                     te.highlightOff();
                 }

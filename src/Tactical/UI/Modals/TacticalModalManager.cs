@@ -1,8 +1,6 @@
 using UnityEngine;
-using DG.Tweening;
 using JALNERO.UI.Tactical.StationManager;
 using JALNERO.Core.Events.Args;
-using DF.Mechanics.Targeting;
 
 namespace JALNERO.Tactical.UI.Modals
 {

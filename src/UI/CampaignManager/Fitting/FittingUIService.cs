@@ -13,15 +13,12 @@ using JALNERO.UI.Widgets.Tabs;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Database.Stock.Manager;
 using JALNERO.UI.CampaignManager.Fitting.PortList;
-using JALNERO.Core.STAR;
 using JALNERO.Core.GBInput;
-using JALNERO.UI.Common.PrefabButtons;
 using JALNERO.UI.Common.FighterBuildList;
 using TMPro;
 using UnityEngine.UI;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.Interfaces;
-using JALNERO.UI.Factory;
 
 namespace JALNERO.UI.CampaignManager.Fitting
 {

@@ -5,19 +5,14 @@ using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GBInput;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Station;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.UI.Animation;
 using JALNERO.UI.CampaignManager.Fitting.PortList;
 using JALNERO.UI.Common;
 using JALNERO.UI.Common.BarStats;
 using JALNERO.UI.Common.ItemView;
-using JALNERO.UI.Common.PrefabButtons;
-using JALNERO.UI.Common.PrefabButtons.Necessary;
-using JALNERO.UI.TacticalUI.SelectionReticles;
 using JALNERO.UI.Widgets;
 using JALNERO.UI.Widgets.Tabs;
-using JALNERO.UI.Widgets.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -122,7 +117,7 @@ namespace JALNERO.UI.CampaignManager.Fitting
             FittingUIService.loadFittingShip(e.ss);
 
             //Update Hardpoint list
-            portList.updateList();
+            portList.updateList(null, null);
 
             ReplaceMe newMe = FittingUIService.replaceMeFromInt(storedPort);
 
@@ -139,7 +134,7 @@ namespace JALNERO.UI.CampaignManager.Fitting
             startMessage.SetActive(false);
 
             //Update Hardpoints list
-            portList.updateList();
+            portList.updateList(null, null);
 
             ShipData data = FittingUIService.selectedShip.shipData;
 

@@ -11,7 +11,6 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Loadouts;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GBInput;
-using JALNERO.Core.PlayerCustom;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.UI.Animation;
 using JALNERO.UI.CampaignManager.Components.ShipHullList;
@@ -22,11 +21,10 @@ using JALNERO.UI.CampaignManager.Fitting.PortList;
 using JALNERO.UI.Common;
 using JALNERO.UI.Common.BarStats;
 using JALNERO.UI.Common.ItemView;
-using JALNERO.UI.Dialogue;
 using JALNERO.UI.Interfaces;
 using TMPro;
-using JALNERO.Core.Data.UnitPart;
 using JALNERO.Core.Database.Localization;
+using JALNERO.Core.Database;
 using Supervisor = JALNERO.Core.Supervisor;
 using Campaign = JALNERO.Core.Campaign;
 
@@ -208,7 +206,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             this.selectedLoadoutDataEditableCopy.shipPresetData = this.getSelectedShip().getShipPreset();
             loadShip();
 
-            portList.updateList();
+            portList.updateList(null, null);
 
             // Looks up the port on the rebuilt ship by its number and selects it again, so the
             // player stays on the same hardpoint.
@@ -278,7 +276,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             // which read the new ship.
             updateShipView();
 
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
             highlightFittings(turretOutlineColor);
             hullButton.init(shipData, null);
             updateHangarArea();
@@ -341,7 +339,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             }
 
             updateStats();
-            portList.updateList();
+            portList.updateList(null, null);
         }
 
         /// <summary>
@@ -526,7 +524,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
                 this.shipHullSelected(null);
             }
 
-            shipHullListController.updateSelectedStates();
+            shipHullListController.updateSelectedStates(null, null);
             setDirty(!selectedLoadoutDataEditableCopy.shipPresetData.Matches(selectedLoadoutData.shipPresetData));
 
             // active unless it's the default for this hull
@@ -593,7 +591,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             // A clone is stored, so later edits to the copy do not reach the saved loadout until
             // the next save.
             this.selectedLoadoutData.shipPresetData = this.selectedLoadoutDataEditableCopy.shipPresetData.Clone();
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
             // Right after a save the presets match, so this clears the marker.
             setDirty(!selectedLoadoutDataEditableCopy.shipPresetData.Matches(selectedLoadoutData.shipPresetData));
             missingTechLoadoutIcon.SetActive(!supervisor.match.state.tech.PresetIsUnlocked(this.supervisor.match.state.factionStates.localPlayerFaction, this.selectedLoadoutData.shipPresetData));
@@ -603,7 +601,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
         public void removeLoadout()
         {
             supervisor.match.state.loadoutManager.DeleteLoadout(this.selectedLoadoutData);
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
 
             // The deleted loadout's hull is still read here to find that hull's default loadout.
             // If there is none, the first loadout in the list is used.

@@ -1,12 +1,9 @@
 using UnityEngine;
 using JALNERO.Core.GameState;
 using UnityEngine.UI;
-using ExtensionMethods;
-using JALNERO.UI.CampaignManager.Campaign;
 using JALNERO.UI.CampaignManager.Starmap;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Systems;
 using JALNERO.Core.Common;
 using JALNERO.Core.Events.Args;
 

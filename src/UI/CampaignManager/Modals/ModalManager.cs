@@ -80,7 +80,7 @@ namespace JALNERO.UI.CampaignManager.Modals
         /// </summary>
         public void close()
         {
-            SupervisorService.GetInstance().events.FireCampaignModalChange(ModalTypes.None);
+            SupervisorService.GetInstance().events.FireCampaignModalChange(ModalTypes.None, null);
         }
 
         void modalEventHandler(object sender, GameEventModalArgs e)

@@ -1,8 +1,6 @@
 using JALNERO.Core.Common.ItemDrops;
 using JALNERO.Core.Common.DropAwards;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Data.Subsystem;
-using JALNERO.Service;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using JALNERO.Core.Campaign;
 using JALNERO.Core.CampaignManager;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using JALNERO.Sys;
 using JALNERO.UI.CampaignManager.Starmap;
 using UnityEngine;

@@ -265,7 +265,7 @@ namespace JALNERO.UI.CampaignManager.Notifications
                 bool makeSticky = true;
                 NotificationUIItem template = null;
 
-                if (e.notification.notificationType == NotificationController.NotificationType.Arrival)
+                if (e.notification.notificationType == NotificationController.NotificationType.UncontestedArrival)
                 {
                     template = arrival_template;
                     makeSticky = false;

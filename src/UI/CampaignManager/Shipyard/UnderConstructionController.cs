@@ -4,7 +4,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Supervisor;
 using JALNERO.UI.Buttons;
-using JALNERO.UI.CampaignManager.ShipDesign;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;

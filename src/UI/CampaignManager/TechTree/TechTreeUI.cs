@@ -6,10 +6,8 @@ using JALNERO.Core.GameState;
 using TMPro;
 using JALNERO.Core.Data;
 using JALNERO.Core.Campaign;
-using JALNERO.Core.Difficulties;
-using JALNERO.Core.GameState.StateData;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.Starmap;
 using System.Linq;
 

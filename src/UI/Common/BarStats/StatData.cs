@@ -1,6 +1,5 @@
 using JALNERO.Core;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.Name;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;

@@ -1,6 +1,5 @@
 using JALNERO.Core;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Data.Name;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;

@@ -2,12 +2,10 @@ using JALNERO.Core;
 
 using UnityEngine;
 using JALNERO.UI.Animation;
-using JALNERO.Core.Data.Name;
 using UnityEngine.UI;
 using TMPro;
 using JALNERO.Core.Database.Localization;
 using UnityEngine.EventSystems;
-using JALNERO.Core.Event;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Data;

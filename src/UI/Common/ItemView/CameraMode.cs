@@ -1,10 +1,11 @@
 namespace JALNERO.UI.Common.ItemView
 {
     /// <summary>
-    /// OrbitX is the zero value and so the default camera mode.
+    /// FIXED_ANGLE is the zero value and so the default camera mode.
     /// </summary>
     public enum CameraMode
     {
+        FIXED_ANGLE,
         OrbitX,
         Custom
     }

@@ -8,9 +8,6 @@ namespace JALNERO.UI.Common.ItemView {
 	using UnityEngine.EventSystems;
 	using System;
 
-	public enum CameraMode {
-		FIXED_ANGLE
-	}
 	public class ItemViewController : MonoBehaviour, IDragHandler, IBeginDragHandler {
 		public RawImage renderedCamImage;
 		public RectTransform camImageRect;

@@ -1,6 +1,6 @@
 using JALNERO.Core.DFScript.Campaigns;
 using UnityEngine;
-using JALNERO.Core.Data.DFScript.DFScriptController;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
 using JALNERO.Core.DFScript.Campaigns.Commands;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core;

@@ -9,7 +9,6 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 	using JALNERO.Core.Events.Args;
 	using UnityEngine.UI;
 	using JALNERO.Core.Tactical.Ship;
-	using JALNERO.Core.Tactical.Ship.Crew;
 	using System;
 	using JALNERO.Core.Data.DFScript;
 	using JALNERO.Core.DFScript.Campaigns;
@@ -96,7 +95,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 			if (currentCampaignMessage.cm != null) {
 				if (currentCampaignMessage.cm.relatesToTrigger != null) {
 					if (campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName]
-						.getConditionCompletionState() != CampaignConditionCompletionState.NOT_COMPLETE ||
+						.getConditionCompletionState() != JALNERO.Core.DFScript.ConditionCompletionState.Incomplete ||
 						(!campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName]
 							.isActive() &&
 							campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName]
@@ -109,7 +108,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 				if ((currentCampaignMessage.cm.relatesToTrigger != null &&
 					campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName]
 						.getConditionCompletionState() ==
-					CampaignConditionCompletionState.NOT_COMPLETE) ||
+					JALNERO.Core.DFScript.ConditionCompletionState.Incomplete) ||
 						(currentCampaignMessage.cm.showButton &&
 						currentCampaignMessage.cm.closeOnButtonPress)) {
 
@@ -120,7 +119,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 			} else if (currentCampaignMessage.tm != null) {
 				if (currentCampaignMessage.tm.relatesToTrigger != null) {
 					if (campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName]
-						.getConditionCompletionState() != CampaignConditionCompletionState.NOT_COMPLETE ||
+						.getConditionCompletionState() != JALNERO.Core.DFScript.ConditionCompletionState.Incomplete ||
 						(!campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName]
 							.isActive() &&
 							campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName]
@@ -133,7 +132,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 				if ((currentCampaignMessage.tm.relatesToTrigger != null &&
 					campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName]
 						.getConditionCompletionState() ==
-					CampaignConditionCompletionState.NOT_COMPLETE) ||
+					JALNERO.Core.DFScript.ConditionCompletionState.Incomplete) ||
 						(currentCampaignMessage.tm.showButton &&
 						currentCampaignMessage.tm.closeOnButtonPress)) {
 

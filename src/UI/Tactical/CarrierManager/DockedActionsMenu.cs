@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UIExtensions;
 
 namespace JALNERO.UI.Tactical.CarrierManager
 {

@@ -6,12 +6,10 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using JALNERO.Core.Sample;
 using JALNERO.Core;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Tutorial;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.State;
 using JALNERO.Core.GBInput;
 
 namespace JALNERO.UI.Tactical.CarrierManager

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using JALNERO.Core.ShipOps;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;

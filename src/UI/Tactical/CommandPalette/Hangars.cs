@@ -1,5 +1,4 @@
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.ShipOps;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
 

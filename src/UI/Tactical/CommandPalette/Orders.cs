@@ -2,14 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using JALNERO.Core;
 using JALNERO.Core.GBInput;
-using JALNERO.Core.ShipOps;
 using System.Linq;
 using System;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Tactical.TacticalAI.Orders;
+using static JALNERO.Core.Tactical.TacticalAI.Orders;
 using JALNERO.Core.Starmap;
 using JALNERO.UI.Widgets.Dropdown;
 using UnityEngine.Localization;
@@ -152,19 +151,19 @@ namespace JALNERO.UI.Tactical.CommandPalette
         //---------------BUTTON HANDLERS
         public void attackButton(System.Object data)
         {
-            MousePointer.toggleHoldMode(Core.Tactical.MouseModes.Attack);
+            MousePointer.toggleHoldMode(MouseModes.Attack);
             updateStates(null, null);
         }
 
         public void guardButton(System.Object data)
         {
-            MousePointer.toggleHoldMode(Core.Tactical.MouseModes.Guard);
+            MousePointer.toggleHoldMode(MouseModes.Guard);
             updateStates(null, null);
         }
 
         public void captureButton(System.Object data)
         {
-            MousePointer.toggleHoldMode(Core.Tactical.MouseModes.Capture);
+            MousePointer.toggleHoldMode(MouseModes.Capture);
             updateStates(null, null);
         }
 
@@ -195,7 +194,7 @@ namespace JALNERO.UI.Tactical.CommandPalette
 
         public void attackTurretsButton(System.Object data)
         {
-            MousePointer.toggleHoldMode(Core.Tactical.MouseModes.AttackTurrets);
+            MousePointer.toggleHoldMode(MouseModes.AttackTurrets);
             updateStates(null, null);
         }
 
@@ -209,12 +208,12 @@ namespace JALNERO.UI.Tactical.CommandPalette
         {
             // Holding the SelectAdd input appends the order to the queue. Otherwise the order
             // replaces the current queue.
-            JALNERO.Core.ShipSelection.giveRetreatOrders(GBInputManager.get("SelectAdd") ? QueueMethod.Append : QueueMethod.Replace);
+            JALNERO.Core.ShipSelection.giveRetreatOrders(GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
         }
 
         public void mineNearestButton(System.Object data)
         {
-            JALNERO.Core.ShipSelection.giveMineNearestOrders(GBInputManager.get("SelectAdd") ? QueueMethod.Append : QueueMethod.Replace);
+            JALNERO.Core.ShipSelection.giveMineNearestOrders(GBInputManager.get("SelectAdd") ? QueueMethod.Add : QueueMethod.New);
         }
 
         public void detonateButton(System.Object data)
@@ -224,7 +223,7 @@ namespace JALNERO.UI.Tactical.CommandPalette
 
         public void repairButton(System.Object data)
         {
-            MousePointer.toggleHoldMode(Core.Tactical.MouseModes.Repair);
+            MousePointer.toggleHoldMode(MouseModes.Repair);
             updateStates(null, null);
         }
 
@@ -318,13 +317,13 @@ namespace JALNERO.UI.Tactical.CommandPalette
 
             switch (MousePointer.GetMode())
             {
-                case Core.Tactical.MouseModes.Attack:
+                case MouseModes.Attack:
                     buttons["Attack"].turnOn();
                     break;
-                case Core.Tactical.MouseModes.AttackTurrets:
+                case MouseModes.AttackTurrets:
                     buttons["AttackTurrets"].turnOn();
                     break;
-                case Core.Tactical.MouseModes.Move:
+                case MouseModes.Move:
                     if (MousePointer.GetSubmode() == MouseSubModes.Move || (MousePointer.GetSubmode() == MouseSubModes.MoveAttack))
                     {
                         buttons["Move"].turnOn();
@@ -337,18 +336,18 @@ namespace JALNERO.UI.Tactical.CommandPalette
                         buttons["MoveBackwards"].turnOn();
                     }
                     break;
-                case Core.Tactical.MouseModes.Guard:
+                case MouseModes.Guard:
                     buttons["Guard"].turnOn();
                     break;
-                case Core.Tactical.MouseModes.Capture:
+                case MouseModes.Capture:
                     buttons["Capture"].turnOn();
                     break;
-                case Core.Tactical.MouseModes.Repair:
+                case MouseModes.Repair:
                     buttons["Repair"].turnOn();
                     break;
-                case Core.Tactical.MouseModes.Mine:
+                case MouseModes.Mine:
                     break;
-                case Core.Tactical.MouseModes.Focus:
+                case MouseModes.Focus:
                     break;
             }
 

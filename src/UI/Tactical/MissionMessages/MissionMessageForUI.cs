@@ -1,17 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 using JALNERO.Core;
-using JALNERO.Core.Audio;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.DFScript.Missions.Commands;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.Modifiers.Ships;
-using JALNERO.Core.Services;
 using JALNERO.Core.Supervisor;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Faction = JALNERO.Core.Data.Faction;

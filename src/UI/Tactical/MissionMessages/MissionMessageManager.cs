@@ -1,5 +1,5 @@
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.DFScript.DFScriptController;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
@@ -98,7 +98,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
             if (currentMissionMessage.mm.relatesToTrigger != null)
             {
                 //clear and load next if current trigger has resolved.
-                if (mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() != EdgeState.None
+                if (mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() != JALNERO.Core.DFScript.ConditionCompletionState.Incomplete
                     || (!mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].isActive() && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].wasActive()))    //was active, but is now inactive
                 {
                     clearMessage();
@@ -109,7 +109,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
 
             // Restarting the start time every frame keeps the message up for as long as its
             // trigger is unresolved, or until its close button is pressed.
-            if ((currentMissionMessage.mm.relatesToTrigger != null && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() == EdgeState.None)
+            if ((currentMissionMessage.mm.relatesToTrigger != null && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() == JALNERO.Core.DFScript.ConditionCompletionState.Incomplete)
                 || (currentMissionMessage.mm.showButton && currentMissionMessage.mm.closeOnButtonPress))    //extend life off show time if causal trigger is not complete
             {
                 missionMessageStartTime = Time.unscaledTime;

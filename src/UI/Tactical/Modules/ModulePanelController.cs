@@ -97,7 +97,7 @@ namespace JALNERO.UI.Tactical.Modules
                     List<AbilityTracker> sa = ShipSelection.selectedShipOps[i].abilityController.getTrackers();
                     for (int a = 0; a < sa.Count; ++a)
                     {
-                        if(sa[a].moduleStock.getGameData<ModuleData>().trigger != Trigger.Passive) {
+                        if(sa[a].moduleStock.getGameData<ModuleData>().trigger != ModuleData.Trigger.Unset) {
                             if (!abilityTrackersByModuleName.ContainsKey(sa[a].moduleStock.getPrefabName()))
                             {
                                 abilityTrackersByModuleName.Add(sa[a].moduleStock.getPrefabName(), new List<AbilityTracker>());

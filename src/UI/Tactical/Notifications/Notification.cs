@@ -1,7 +1,4 @@
-using JALNERO.Core.Audio;
-using JALNERO.Core.Gameplay;
 using JALNERO.Core.Supervisor;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

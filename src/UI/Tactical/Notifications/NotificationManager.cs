@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using JALNERO.Core.Audio;
-using JALNERO.Core.Gameplay;
 using JALNERO.Core.Supervisor;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -452,7 +452,7 @@ namespace JALNERO.UI.Tactical.ShipList
             {
                 if (ships[i].getGameData<ShipData>().uiButtonType != ShipData.UIButtonType.None)
                 {
-                    if ((operatingMode == OperatingMode.Active && (ships[i].getStatus() == StockItemStatus.InGroup || ships[i].jumpQueued)) ||
+                    if ((operatingMode == OperatingMode.Active && (ships[i].getStatus() == StockItemStatus.Active || ships[i].jumpQueued)) ||
                         (operatingMode == OperatingMode.Deploy && ships[i].getStatus() == StockItemStatus.Hyperspace))
                     {
                         filteredList.Add(ships[i]);
@@ -505,7 +505,7 @@ namespace JALNERO.UI.Tactical.ShipList
             // For a ship in the group that has a spawned object, the button is initialised with
             // the shipStock found on that object. The dictionary key is still the shipStock passed
             // in.
-            if (shipStock.getStatus() == StockItemStatus.InGroup && shipStock.createdGameObject != null)
+            if (shipStock.getStatus() == StockItemStatus.Active && shipStock.createdGameObject != null)
             {
                 OperationsControl sc = shipStock.createdGameObject.GetComponent<OperationsControl>();
                 snc.init(sc.databaseShip.shipStock, this);

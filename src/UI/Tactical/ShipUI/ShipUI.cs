@@ -6,6 +6,7 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.Formations;
+using AI = JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.UI.Utility;
 using System.Collections.Generic;
 using TMPro;
@@ -401,9 +402,9 @@ namespace JALNERO.UI.Tactical.ShipUI {
                     simpleCaptureBarCapturing.fillAmount = 1 - tickets;
                     simpleCaptureBarDefending.fillAmount = tickets;
                     simpleCaptureBarDefending.color = captureTarget.iff.faction.mapColor;
-                    // Boarding force numbers are shown only in the Doors docking mode. Otherwise
+                    // Boarding force numbers are shown only in the Default docking mode. Otherwise
                     // the text is cleared.
-                    if (ops.databaseShip.shipStock.commandDockingMode == CommandDockingMode.Doors) {
+                    if (ops.databaseShip.shipStock.commandDockingMode == JALNERO.Core.DFScript.Missions.CommandDockingModes.Default) {
                         detailedCaptureNumberCapturing.text = captureTarget.marines.opposingForce.ToString();
                         detailedCaptureNumberDefending.text = captureTarget.marines.friendlyForce.ToString();
                     } else {
@@ -638,7 +639,7 @@ namespace JALNERO.UI.Tactical.ShipUI {
             float distFromCamera = Vector3.Dot(ops.gameObject.transform.position - GameManager.mainCamera.transform.position, GameManager.mainCamera.transform.forward);
 
             //capship
-            if(ops.databaseShip.shipData.flightMode == FlightModes.Capship){
+            if(ops.databaseShip.shipData.flightMode == FlightModes.CapitalShip){
                 // Hovering shows the detailed panel with lines. Selection shows the simple panel,
                 // and its lines only while an order is recent. Otherwise everything is hidden.
                 if(isActiveFromMouse){

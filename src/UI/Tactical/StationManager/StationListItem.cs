@@ -41,8 +41,8 @@ namespace JALNERO.UI.Tactical.StationManager {
 
                 // Add internal ship ability trackers.
                 foreach (var kvp in station.getAllAttached<ModuleStock>()) {
-                    // Only non-automatic modules get a tracker and a button.
-                    if (kvp.Value.getGameData<ModuleData>().trigger != ModuleData.Trigger.AUTOMATIC) {
+                    // Only modules with a trigger (not Unset) get a tracker and a button.
+                    if (kvp.Value.getGameData<ModuleData>().trigger != ModuleData.Trigger.Unset) {
                         Debug.Log("Adding ability tracker:" + kvp.Value.getGameData<ModuleData>().displayName);
                         abilityTrackers.Add(kvp.Value, new AbilityTracker(kvp.Value, station.getLocation()));
                     }

@@ -6,7 +6,6 @@ using JALNERO.Core.Data;
 using JALNERO.Core.Data.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Tactical.UI;
-using JALNERO.UI.Common.Buttons;
 using UnityEngine;
 
 namespace JALNERO.UI.Tactical.StationManager
@@ -137,7 +136,7 @@ namespace JALNERO.UI.Tactical.StationManager
 
         public void exitShortcutsMode(object obj)
         {
-            shortcutController.exitModuleShortcutsMode();
+            shortcutController.exitModuleShortcutsMode(null);
         }
 
 

@@ -50,7 +50,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
       int enemyResources = 0;
       int ownResources = strategicAi.state.factionStates.getIncomingResources(f).total;
 
-      foreach (Faction enemy in f.enemies)
+      foreach (FactionReference enemy in f.enemies)
       {
         //enemy arrives as the factions data, so we need to get its state.
         enemyResources += strategicAi.state.factionStates.getIncomingResources(strategicAi.state.factionStates.factionDataCollection.getById(enemy.factionId)).total;

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using JALNERO.Core.Campaign.AI;
 using JALNERO.Core.Data;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Actions;
-using JALNERO.Core.GameState.Relations;
-using JetBrains.Annotations;
 using UnityEngine;
 using JALNERO.Console;
 using JALNERO.Core.Common;
@@ -19,6 +16,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
   public class BaseStep
   {
     protected Faction f;
+    protected Faction faction => f;
     protected AssessmentInfo assessmentInfo;
     protected StrategicAI strategicAi;
     protected TurnState factionTurnState;

@@ -4,16 +4,11 @@ using System.Linq;
 using JALNERO.Core.Campaign.AI;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Economy;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Actions;
-using JALNERO.Core.GameState.Relations;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Starmap;
-using JALNERO.Log;
-using JALNERO.Math;
 using JALNERO.Console;
-using JetBrains.Annotations;
+using JALNERO.Core.Common;
 using UnityEngine;
 
 namespace JALNERO.Core.Campaign.AI.Steps

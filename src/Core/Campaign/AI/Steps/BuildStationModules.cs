@@ -5,12 +5,10 @@ using JALNERO.Console;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Game;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
-using JALNERO.Utility;
 using UnityEngine;
 
 namespace JALNERO.Core.Campaign.AI.Steps

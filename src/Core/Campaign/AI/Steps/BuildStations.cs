@@ -7,7 +7,6 @@ using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
-using JALNERO.Utility;
 using UnityEngine;
 
 using Random = UnityEngine.Random;

@@ -5,9 +5,7 @@ using JALNERO.Console;
 using UnityEngine;
 using JALNERO.Core.Common;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.SpaceEvents.Events;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Supervisor.Events.SpaceEvents;
 
 using Random = UnityEngine.Random;
 

@@ -247,7 +247,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
                         List<StarSystem> targets = new List<StarSystem>();
 
                         //Choose target system
-                        if (strategicAi.assessmentInfo.priority == StrategicPriority.RESOURCE_MINING)
+                        if (strategicAi.assessmentInfo.priority == StrategicAIManager.Priority.Resources)
                         {
                             // With a mining priority, empty neighbours that allow station building
                             // come first; enemy systems are used only when there are none.
@@ -335,7 +335,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
 					//Don't move aggressive fleets assigned to tasks
 					for (int j = 0; j < strategicAi.fleetTasks.Count; j++)
 					{
-						if(strategicAi.fleetTasks[j].taskType == FleetTaskType.ATTACK_FLEET && fleets.Contains(strategicAi.fleetTasks[j].assignedTo))
+						if(strategicAi.fleetTasks[j].taskType == FleetTask.TaskType.Attack && fleets.Contains(strategicAi.fleetTasks[j].assignedTo))
 						{
 							fleets.Remove(strategicAi.fleetTasks[j].assignedTo);
 						}

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Data.Ship;
+using JALNERO.Core.Data;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using UnityEngine;

@@ -3,8 +3,6 @@ using JALNERO.Core.Database.Localization;
 using JALNERO.Core.DFScript.Campaigns;
 using JALNERO.Core.DFScript.Campaigns.Commands;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Sound;
-using JALNERO.Core.States;
 using JALNERO.UI.Buttons;
 using System;
 using TMPro;
@@ -27,7 +25,7 @@ namespace JALNERO.Core.CampaignManager.UI.Modals
         public ConfigurableButton quitButton;
         public ConfigurableButton quitWithCreditsButton;
 
-        public Campaign campaign;
+        public DFScript.Campaigns.Campaign campaign;
 
         public void init(CampaignPopUpMessageArgs modalDataObject)
         {

@@ -20,7 +20,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
         [MapsToParameter(0)]
         [ValidationIsRequiredField]
         [EditorFieldName("")]
-        [EditorFieldOptions(EditorFieldOptions.EditorFieldOption.MultilineInput)]
+        [EditorFieldOptions(new EditorFieldOptions.EditorFieldOption[] { EditorFieldOptions.EditorFieldOption.MultilineInput })]
         [LocalizedTextField]
         public string messageText;
         

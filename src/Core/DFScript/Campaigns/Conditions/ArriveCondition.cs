@@ -1,6 +1,4 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
-using JALNERO.Core.Conditions;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
@@ -22,7 +20,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
     
     [ExposeInEditor]
     [MapsToParameter(0)]
-    [EditorFieldName]
+    [EditorFieldName("")]
     public string starSystemRefName = "";
 
     public ArriveCondition(Campaign campaign, DFScriptController.ConditionData campaignConditionData) : base(campaign, campaignConditionData)

@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
 using JALNERO.Console;
-using JALNERO.Core.Campaigns;
-using JALNERO.Core.Conditions;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.CampaignStateData;
+using static JALNERO.Core.Data.GameState.StateData.CampaignStateData;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.UI;
-using Facepunch.Steamworks;
 using UnityEngine;
 
 

@@ -1,12 +1,9 @@
 using Assets.Script.Fleet.Attributes;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
-using JALNERO.Core.Conditions;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.UI;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Campaigns.Conditions

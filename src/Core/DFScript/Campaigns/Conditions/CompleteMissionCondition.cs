@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Console;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
-using JALNERO.Core.Conditions;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.CampaignStateData;
+using static JALNERO.Core.Data.GameState.StateData.CampaignStateData;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
@@ -29,7 +27,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
     [ExposeInEditor]
     [MapsToParameter(0)]
     [IsMissionField()]
-    [EditorFieldName]
+    [EditorFieldName("")]
     public List<MissionData> mission;
 
     public CompleteMissionCondition(Campaign campaign, DFScriptController.ConditionData campaignConditionData) : base(campaign, campaignConditionData)

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Database.Controllers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;

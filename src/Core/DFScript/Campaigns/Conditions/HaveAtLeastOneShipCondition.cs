@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Database.Controllers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
@@ -23,7 +21,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
     [ExposeInEditor]
     [MapsToParameter(0)]
     [IsMissionField]
-    [EditorFieldName]
+    [EditorFieldName("")]
     public Faction faction;
 
     public HaveAtLeastOneShipCondition(Campaign campaign, DFScriptController.ConditionData campaignConditionData) : base(campaign, campaignConditionData)

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.DFScript.Common.ProxyTypes;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.StateManagement;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.UI;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Campaigns.Conditions
@@ -23,12 +20,12 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
   {
     [ExposeInEditor]
     [MapsToParameter(0)]
-    [EditorFieldName]
+    [EditorFieldName("")]
     public List<FactionReference> faction = new List<FactionReference>();
 
     [ExposeInEditor]
     [MapsToParameter(1)]
-    [EditorFieldName]
+    [EditorFieldName("")]
     [ValidationIsRequiredField]
     public StarSystemAny location;
 

@@ -1,5 +1,4 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Events.Args;
@@ -48,7 +47,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
       Service<SupervisorService>.GetInstance().events.TutorialClick += tutorialItemClickedEventHandler;
       // The highlight is switched on only after the click handler is attached, and deactivate
       // switches it off.
-      Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true);
+      Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true, null);
     }
 
     public override void deactivate(bool withoutEvents = false)
@@ -56,7 +55,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
       
       onDeactivate(withoutEvents);
       Service<SupervisorService>.GetInstance().events.TutorialClick -= tutorialItemClickedEventHandler;
-      Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false);
+      Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false, null);
     }
 
     public override bool isTutorialCondition()

@@ -1,8 +1,6 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Campaigns;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Database.Controllers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
@@ -16,7 +14,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
   {
     [ExposeInEditor]
     [MapsToParameter(0)]
-    [EditorFieldName]
+    [EditorFieldName("")]
     public int turn;
 
     int turnCountToCheck;

@@ -1,11 +1,7 @@
-using JALNERO.Core.Campaigns;
-using JALNERO.Core.Conditions;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.CampaignStateData;
+using static JALNERO.Core.Data.GameState.StateData.CampaignStateData;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Interfaces;
-using JALNERO.Core.StateManagement;
 using JALNERO.Core.Supervisor;
 using JALNERO.UI.CampaignManager;
 

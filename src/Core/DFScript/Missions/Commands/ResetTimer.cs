@@ -1,5 +1,5 @@
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Core.Data.MissionData;
+using static JALNERO.Core.Data.MissionData;
 using JALNERO.Core.Attributes;
 
 namespace JALNERO.Core.DFScript.Missions.Commands

@@ -18,7 +18,7 @@ namespace JALNERO.Core.DFScript.Missions.Commands {
         [ValidationIsRequiredField]
         [EditorFieldName("")]
         [LocalizedTextField]
-        [EditorFieldOptions(EditorFieldOptions.EditorFieldOption.MultilineInput)]
+        [EditorFieldOptions(new EditorFieldOptions.EditorFieldOption[] { EditorFieldOptions.EditorFieldOption.MultilineInput })]
         public string messageText;
 
         [ExposeInEditor]

@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.DFScript.DFScriptController;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
 using JALNERO.Core.DFScript.Missions.Items;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;

@@ -1,10 +1,7 @@
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
-using JALNERO.Core.Debug;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.Services;
-using JALNERO.Core.GameState.Services;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using System;

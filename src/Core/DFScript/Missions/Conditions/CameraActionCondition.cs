@@ -2,7 +2,6 @@ using JALNERO.Core.Attributes;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.Services;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;

@@ -1,7 +1,6 @@
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.Services;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.GameState.Stock;
 using System;

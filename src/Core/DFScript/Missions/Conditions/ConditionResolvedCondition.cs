@@ -1,12 +1,11 @@
 using JALNERO.Core.Data.DFScript;
-using JALNERO.Core.Events.Services;
 using JALNERO.Core.Supervisor;
 using System;
 using System.Collections.Generic;
 using JALNERO.Core.Attributes;
 using System.Linq;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using UnityEngine;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;

@@ -1,13 +1,12 @@
 using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Events.Services;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Services;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using System.Collections.Generic;
 
 using JALNERO.Core.Attributes;
+using JALNERO.Core.Data;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Missions.Conditions

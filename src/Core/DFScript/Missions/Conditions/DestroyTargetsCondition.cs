@@ -8,7 +8,6 @@ using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.States;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Missions.Conditions

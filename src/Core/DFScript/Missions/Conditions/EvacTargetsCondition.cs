@@ -12,12 +12,6 @@ using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Missions.Conditions
 {
-    public enum EvacTargetsMode
-    {
-        ItemGroups,
-        ShipCount
-    }
-
     /// <summary>
     /// Returns true if all of the specified item group ships have left the arena
     /// by entering hyperspace.

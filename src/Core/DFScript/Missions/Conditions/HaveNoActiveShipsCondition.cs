@@ -5,7 +5,6 @@ using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Unity;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using JALNERO.Core.DFScript.Missions;

@@ -7,7 +7,6 @@ using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Scene.Stella;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship.AI;
 using UnityEngine;

@@ -6,10 +6,8 @@ using JALNERO.Core.Data.DFScript;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Unity;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using JALNERO.Core.Weapon;
 using JALNERO.Core.DFScript.Missions;
 
 namespace JALNERO.Core.DFScript.Missions.Conditions
@@ -53,14 +51,14 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             Service<SupervisorService>.GetInstance().events.TutorialClick += tutorialItemClickedEventHandler;
             // Highlights the button on activation and removes the highlight on deactivation so it
             // does not stay lit after the condition ends.
-            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true);
+            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true, null);
         }
 
         public override void deactivate()
         {
             onDeactivate();
             Service<SupervisorService>.GetInstance().events.TutorialClick -= tutorialItemClickedEventHandler;
-            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false);
+            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false, null);
         }
 
         public override IList<ShipStock> getTargetShips() { return new List<ShipStock>();}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cinemachine;
 using JALNERO.Core.Attributes;
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.DFScript;

@@ -1,5 +1,5 @@
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.Ship.AI;
@@ -13,6 +13,7 @@ using JALNERO.Core.Starmap;
 using JALNERO.Console;
 using JALNERO.Core.Supervisor;
 using UnityEngine;
+using State = JALNERO.Core.GameState.State;
 
 namespace JALNERO.Core.DFScript.Missions.Items {
 	/// <summary>

@@ -1,8 +1,8 @@
 using JALNERO.Core.DFScript.Common;
 namespace JALNERO.Core.DFScript.Missions.Triggers
 {
-    using Data.DFScript.DFScriptController;
-    using Data.GameState.StateData.TacticalStateData.MissionStateData;
+    using static Data.DFScript.DFScriptController;
+    using static Data.GameState.StateData.TacticalStateData.MissionStateData;
     using System.Collections.Generic;
     
     

@@ -582,7 +582,7 @@ namespace JALNERO.Core.Tactical.Ship.AI
 			// to bring weapons to bear. All other factions maneouver.
 			if (ops.databaseShip.shipStock.getFaction() == Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
 			{
-				if (ops.databaseShip.shipData.weightClass >= WeaponClasses.Frigate)
+				if (ops.databaseShip.shipData.weightClass >= WeightClass.Frigate)
 				{
 					return ManeouverBehaviours.HoldStationAndRotate;
 				}
@@ -891,7 +891,7 @@ namespace JALNERO.Core.Tactical.Ship.AI
 							FormationNode targetNode = interceptTarget.formationNode;
 							// Intercepting a local player capital ship joins the formation of that
 							// ship's squadron leader.
-							if (interceptTarget.databaseShip.shipData.weightClass >= WeaponClasses.CapitalShip && interceptTarget.iff.faction==Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
+							if (interceptTarget.databaseShip.shipData.weightClass >= WeightClass.Cruiser && interceptTarget.iff.faction==Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
 							{
 								ops.formationNode.assignTo(targetNode.getSquadronLeader().getAssignedFormation(FormationType.Formation));
 							}

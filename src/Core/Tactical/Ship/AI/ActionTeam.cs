@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.OrdersDirectorStateData.JobQueueItemStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.OrdersDirectorStateData.JobQueueItemStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
@@ -18,7 +18,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
         private OperationsControl leader;
         private bool needLeader = true;
 
-        private State state = null;
+        private GameState.State state = null;
         public ActionTeam(
 
             List<OperationsControl> opsList = null,

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical.Director;
-using JALNERO.Core.Tactical.Ship.Dock;
 using JALNERO.Core.Tactical.Ship.Formations;
 using UnityEngine;
 using Utility;
@@ -134,7 +133,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 					}
 				}
 			} else {
-				if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Stations) {
+				if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Ship) {
 					foreach(OperationsControl ops in this.jobQueueItem.targetOps) {
 						goal = new Goal(this);
 						goal.SetTarget(ops);
@@ -218,7 +217,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 			if(freeMembers.Count > 0) {
 				if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Part) {
 					this.jobQueueItem.actionTeam.SetLeader(freeMembers.First());
-				} else if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Stations) {
+				} else if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Ship) {
 					this.jobQueueItem.actionTeam.SetLeader(freeMembers.First());
 				} else if(jinfo.targetType == JobInfo.JobInfoItem.TargetType.Point) {
 					//pick the closest formation

@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.StateData.TacticalStateData.OrdersDirectorStateData;
+using static JALNERO.Core.Data.GameState.StateData.TacticalStateData.OrdersDirectorStateData;
 using JALNERO.Core.GameState.Stock;
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace JALNERO.Core.Tactical.Ship.AI
         public ManeouverBehaviours maneouverBehaviourOverride = ManeouverBehaviours.Unset;
         public ActionTeam actionTeam;
         public bool isMissionOrder = false;
-        public TacticalAI.Orders.QueueMethod queueMethod = TacticalAI.Orders.QueueMethod.Execute;
+        public TacticalAI.Orders.QueueMethod queueMethod = TacticalAI.Orders.QueueMethod.New;
         public bool preemptExistingOrderForTheseShips = false;
         public ActiveJob activeJob;
         public JobQueueItem formationAwaitJob = null;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using JALNERO.Core.Data;
 
 namespace JALNERO.Core.Tactical.Ship.AI
 {

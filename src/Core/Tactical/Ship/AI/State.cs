@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical.Ship.Formations;
 using UnityEngine;
@@ -75,12 +75,12 @@ namespace JALNERO.Core.Tactical.Ship.AI
         }
 
         /// <summary>
-        /// A ship only takes a new task when it is Idle or JoinFormation. Any other job, None
-        /// included, counts as busy.
+        /// A ship only takes a new task when its job is None (idle) or JoinFormation. Any other
+        /// job counts as busy.
         /// </summary>
         public bool readyForTask()
         {
-            if (job == Job.Idle || job == Job.JoinFormation)
+            if (job == Job.None || job == Job.JoinFormation)
             {
                 return true;
             }

@@ -1,4 +1,3 @@
-using JALNERO.ExtensionMethods;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Tactical.Ship.AI;
-using Global;
 using UnityEngine;
 using Utility;
 namespace JALNERO.Core.Tactical.Ship.Formations {
@@ -727,7 +726,7 @@ namespace JALNERO.Core.Tactical.Ship.Formations {
 				ops.aiControl.marker.transform.position = leaderShip.aiControl.GetActiveGoal().targetPosition;
 				ops.aiControl.marker.transform.rotation = leaderShip.aiControl.GetActiveGoal().targetRotation;
 				ops.aiControl.marker.transform.Translate(retPos);
-			} else if (leaderShip.aiControl.GetActiveGoal().activeJob.jobQueueItem.jobInfo.targetType == JobInfo.JobInfoItem.TargetType.Single && leaderShip.aiControl.GetSingleTargetPoint() != null) {
+			} else if (leaderShip.aiControl.GetActiveGoal().activeJob.jobQueueItem.jobInfo.targetType == JobInfo.JobInfoItem.TargetType.Ship && leaderShip.aiControl.GetSingleTargetPoint() != null) {
 				retPos = this.GetFormationLocalPosition(ops, false);
 				ops.aiControl.marker.transform.position = leaderShip.aiControl.GetSingleTargetPoint().transform.position;
 				ops.aiControl.marker.transform.rotation = Quaternion.LookRotation(ops.aiControl.marker.transform.position - leaderShip.myTransform.position);

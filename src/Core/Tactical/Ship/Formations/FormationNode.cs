@@ -1,4 +1,4 @@
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 using JALNERO.Core.GameState.Stock;
 using System;
 using System.Collections.Generic;

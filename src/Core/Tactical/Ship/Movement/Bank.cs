@@ -1,5 +1,5 @@
-using JALNERO.Core.Data.GameState.ShipStateData;
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 using JALNERO.Core.GameState;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
-using JALNERO.Core.Data.GameState.ShipStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData;
 using JALNERO.Core.DFScript.Missions;
-using JALNERO.Core.Platform.Gamemode;
-using JALNERO.Core.Tactical.Map.Waypoints;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Ship.AI.Pathing;
 using JALNERO.Core.Tactical.Ship.Formations;
@@ -81,7 +79,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                 currentFlow = ops.aiControl.pather.GetFlowDirection(targetWaypoint.getPosition()).normalized;
             }
 
-            if (ops.databaseShip.shipStock.movementOverride == CommandMovementOverride.None ||
+            if (ops.databaseShip.shipStock.movementOverride == CommandMovementOverride.Default ||
                 ops.databaseShip.shipStock.movementOverride == CommandMovementOverride.RotateOnly)
             {
                 rotateToTarget();
@@ -89,7 +87,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
 
             // Immobilised and RotateOnly zero the velocity each frame. Any other override that is
             // not None leaves the last velocity unchanged.
-            if (ops.databaseShip.shipStock.movementOverride == CommandMovementOverride.None)
+            if (ops.databaseShip.shipStock.movementOverride == CommandMovementOverride.Default)
             {
                 ApproachTarget();
             }
@@ -174,7 +172,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                 // Holding or stopping keeps only the current yaw, which levels pitch and roll to
                 // zero.
                 if (ops.aiControl.getManeouverBehaviour() == ManeouverBehaviours.HoldStation
-                    || ops.aiControl.state.GetMoveAction() == MoveActions.Stop)
+                    || ops.aiControl.state.GetMoveAction() == MoveActions.None)
                 {
                     //if we've been told to hold position then stay where we are
                     rotationMarker.transform.rotation =
@@ -202,11 +200,11 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                         {
                             rotationFromFlow = Quaternion.LookRotation(currentFlow);
 
-                            // Outside skimming mode the flow direction always overrides the
-                            // waypoint heading. Skimming fighters use it only if it is within 90
+                            // Outside fighter mode the flow direction always overrides the
+                            // waypoint heading. Fighters use it only if it is within 90
                             // degrees of the waypoint heading.
                             if (Quaternion.Angle(cachedRotationMarker.rotation, rotationFromFlow) <
-                                90 || ops.databaseShip.shipData.flightMode != FlightModes.Skimming)
+                                90 || ops.databaseShip.shipData.flightMode != FlightModes.Fighter)
                             {
                                 var clampedAngle = rotationFromFlow.eulerAngles.x;
                                 // Euler x comes back in 0..360, so values above 180 are upward
@@ -232,9 +230,9 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                             }
                         }
 
-                        // This depends on enum ordering: every weight class below Capital may fly
+                        // This depends on enum ordering: every weight class below Frigate may fly
                         // backwards.
-                        if (ops.shipData.weightClass < WeightClass.Capital)
+                        if (ops.shipData.weightClass < WeightClass.Frigate)
                         {
                             // A ship that is in someone else's formation also reverses when that
                             // formation's owner is moving backwards.
@@ -328,7 +326,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                             cachedRotationMarker.rotation = targetWaypoint.getRotation();
                         }
                     }
-                    else if (ops.aiControl.state.GetMoveAction() != MoveActions.Stop &&
+                    else if (ops.aiControl.state.GetMoveAction() != MoveActions.None &&
                              ops.aiControl.metrics.distanceToTarget < ops.movementPositionBlur &&
                              !targetWaypoint.matchRotation)
                     {
@@ -630,8 +628,8 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                             setHelmSpeedNormalised(1.0f);
                             targetMotionVector = ops.myTransform.forward;
                             break;
-                        case FlightModes.Skimming:
-                        case FlightModes.Flying:
+                        case FlightModes.Fighter:
+                        case FlightModes.CapitalShip:
                             //And Work Out How Fast We Want To Go To Get There          
                             if (ops.databaseShip.shipData.flightCharacteristics.movementSpeed > 0)
                             {
@@ -659,7 +657,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                     //If we are holding station, or are not moving, we should stop ASAP;
                     if ((ops.aiControl.getManeouverBehaviour() == ManeouverBehaviours.HoldStation ||
                          ops.aiControl.getManeouverBehaviour() == ManeouverBehaviours.HoldStationAndRotate ||
-                         ops.aiControl.state.GetMoveAction() == MoveActions.Stop) &&
+                         ops.aiControl.state.GetMoveAction() == MoveActions.None) &&
                         ops.shipData.flightMode != FlightModes.Missile)
                     {
                         setHelmSpeedNormalised(minSpeed);

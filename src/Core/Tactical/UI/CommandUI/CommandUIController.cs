@@ -6,7 +6,6 @@ using UnityEngine.InputSystem.LowLevel;
 using JALNERO.UI;
 using JALNERO.UI.Utility;
 using JALNERO.UI.Utility.Line;
-using JALNERO.UI.Utility.Line.WeirdLines;
 
 namespace JALNERO.Core.Tactical.UI.CommandUI
 {

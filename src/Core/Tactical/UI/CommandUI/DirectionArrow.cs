@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Facepunch.Steamworks; 
 using JALNERO.Core.Tactical;
-using UnityEngine.Rendering.PostProcessing;
 using JALNERO;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.GameState.Stock;

@@ -6,6 +6,7 @@ using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Events.Args;
 using JALNERO.UI.Common;
 using JALNERO.UI.Interfaces;
+using JALNERO.Core.GameState.Stock;
 
 namespace JALNERO.UI.CampaignManager.Components.ShipHullList {
   
@@ -146,6 +147,25 @@ namespace JALNERO.UI.CampaignManager.Components.ShipHullList {
     
     public ShipData getSelectedShipData() {
       return selected;
+    }
+
+    public void selectShip(LoadoutData loadoutData) {
+      throw new System.NotSupportedException();
+    }
+
+    public void selectShip(ShipStock shipStock) {
+      throw new System.NotSupportedException();
+    }
+
+    /// <summary>
+    /// The list holds hulls only, so no ship or design is ever selected here.
+    /// </summary>
+    public ShipStock getSelectedShip() {
+      return null;
+    }
+
+    public LoadoutData getSelectedDesign() {
+      return null;
     }
 
 

@@ -2,7 +2,6 @@ using JALNERO.Core;
 using JALNERO.Core.Data;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Tactical.Comms;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Database.Localization;

@@ -1,11 +1,9 @@
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.ScenarioEditor;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.UI.Common;
 using JALNERO.UI.Interfaces;
-using JALNERO.UI.ScenarioEditor.Objectives;
 using JALNERO.UI.Tactical.ShipList;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using JALNERO.Core.Data;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.GameState;
-using JALNERO.Core.ScenarioEditor;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.UI.Common.BarStats;

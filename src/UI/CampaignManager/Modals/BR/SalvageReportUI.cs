@@ -5,15 +5,7 @@ using JALNERO;
 using JALNERO.Core.Common;
 using JALNERO.Core.Common.ItemDrops;
 using JALNERO.UI;
-using JALNERO.Core.Interactable;
-using JALNERO.Core.Interactive;
-using JALNERO.Core.IO;
-using JALNERO.Core.Listeners;
-using JALNERO.Core.Systems.Base;
-using JALNERO.Core.Systems.Behaviours;
-using JALNERO.Core.Systems;
 using JALNERO.Core.Tactical.Tutorial;
-using UnityEngine.AI;
 using JALNERO.UI.Animation;
 
 namespace JALNERO.UI.CampaignManager.Modals.BR

@@ -8,10 +8,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Data.Ship;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using JALNERO.UI.CampaignManager.Fitting;
 
 namespace JALNERO.UI.CampaignManager.Modals.FleetSettings

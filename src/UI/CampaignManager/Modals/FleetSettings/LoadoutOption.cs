@@ -2,7 +2,6 @@ using JALNERO.Core.Data;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Data.Ship;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

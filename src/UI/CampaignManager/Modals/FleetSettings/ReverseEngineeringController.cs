@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using JALNERO.Core;
 using UnityEngine;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
@@ -125,7 +125,7 @@ namespace JALNERO.UI.CampaignManager.Modals.FleetSettings
 
         public void CloseButton()
         {
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.None);
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.None, null);
         }
 
     }

@@ -4,7 +4,7 @@ using JALNERO.Core.Data;
 using UnityEngine.UI;
 using TMPro;
 using JALNERO.Core.Data.Ship;
-using JALNERO.Core.Data.GameState.StateData;
+using static JALNERO.Core.Data.GameState.StateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;

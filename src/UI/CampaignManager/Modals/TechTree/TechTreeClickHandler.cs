@@ -3,7 +3,6 @@ using UnityEngine;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Data;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 
 namespace JALNERO.UI.CampaignManager.Modals.TechTree
 {

@@ -1,11 +1,6 @@
-using DF3rdPartyTools.DebugTools;
 using JALNERO.Core.Data;
 using JALNERO.UI.Animation;
-using Df.UiUtils.DfImages;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.IO;
-using JALNERO.UI.GameInput;
-using JALNERO.Core.Model;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Tutorial;
@@ -17,10 +12,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
-using DFWindow.Code.Utils.ColorPalettes;
-using JALNERO.UI.Common.SearchHolders;
 using JALNERO.Core.Common;
-using JALNERO.UI.Tactical.Menu;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {

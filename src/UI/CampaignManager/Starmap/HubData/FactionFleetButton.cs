@@ -1,5 +1,4 @@
 using JALNERO.Core.Starmap;
-using JALNERO.UI.GameInput;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
-using JALNERO.UI.GameInput;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.GameState.Stock;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DF3rdPartyTools.DebugTools;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {
-	using Core.Data.GameState.StateData;
+	using Core.Data.GameState;
 	using Core.DFScript.Missions;
 	using Core.Starmap;
 	using UI.CampaignManager.Modals;
@@ -12,11 +12,8 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
 	using UnityEngine.UI;
 	using Core.Campaign;
 	using Core.Data;
-	using Core.Global;
-	using Core.Window;
 	using Core.Events.Args;
 	using Core.Events;
-	using Core.Check;
 	using Core.Supervisor;
 	using Core.Tactical;
 	using JALNERO.UI.Animation;

@@ -5,7 +5,6 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
 	using Core.DFScript.Missions;
 	using Core.Starmap;
 	using Core.Supervisor;
-	using Core.Window;
 	using UI.CampaignManager.Modals;
 	using UnityEngine;
 	using UnityEngine.UI;

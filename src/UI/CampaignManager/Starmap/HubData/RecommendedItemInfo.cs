@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {
 	using Core.Data;
-	using Core.Data.GameState.StateData;
+	using static Core.Data.GameState.StateData;
 	using Core.Data.Ship;
 	using UnityEngine;
 

@@ -8,7 +8,6 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {
 	using Core.Common;
 	using Core.Data;
-	using Core.GameState.Orders;
 	using Core.GameState.Stock;
 	using Core.Starmap;
 	using Core.Supervisor;
@@ -16,12 +15,8 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
 	using Modals;
 	using ModuleEditor;
 	using Shipyard;
-	using Tactical.GameView.GameObjects;
-	using UI.Communication;
-	using UI.EffectPack;
 	using UnityEngine.UI;
 	using UI.Buttons;
-	using UtilExtensions;
 	using Core.Tactical.Tutorial;
 	using UnityEngine;
 

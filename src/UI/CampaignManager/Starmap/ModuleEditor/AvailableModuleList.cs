@@ -8,9 +8,7 @@ using JALNERO.UI.CampaignManager.Fitting.PortList;
 using UnityEngine.UI;
 using JALNERO.Core;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.IO;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Database.Asset;
 using JALNERO.UI.Common.BarStats;
 using JALNERO.UI.Common;
 namespace JALNERO.UI.CampaignManager.Starmap.ModuleEditor

@@ -12,7 +12,6 @@ using JALNERO.Core;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Tables;
-using JALNERO.Core.Events.EventRegistrues.Controllers;
 using UnityEngine.UI;
 
 namespace JALNERO.UI.CampaignManager.Starmap.ModuleEditor

@@ -161,7 +161,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
             shipButtonInfo.init(ss);
 
             // If the button is in the ship list...
-            if (parent.operatingMode == ShipList.OperatingMode.ShipList)
+            if (parent.operatingMode == ShipList.OperatingMode.Active)
             {
                 // If the ship is in the battle...
                 if (ss.ops != null)
@@ -331,7 +331,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
 
         public void updateHighlightState()
         {
-            if (shipList.operatingMode == ShipList.OperatingMode.ShipList)
+            if (shipList.operatingMode == ShipList.OperatingMode.Active)
             {
                 if (ss.ops != null && ShipSelection.selectedShips.Contains(ss.ops.gameObject))
                 {

@@ -4,7 +4,6 @@ using JALNERO.Core.GameState.Loadouts;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GBInput;
 using JALNERO.Core.Supervisor;
-using DF.Extensions;
 using JALNERO.UI.Interfaces;
 using JALNERO.UI.Tactical.ShipList.Grids;
 using System.Collections.Generic;

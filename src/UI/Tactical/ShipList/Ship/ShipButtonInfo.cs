@@ -5,17 +5,12 @@ using TMPro;
 using UnityEngine.EventSystems;
 using JALNERO.Core;
 using JALNERO.Core.GameState;
-using UIExtensions;
 using JALNERO.Core.Database.Localization;
 using JALNERO.Core.Data;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.GameState.Loadouts;
-using JALNERO.Core.Data.ShipPresetData;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Data.AbilityData;
-using JALNERO.Core.Data.AbilityData.ControlData;
-using JALNERO.Core.Data.AbilityData.MessageData;
 
 namespace JALNERO.UI.Tactical.ShipList.Ship
 {

@@ -1,6 +1,5 @@
 using JALNERO.Core;
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.ShipPresetData;
 using JALNERO.Core.GameState.Loadouts;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GBInput;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using JALNERO.Core.Data.Processors.Loadouts;
 using TMPro;
 using UnityEngine.EventSystems;
 
@@ -156,7 +154,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
             forLoadout = loadout;
             shipList = parent;
 
-            if (parent.operatingMode == ShipList.OperatingMode.Info)
+            if (parent.operatingMode == ShipList.OperatingMode.Active)
             {
                 if (tutorialElement != null)
                 {
@@ -274,9 +272,9 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
                         return;
                     }
 
-                    // Info mode acts at once; deploy mode waits for Update to rule out a double
+                    // Active mode acts at once; deploy mode waits for Update to rule out a double
                     // press.
-                    if (shipList.operatingMode == ShipList.OperatingMode.Info)
+                    if (shipList.operatingMode == ShipList.OperatingMode.Active)
                     {
                         DoAction(ShipList.ItemActionTypes.Primary);
                     }
@@ -338,7 +336,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
 
         public void updateHighlightState()
         {
-            if (shipList.operatingMode == ShipList.OperatingMode.Info)
+            if (shipList.operatingMode == ShipList.OperatingMode.Active)
             {
                 int selectedShips = 0;
                 for (int i = 0; i < ss.Count; i++)

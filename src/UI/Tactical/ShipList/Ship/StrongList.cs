@@ -6,10 +6,8 @@ using JALNERO.Core.Data;
 using JALNERO.Core;
 using JALNERO.Core.Database;
 using JALNERO.Core.Database.Localization;
-using JALNERO.Core.Data.Processors;
 using JALNERO.Core.GameState.Loadouts;
 using UnityEngine.UI;
-using JALNERO.Core.Data.ShipPresetData;
 using JALNERO.Core.GameState.Stock;
 using TMPro;
 

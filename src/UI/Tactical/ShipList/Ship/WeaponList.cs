@@ -5,7 +5,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Core.Database.Localization;
 using JALNERO.UI;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

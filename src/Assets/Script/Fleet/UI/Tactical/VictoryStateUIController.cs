@@ -117,9 +117,9 @@ namespace Assets.Script.Fleet.UI.Tactical
 			{
 				SupervisorService.recoverToCampaign =
 					Service<SupervisorService>.GetInstance().match.state.campaignPackage.path;
-				// The mission path is the package path plus a backslash plus the mission refName.
+				// The mission path is the package path plus a slash plus the mission refName.
 				SupervisorService.recoverToMission =
-					Service<SupervisorService>.GetInstance().match.state.campaignPackage.path + "\\" +
+					Service<SupervisorService>.GetInstance().match.state.campaignPackage.path + "/" +
 					Object.FindObjectOfType<MapController>().currentMission.missionData.refName;
 
 				Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.OutOfGame);

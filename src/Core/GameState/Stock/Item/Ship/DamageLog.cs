@@ -1,5 +1,5 @@
 using JALNERO.Core.Data;
-using JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Core.Data.GameState.ShipStateData.ShipTacticalStateData;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

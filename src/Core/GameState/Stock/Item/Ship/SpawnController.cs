@@ -35,7 +35,7 @@ namespace JALNERO.Core.GameState.Stock.Item.Ship
 				spawnRot = ship.arrivedFrom.localWormholeOps.wormholeTraffic.createMarker.transform.rotation;
 				// NULL this value to fix ordering of ships in hyperspace
 				ship.arrivedFrom = null;
-			} else if (method == SceneAddMethod.ForcedPosition) {
+			} else if (method == SceneAddMethod.AtPosition) {
 				spawnPos = this.ship.position;
 				spawnRot = this.ship.rotation;
 			} else if (method == SceneAddMethod.FindPosition) {
@@ -97,7 +97,7 @@ namespace JALNERO.Core.GameState.Stock.Item.Ship
 									if (this.ship.firstJobs[f].actionTeam.getLeader().aiControl.HasActiveGoal()) {
 										// The leader's goal is shared, not copied, then the new
 										// ship is switched to formation movement.
-										ship.ops.aiControl.state.SetActiveGoal(this.ship.firstJobs[f].actionTeam.getLeader().aiControl.GetActiveGoal(), copy: false);
+										ship.ops.aiControl.state.SetActiveGoal(this.ship.firstJobs[f].actionTeam.getLeader().aiControl.GetActiveGoal());
 										ship.ops.aiControl.state.CopyFrom(this.ship.firstJobs[f].actionTeam.getLeader().aiControl.state);
 										ship.ops.aiControl.state.SetMoveAction(Tactical.Ship.AI.MoveActions.Formation);
 									}

@@ -1,13 +1,8 @@
 using JALNERO.Core.Supervisor;
-using JALNERO.Combat;
 using JALNERO.Core.Tactical.Ship.AI.Pathing;
 
 using JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Tactical;
-using JALNERO.Ship;
-using JALNERO.Ship.Formations;
-using JALNERO.Ship.Parts;
-using HighlightPlus;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,8 +10,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using Utility;
-using static Goal;
-using EventHandler = JALNERO.Ships.EventHandler;
 using Random = UnityEngine.Random;
 using Time = UnityEngine.Time;
 
@@ -706,9 +699,9 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
 
                     Vector3 targetShipPos = Vector3.zero;
 
-                    // Carrier formations follow a target point on the owner and copy the owner's
+                    // Squadron formations follow a target point on the owner and copy the owner's
                     // velocity, so the ships move with the carrier instead of chasing it.
-                    if (formation.formationType == FormationType.Carrier)
+                    if (formation.formationType == FormationType.Squadron)
                     {
                         targetShipPos = formation.getFormationTargetPoint(ops);
                         waypointForm.setPosition(targetShipPos);
@@ -1320,7 +1313,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
             else
             {
 
-                if (aiControl.state.GetJob() != JobDescription.HoldingPattern)
+                if (aiControl.state.GetJob() != Job.Guard)
                 {
                     Waypoint waypoint1 = aiControl.pather.getLastAIPath();
                     if (waypoint1 != null)

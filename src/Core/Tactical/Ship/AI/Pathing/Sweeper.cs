@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Extensions;
-using JALNERO.Core.Ship.AI;
-using JALNERO.Core.Ship;
-using JALNERO.Core.Ship.AI.Pathing;
 
 namespace JALNERO.Core.Tactical.Ship.AI.Pathing {
 

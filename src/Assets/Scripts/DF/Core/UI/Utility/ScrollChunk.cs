@@ -1,4 +1,4 @@
-using JALNERO.Core.UI.Widgets.Pagination;
+using JALNERO.UI.Widgets.Pagination;
 using JALNERO.UI.Interfaces;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    /// <summary>
+    /// The start: does the Unity player's part. Registers the scenes and prefabs, loads the first
+    /// scene, then reads typed lines from standard input as what a player does, running frames
+    /// between them. End of input quits as Application.Quit does.
+    /// </summary>
+    public static class Program
+    {
+        const int framesPerLine = 10;
+
+        public static int Main(string[] args)
+        {
+            start();
+            string line;
+            while (!PlayerLoop.quitRequested && (line = System.Console.In.ReadLine()) != null)
+            {
+                run(line);
+                PlayerLoop.RunFrames(framesPerLine);
+            }
+            return PlayerLoop.quitExitCode;
+        }
+
+        /// <summary>Registers scenes and resources and plays the first scene up to the title menu.</summary>
+        public static void start()
+        {
+            Prefabs.register();
+            Scenes.register();
+            PlayerLoop.LoadFirstScene(Scenes.first);
+            PlayerLoop.RunFrames(framesPerLine);
+            // The splash animation's end event.
+            Object.FindObjectOfType<JALNERO.Menu.Splash>().onAnimationComplete();
+            PlayerLoop.RunFrames(framesPerLine);
+        }
+
+        /// <summary>
+        /// One typed line:
+        ///   key KeyName             press a key (as KeyCode names it)
+        ///   click Behaviour.method [argument]   a button wired to a handler of an active behaviour
+        ///   click ButtonName        press the active UI button of that object name
+        ///   type some text          text typed into the focused field and submitted
+        ///   wait N | wait Ns        let N frames or N seconds pass
+        ///   screen                  print the active UI, by object
+        ///   quit                    quit as Application.Quit does
+        /// </summary>
+        public static void run(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                return;
+            int space = line.IndexOf(' ');
+            string verb = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try
+            {
+                switch (verb)
+                {
+                    case "key":
+                        PlayerLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                        break;
+                    case "click":
+                        click(rest);
+                        break;
+                    case "type":
+                        type(rest);
+                        break;
+                    case "wait":
+                        if (rest.EndsWith("s"))
+                            PlayerLoop.RunSeconds(float.Parse(rest.TrimEnd('s'), CultureInfo.InvariantCulture));
+                        else
+                            PlayerLoop.RunFrames(int.Parse(rest));
+                        break;
+                    case "screen":
+                        System.Console.Out.Write(screen());
+                        break;
+                    case "quit":
+                        Application.Quit();
+                        break;
+                    default:
+                        System.Console.Out.WriteLine("? unknown line: " + line);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                System.Console.Out.WriteLine("! " + line + ": " + (e.InnerException ?? e).Message);
+            }
+        }
+
+        static void click(string target)
+        {
+            string[] parts = target.Split(new[] { ' ' }, 2);
+            int dot = parts[0].LastIndexOf('.');
+            if (dot < 0)
+            {
+                UnityEngine.UI.Button button = Object.FindObjectsOfType<UnityEngine.UI.Button>()
+                    .FirstOrDefault(b => b.name == parts[0] && b.isActiveAndEnabled);
+                if (button == null)
+                    throw new ArgumentException("no active button " + parts[0]);
+                button.onClick.Invoke();
+                return;
+            }
+            string typeName = parts[0].Substring(0, dot);
+            string methodName = parts[0].Substring(dot + 1);
+            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>()
+                .FirstOrDefault(b => b.GetType().Name == typeName && b.isActiveAndEnabled);
+            if (behaviour == null)
+                throw new ArgumentException("no active " + typeName);
+            object[] arguments = parts.Length > 1 ? new object[] { parts[1] } : new object[0];
+            MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .First(m => m.Name == methodName && m.GetParameters().Length == arguments.Length);
+            ParameterInfo[] parameters = method.GetParameters();
+            for (int i = 0; i < arguments.Length; i++)
+                arguments[i] = parameters[i].ParameterType.IsEnum
+                    ? Enum.Parse(parameters[i].ParameterType, (string)arguments[i])
+                    : Convert.ChangeType(arguments[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
+            method.Invoke(behaviour, arguments);
+        }
+
+        static void type(string text)
+        {
+            GameObject focused = UnityEngine.EventSystems.EventSystem.current != null ? UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject : null;
+            UnityEngine.UI.InputField field = focused != null ? focused.GetComponent<UnityEngine.UI.InputField>() : null;
+            if (field == null)
+                field = Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+            if (field != null)
+            {
+                field.SubmitText(text);
+                return;
+            }
+            TMPro.TMP_InputField tmpField = Object.FindObjectsOfType<TMPro.TMP_InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+            if (tmpField == null)
+                throw new ArgumentException("no focused text field");
+            tmpField.SubmitText(text);
+        }
+
+        /// <summary>The texts, values and images' names of the active UI components, by object.</summary>
+        public static string screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("== screen: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            foreach (Component c in Object.FindObjectsOfType<Component>())
+            {
+                string value = describe(c);
+                if (value != null)
+                    sb.AppendLine(path(c.transform) + ": " + value);
+            }
+            return sb.ToString();
+        }
+
+        static string describe(Component c)
+        {
+            if (c is Behaviour b && !b.isActiveAndEnabled)
+                return null;
+            switch (c)
+            {
+                case UnityEngine.UI.Text t: return string.IsNullOrEmpty(t.text) ? null : "\"" + t.text + "\"";
+                case TMPro.TMP_Text t: return string.IsNullOrEmpty(t.text) ? null : "\"" + t.text + "\"";
+                case UnityEngine.UI.InputField f: return "input \"" + f.text + "\"";
+                case TMPro.TMP_InputField f: return "input \"" + f.text + "\"";
+                case UnityEngine.UI.Slider s: return "slider " + s.value.ToString(CultureInfo.InvariantCulture);
+                case UnityEngine.UI.Toggle t: return "toggle " + (t.isOn ? "on" : "off");
+                case UnityEngine.UI.Dropdown d: return "dropdown " + d.value;
+                case UnityEngine.UI.Image i: return i.sprite != null ? "image " + i.sprite.name : null;
+                default: return null;
+            }
+        }
+
+        static string path(Transform t)
+        {
+            return t.parent == null ? t.name : path(t.parent) + "/" + t.name;
+        }
+    }
+}

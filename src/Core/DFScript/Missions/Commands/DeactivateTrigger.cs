@@ -1,0 +1,17 @@
+using JALNERO.Core.Attributes;
+using JALNERO.Core.Data.DFScript;
+using JALNERO.Core.DFScript.Common;
+
+namespace JALNERO.Core.DFScript.Missions.Commands
+{
+    [DustFleetEditorDoc("Deactivates the specified trigger.")]
+    public class DeactivateTrigger : BaseCommand
+    {
+        [ExposeInEditor]
+        [DustFleetEditorDoc("The trigger to deactivate")]
+        [MapsToParameter(0)]
+        [ValidationIsRequiredField]
+        [EditorFieldName("Trigger")]
+        public DFScriptController.TriggerData missionTrigger;
+    }
+}

@@ -1,0 +1,17 @@
+using JALNERO.Core.Attributes;
+using JALNERO.Core.Data.DFScript;
+using JALNERO.Core.DFScript.Common;
+
+namespace JALNERO.Core.DFScript.Missions.Commands
+{
+    [DustFleetEditorDoc("Marks the specified objective as failed.")]
+    public class FailObjective : BaseCommand
+    {
+        [ExposeInEditor]
+        [DustFleetEditorDoc("The objective to fail")]
+        [MapsToParameter(0)]
+        [ValidationIsRequiredField]
+        [EditorFieldName("Objective")]
+        public DFScriptController.ObjectiveData missionObjective;
+    }
+}
