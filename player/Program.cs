@@ -25,11 +25,15 @@ namespace Player
             start();
             string line;
             while (!PlayerLoop.quitRequested && (line = System.Console.In.ReadLine()) != null)
-            {
-                run(line);
-                PlayerLoop.RunFrames(framesPerLine);
-            }
+                play(line);
             return PlayerLoop.quitExitCode;
+        }
+
+        /// <summary>One typed line, then the frames that pass before the next.</summary>
+        public static void play(string line)
+        {
+            run(line);
+            PlayerLoop.RunFrames(framesPerLine);
         }
 
         /// <summary>Registers scenes and resources and plays the first scene up to the title menu.</summary>
@@ -46,7 +50,7 @@ namespace Player
 
         /// <summary>
         /// One typed line:
-        ///   key KeyName             press a key (as KeyCode names it)
+        ///   key KeyName             press a key (as KeyCode names it); key LeftControl+BackQuote a chord
         ///   click Behaviour.method [argument]   a button wired to a handler of an active behaviour
         ///   click ButtonName        press the active UI button of that object name
         ///   type some text          text typed into the focused field and submitted
@@ -67,7 +71,7 @@ namespace Player
                 switch (verb)
                 {
                     case "key":
-                        PlayerLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                        key(rest);
                         break;
                     case "click":
                         click(rest);
@@ -96,6 +100,20 @@ namespace Player
             {
                 System.Console.Out.WriteLine("! " + line + ": " + (e.InnerException ?? e).Message);
             }
+        }
+
+        /// <summary>A key, or a chord such as LeftControl+BackQuote: the keys before the last are held until it is released.</summary>
+        static void key(string keys)
+        {
+            KeyCode[] codes = keys.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
+            for (int i = 0; i < codes.Length - 1; i++)
+                PlayerLoop.HoldKey(codes[i]);
+            PlayerLoop.PressKey(codes[codes.Length - 1]);
+            if (codes.Length == 1)
+                return;
+            PlayerLoop.RunFrames(2);
+            for (int i = 0; i < codes.Length - 1; i++)
+                PlayerLoop.ReleaseKey(codes[i]);
         }
 
         static void click(string target)
@@ -133,7 +151,7 @@ namespace Player
             GameObject focused = UnityEngine.EventSystems.EventSystem.current != null ? UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject : null;
             UnityEngine.UI.InputField field = focused != null ? focused.GetComponent<UnityEngine.UI.InputField>() : null;
             if (field == null)
-                field = Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+                field = Object.FindObjectsOfType<UnityEngine.UI.InputField>().Where(f => f.isActiveAndEnabled).OrderBy(f => !f.isFocused).FirstOrDefault();
             if (field != null)
             {
                 field.SubmitText(text);

@@ -30,12 +30,12 @@ namespace Player
 
         public static void register()
         {
-            PlayerLoop.RegisterScene(first, () => build(null, typeof(Splash), typeof(SteamGameClient), typeof(EOSGameClient)));
-            PlayerLoop.RegisterScene("mainMenu", () => build(null,
+            PlayerLoop.RegisterScene(first, () => build(Menus.splash, typeof(Splash), typeof(SteamGameClient), typeof(EOSGameClient)));
+            PlayerLoop.RegisterScene("mainMenu", () => build(Menus.mainMenu,
                 typeof(TitleMenu), typeof(LocaleInit), typeof(MusicPlayer), typeof(Fader), typeof(HomeScreenMenuController),
                 typeof(NewGameMenuController), typeof(OptionsController), typeof(BindingController),
                 typeof(CustomCampaignListController), typeof(SystemMenuController), typeof(ConsoleView)));
-            PlayerLoop.RegisterScene("Scenes/credits", () => build(null, typeof(Credits), typeof(Fader)));
+            PlayerLoop.RegisterScene("Scenes/credits", () => build(Menus.credits, typeof(Credits), typeof(Fader)));
             PlayerLoop.RegisterScene(SupervisorService.managerSceneName, () => build(null,
                 typeof(MusicPlayer), typeof(ManagerController), typeof(StateController), typeof(StarmapUI), typeof(ModalManager),
                 typeof(TurnButtonController), typeof(ConsoleView)));
@@ -60,6 +60,7 @@ namespace Player
                 Wiring.node(type.Name, root).AddComponent(type);
             if (cameraSetUp != null)
                 cameraSetUp(camera);
+            ConsoleWiring.wire(root);
             Wiring.fill(root);
             root.SetActive(true);
             return root;

@@ -108,6 +108,7 @@ public class SystemOptions {
 		antiAliasing = original.antiAliasing;
 		shadowMode = original.shadowMode;
 		shadowResolution = original.shadowResolution;
+		vSyncCount = original.vSyncCount;
 
 		locale = original.locale;
 		motionBlur = original.motionBlur;
@@ -120,7 +121,7 @@ public class SystemOptions {
 		messageVoiceVolume = original.messageVoiceVolume;
 		unitVoiceVolume = original.unitVoiceVolume;
 		musicVolume = original.musicVolume;
-		// titleMusicVolume and vSyncCount are not copied, so the copy keeps their field defaults.
+		// titleMusicVolume is not copied, so the copy keeps its field default.
 		ambientVolume = original.ambientVolume;
 		uiVolume = original.uiVolume;
 		setupVolumeCurve();

@@ -145,7 +145,7 @@ namespace JALNERO.Core.Data
         public static List<JSONObject> load<T>(string file) where T : GameData
         {
             List<JSONObject> result = new List<JSONObject>();
-            string path = NormalisePath(file);
+            string path = file;
             if (!File.Exists(path))
             {
                 UnityEngine.Debug.LogError("Data file not found: " + file);
@@ -182,7 +182,7 @@ namespace JALNERO.Core.Data
             }
             else
             {
-                folders.Add(NormalisePath(path));
+                folders.Add(path);
             }
 
             string typeName = typeof(T).Name;
@@ -240,20 +240,6 @@ namespace JALNERO.Core.Data
         }
 
         // ---------------------------------------------------------------- files
-
-        private static string NormalisePath(string p)
-        {
-            if (p == null)
-            {
-                return p;
-            }
-            // Paths joined with "\" (as written for Windows) name the same file on other systems.
-            if (Path.DirectorySeparatorChar != '\\' && p.IndexOf('\\') >= 0 && !File.Exists(p) && !Directory.Exists(p))
-            {
-                return p.Replace('\\', Path.DirectorySeparatorChar);
-            }
-            return p;
-        }
 
         private static JSONObject ReadFile(string path)
         {

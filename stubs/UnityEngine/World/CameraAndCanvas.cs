@@ -40,17 +40,21 @@ namespace UnityEngine
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Math.Max(1, Screen.height); } }
         public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
-        /// <summary>The first enabled camera on an active object tagged "MainCamera"; else the first such camera; else null.</summary>
+        /// <summary>The first live camera tagged "MainCamera"; else one named "Main Camera"; else the first live camera; else null.</summary>
         public static Camera main
         {
             get
             {
-                Camera[] cams = allCameras;
-                for (int i = 0; i < cams.Length; i++)
+                Camera first = null, named = null;
+                for (int i = 0; i < s_Live.Count; i++)
                 {
-                    if (cams[i].gameObject.CompareTag("MainCamera")) return cams[i];
+                    Camera c = s_Live[i];
+                    if (c == null || !c.enabled) continue;
+                    if (c.m_GameObject.CompareTag("MainCamera")) return c;
+                    if ((object)named == null && c.m_GameObject.name == "Main Camera") named = c;
+                    if ((object)first == null) first = c;
                 }
-                return cams.Length > 0 ? cams[0] : null;
+                return (object)named != null ? named : first;
             }
         }
 

@@ -91,12 +91,6 @@ namespace UnityEngine
             return false;
         }
 
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            if (gameObject == null) return position;
-            return PhysicsWorld.worldShape(this).closestPoint(position);
-        }
-
         /// <summary>Local box of the collider, in its transform's space.</summary>
         internal abstract void localBox(out Vector3 center, out Vector3 size);
 

@@ -11,9 +11,7 @@ namespace JALNERO.Core.Tactical.Map
     {
         public enum InterestType
         {
-            HostileWormhole,
-            /// <summary>Any other point: the ship is placed at (or spiralled out from) item's position.</summary>
-            Position
+            HostileWormhole
         }
 
         public InterestType interestType;

@@ -54,7 +54,7 @@ namespace JALNERO.Core.CampaignManager.UI.Modals
 
             //Load banner image
             Sprite bannerSprite = null;
-            if (commandData.parameterData.getValue("messageBanner").Trim() != "")
+            if ((commandData.parameterData.getValue("messageBanner") ?? "").Trim() != "")
             {
                 bannerSprite = campaign.campaignPackage.loadAsset<Sprite>(commandData.parameterData.getValue("messageBanner"));
             }
@@ -66,7 +66,7 @@ namespace JALNERO.Core.CampaignManager.UI.Modals
             }
 
             //Load voice over audioclip
-            if (commandData.parameterData.getValue("messageAudioFile").Trim() != "")
+            if ((commandData.parameterData.getValue("messageAudioFile") ?? "").Trim() != "")
             {
                 // The loaded clip is not kept or played here.
                 campaign.campaignPackage.loadAsset<AudioClip>(commandData.parameterData.getValue("messageAudioFile"));

@@ -7,10 +7,9 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
     /// <summary>
     /// Read by PopUpMessageController straight from the stored parameters. Continue shows a
     /// button labelled with the localised action name; EndCampaign shows the quit button, or the
-    /// quit-with-credits button when showCredits is set. The controller trims the title, banner
-    /// and audio values, so those parameters must be stored (an empty value means none); title
-    /// and bodyText default to "". Shown by the manager's modals, so it waits for the manager like
-    /// TutorialMessage.
+    /// quit-with-credits button when showCredits is set. Banner and audio may be left out (an
+    /// empty value means none); title and bodyText default to "". Shown by the manager's modals,
+    /// so it waits for the manager like TutorialMessage.
     /// </summary>
     [DustFleetEditorDoc("Shows the player a pop-up message.")]
     [HideEditorFields("delay")]
