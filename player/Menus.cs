@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using Assets.Script.Fleet.UI.SystemMenus;
 using JALNERO.Menu;
 using JALNERO.UI.Animation;
 using JALNERO.UI.SystemMenus;
 using UnityEngine;
 using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 
 namespace Player
@@ -35,6 +37,10 @@ namespace Player
             binding.transform.SetParent(options.transform, false);
             binding.SetActive(false);
             root.transform.Find("CustomCampaignListController").gameObject.SetActive(false);
+            // The strategic string table, where LocaleInit finds the name of new fleets.
+            root.GetComponentInChildren<LocaleInit>(true).strategicStrings = new LocalizedStringTable("Strategic");
+            LocalizationSettings.StringDatabase.GetTable("Strategic", LocalizationSettings.AvailableLocales.GetLocale("en-GB")).AddEntry("newFleet", "New fleet");
+            LocalizationSettings.StringDatabase.GetTable("Strategic", LocalizationSettings.AvailableLocales.GetLocale("fr-FR")).AddEntry("newFleet", "Nouvelle flotte");
 
             OptionsController o = options.GetComponent<OptionsController>();
             o.bindingItemTemplate = Wiring.add<BindingItem>("bindingItemTemplate", options, false).gameObject;

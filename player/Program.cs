@@ -46,13 +46,22 @@ namespace Player
             // The splash animation's end event.
             Object.FindObjectOfType<JALNERO.Menu.Splash>().onAnimationComplete();
             PlayerLoop.RunFrames(framesPerLine);
+            // The data is loaded (boot ran in the menu): the prefabs it names can be registered.
+            Prefabs.registerData();
+            // The title menu takes clicks once its fader starts clearing the screen.
+            PlayerLoop.RunUntil(() => !Object.FindObjectOfType<JALNERO.Menu.Fader>().fadeImage.raycastTarget, 600);
         }
 
         /// <summary>
         /// One typed line:
         ///   key KeyName             press a key (as KeyCode names it); key LeftControl+BackQuote a chord
         ///   click Behaviour.method [argument]   a button wired to a handler of an active behaviour
-        ///   click ButtonName        press the active UI button of that object name
+        ///   click ButtonName        press the active UI button (or clickable object) of that object name,
+        ///                           tutorial tag or shown text
+        ///   rightclick Name         right-click the active clickable object of that name, tag or text
+        ///   point Name | point X Y  the mouse over a world object of that name (as the main camera
+        ///                           shows it, turned to it if out of view; Name#2 the second of
+        ///                           that name), or at screen X Y
         ///   type some text          text typed into the focused field and submitted
         ///   wait N | wait Ns        let N frames or N seconds pass
         ///   screen                  print the active UI, by object
@@ -76,8 +85,14 @@ namespace Player
                     case "click":
                         click(rest);
                         break;
+                    case "rightclick":
+                        click(rest, UnityEngine.EventSystems.PointerEventData.InputButton.Right);
+                        break;
                     case "type":
                         type(rest);
+                        break;
+                    case "point":
+                        point(rest);
                         break;
                     case "wait":
                         if (rest.EndsWith("s"))
@@ -105,6 +120,7 @@ namespace Player
         /// <summary>A key, or a chord such as LeftControl+BackQuote: the keys before the last are held until it is released.</summary>
         static void key(string keys)
         {
+            followPointed();
             KeyCode[] codes = keys.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
             for (int i = 0; i < codes.Length - 1; i++)
                 PlayerLoop.HoldKey(codes[i]);
@@ -116,17 +132,30 @@ namespace Player
                 PlayerLoop.ReleaseKey(codes[i]);
         }
 
-        static void click(string target)
+        static void click(string target, UnityEngine.EventSystems.PointerEventData.InputButton mouseButton = UnityEngine.EventSystems.PointerEventData.InputButton.Left)
         {
             string[] parts = target.Split(new[] { ' ' }, 2);
             int dot = parts[0].LastIndexOf('.');
             if (dot < 0)
             {
                 UnityEngine.UI.Button button = Object.FindObjectsOfType<UnityEngine.UI.Button>()
-                    .FirstOrDefault(b => b.name == parts[0] && b.isActiveAndEnabled);
-                if (button == null)
-                    throw new ArgumentException("no active button " + parts[0]);
-                button.onClick.Invoke();
+                    .FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
+                if (button != null && mouseButton == UnityEngine.EventSystems.PointerEventData.InputButton.Left)
+                {
+                    button.onClick.Invoke();
+                    return;
+                }
+                // Else an object that takes pointer clicks (a starmap hub, a list entry), by its name,
+                // by the tag the game's tutorials address it with, or by the text it shows; each of its
+                // handlers gets the click.
+                MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
+                    .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
+                MonoBehaviour clickable = clickables.FirstOrDefault(b => b.name == target || b is JALNERO.Core.Tactical.Tutorial.TutorialElement e && e.tutorialTag == target)
+                    ?? clickables.FirstOrDefault(b => b.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == target) || b.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == target));
+                if (clickable == null)
+                    throw new ArgumentException("no active button " + target);
+                foreach (UnityEngine.EventSystems.IPointerClickHandler handler in clickable.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+                    handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = mouseButton });
                 return;
             }
             string typeName = parts[0].Substring(0, dot);
@@ -144,6 +173,50 @@ namespace Player
                     ? Enum.Parse(parameters[i].ParameterType, (string)arguments[i])
                     : Convert.ChangeType(arguments[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
             method.Invoke(behaviour, arguments);
+        }
+
+        // The world object the mouse follows (set by point), until the mouse is put elsewhere.
+        static GameObject pointed;
+
+        static void point(string target)
+        {
+            pointed = null;
+            string[] xy = target.Split(' ');
+            float x, y;
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            {
+                PlayerLoop.SetMousePosition(new Vector3(x, y, 0f));
+                return;
+            }
+            int hash = target.LastIndexOf('#');
+            int index = 1;
+            if (hash > 0 && int.TryParse(target.Substring(hash + 1), out index))
+                target = target.Substring(0, hash);
+            GameObject found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .Where(g => (g.name == target || g.name == target + "(Clone)") && g.activeInHierarchy).Skip(index - 1).FirstOrDefault();
+            if (found == null)
+                throw new ArgumentException("no object " + target);
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(found.transform.position);
+            if (onScreen.z <= 0f || onScreen.x < 0f || onScreen.y < 0f || onScreen.x > Screen.width || onScreen.y > Screen.height)
+            {
+                // Out of view: the camera turns to it first, as focusing on it does.
+                CameraPosition view = Camera.main.GetComponent<CameraPosition>();
+                if (view == null)
+                    throw new ArgumentException(target + " is out of view");
+                view.setCameraFocus(new List<GameObject> { found.transform.root.gameObject });
+                PlayerLoop.RunFrames(framesPerLine);
+            }
+            pointed = found;
+            followPointed();
+        }
+
+        /// <summary>The mouse onto the pointed object where it is now (things move between lines).</summary>
+        static void followPointed()
+        {
+            if (pointed == null)
+                return;
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(pointed.transform.position);
+            PlayerLoop.SetMousePosition(new Vector3(onScreen.x, onScreen.y, 0f));
         }
 
         static void type(string text)

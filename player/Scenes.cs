@@ -4,6 +4,7 @@ using Assets.Scripts.DF.Core.Tactical;
 using Assets.Scripts.DF.Core.UI.SystemMenus;
 using JALNERO.Console;
 using JALNERO.Core.Campaign;
+using JALNERO.Core.CampaignManager;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Menu;
@@ -36,10 +37,12 @@ namespace Player
                 typeof(NewGameMenuController), typeof(OptionsController), typeof(BindingController),
                 typeof(CustomCampaignListController), typeof(SystemMenuController), typeof(ConsoleView)));
             PlayerLoop.RegisterScene("Scenes/credits", () => build(Menus.credits, typeof(Credits), typeof(Fader)));
-            PlayerLoop.RegisterScene(SupervisorService.managerSceneName, () => build(null,
+            PlayerLoop.RegisterScene(SupervisorService.managerSceneName, () => build(camera => { Manager.scene(camera); Scripts.manager(camera.transform.parent.gameObject); },
                 typeof(MusicPlayer), typeof(ManagerController), typeof(StateController), typeof(StarmapUI), typeof(ModalManager),
-                typeof(TurnButtonController), typeof(ConsoleView)));
-            PlayerLoop.RegisterScene(SupervisorService.tacticalSceneName, () => build(camera => camera.AddComponent<CameraPosition>(),
+                typeof(TurnButtonController), typeof(DesignButtonController), typeof(AutosaveController), typeof(TurnCounter), typeof(ResourceCounterController),
+                typeof(ResearchCounterController), typeof(ProtomatterCounterController), typeof(DesignButtonController),
+                typeof(ReverseEngineeringStatusButtonController), typeof(ConsoleView)));
+            PlayerLoop.RegisterScene(SupervisorService.tacticalSceneName, () => build(Battle.tactical,
                 typeof(MusicPlayer), typeof(MapController), typeof(GameUIReferences), typeof(MapController).Assembly.GetType("Assets.Script.Fleet.UI.Tactical.VictoryStateUIController"),
                 typeof(JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager), typeof(ConsoleView)));
         }
@@ -58,9 +61,10 @@ namespace Player
             Wiring.add<EventSystem>("EventSystem", root);
             foreach (Type type in behaviours)
                 Wiring.node(type.Name, root).AddComponent(type);
+            ConsoleWiring.wire(root);
+            SpeedControls.wire(root);
             if (cameraSetUp != null)
                 cameraSetUp(camera);
-            ConsoleWiring.wire(root);
             Wiring.fill(root);
             root.SetActive(true);
             return root;

@@ -1,6 +1,10 @@
 using System.Linq;
 using JALNERO;
 using JALNERO.Console;
+using JALNERO.Core.Common;
+using JALNERO.Core.Data;
+using JALNERO.Core.GameState;
+using JALNERO.Core.Supervisor;
 using Xunit;
 
 namespace DFCore.Tests
@@ -20,6 +24,79 @@ namespace DFCore.Tests
 
             console.runCommandString("nosuchcommand 1 2");
             Assert.Contains("Unknown command 'nosuchcommand'", console.log.Last());
+        }
+
+        [Fact]
+        public void ConsoleKeyOpensTheConsoleAndItsCheatsChangeTheCampaign()
+        {
+            DevTools.cheatsEnable = false;
+            DevTools.mapReveal = false;
+            Game.start();
+            ConsoleController console = Service<ConsoleController>.GetInstance();
+
+            Game.play("key BackQuote");
+            Assert.False(console.amVisible);
+            Game.play("key LeftControl+BackQuote", "type help", "type spacelist");
+            Assert.True(console.amVisible);
+            Assert.Contains("Open space", console.log);
+            Assert.DoesNotContain(console.log, line => line.StartsWith("setfunds:"));
+
+            Game.play("type devtools", "click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s", "key LeftControl+BackQuote");
+            State state = SupervisorService.GetInstance().match.state;
+            GameDataLootable locked = ModuleData.list.Values.First(m => m.canBeUnlocked && !state.tech.isUnlocked(state.factionStates.localPlayerFaction, m));
+            Game.play("type setfunds 0 1234", "type setresearch 0 2345", "type setprotomatter 0 345", "type revealmap on", "type unlockall", "type win");
+            Assert.Equal(new[] { 1234, 2345, 345 }, new[] { state.factionStates.getFunds(0), state.factionStates.getResearch(0), state.factionStates.getProtomatter(0) });
+            Assert.True(DevTools.mapReveal);
+            Assert.True(state.tech.isUnlocked(state.factionStates.localPlayerFaction, locked));
+            Assert.Contains("only be used during a battle", console.log.Last());
+
+            Game.play("type cheat", "type hide");
+            Assert.Equal(500000, state.factionStates.getResearch(0));
+            Assert.False(console.amVisible);
+            Assert.False(UnityEngine.Object.FindObjectOfType<ConsoleView>().viewContainer.activeSelf);
+            Game.play("key LeftControl+BackQuote");
+            Assert.True(console.amVisible);
+        }
+
+        [Fact]
+        public void LinesSplitOnSpacesOutsideQuotesRepeatAndCheatArgumentsAreChecked()
+        {
+            DevTools.cheatsEnable = true;
+            Game.start();
+            ConsoleController console = Service<ConsoleController>.GetInstance();
+            FactionStates factions = SupervisorService.GetInstance().match.state.factionStates;
+            console.amVisible = true;
+
+            console.runCommandString("SETFUNDS \"0\" 42");
+            console.runCommandString("setfunds \"0 43\"");
+            Assert.Equal(42, factions.getFunds(0));
+            Assert.Contains("Invalid syntax", console.log.Last());
+            console.runCommandString("\"\"");
+            Assert.Equal("Unable to process command '\"\"'", console.log.Last());
+
+            console.runCommandString("setfunds 0 45");
+            factions.setFunds(0, 1);
+            console.runCommandString("!!");
+            Assert.Equal(45, factions.getFunds(0));
+            factions.setFunds(0, 1);
+            console.runCommandString("!!");
+            Assert.Equal(45, factions.getFunds(0));
+
+            string[][] refused = {
+                new[] { "setfunds 0 -1", "Amount must be 0 or greater" }, new[] { "setresearch 99 1", "Not a valid faction id" },
+                new[] { "setprotomatter 0 3000000000", "Invalid syntax" }, new[] { "setfunds 0", "Invalid syntax" } };
+            foreach (string[] line in refused)
+            {
+                console.runCommandString(line[0]);
+                Assert.Contains(line[1], console.log.Last());
+            }
+
+            console.runCommandString("devtools");
+            Assert.Contains("already enabled", console.log.Last());
+            console.amVisible = false;
+            console.runCommandString("setfunds 0 7");
+            Assert.Equal(45, factions.getFunds(0));
+            DevTools.cheatsEnable = false;
         }
     }
 }

@@ -335,6 +335,7 @@ namespace JALNERO.Console
 
 		void hide(string[] args)
         {
+            amVisible = false;
             if (visibilityChanged != null)
                 visibilityChanged(false);
         }

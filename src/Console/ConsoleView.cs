@@ -65,15 +65,20 @@ namespace JALNERO.Console
             }
         }
 
+        /// <summary>
+        /// Scenes also set the console's flag directly (the manager and the battle clear it as they
+        /// start); the panel follows the flag.
+        /// </summary>
+        private void LateUpdate()
+        {
+            if (viewContainer != null && viewContainer.activeSelf != console.amVisible)
+            {
+                setVisible(console.amVisible);
+            }
+        }
+
         private void onVisibilityChanged(bool visible)
         {
-            // The "hide" command raises the event without clearing the console's flag; the flag is
-            // brought in step here so game input is not left blocked by a hidden console.
-            if (!visible && console.amVisible)
-            {
-                console.setVisible(false);
-                return;
-            }
             setVisible(visible);
         }
 

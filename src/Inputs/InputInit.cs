@@ -11,7 +11,7 @@ namespace JALNERO.Inputs
 		public static void init() {
 			// -- SET-UP KEY CATEGORIES -- //
 			GBInputManager.reset();
-			GBInputManager.createCategorySet("Main");									// The main set for normal scenes & gameplay
+			GBInputManager.createCategorySet("Main", true);									// The main set for normal scenes & gameplay
 			// Created with false, unlike Main; the Modules category is only attached to this set,
 			// so its digit keys do not clash with the group keys in Main.
 			GBInputManager.createCategorySet("ModuleShortcuts", false);					// The planet scene has its own set for using modules while in a build site

@@ -116,13 +116,13 @@ namespace JALNERO.Core.Campaign
             for (int k = 0; k < factions.Count; k++)
             {
                 // Only non-AI factions pay upkeep: income 50 with upkeep 20 adds 30, while an AI
-                // faction adds the full 50. Research is handled the same way with protomatter
-                // upkeep.
+                // faction adds the full 50. Protomatter is handled the same way with protomatter
+                // upkeep; research has no upkeep.
                 factionStates.addToFunds(factions[k].factionId, factionStates.getIncomingResources(factions[k]).total + (!factions[k].isAi ? 0 - factionStates.getUpkeepResourceCost(factions[k]).total : 0), false);
                 yield return null;
-                factionStates.addToResearch(factions[k].factionId, factionStates.getIncomingResearch(factions[k]) + (!factions[k].isAi ? 0 - factionStates.getUpkeepProtomatterCost(factions[k]) : 0), false);
+                factionStates.addToResearch(factions[k].factionId, factionStates.getIncomingResearch(factions[k]), false);
                 yield return null;
-                factionStates.addToProtomatter(factions[k].factionId, factionStates.getIncomingProtomatter(factions[k]), false);
+                factionStates.addToProtomatter(factions[k].factionId, factionStates.getIncomingProtomatter(factions[k]) + (!factions[k].isAi ? 0 - factionStates.getUpkeepProtomatterCost(factions[k]) : 0), false);
                 yield return null;
             }
             UnityEngine.Debug.Log("Update incomings/outgoings: " + (Time.realtimeSinceStartup - elapsedTime));

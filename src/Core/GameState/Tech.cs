@@ -271,7 +271,7 @@ namespace JALNERO.Core.GameState
 				}
 			}
 
-			List<Data.Ship.ShipData> preferredShips = f.getPreferredShips(true);
+			List<Data.Ship.ShipData> preferredShips = new List<Data.Ship.ShipData>(f.getPreferredShips(true));
 			preferredShips.AddRange(f.getPreferredStations());
 
 			for(int i = 0; i < shipList.Count; i++)

@@ -136,6 +136,21 @@ namespace JALNERO.Core.Supervisor
             setGameMode(GameMode.Tactical, payload);
         }
 
+        /// <summary>
+        /// Continues the game saved after the last turn (the autosave) in the manager scene.
+        /// </summary>
+        public void loadAutosave()
+        {
+            StateData saved = new StateData();
+            saved.parse(GameData.load<StateData>(new JALNERO.Sys.Paths().getSavePath() + "/autosave." + StateData.extension)[0]);
+            Match loaded = new Match();
+            loaded.resetTo(saved);
+            loaded.setupLoaded(saved);
+            replaceMatch(loaded);
+            matchInitialised = true;
+            setGameMode(GameMode.Manager, new ManagerPayload { loadedState = saved });
+        }
+
         public object getStartPayload()
         {
             return startPayload;

@@ -40,7 +40,7 @@ namespace JALNOTO.Platform
                         else
                         {
                             SteamClient.Init(STEAM_APPID, true);
-                            FindFirstObjectByType<JALNERO.Core.AchievementTracker>().OnSteamLogin();
+                            JALNERO.Core.AchievementTracker.GetInstance().OnSteamLogin();
                         }
                     }
                     catch (Exception e)

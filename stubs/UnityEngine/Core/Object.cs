@@ -128,12 +128,20 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object { return Cast<T>(Runtime.FindAll(typeof(T), false)); }
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Cast<T>(Runtime.FindAll(typeof(T), includeInactive)); }
-        public static Object[] FindObjectsOfType(Type type) { return Runtime.FindAll(type, false).ToArray(); }
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) { return Runtime.FindAll(type, includeInactive).ToArray(); }
+        // As in the engine, the array's element type is the type asked for (so `as Camera[]` works).
+        public static Object[] FindObjectsOfType(Type type) { return Typed(type, Runtime.FindAll(type, false)); }
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive) { return Typed(type, Runtime.FindAll(type, includeInactive)); }
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object { return Cast<T>(Runtime.FindAll(typeof(T), false)); }
         public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object { return Cast<T>(Runtime.FindAll(typeof(T), findObjectsInactive == FindObjectsInactive.Include)); }
         public static Object[] FindObjectsByType(Type type, FindObjectsSortMode sortMode) { return Runtime.FindAll(type, false).ToArray(); }
         public static Object[] FindObjectsByType(Type type, FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) { return Runtime.FindAll(type, findObjectsInactive == FindObjectsInactive.Include).ToArray(); }
+
+        static Object[] Typed(Type type, List<Object> l)
+        {
+            Object[] r = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, l.Count) : new Object[l.Count];
+            l.CopyTo(r);
+            return r;
+        }
 
         static T[] Cast<T>(List<Object> l) where T : Object
         {

@@ -73,8 +73,9 @@ namespace JALNERO.Core.DFScript.Missions
                 }
             }
 
-            // Each activate adds another subscription; the handler is removed only by deactivate
-            // or by the first matching finish.
+            // One subscription however often it is activated; it stays until deactivate, so a
+            // reset timer finishes again.
+            SupervisorService.GetInstance().events.MissionTimerFinish -= finishHandler;
             SupervisorService.GetInstance().events.MissionTimerFinish += finishHandler;
         }
 
@@ -97,8 +98,6 @@ namespace JALNERO.Core.DFScript.Missions
             // timers.
             if (args.missionTimer == this)
             {
-                SupervisorService.GetInstance().events.MissionTimerFinish -= finishHandler;
-
                 for (int i = 0; i < missionTimerData.onFinish.Count; i++)
                 {
                     mission.nodeDispatcher(missionTimerData.onFinish[i]);

@@ -441,13 +441,15 @@ namespace JALNERO.UI.CampaignManager.Fitting
 
         /// <summary>
         /// The display is swapped at selectedFittingPort, not at the port matching portNumber, so
-        /// the selected port is expected to be the one being fitted.
+        /// the selected port is expected to be the one being fitted. The ship is the loadout
+        /// editor's design, so nothing is charged: the loadout's cost is paid when a ship is built
+        /// or refitted with it.
         /// </summary>
         public static void attachItem(IGameDataAttachable item, int portNumber, ShipStock toShip)
         {
             //Creates the desired stock item.
             Transactions transaction = new Transactions(Service<SupervisorService>.GetInstance().match.state);
-            StockItemAttachable sia = transaction.doAttachablePurchase(item, toShip, portNumber);
+            StockItemAttachable sia = transaction.doAttachablePurchase(item, toShip, portNumber, false);
 
             Service<SupervisorService>.GetInstance().events.FireFittingTurretSelectionChange();
 

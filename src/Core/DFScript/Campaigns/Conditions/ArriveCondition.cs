@@ -25,12 +25,12 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
 
     public ArriveCondition(Campaign campaign, DFScriptController.ConditionData campaignConditionData) : base(campaign, campaignConditionData)
     {
+      if(campaign != null)
+      {
+        starSystemRefName = campaignConditionData.parameterData.getValue("starSystemRefName");
+      }
     }
 
-    /// <summary>
-    /// eventFleet is never assigned in this class, so this check stays false and evaluate alone
-    /// never completes the condition.
-    /// </summary>
     public override void evaluate()
     {
       if(eventFleet != null)
@@ -46,6 +46,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
     {
       if(e.arrive.refName == starSystemRefName)
       {
+        eventFleet = e.fleet;
         evaluate();
       }
     }

@@ -50,11 +50,6 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
             factionsToCheck.Add(campaign.state.factionStates.factionDataCollection.getById(id));
           }
         }
-
-        string locationName = campaignConditionData.parameterData.getValue("location") ?? "";
-
-        // Resolved once, at construction. A location given by an unknown or empty name stays null.
-        locationToCheck = campaign.state.starMap.findByRefName(locationName);
       }
     }
 
@@ -65,6 +60,9 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
 
     public override void evaluate()
     {
+      // Looked up here, as the star map is generated after the campaign is built. A location
+      // given by an unknown or empty name stays null.
+      locationToCheck = campaign.state.starMap.findByRefName(campaignConditionData.parameterData.getValue("location") ?? "");
       bool isMatch = false;
       // factionsToCheck is null when campaign was null at construction, and evaluate would then
       // throw.

@@ -69,7 +69,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
          
                 int dockingFactionId;
 
-                if (int.TryParse(missionConditionData.parameterData.getValue("approachByFaction"), out dockingFactionId))
+                if (int.TryParse(missionConditionData.parameterData.getValue("dockingFaction"), out dockingFactionId))
                 {                    
                     test_dockingFaction = mission.state.campaignPackage.factionData.getById(dockingFactionId);
                 }

@@ -17,7 +17,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
         public float amountRequired;
         [ExposeInEditor][MapsToParameter(1)][ValidationIsRequiredField]
         public Faction forFaction;
-        int test_amountRequired;
+        float test_amountRequired;
         int test_amountGathered;
         Faction test_factionRequired;
 
@@ -27,7 +27,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             {
                 // An unparsable amount becomes 0, which completes on the first ore drop from that
                 // faction.
-                if (int.TryParse(missionConditionData.parameterData.getValue("amountRequired"),
+                if (float.TryParse(missionConditionData.parameterData.getValue("amountRequired"),
                         out test_amountRequired) ==
                     false)
                 {

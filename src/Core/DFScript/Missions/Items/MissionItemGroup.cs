@@ -364,11 +364,11 @@ namespace JALNERO.Core.DFScript.Missions.Items {
 		/// </summary>
 		/// <param name="br">BattleReport, after battlereport is complete.</param>
 		public void cleanUp(UI.CampaignManager.BattleReport br) {
-			// A ship is erased unless the local player captured it. Labels are cleared on every
-			// ship, including erased ones.
+			// A ship temporary for the mission is erased unless the local player captured it.
+			// Labels are cleared on every ship, including erased ones.
 			bool keep;
 			for (int i = 0; i < createdShips.Count; i++) {
-				keep = false;
+				keep = true;
 				if (createdShips[i].missionTemporary) {
 					keep = false;
 				}

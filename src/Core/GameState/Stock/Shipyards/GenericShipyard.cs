@@ -150,8 +150,9 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
         }
 
         /// <summary>
-        /// Refunds the full tradeCost for one unit, regardless of progress. Both counts drop, so
-        /// the build shows one fewer ordered unit.
+        /// Refunds the full price of one unit, regardless of progress: its loadout's cost where the
+        /// purchase paid it, else its tradeCost. Both counts drop, so the build shows one fewer
+        /// ordered unit.
         /// </summary>
         public void cancelBuildOrder()
         {
@@ -159,7 +160,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             {
                 this.initialBuildOrderCount--;
                 this.buildOrderCount--;
-                state.factionStates.addToFunds(this.getFaction().factionId, this.buildOrder.getBuildShipData().tradeCost, false);
+                state.factionStates.addToFunds(this.getFaction().factionId, this.includeLoadoutCosts() ? state.loadoutManager.GetPresetCost(this.buildOrder.shipPresetData) : this.buildOrder.getBuildShipData().tradeCost, false);
             }
             if (this.buildOrderCount == 0)
             {

@@ -51,6 +51,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
             rotationMarker.name = "Rotation Target Marker";
             rotationMarker.transform.parent = ops.myTransform;
             rotationMarker.transform.localPosition = Vector3.zero;
+            rotationRate = ops.flightCharacteristicsCache.getTurnSpeed();
         }
 
         public float GetDecelerationModifier()

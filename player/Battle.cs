@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using JALNERO;
+using JALNERO.UI.Tactical.ShipList;
+using JALNERO.UI.Tactical.ShipList.Grids;
+using JALNERO.UI.Tactical.ShipList.Ship;
+using JALNERO.UI.Tactical.ShipUI;
+using JALNERO.UI.Widgets.Dropdown;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// What the battle scene holds beyond its root behaviours: the camera's CameraPosition, a
+    /// screen fader, the deploy list (its ship list in deploy mode), the carrier panel, the order
+    /// palette, and the HUD's templates, each carrying the component the code clones it for.
+    /// </summary>
+    public static class Battle
+    {
+        // (behaviour, template field, component the clones are read for)
+        static readonly Type[][] templates =
+        {
+            new[] { typeof(ShipListController), typeof(SelectionGroupUI) },
+            new[] { typeof(ShipList), typeof(ShipButton), typeof(ShipButtonStack), typeof(ShipListGrid), typeof(StackListGrid) },
+            new[] { typeof(ShipUIManager), typeof(ShipUI), typeof(TurretUI) },
+            new[] { game("JALNERO.UI.Tactical.CommandPalette.Orders"), typeof(MenuItem) },
+            new[] { game("JALNERO.UI.Tactical.CommandPalette.Weapons"), game("JALNERO.UI.Tactical.CommandPalette.WeaponButton") },
+            new[] { typeof(WeaponList), typeof(AttributeListItem), typeof(AttributeListItem) },
+            new[] { typeof(StrongList), typeof(AttributeListItem) },
+            new[] { typeof(ModuleList), typeof(AttributeListItem) },
+            new[] { typeof(FighterList), typeof(AttributeListItem) },
+        };
+
+        static readonly string[][] templateFields =
+        {
+            new[] { "selectionGroupItemTemplate" },
+            new[] { "shipListItemTemplate", "shipListStackItemTemplate", "buttonGridTemplate", "buttonGridStackTemplate" },
+            new[] { "shipDetailedUITemplate", "turretDetailedUITemplate" },
+            new[] { "destinationTemplate" },
+            new[] { "weaponButtonTemplate" },
+            new[] { "template", "destroyedTemplate" },
+            new[] { "template" },
+            new[] { "template" },
+            new[] { "template" },
+        };
+
+        // (button name, input) of the order palette
+        static readonly string[] orderButtons =
+        {
+            "Attack", "OrderAttack", "AttackTurrets", "OrderAttackTurrets", "Move", "OrderMove", "MoveBackwards", "OrderMoveBackwards",
+            "Retreat", "OrderRetreat", "Guard", "OrderGuard", "Capture", "OrderCapture", "Repair", "OrderRepair", "Stop", "OrderStop",
+            "HoldFireToggle", "OrderHoldFire", "MaxRangeToggle", "OrderMaxRange", "MineNearest", "OrderMineNearest", "Detonate", "OrderDetonate",
+            "BalancedStance", "", "AggressiveStance", "", "DefensiveStance", "", "Evacuate", "",
+        };
+
+        static Type game(string name)
+        {
+            return typeof(CameraPosition).Assembly.GetType(name, true);
+        }
+
+        public static void tactical(GameObject camera)
+        {
+            camera.AddComponent<CameraPosition>();
+            Wiring.runtimeOnly.Add(typeof(ShipUI));
+            GameObject root = camera.transform.parent.gameObject;
+            // The deploy list (player ships waiting in hyperspace) beside the ship list.
+            // The screen fader the end-of-battle overlay fades out with.
+            Wiring.add<JALNERO.Menu.Fader>("Fader", root);
+            // The carrier panel, and the order palette: one button per order, by the name the
+            // palette looks it up by, with the input that is its shortcut.
+            Wiring.add<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>("CarrierManagerController", root);
+            GameObject orders = Wiring.node("Orders", root);
+            for (int i = 0; i < orderButtons.Length; i += 2)
+            {
+                GameObject button = Wiring.node(orderButtons[i], orders);
+                button.AddComponent<JALNERO.UI.Buttons.ConfigurableButton>();
+                Wiring.set(button.AddComponent(game("JALNERO.UI.Tactical.CommandPalette.CommandPaletteButton")), "inputType", orderButtons[i + 1]);
+            }
+            orders.AddComponent(game("JALNERO.UI.Tactical.CommandPalette.Orders"));
+            Component deployList = Wiring.node("ShipDeployListController", root).AddComponent(game("JALNERO.UI.Tactical.ShipList.ShipDeployListController"));
+            // Templates hold further behaviours with templates of their own: fill, give the
+            // templates their components, and again until nothing new is made.
+            for (bool made = true; made;)
+            {
+                Wiring.fill(root);
+                made = false;
+                foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+                    for (int i = 0; i < templates.Length; i++)
+                        if (templates[i][0].IsInstanceOfType(behaviour))
+                            for (int j = 0; j < templateFields[i].Length; j++)
+                                made |= template(behaviour, templateFields[i][j], templates[i][j + 1]);
+            }
+            ((ShipList)deployList.GetType().GetField("shipList").GetValue(deployList)).operatingMode = ShipList.OperatingMode.Deploy;
+        }
+
+        static bool template(MonoBehaviour owner, string field, Type component)
+        {
+            FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            GameObject current = f.GetValue(owner) as GameObject;
+            if (current != null && current.GetComponent(component) != null)
+                return false;
+            if (current != null)
+                UnityEngine.Object.DestroyImmediate(current);
+            GameObject made = Wiring.node(field, owner.gameObject, false);
+            made.AddComponent(component);
+            f.SetValue(owner, made);
+            return true;
+        }
+    }
+}

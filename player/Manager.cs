@@ -1,0 +1,207 @@
+using System.Reflection;
+using System;
+using JALNERO.Core.Campaign;
+using JALNERO.Core.Tactical.Tutorial;
+using JALNERO.UI.Animation;
+using JALNERO.UI.Buttons;
+using JALNERO.UI.CampaignManager.Components.ShipHullList;
+using JALNERO.UI.CampaignManager.Fitting.Equipment;
+using JALNERO.UI.CampaignManager.Fitting.PortList;
+using JALNERO.UI.CampaignManager.LoadoutEditor;
+using JALNERO.UI.CampaignManager.Modals.BR;
+using JALNERO.UI.CampaignManager.Modals.TechTree;
+using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.Shipyard.ShipList;
+using JALNERO.UI.CampaignManager.Shipyard;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using JALNERO.UI.CampaignManager.Starmap.Hubs;
+using JALNERO.UI.CampaignManager.Starmap.ModuleEditor;
+using JALNERO.UI.CampaignManager.Starmap;
+using JALNERO.UI.CampaignManager.TechTree;
+using JALNERO.UI.Common.BarStats;
+using JALNERO.UI.Common;
+using JALNERO.UI.Tactical.ShipList.Ship;
+using JALNERO.UI.Widgets.Pagination;
+using UnityEngine.UI;
+using UnityEngine;
+using RewardItem = JALNERO.UI.CampaignManager.Modals.RewardItem;
+
+namespace Player
+{
+    /// <summary>
+    /// What the manager (starmap) scene holds beyond its root behaviours: a root canvas, the item
+    /// preview and fog cameras, the system panel, templates carrying the components their clones
+    /// are used for (wired to their own parts, as prefabs are), and the modal screens, closed
+    /// until the ModalManager opens them.
+    /// </summary>
+    public static class Manager
+    {
+        /// <summary>
+        /// Fields holding a plain object (mostly templates) and the components the code uses it for
+        /// (each template's clones).
+        /// </summary>
+        static readonly (Type owner, string field, Type[] components)[] parts =
+        {
+            (typeof(HubDataManager), "factionTemplate", new[] { typeof(FactionContainer) }),
+            (typeof(FactionContainer), "factionFleetTemplate", new[] { typeof(FactionFleet) }),
+            (typeof(FactionFleet), "fleetItemTemplate", new[] { typeof(FleetItem) }),
+            (typeof(FactionContainer), "factionName", new[] { typeof(TextPrinter) }),
+            (typeof(MissionRecommendationInfo), "recommendedItemTemplate", new[] { typeof(RecommendedItemInfo) }),
+            (typeof(MissionRewardInfo), "rewardItemTemplate", new[] { typeof(RewardItemInfo) }),
+            (typeof(JALNERO.UI.CampaignManager.Starmap.ModuleEditor.ModuleList), "moduleTemplate", new[] { typeof(ConfigurableButton), typeof(PortContentsDisplay) }),
+            (typeof(AvailableModuleList), "moduleTemplate", new[] { typeof(ConfigurableButton) }),
+            (typeof(ShipyardShipList), "shipListItemTemplate", new[] { typeof(ShipButtonLarge) }),
+            (typeof(ShipHullListController), "shipListItemTemplate", new[] { typeof(ShipButtonLarge) }),
+            (typeof(ManagerController).Assembly.GetType("JALNERO.UI.CampaignManager.Fitting.ShipList.FittingShipList"), "shipListItemTemplate", new[] { typeof(ShipButtonLarge) }),
+            (typeof(PortList), "portListItemTemplateTurret", new[] { typeof(PortButton) }),
+            (typeof(PortList), "portListItemTemplateModule", new[] { typeof(PortButton) }),
+            (typeof(EquipmentList), "turretListItemTemplate", new[] { typeof(EquipmentButton) }),
+            (typeof(BattleReportUI), "shipListItemTemplate", new[] { typeof(BattleReportShipItem) }),
+            (typeof(MissionReportUI), "rewardItemTemplate", new[] { typeof(RewardItem) }),
+            (typeof(SalvageReportUI), "salvageItemTemplate", new[] { typeof(RewardItem) }),
+            (typeof(StatListController), "statItemTemplate", new[] { typeof(StatItem) }),
+            (typeof(StatListController), "statItemTextTemplate", new[] { typeof(StatItem) }),
+            (typeof(StatListController), "statItemGraphTemplate", new[] { typeof(StatItemGraph) }),
+            (typeof(StatListController), "statHeaderTemplate", new[] { typeof(StatHeader) }),
+            (typeof(StatListController), "statSectionHeaderTemplate", new[] { typeof(StatSectionHeader) }),
+            (typeof(StatListController), "statSectionHeaderWithStatTemplate", new[] { typeof(StatSectionHeader) }),
+            (typeof(PageSelector), "pageMarkerTemplate", new[] { typeof(PageMarker) }),
+            (typeof(JALNERO.UI.Tactical.ShipList.Ship.StrongList), "template", new[] { typeof(AttributeListItem) }),
+            (typeof(JALNERO.UI.Tactical.ShipList.Ship.ModuleList), "template", new[] { typeof(AttributeListItem) }),
+            (typeof(FighterList), "template", new[] { typeof(AttributeListItem) }),
+            (typeof(WeaponList), "template", new[] { typeof(AttributeListItem) }),
+            (typeof(ShipyardController), "buildButton", new[] { typeof(TutorialElement) }),
+            (typeof(ShipyardController), "purchaseConfirm_purchaseButton", new[] { typeof(TutorialElement) }),
+        };
+
+        public static void scene(GameObject camera)
+        {
+            GameObject root = camera.transform.parent.gameObject;
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasScaler>();
+            Wiring.node("GUI Camera", root).AddComponent<Camera>().targetTexture = new RenderTexture(1, 1, 24);
+            GameObject fog = Wiring.node("Fog Camera", root);
+            fog.tag = "FogOverlayCamera";
+            fog.AddComponent<Camera>();
+
+            StarmapUI starmap = root.GetComponentInChildren<StarmapUI>(true);
+            starmap.hubTemplate = Wiring.add<Hub>("hubTemplate", starmap.gameObject, false).gameObject;
+            starmap.background = Wiring.add<Image>("background", starmap.gameObject).gameObject;
+            HubDataManager hubData = Wiring.add<HubDataManager>("hubDataContainer", starmap.gameObject);
+            starmap.hubDataContainer = hubData.gameObject;
+            // The system panel's station section shows its own build progress, apart from the shipyard screen's.
+            hubData.stationController = Wiring.add<StationController>("stationController", hubData.gameObject);
+            hubData.stationController.underConstructionController = Wiring.add<UnderConstructionController>("underConstructionController", hubData.stationController.gameObject);
+            hubData.stationController.stationUnderConstructionController = Wiring.add<UnderConstructionController>("stationUnderConstructionController", hubData.stationController.gameObject);
+            hubData.stationController.underConstructionController.amInShipyardScreen = false;
+            hubData.stationController.stationUnderConstructionController.amInShipyardScreen = false;
+
+            // The modal screens first, so that the panels' references to their parts find them.
+            Wiring.fill(root.GetComponentInChildren<ModalManager>(true).gameObject);
+            Wiring.fill(root);
+            for (bool added = true; added; )
+            {
+                added = false;
+                foreach (MonoBehaviour owner in root.GetComponentsInChildren<MonoBehaviour>(true))
+                    foreach (var t in parts)
+                        if (t.owner.IsInstanceOfType(owner) && objectOf(owner.GetType().GetField(t.field).GetValue(owner)) is GameObject template && template.GetComponent(t.components[0]) == null)
+                        {
+                            foreach (Type component in t.components)
+                                template.AddComponent(component);
+                            linkToParts(template, false);
+                            Wiring.fill(template);
+                            added = true;
+                        }
+            }
+
+            // Templates made for a component field got blank parts of their own where the prefab
+            // points at the template's parts.
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                if (t.name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0)
+                    linkToParts(t.gameObject, true);
+
+            // The hull list offers the unlocked hulls to the loadout editor.
+            foreach (ShipHullListController hullList in root.GetComponentsInChildren<ShipHullListController>(true))
+            {
+                hullList.dataSource = hullList.gameObject.AddComponent<LoadoutShipListDataSource>();
+                hullList.loadoutEditorController = root.GetComponentInChildren<ModalManager>(true).loadoutEditorController.gameObject;
+            }
+            // Ship buttons, tech tree items and equipment are addressed by the tutorial tag on their own object.
+            foreach (ShipButtonLarge shipButton in root.GetComponentsInChildren<ShipButtonLarge>(true))
+                if (shipButton.GetComponent<TutorialElement>() == null)
+                    shipButton.gameObject.AddComponent<TutorialElement>();
+            foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                FieldInfo tag = part.GetType().GetField("tutorialElement");
+                if (tag != null && tag.FieldType == typeof(TutorialElement))
+                    tag.SetValue(part, part.GetComponent<TutorialElement>() ?? part.gameObject.AddComponent<TutorialElement>());
+            }
+
+            ModalManager modals = root.GetComponentInChildren<ModalManager>(true);
+            foreach (MonoBehaviour modal in new MonoBehaviour[] { modals.battleReportController, modals.shipyardController,
+                modals.missionInfoController, modals.techTreeController, modals.loadoutEditorController, modals.turnProcessingController,
+                modals.popUpMessageController, modals.fleetSettingsController, modals.reverseEngineeringController, modals.hangarFittingListController })
+                modal.gameObject.SetActive(false);
+            root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController.gameObject.SetActive(false);
+
+            // The buttons of the screens' confirm steps, shown with their dialogs, as the scene wires them.
+            TechTreeController techTree = modals.techTreeController;
+            button("researchConfirmButton", techTree.confirmDialogContainer, techTree.TechTreeItemConfirm);
+            ShipyardController yard = modals.shipyardController;
+            yard.buildButton.transform.SetParent(yard.buttonContainer.transform, false);
+            yard.buildButton.onClick.AddPersistentListener(yard.showPurchaseConfirm);
+            yard.purchaseConfirm.SetActive(false);
+            yard.purchaseConfirm_actions.transform.SetParent(yard.purchaseConfirm.transform, false);
+            yard.purchaseConfirm_purchaseButton.transform.SetParent(yard.purchaseConfirm_actions.transform, false);
+            yard.purchaseConfirm_purchaseButton.AddComponent<Button>().onClick.AddPersistentListener(yard.doPurchase);
+            LoadoutEditorController editor = modals.loadoutEditorController;
+            button("openLoadoutsButton", editor.gameObject, () => editor.loadoutListController.gameObject.SetActive(true));
+            editor.loadoutListController.createButton.AddComponent<Button>().onClick.AddPersistentListener(editor.loadoutListController.createNewBlank);
+            button("saveLoadoutButton", editor.gameObject, editor.saveLoadout);
+            foreach (EquipmentInfo equipment in root.GetComponentsInChildren<EquipmentInfo>(true))
+            {
+                equipment.addButton.onClick.AddPersistentListener(equipment.doAttachButton);
+                equipment.addAllButton.onClick.AddPersistentListener(equipment.doAttachAllButton);
+            }
+            foreach (UnderConstructionController construction in root.GetComponentsInChildren<UnderConstructionController>(true))
+                button("cancelBuildButton", construction.gameObject, construction.cancelButtonHandler);
+        }
+
+        static void button(string name, GameObject parent, UnityEngine.Events.UnityAction handler)
+        {
+            Wiring.add<Button>(name, parent).onClick.AddPersistentListener(handler);
+        }
+
+        static GameObject objectOf(object value)
+        {
+            return value is Component component ? component.gameObject : value as GameObject;
+        }
+
+        /// <summary>
+        /// As inside a prefab: a field of a template's part that names a component found on the
+        /// part's object or above it (the template, the templates it sits in) points at that
+        /// component; unset fields, and with replace, fields holding a blank part made below.
+        /// </summary>
+        static void linkToParts(GameObject template, bool replace)
+        {
+            foreach (MonoBehaviour part in template.GetComponentsInChildren<MonoBehaviour>(true))
+                foreach (FieldInfo field in part.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (!typeof(MonoBehaviour).IsAssignableFrom(field.FieldType) || typeof(Graphic).IsAssignableFrom(field.FieldType) || typeof(Selectable).IsAssignableFrom(field.FieldType))
+                        continue;
+                    Component value = (Component)field.GetValue(part);
+                    if (value != null && !(replace && value.transform != part.transform && value.transform.IsChildOf(part.transform)))
+                        continue;
+                    for (Transform t = part.transform; t != null; t = t.parent)
+                    {
+                        Component found = t.GetComponent(field.FieldType);
+                        if (found != null && found != part)
+                        {
+                            field.SetValue(part, found);
+                            break;
+                        }
+                    }
+                }
+        }
+    }
+}

@@ -1,0 +1,245 @@
+using System;
+using System.IO;
+using Path = System.IO.Path;
+using System.Linq;
+using JALNERO;
+using JALNERO.Core;
+using JALNERO.Core.Campaign.Notifications;
+using JALNERO.Core.Data;
+using JALNERO.Core.Data.DFScript;
+using JALNERO.Core.Data.Ship;
+using JALNERO.Core.GameState;
+using JALNERO.Core.GameState.Stock;
+using JALNERO.Core.Starmap;
+using JALNERO.Core.Supervisor;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using UnityEngine.StandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace DFCore.Tests
+{
+    /// <summary>The campaign on the starmap: new game, moves, turns, shipyard, research, fitting, save.</summary>
+    public class CampaignTests
+    {
+        const string frigate = "Prefabs/Units/Ships/recon-frigate";
+
+        static State state { get { return Service<SupervisorService>.GetInstance().match.state; } }
+        static Faction player { get { return state.factionStates.localPlayerFaction; } }
+        static StarSystem system(string refName) { return state.starMap.findByRefName(refName); }
+        static int funds { get { return state.factionStates.getFunds(player.factionId); } }
+
+        /// <summary>A new prelude campaign from the menu, its saves in a folder of its own.</summary>
+        static void newPrelude()
+        {
+            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
+            Game.start();
+            Game.play("wait 2s", "click HomeScreenMenuController.launchPreludeCampaignGame", "wait 2s");
+        }
+
+        static StarFleet playerFleet(string at)
+        {
+            return system(at).GetFleets(player).First(f => !f.IsMainStationFleet());
+        }
+
+        [Fact]
+        public void MenuStartsThePreludeOnItsStarmap()
+        {
+            newPrelude();
+
+            Assert.Equal("manager", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal("official/prelude", state.campaignPackage.campaignData.campaignId);
+            Assert.Equal(1, state.turn);
+            Assert.Equal(6000, funds);
+            Assert.Equal(4, playerFleet("p-home").ships.Count);
+            Assert.Equal(player, system("p-home").GetStation(null, false).getFaction());
+            Assert.Equal(1, system("p-raid").GetStation(null, false).getFaction().factionId);
+            Assert.Equal(4, Object.FindObjectOfType<JALNERO.UI.CampaignManager.Starmap.StarmapUI>().hubs.Count);
+        }
+
+        [Fact]
+        public void SelectedFleetTravelsItsPathAndArrives()
+        {
+            newPrelude();
+            Game.play("click Hub: p-home");
+            HubDataManager panel = Object.FindObjectOfType<HubDataManager>();
+            Assert.Equal(system("p-home"), panel.getSelectedStarSystem());
+            Assert.Contains("+400", Player.Program.screen());
+
+            StarFleet fleet = playerFleet("p-home");
+            Game.play("click FactionFleet.checkboxClick", "rightclick Hub: p-field");
+            Assert.Equal(new[] { "p-home", "p-field" }, fleet.GetPath().nodes.Select(n => ((StarSystem)n).refName));
+
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Equal(system("p-field"), fleet.location);
+            Assert.Null(fleet.GetPath());
+            Assert.True(system("p-field").IsExplored(player));
+            Assert.Contains(state.notificationController.getNotifications(),
+                n => n.notificationType == NotificationController.NotificationType.UncontestedArrival && n.location == system("p-field"));
+        }
+
+        [Fact]
+        public void EndTurnPaysIncomeRunsTheAiAndAutosaves()
+        {
+            newPrelude();
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+
+            Assert.Equal(2, state.turn);
+            Assert.Equal(6440, funds);
+            Assert.Equal(5, state.factionStates.getResearch(player.factionId));
+            Assert.Contains("turnCount: \"2\"", Player.Program.screen());
+            Assert.NotEmpty(Service<SupervisorService>.GetInstance().match.strategicAI.strategicAIs.Single(ai => ai.f.factionId == 1).fleetTasks);
+            Assert.Contains("\"turn\":2", File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "save", "autosave.save")).Replace(" ", ""));
+        }
+
+        [Fact]
+        public void ShipyardOrderIsPaidRefundedOnCancelAndBuilt()
+        {
+            newPrelude();
+            Game.play("click Hub: p-home", "click StationController.constructionButtonPressed", "click buildButton", "click purchaseConfirm_purchaseButton");
+            var yard = system("p-home").GetOutfittingStation(null).shipyard;
+            Assert.Equal(frigate, yard.getBuildOrder().buildItemPrefabName);
+            Assert.Equal(6000 - 1150, funds);
+
+            Game.play("click cancelBuildButton");
+            Assert.Null(yard.getBuildOrder());
+            Assert.Equal(6000, funds);
+
+            Game.play("click StationController.constructionButtonPressed", "click buildButton", "click purchaseConfirm_purchaseButton",
+                "click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Null(yard.getBuildOrder());
+            Assert.Equal(3, system("p-home").GetAllShips(player, true).Count(s => s.getPrefabName() == frigate));
+            Assert.Contains(state.notificationController.getNotifications(), n => n.notificationType == NotificationController.NotificationType.ShipBuilt);
+        }
+
+        [Fact]
+        public void ResearchIsRefusedUntilItsPointsAreThere()
+        {
+            newPrelude();
+            ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
+            const string item = "click starmap/techTree/item/Prefabs/Units/Ships/Knight";
+            Game.play("click ResearchCounterController.showTechTree", item, "click researchConfirmButton", "click ResearchCounterController.showTechTree");
+            Assert.False(state.tech.isUnlocked(player, knight));
+            Assert.Equal(0, state.factionStates.getResearch(player.factionId));
+
+            for (int turn = 0; turn < 4; turn++)
+                Game.play("click ManagerController.turnButtonHandler", "wait 2s");
+            Game.play("click ResearchCounterController.showTechTree", item, "click researchConfirmButton");
+            Assert.True(state.tech.isUnlocked(player, knight));
+            Assert.Equal(0, state.factionStates.getResearch(player.factionId));
+        }
+
+        [Fact]
+        public void DesignedLoadoutCostsNothingUntilAShipIsRefittedWithIt()
+        {
+            newPrelude();
+            Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + frigate, "click openLoadoutsButton", "click createButton",
+                "click portListItemTemplateTurret(Clone)", "click /Prefabs/Turrets/lightGun", "click addButton", "click saveLoadoutButton");
+            LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
+            Assert.Equal("0=Prefabs/Turrets/lightGun", string.Join(",", design.shipPresetData.turrets.Select(t => t.port + "=" + t.turretPrefabName)));
+            Assert.Equal(6000, funds);
+
+            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click FactionFleet.FleetManagerButtonHandler",
+                "click ShipRow.RefitButtonHandler", "click " + design.displayName);
+            Assert.Single(playerFleet("p-home").ships, s => s.getShipPreset().Matches(design.shipPresetData));
+            // The flak battery taken off is paid back.
+            Assert.Equal(6000 + GameDataGlobal.find<TurretData>("Prefabs/Turrets/flak").tradeCost, funds);
+        }
+
+        [Fact]
+        public void AutosaveContinuesWithTheSameTurnFundsAndFleets()
+        {
+            newPrelude();
+            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-field", "click ManagerController.turnButtonHandler", "wait 3s");
+            Match saved = Service<SupervisorService>.GetInstance().match;
+
+            // A campaign pop-up offering to load the last save.
+            var popUp = new DFScriptController.CommandData { refName = "lost", command = "CampaignPopUpMessage" };
+            popUp.parameterData.setValue("messageActionType", "EndCampaign");
+            popUp.parameterData.setValue("title", "Defeat");
+            popUp.parameterData.setValue("bodyText", "Try again?");
+            popUp.parameterData.setValue("showLoadButton", "True");
+            state.campaign.commandScheduler.run(popUp);
+            Game.play("click loadButton", "wait 10");
+
+            Assert.NotSame(saved, Service<SupervisorService>.GetInstance().match);
+            Assert.Equal(2, state.turn);
+            Assert.Equal(6440, funds);
+            Assert.Equal(4, playerFleet("p-field").ships.Count);
+            Assert.Equal(player, system("p-home").GetStation(null, false).getFaction());
+
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Equal(3, state.turn);
+            Assert.Equal(6880, funds);
+        }
+
+        [Fact]
+        public void PathsAvoidSystemsThePlayerMayNotEnter()
+        {
+            newPrelude();
+            Faction enemy = state.factionStates.factionDataCollection.getById(1);
+            Assert.Equal(3, state.starMap.getPathTo(system("p-home"), system("p-raid"), player).nodes.Count);
+
+            system("p-lane").isUsable = false;
+            system("p-field").isUsable = false;
+            Assert.Null(state.starMap.getPathTo(system("p-home"), system("p-raid"), player));
+            Assert.Equal(3, state.starMap.getPathTo(system("p-raid"), system("p-home"), enemy).nodes.Count);
+        }
+
+        [Fact]
+        public void ProtomatterUpkeepIsPaidFromProtomatterNotResearch()
+        {
+            ShipData frigateData = null;
+            try
+            {
+                newPrelude();
+                frigateData = GameDataGlobal.find<ShipData>(frigate);
+                frigateData.upkeepProtomatterCost = 3;
+                Game.play("click ManagerController.turnButtonHandler", "wait 2s");
+                Assert.Equal(5, state.factionStates.getResearch(player.factionId));
+                Assert.Equal(-6, state.factionStates.getProtomatter(player.factionId));
+            }
+            finally
+            {
+                if (frigateData != null)
+                    frigateData.upkeepProtomatterCost = 0;
+            }
+        }
+
+        [Fact]
+        public void AiTechUnlockLeavesStationsOutOfItsShips()
+        {
+            newPrelude();
+            Assert.DoesNotContain(state.factionStates.factionDataCollection.getById(1).getPreferredShips(true), s => s.isStation);
+        }
+    }
+}
+namespace DFCore.Tests
+{
+    public class CampaignScratch
+    {
+        readonly Xunit.Abstractions.ITestOutputHelper o;
+        public CampaignScratch(Xunit.Abstractions.ITestOutputHelper o) { this.o = o; }
+        [Fact]
+        public void ScratchReverse()
+        {
+            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
+            Game.start();
+            Game.play("wait 2s", "click HomeScreenMenuController.launchPreludeCampaignGame", "wait 2s");
+            var st = Service<SupervisorService>.GetInstance().match.state;
+            var home = st.starMap.findByRefName("p-home");
+            var pl = st.factionStates.localPlayerFaction;
+            var prize = new StarFleet(home, pl);
+            prize.Add(new ShipStock(st.loadoutManager.GetDefaultLoadout("Prefabs/Units/Ships/bgHeavyCruiser", pl), pl, home, st), true);
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.FleetSettings, prize);
+            Game.play("wait 2", "screen");
+            o.WriteLine(Player.Program.screen());
+            int f0 = st.factionStates.getFunds(0);
+            Game.play("click ShipRow.ReverseEngineerButtonHandler", "click ShipRow.ReverseEngineerButtonConfirmHandler");
+            var tl = st.tech.GetForFaction(pl, "Prefabs/Units/Ships/bgHeavyCruiser");
+            o.WriteLine("progress " + tl.reverseEngineeringProgress + " level " + tl.level + " funds " + (st.factionStates.getFunds(0) - f0) + " ships " + prize.ships.Count);
+            Game.play("click ReverseEngineeringStatusButtonController.handleClick");
+            o.WriteLine(Player.Program.screen());
+        }
+    }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using JALNERO;
+using JALNERO.Core.Data;
+using JALNERO.Core.Data.DFScript;
+using JALNERO.Core.DFScript;
+using JALNERO.Core.DFScript.Campaigns;
+using JALNERO.Core.DFScript.Exceptions;
+using JALNERO.Core.DFScript.Missions;
+using JALNERO.Core.GameState;
+using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical;
+using UnityEngine.StandIn;
+using Xunit;
+using static JALNERO.Core.Data.DFScript.DFScriptController;
+
+namespace DFCore.Tests
+{
+    /// <summary>
+    /// Campaign scripts in a campaign started from the menu, mission scripts in a battle.
+    /// </summary>
+    public class ScriptTests
+    {
+        static SupervisorService supervisor { get { return Service<SupervisorService>.GetInstance(); } }
+
+        static Campaign startCampaign(string launch)
+        {
+            Game.start();
+            Game.play("click HomeScreenMenuController." + launch, "wait 3s");
+            return supervisor.match.state.campaign;
+        }
+
+        static CommandData command(string refName, string name, params string[] parameters)
+        {
+            CommandData c = new CommandData { refName = refName, command = name };
+            for (int i = 0; i < parameters.Length; i += 2)
+                c.parameterData.setValue(parameters[i], parameters[i + 1]);
+            return c;
+        }
+
+        static Output output(string target, string input)
+        {
+            return new Output { targetRefName = target, targetInputName = input };
+        }
+
+        static bool shows(string text)
+        {
+            return Player.Program.screen().Contains(text);
+        }
+
+        /// <summary>
+        /// The story campaign's battle at Needle: the fleet is moved there and the battle launched as
+        /// the mission screen launches it, with a copy of the shipped mission that edit changes.
+        /// </summary>
+        static Mission battleAtNeedle(Action<MissionData> edit = null)
+        {
+            Campaign campaign = startCampaign("launchStoryCampaignAfterFade");
+            State state = supervisor.match.state;
+            JALNERO.Core.Starmap.StarSystem needle = state.starMap.findByRefName("s-ambush");
+            if (edit != null)
+            {
+                MissionData shipped = needle.missionData;
+                MissionData copy = new MissionData();
+                copy.parse(shipped.getJSONObject(true)[0][0]);
+                copy.setCampaignPackage(shipped.getCampaignPackage());
+                edit(copy);
+                needle.SetMission(copy);
+            }
+            campaign.commandScheduler.run(command("go", "MoveShips", "faction", "0", "sourceStarSystem", "s-home", "destinationStarSystem", "s-ambush", "status", "NormalSpace"));
+            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(needle));
+            Game.play("wait 10");
+            return UnityEngine.Object.FindObjectOfType<MapController>().currentMission;
+        }
+
+        /// <summary>The shipped mission with its timer cut to two seconds and its end wired to target.</summary>
+        static void timerTo(MissionData mission, string target)
+        {
+            mission.missionTimers[0].seconds = 2;
+            mission.missionTimers[0].onFinish.Add(output(target, "execute"));
+        }
+
+        [Fact]
+        public void CampaignStartRunsTheScriptAndItsMessageButtonAnswers()
+        {
+            Campaign campaign = startCampaign("launchPreludeCampaignGame");
+
+            Assert.Equal(ConditionCompletionState.Complete, campaign.triggers["start"].getConditionCompletionState());
+            Assert.True(campaign.objectives.Values.All(o => o.isActive()));
+            Assert.Equal(new[] { "survive" }, campaign.mustCompleteObjectives.Keys);
+            Assert.Equal(new[] { "holdHarbour" }, campaign.mustNotFailObjectives.Keys);
+            Assert.True(shows("Raiders have been sighted near Ridge") && shows("Understood"));
+
+            Game.play("click messageButtonContainer", "wait 1s");
+            Assert.Equal(ConditionCompletionState.Complete, campaign.triggers["ack"].getConditionCompletionState());
+            Assert.False(shows("Raiders have been sighted near Ridge"));
+            Assert.True(shows("send it to Lane"));
+        }
+
+        [Fact]
+        public void StarmapCommandsRunThroughTheCampaignScheduler()
+        {
+            Campaign campaign = startCampaign("launchStoryCampaignAfterFade");
+            State state = supervisor.match.state;
+            JALNERO.Core.Starmap.StarSystem home = state.starMap.findByRefName("s-home"), crossing = state.starMap.findByRefName("s-cross"), far = state.starMap.findByRefName("s-far");
+            Faction player = state.factionStates.localPlayerFaction, raiders = state.factionStates.factionDataCollection.getById(1);
+
+            campaign.commandScheduler.run(command("a", "SpawnMission", "mission", "missions/m1.mission", "starSystem", "s-cross"));
+            campaign.commandScheduler.run(command("b", "SetLocationVisible", "location", "s-far", "visible", "False"));
+            campaign.commandScheduler.run(command("c", "SetLocationAccessible", "location", "s-far", "accessible", "False"));
+            campaign.commandScheduler.run(command("d", "MoveShips", "faction", "0", "sourceStarSystem", "s-home", "destinationStarSystem", "s-cross", "status", "NormalSpace"));
+            int fleet = crossing.GetAllShips(player).Count;
+            Assert.True(fleet > 0);
+            campaign.commandScheduler.run(command("e", "SetFaction", "location", "s-cross", "faction", "1"));
+
+            Assert.Equal("missions/m1.mission", crossing.mission.missionData.refName);
+            Assert.False(far.isVisibleOnStarmap || far.isUsable);
+            Assert.Empty(crossing.GetAllShips(player));
+            Assert.Equal(fleet, crossing.GetAllShips(raiders).Count);
+
+            // The script's own reinforcements (AddShips) wait two turns.
+            int ships = home.GetAllShips(player).Count;
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Equal(ships, home.GetAllShips(player).Count);
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Equal(ships + 2, home.GetAllShips(player).Count);
+        }
+
+        [Fact]
+        public void ArrivingAtTheLaneWinsTheScoutObjectiveAndItsPopUpContinues()
+        {
+            Campaign campaign = startCampaign("launchPreludeCampaignGame");
+
+            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click ManagerController.turnButtonHandler", "wait 5s");
+            Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["scout"].getConditionCompletionState());
+            Assert.True(shows("Lane scouted"));
+            Game.play("click continueButton");
+            Assert.False(shows("Lane scouted"));
+            Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
+        }
+
+        [Fact]
+        public void LosingTheBattleLosesTheStoryAndItsEndQuitsWithCodeOne()
+        {
+            battleAtNeedle();
+            Campaign campaign = supervisor.match.state.campaign;
+            Game.play("key LeftControl+BackQuote", "type devtools", "type lose", "type hide", "click VictoryStateUIController.returnToManagerAfterFade", "wait 10");
+
+            Assert.Equal(ConditionCompletionState.Failed, campaign.objectives["winAmbush"].getConditionCompletionState());
+            Assert.Equal(ConditionCompletionState.Incomplete, campaign.objectives["holdHaven"].getConditionCompletionState());
+            Assert.Equal(ConditionState.Failed, campaign.campaignState);
+            Game.play("click ModalManager.close");
+            Assert.True(shows("Campaign failed"));
+            Game.play("click quitButton");
+            Assert.True(PlayerLoop.quitRequested);
+            Assert.Equal(1, PlayerLoop.quitExitCode);
+        }
+
+        [Fact]
+        public void HoldingOutThreeTurnsWinsThePreludeAndItsEndQuits()
+        {
+            Campaign campaign = startCampaign("launchPreludeCampaignGame");
+
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
+            Assert.False(shows("Campaign complete"));
+            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+
+            Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["survive"].getConditionCompletionState());
+            Assert.Equal(ConditionState.Complete, campaign.campaignState);
+            Game.play("click continueButton");
+            Assert.True(shows("Campaign complete"));
+            Game.play("click quitButton");
+            Assert.True(PlayerLoop.quitRequested);
+            Assert.Equal(0, PlayerLoop.quitExitCode);
+        }
+
+        [Fact]
+        public void MissionSpawnsItsRaidersAndReportsAnUnknownCommand()
+        {
+            Mission mission = battleAtNeedle();
+
+            Assert.Equal(3, mission.missionItemGroups["raiders"].createdShips.Count);
+            Assert.All(mission.missionItemGroups["raiders"].createdShips, s => Assert.Equal(1, s.getFaction().factionId));
+            Assert.Contains(mission.missionItemGroups["raiders"].createdShips, s => s.ops != null);
+            Assert.True(mission.objectives["kill"].isActive());
+            Assert.Throws<UnknownCommandException>(() => mission.commandScheduler.run(command("x", "NoSuchCommand")));
+        }
+
+        [Fact]
+        public void TimerThatDestroysTheRaidersCompletesTheMission()
+        {
+            Mission mission = battleAtNeedle(m =>
+            {
+                timerTo(m, "wipe");
+                m.commands.Add(command("wipe", "DestroyItemGroup", "itemGroup", "raiders", "destroyPeriod", "0.5"));
+            });
+
+            Game.play("wait 5s");
+            Assert.All(mission.missionItemGroups["raiders"].createdShips, s => Assert.True(s.isDestroyed()));
+            Assert.Equal(ConditionCompletionState.Complete, mission.objectives["kill"].getConditionCompletionState());
+            Assert.Equal(ConditionCompletionState.Complete, mission.missionState);
+        }
+
+        [Fact]
+        public void MissionFailsWhenItsMustNotFailObjectiveFails()
+        {
+            Mission mission = battleAtNeedle(m =>
+            {
+                timerTo(m, "wipe");
+                m.commands.Add(command("wipe", "DestroyItemGroup", "itemGroup", "raiders", "destroyPeriod", "0.5"));
+                m.objectives.Add(new ObjectiveData { refName = "guard", conditionType = "DefendTargets", activeAtStart = true, itemGroups = { "raiders" } });
+                m.commands.Add(command("mustGuard", "AddToMustNotFailObjectives", "missionObjective", "guard"));
+                m.triggers[0].onActivate.Add(output("mustGuard", "execute"));
+            });
+
+            Game.play("wait 5s");
+            Assert.Equal(ConditionCompletionState.Failed, mission.objectives["guard"].getConditionCompletionState());
+            Assert.Equal(ConditionCompletionState.Failed, mission.missionState);
+        }
+
+        [Fact]
+        public void TimerResetWhenItFinishesFiresAgain()
+        {
+            int messages = 0;
+            battleAtNeedle(m =>
+            {
+                timerTo(m, "again");
+                m.commands.Add(command("again", "ResetTimer", "missionTimer", "timer"));
+            });
+            supervisor.events.MissionMessage += (sender, e) => messages++;
+
+            Game.play("wait 7s");
+            Assert.Equal(3, messages);
+        }
+
+        [Fact]
+        public void ScriptsOfTheShippedCampaignsFindTheirCommandAndConditionClasses()
+        {
+            Game.start();
+            List<DFScriptController> scripts = new List<DFScriptController>();
+            foreach (CampaignPackage package in CampaignPackage.stockCampaigns.Values)
+            {
+                scripts.Add(package.campaignData);
+                scripts.AddRange(package.missionData.Values);
+            }
+            Assert.Contains(scripts, s => s is MissionData && s.commands.Count > 0);
+            foreach (DFScriptController script in scripts)
+            {
+                Assert.StartsWith("JALNERO.Core.", script.getCommandPool());
+                Assert.EndsWith(", DFCore", script.getConditionsPool());
+                foreach (CommandData c in script.commands)
+                    Assert.NotNull(Type.GetType(script.getFullyQualifiedCommandName(c.command)));
+                foreach (ConditionData c in script.getAllConditions())
+                    Assert.NotNull(Type.GetType(string.Format(script.getConditionsPool(), c.conditionType + "Condition")));
+            }
+        }
+    }
+}
