@@ -1,10 +1,11 @@
-using System.Reflection;
 using System;
+using System.Reflection;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.Tactical.Tutorial;
 using JALNERO.UI.Animation;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.CampaignManager.Components.ShipHullList;
+using JALNERO.UI.CampaignManager.Fitting;
 using JALNERO.UI.CampaignManager.Fitting.Equipment;
 using JALNERO.UI.CampaignManager.Fitting.PortList;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
@@ -22,8 +23,8 @@ using JALNERO.UI.Common.BarStats;
 using JALNERO.UI.Common;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Widgets.Pagination;
-using UnityEngine.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using RewardItem = JALNERO.UI.CampaignManager.Modals.RewardItem;
 
 namespace Player
@@ -99,6 +100,14 @@ namespace Player
             // The modal screens first, so that the panels' references to their parts find them.
             Wiring.fill(root.GetComponentInChildren<ModalManager>(true).gameObject);
             Wiring.fill(root);
+            // Parts each modal, screen and hangar row has of its own, not shared with another's.
+            ModalManager modals = root.GetComponentInChildren<ModalManager>(true);
+            foreach (FieldInfo modal in typeof(ModalManager).GetFields())
+                if (typeof(MonoBehaviour).IsAssignableFrom(modal.FieldType) && modal.FieldType != typeof(ManagerController))
+                    own(modals, modal.Name);
+            own(root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController, "hangarItemListController");
+            foreach (HangarItemController row in root.GetComponentsInChildren<HangarItemController>(true))
+                own(row, "fighterBuildListController");
             for (bool added = true; added; )
             {
                 added = false;
@@ -137,7 +146,6 @@ namespace Player
                     tag.SetValue(part, part.GetComponent<TutorialElement>() ?? part.gameObject.AddComponent<TutorialElement>());
             }
 
-            ModalManager modals = root.GetComponentInChildren<ModalManager>(true);
             foreach (MonoBehaviour modal in new MonoBehaviour[] { modals.battleReportController, modals.shipyardController,
                 modals.missionInfoController, modals.techTreeController, modals.loadoutEditorController, modals.turnProcessingController,
                 modals.popUpMessageController, modals.fleetSettingsController, modals.reverseEngineeringController, modals.hangarFittingListController })
@@ -170,6 +178,18 @@ namespace Player
         static void button(string name, GameObject parent, UnityEngine.Events.UnityAction handler)
         {
             Wiring.add<Button>(name, parent).onClick.AddPersistentListener(handler);
+        }
+
+        /// <summary>The field gets a part of its own just below owner, if it holds another object's.</summary>
+        static void own(MonoBehaviour owner, string field)
+        {
+            FieldInfo f = owner.GetType().GetField(field);
+            Component current = (Component)f.GetValue(owner);
+            if (current != null && (current.transform == owner.transform || current.transform.parent == owner.transform))
+                return;
+            GameObject part = Wiring.node(field, owner.gameObject);
+            f.SetValue(owner, part.AddComponent(f.FieldType));
+            Wiring.fill(part);
         }
 
         static GameObject objectOf(object value)

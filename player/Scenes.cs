@@ -38,10 +38,10 @@ namespace Player
                 typeof(CustomCampaignListController), typeof(SystemMenuController), typeof(ConsoleView)));
             PlayerLoop.RegisterScene("Scenes/credits", () => build(Menus.credits, typeof(Credits), typeof(Fader)));
             PlayerLoop.RegisterScene(SupervisorService.managerSceneName, () => build(camera => { Manager.scene(camera); Scripts.manager(camera.transform.parent.gameObject); },
-                typeof(MusicPlayer), typeof(ManagerController), typeof(StateController), typeof(StarmapUI), typeof(ModalManager),
-                typeof(TurnButtonController), typeof(DesignButtonController), typeof(AutosaveController), typeof(TurnCounter), typeof(ResourceCounterController),
+                typeof(ConsoleView), typeof(MusicPlayer), typeof(ManagerController), typeof(StateController), typeof(StarmapUI), typeof(ModalManager),
+                typeof(TurnButtonController), typeof(AutosaveController), typeof(TurnCounter), typeof(ResourceCounterController),
                 typeof(ResearchCounterController), typeof(ProtomatterCounterController), typeof(DesignButtonController),
-                typeof(ReverseEngineeringStatusButtonController), typeof(ConsoleView)));
+                typeof(ReverseEngineeringStatusButtonController)));
             PlayerLoop.RegisterScene(SupervisorService.tacticalSceneName, () => build(Battle.tactical,
                 typeof(MusicPlayer), typeof(MapController), typeof(GameUIReferences), typeof(MapController).Assembly.GetType("Assets.Script.Fleet.UI.Tactical.VictoryStateUIController"),
                 typeof(JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager), typeof(ConsoleView)));

@@ -147,6 +147,39 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void CarrierDesignTakesTheFightersAssignedToItsHangar()
+        {
+            newPrelude();
+            const string carrier = "Prefabs/Units/Ships/odysseyCarrier", fighter = "Prefabs/Units/Ships/bomber2";
+            state.tech.Unlock(player, GameDataGlobal.find<ShipData>(carrier));
+            state.tech.Unlock(player, GameDataGlobal.find<ShipData>(fighter));
+            Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + carrier, "click openLoadoutsButton", "click createButton",
+                "click HangarItemController.changeButtonHandler", "click FighterBuildListItem.itemClickAllHandler", "click saveLoadoutButton");
+            LoadoutData design = state.loadoutManager.GetLoadouts(carrier, player).Single(l => !state.loadoutManager.IsDefault(l));
+            Assert.Equal(Enumerable.Repeat(fighter, 4), design.shipPresetData.fighters.Select(f => f.fighterPrefabName));
+        }
+
+        [Fact]
+        public void ScrappingACapturedHullReverseEngineersIt()
+        {
+            newPrelude();
+            const string cruiser = "Prefabs/Units/Ships/bgHeavyCruiser";
+            StarFleet prize = new StarFleet(system("p-home"), player);
+            ShipStock captured = new ShipStock(state.loadoutManager.GetDefaultLoadout(cruiser, player), player, system("p-home"), state);
+            prize.Add(captured, true);
+            int scrapValue = captured.GetScrapValue();
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.FleetSettings, prize);
+            Game.play("click ShipRow.ReverseEngineerButtonHandler", "click ShipRow.ReverseEngineerButtonConfirmHandler",
+                "click ReverseEngineeringStatusButtonController.handleClick");
+
+            Assert.Empty(prize.ships);
+            Assert.Equal(6000 + scrapValue, funds);
+            Assert.Equal(1, state.tech.GetForFaction(player, cruiser).reverseEngineeringProgress);
+            Assert.False(state.tech.isUnlocked(player, GameDataGlobal.find<ShipData>(cruiser)));
+            Assert.Contains("reProgressText: \"1/3\"", Player.Program.screen());
+        }
+
+        [Fact]
         public void AutosaveContinuesWithTheSameTurnFundsAndFleets()
         {
             newPrelude();
@@ -211,35 +244,6 @@ namespace DFCore.Tests
         {
             newPrelude();
             Assert.DoesNotContain(state.factionStates.factionDataCollection.getById(1).getPreferredShips(true), s => s.isStation);
-        }
-    }
-}
-namespace DFCore.Tests
-{
-    public class CampaignScratch
-    {
-        readonly Xunit.Abstractions.ITestOutputHelper o;
-        public CampaignScratch(Xunit.Abstractions.ITestOutputHelper o) { this.o = o; }
-        [Fact]
-        public void ScratchReverse()
-        {
-            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
-            Game.start();
-            Game.play("wait 2s", "click HomeScreenMenuController.launchPreludeCampaignGame", "wait 2s");
-            var st = Service<SupervisorService>.GetInstance().match.state;
-            var home = st.starMap.findByRefName("p-home");
-            var pl = st.factionStates.localPlayerFaction;
-            var prize = new StarFleet(home, pl);
-            prize.Add(new ShipStock(st.loadoutManager.GetDefaultLoadout("Prefabs/Units/Ships/bgHeavyCruiser", pl), pl, home, st), true);
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.FleetSettings, prize);
-            Game.play("wait 2", "screen");
-            o.WriteLine(Player.Program.screen());
-            int f0 = st.factionStates.getFunds(0);
-            Game.play("click ShipRow.ReverseEngineerButtonHandler", "click ShipRow.ReverseEngineerButtonConfirmHandler");
-            var tl = st.tech.GetForFaction(pl, "Prefabs/Units/Ships/bgHeavyCruiser");
-            o.WriteLine("progress " + tl.reverseEngineeringProgress + " level " + tl.level + " funds " + (st.factionStates.getFunds(0) - f0) + " ships " + prize.ships.Count);
-            Game.play("click ReverseEngineeringStatusButtonController.handleClick");
-            o.WriteLine(Player.Program.screen());
         }
     }
 }

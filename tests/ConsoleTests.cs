@@ -3,6 +3,7 @@ using JALNERO;
 using JALNERO.Console;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
+using JALNERO.Core.Data.GameState;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
 using Xunit;
@@ -97,6 +98,23 @@ namespace DFCore.Tests
             console.runCommandString("setfunds 0 7");
             Assert.Equal(45, factions.getFunds(0));
             DevTools.cheatsEnable = false;
+        }
+
+        [Fact]
+        public void ASaveWhoseMessagesFailToRestoreIsReportedOnTheConsole()
+        {
+            Game.start();
+            Game.play("click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s");
+            SupervisorService supervisor = SupervisorService.GetInstance();
+            StateData saved = supervisor.match.state.exportStateData();
+            saved.managerStateData.activeCampaignMessages = null;
+
+            supervisor.setGameMode(SupervisorService.GameMode.Manager, new ManagerPayload { loadedState = saved });
+            Game.play("wait 10", "key LeftControl+BackQuote");
+
+            ConsoleController console = Service<ConsoleController>.GetInstance();
+            Assert.Contains("Error restoring saved game:", console.log);
+            Assert.True(console.amVisible);
         }
     }
 }

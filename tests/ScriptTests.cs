@@ -228,10 +228,32 @@ namespace DFCore.Tests
                 timerTo(m, "again");
                 m.commands.Add(command("again", "ResetTimer", "missionTimer", "timer"));
             });
-            supervisor.events.MissionMessage += (sender, e) => messages++;
+            supervisor.events.MissionMessage += (sender, e) => messages += e.missionMessageData.refName == "msgLate" ? 1 : 0;
 
             Game.play("wait 7s");
             Assert.Equal(3, messages);
+        }
+
+        [Fact]
+        public void TutorialMessageShowsAndShipsNotTemporaryStayAfterTheMission()
+        {
+            Mission mission = battleAtNeedle(m =>
+            {
+                CommandData spawn = m.commands.First(c => c.command == "SpawnItemGroup");
+                spawn.parameterData.setValue("faction", "0");
+                spawn.parameterData.setValue("spawnMethod", "AlliedWormhole");
+                spawn.parameterData.setValue("temporaryForMission", "False");
+                m.commands.Add(command("tip", "TutorialMessage", "messageText", "Hold the line at Needle."));
+                m.commands.Last().delay = 1;
+                m.triggers[0].onActivate.Add(output("tip", "execute"));
+            });
+            Game.play("wait 2s");
+            Assert.True(shows("Raiders inbound from Stronghold"));
+            Game.play("wait 6s");
+            Assert.True(shows("Hold the line at Needle."));
+
+            Game.play("key LeftControl+BackQuote", "type devtools", "type win", "type hide", "click VictoryStateUIController.returnToManagerAfterFade", "wait 10");
+            Assert.Equal(3, mission.missionItemGroups["raiders"].createdShips.Count(s => JALNERO.Core.GameState.Stock.ShipStock.cache.list.Contains(s)));
         }
 
         [Fact]

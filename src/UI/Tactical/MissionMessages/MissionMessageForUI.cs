@@ -38,7 +38,8 @@ namespace JALNERO.UI.Tactical.MissionMessages
                 tm = createHydratedTutorialMessage(cd);
                 // The manager reads every message as a mission message; a tutorial one is marked
                 // by its source filter.
-                mm = new MissionMessage { sourceFilter = "TutorialMessage", messageText = tm.messageText, messageAudioFile = tm.messageAudioFile, relatesToTrigger = tm.relatesToTrigger, showButton = tm.showButton, buttonText = tm.buttonText, controlHint = "" };
+                mm = new MissionMessage { sourceFilter = "TutorialMessage", messageText = tm.messageText, messageAudioFile = tm.messageAudioFile,
+                    relatesToTrigger = tm.relatesToTrigger, showButton = tm.showButton, buttonText = tm.buttonText, controlHint = "" };
                 if (tm.messageAudioFile != null)
                 {
                     // With audio, the message stays one second longer than the clip; without it

@@ -180,9 +180,9 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
                     Debug.Log("Total targets:" + total.ToString() + " -- Counthyperspace:" + countHyperspace.ToString() + " -- CountRequired:" + countRequired.ToString());
 
-                    // Fails when too few ships remain to reach the requirement. Hyperspace ships
-                    // may also be counted in total, as written.
-                    if ((total + countHyperspace) < countRequired)
+                    // Fails when too few ships remain to reach the requirement; total already
+                    // holds the ships in hyperspace.
+                    if (total < countRequired)
                     {
                         setConditionCompletionState(ConditionCompletionState.Failed);
                         return;                       
