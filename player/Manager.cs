@@ -152,6 +152,17 @@ namespace Player
                 modal.gameObject.SetActive(false);
             root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController.gameObject.SetActive(false);
 
+            // The system panel's mission summary opens the mission screen, whose buttons launch or auto-resolve the battle.
+            MissionMiniInfoController missionMini = hubData.missionMiniInfoController;
+            missionMini.missionButton.AddComponent<Button>().onClick.AddPersistentListener(missionMini.viewDetails);
+            missionMini.battleButton.AddComponent<Button>().onClick.AddPersistentListener(missionMini.viewDetails);
+            MissionInfoController missionInfo = modals.missionInfoController;
+            foreach (GameObject launch in new[] { missionInfo.startMissionButton, missionInfo.startBattleButton, missionInfo.autoResolveButton })
+                launch.transform.SetParent(missionInfo.buttonsContainer.transform, false);
+            missionInfo.startMissionButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.launchMission);
+            missionInfo.startBattleButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.launchMission);
+            missionInfo.autoResolveButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.autoResolveBattle);
+
             // The buttons of the screens' confirm steps, shown with their dialogs, as the scene wires them.
             TechTreeController techTree = modals.techTreeController;
             button("researchConfirmButton", techTree.confirmDialogContainer, techTree.TechTreeItemConfirm);

@@ -142,6 +142,9 @@ namespace Player
                     .FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
                 if (button != null && mouseButton == UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 {
+                    // A greyed-out button takes no click.
+                    if (!button.interactable)
+                        throw new ArgumentException("button " + target + " is not interactable");
                     button.onClick.Invoke();
                     return;
                 }

@@ -41,7 +41,7 @@ namespace Player
                 typeof(ConsoleView), typeof(MusicPlayer), typeof(ManagerController), typeof(StateController), typeof(StarmapUI), typeof(ModalManager),
                 typeof(TurnButtonController), typeof(AutosaveController), typeof(TurnCounter), typeof(ResourceCounterController),
                 typeof(ResearchCounterController), typeof(ProtomatterCounterController), typeof(DesignButtonController),
-                typeof(ReverseEngineeringStatusButtonController)));
+                typeof(ReverseEngineeringStatusButtonController), typeof(Fader)));
             PlayerLoop.RegisterScene(SupervisorService.tacticalSceneName, () => build(Battle.tactical,
                 typeof(MusicPlayer), typeof(MapController), typeof(GameUIReferences), typeof(MapController).Assembly.GetType("Assets.Script.Fleet.UI.Tactical.VictoryStateUIController"),
                 typeof(JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager), typeof(ConsoleView)));

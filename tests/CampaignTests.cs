@@ -245,5 +245,23 @@ namespace DFCore.Tests
             newPrelude();
             Assert.DoesNotContain(state.factionStates.factionDataCollection.getById(1).getPreferredShips(true), s => s.isStation);
         }
+
+        [Fact]
+        public void FleetAtAMissionSystemShowsItsMissionAndLaunchesTheBattle()
+        {
+            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
+            Game.start();
+            Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
+            foreach (string[] leg in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-ambush" } })
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
+            Game.play("click Hub: s-ambush", "click missionButton");
+            var info = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Starmap.HubData.MissionInfoController>();
+            Assert.Equal("Ambush at Needle", info.victoryName.text);
+            Assert.True(info.startMissionButton.activeInHierarchy);
+
+            Game.play("click startMissionButton", "wait 3s");
+            Assert.Equal(SupervisorService.GameMode.Tactical, Service<SupervisorService>.GetInstance().getGameMode());
+            Assert.Equal(system("s-ambush"), state.getTacticalSystem());
+        }
     }
 }

@@ -127,15 +127,16 @@ namespace DFCore.Tests
         }
 
         [Fact]
-        public void ArrivingAtTheLaneWinsTheScoutObjectiveAndItsPopUpContinues()
+        public void ArrivingAtTheLaneWinsTheScoutObjectiveAndItsMessageLeavesTheTurnToEnd()
         {
             Campaign campaign = startCampaign("launchPreludeCampaignGame");
 
-            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click ManagerController.turnButtonHandler", "wait 5s");
+            Game.play("click messageButtonContainer", "click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane",
+                "click ManagerController.turnButtonHandler", "wait 8s");
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["scout"].getConditionCompletionState());
             Assert.True(shows("Lane scouted"));
-            Game.play("click continueButton");
-            Assert.False(shows("Lane scouted"));
+            // The turn of the arrival has ended: the player's end-turn button takes clicks again.
+            Assert.True(UnityEngine.Object.FindObjectOfType<JALNERO.UI.CampaignManager.TurnButtonController>().turnButton.interactable);
             Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
         }
 

@@ -37,6 +37,8 @@ namespace JALNERO.Core.Tactical.TacticalAI
         public Squad(List<OperationsControl> ships) {
             // The list is copied so the caller's list is not changed by tidy.
             members = new List<OperationsControl>(ships);
+            // The squad's faction is its members' at grouping; tidy drops those that change side.
+            f = members.Count > 0 ? members[0].databaseShip.shipStock.getFaction() : null;
             createdAt = Time.time;
             setUpLists();
         }

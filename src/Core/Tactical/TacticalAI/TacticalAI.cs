@@ -231,6 +231,11 @@ namespace JALNERO.Core.Tactical.TacticalAI
                 // Enemy value is counted with a 20% margin: ours 1000 against theirs 500 gives
                 // 1000 - 500 - 100 = 400.
                 updateValueDifference = (updateMyShipValue - updateEnemyShipValue) - (updateEnemyShipValue * .2f);
+                // Outvalued: reinforcements for the shortfall, once a linked system has built them up.
+                if (updateValueDifference < 0)
+                {
+                    summoner.summon(Mathf.RoundToInt(-updateValueDifference));
+                }
             }
 
         }

@@ -780,7 +780,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
 
                 ops.myTransform.Translate(oldJumpOffsetVector);
 
-                ops.myTransform.Translate(movementRateVector * Time.deltaTime);
+                ops.myTransform.Translate(movementRateVector * Time.deltaTime, Space.World);
 
                 ops.myTransform.Translate(jumpOffsetVector);
             }
@@ -788,7 +788,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
             {
                 if (ops.flightCharacteristicsCache.getMovementSpeed() != 0)
                 {
-                    ops.myTransform.Translate(movementRateVector * Time.deltaTime);
+                    ops.myTransform.Translate(movementRateVector * Time.deltaTime, Space.World);
                 }
             }
         }
