@@ -1,10 +1,13 @@
 using System.Linq;
 using JALNERO;
 using JALNERO.Console;
+using JALNERO.Core;
 using JALNERO.Core.Common;
 using JALNERO.Core.Data;
+using JALNERO.Core.DFScript;
 using JALNERO.Core.Data.GameState;
 using JALNERO.Core.GameState;
+using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using Xunit;
 
@@ -115,6 +118,32 @@ namespace DFCore.Tests
             ConsoleController console = Service<ConsoleController>.GetInstance();
             Assert.Contains("Error restoring saved game:", console.log);
             Assert.True(console.amVisible);
+        }
+
+        [Fact]
+        public void BattleCommandsChangeTheSelectedShipsAndTheBattle()
+        {
+            DevTools.cheatsEnable = true;
+            Game.start();
+            Game.play(GameSpeedTests.toBattle);
+            Game.play("click Knight", "wait 20s", "point Knight(Clone)", "key Mouse0", "key LeftControl+BackQuote");
+            ConsoleController console = Service<ConsoleController>.GetInstance();
+            ShipStock knight = ShipSelection.selectedShipOps.Single().databaseShip.shipStock;
+
+            Game.play("type sethull 50", "type klf");
+            Assert.Equal(0.5f, knight.getHullAsFraction());
+            Assert.DoesNotContain(console.log, line => line.Contains("Exception"));
+            Game.play("type setfaction 1");
+            Assert.Equal(1, knight.getFaction().factionId);
+            Game.play("type capture 0", "type setfaction 7");
+            Assert.Equal(0, knight.getFaction().factionId);
+            Assert.Contains("Not a valid faction id", console.log.Last());
+
+            Game.play("type spaceload Nebula", "type win");
+            Assert.Equal(new[] { 0.9f, 0.4f }, UnityEngine.Object.FindObjectsOfType<UnityEngine.Light>()
+                .Where(l => l.name.StartsWith("SystemLight")).OrderBy(l => l.name).Select(l => l.intensity));
+            Assert.Equal(ConditionCompletionState.Complete, SupervisorService.GetInstance().match.state.getTacticalSystem().GetPlayableMission().missionState);
+            DevTools.cheatsEnable = false;
         }
     }
 }

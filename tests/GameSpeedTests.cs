@@ -1,5 +1,6 @@
 using JALNERO.Core;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +8,42 @@ namespace DFCore.Tests
 {
     public class GameSpeedTests
     {
+        /// <summary>From the title menu into the story's first battle: the fleet flies to Needle and the mission is launched.</summary>
+        internal static readonly string[] toBattle =
+        {
+            "click HomeScreenMenuController.launchStoryCampaignGame", "wait 3s",
+            "click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click ManagerController.turnButtonHandler", "wait 5s",
+            "click Hub: s-cross", "click FactionFleet.checkboxClick", "rightclick Hub: s-ambush", "click ManagerController.turnButtonHandler", "wait 5s",
+            "click Hub: s-ambush", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s",
+        };
+
+        [Fact]
+        public void SpeedKeyCyclesTheBattleSpeedAndThePauseKeyStopsItsTime()
+        {
+            Game.start();
+            Game.play(toBattle);
+            Match match = SupervisorService.GetInstance().match;
+            GameSpeedController hud = Object.FindObjectOfType<GameSpeedController>();
+            Assert.Equal(1f, Time.timeScale);
+
+            Game.play("key Y");
+            Assert.Equal(2f, Time.timeScale);
+            Game.play("key Y");
+            Assert.Equal(3f, Time.timeScale);
+            Game.play("key Y");
+            Assert.Equal(1f, Time.timeScale);
+            Game.play("key Y", "key Pause");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(match.IsPausedFromTactical() && hud.pausedMessage.activeSelf);
+            float battleTime = Time.time;
+            Game.play("wait 1s");
+            Assert.Equal(battleTime, Time.time);
+
+            Game.play("key Pause");
+            Assert.Equal(2f, Time.timeScale);
+            Assert.Equal("2x", hud.gameSpeedValue.text);
+        }
+
         [Fact]
         public void SpeedStaysInItsStepsAndWaitsUntilBothPausesLift()
         {

@@ -424,7 +424,7 @@ namespace JALNERO.Console
         {
             // Keeps only selected ships that lead their squadron, and only where that squadron has
             // more than one member. A lone fighter is never killed.
-            List<OperationsControl> shipOps = ShipSelection.selectedShipOps.Where(x => x.databaseShip.shipStock.squadron.leader == x.databaseShip.shipStock && x.databaseShip.shipStock.squadron.members.Count > 1).ToList();
+            List<OperationsControl> shipOps = ShipSelection.selectedShipOps.Where(x => x.databaseShip.shipStock.squadron != null && x.databaseShip.shipStock.squadron.leader == x.databaseShip.shipStock && x.databaseShip.shipStock.squadron.members.Count > 1).ToList();
 
             for (int i = 0; i < shipOps.Count; i++)
             {
