@@ -79,6 +79,7 @@ namespace Player
             }
             orders.AddComponent(game("JALNERO.UI.Tactical.CommandPalette.Orders"));
             Component deployList = Wiring.node("ShipDeployListController", root).AddComponent(game("JALNERO.UI.Tactical.ShipList.ShipDeployListController"));
+            Hud.tactical(root);
             // Templates hold further behaviours with templates of their own: fill, give the
             // templates their components, and again until nothing new is made.
             for (bool made = true; made;)

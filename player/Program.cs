@@ -199,18 +199,23 @@ namespace Player
                 .Where(g => (g.name == target || g.name == target + "(Clone)") && g.activeInHierarchy).Skip(index - 1).FirstOrDefault();
             if (found == null)
                 throw new ArgumentException("no object " + target);
-            Vector3 onScreen = Camera.main.WorldToScreenPoint(found.transform.position);
-            if (onScreen.z <= 0f || onScreen.x < 0f || onScreen.y < 0f || onScreen.x > Screen.width || onScreen.y > Screen.height)
+            if (!inView(found))
             {
                 // Out of view: the camera turns to it first, as focusing on it does.
                 CameraPosition view = Camera.main.GetComponent<CameraPosition>();
                 if (view == null)
                     throw new ArgumentException(target + " is out of view");
                 view.setCameraFocus(new List<GameObject> { found.transform.root.gameObject });
-                PlayerLoop.RunFrames(framesPerLine);
+                PlayerLoop.RunUntil(() => inView(found), 600);
             }
             pointed = found;
             followPointed();
+        }
+
+        static bool inView(GameObject found)
+        {
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(found.transform.position);
+            return onScreen.z > 0f && onScreen.x >= 0f && onScreen.y >= 0f && onScreen.x <= Screen.width && onScreen.y <= Screen.height;
         }
 
         /// <summary>The mouse onto the pointed object where it is now (things move between lines).</summary>
