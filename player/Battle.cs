@@ -14,7 +14,8 @@ namespace Player
     /// <summary>
     /// What the battle scene holds beyond its root behaviours: the camera's CameraPosition, a
     /// screen fader, the deploy list (its ship list in deploy mode), the carrier panel, the order
-    /// palette, and the HUD's templates, each carrying the component the code clones it for.
+    /// palette, the build queues button, and the HUD's templates, each carrying the component the
+    /// code clones it for.
     /// </summary>
     public static class Battle
     {
@@ -80,6 +81,11 @@ namespace Player
             orders.AddComponent(game("JALNERO.UI.Tactical.CommandPalette.Orders"));
             Component deployList = Wiring.node("ShipDeployListController", root).AddComponent(game("JALNERO.UI.Tactical.ShipList.ShipDeployListController"));
             Hud.tactical(root);
+            // The HUD's build button, with its shortcut, opens and closes the build queues.
+            JALNERO.UI.Tactical.StationManager.BuildQueuesUI queues = root.GetComponentInChildren<JALNERO.UI.Tactical.StationManager.BuildQueuesUI>(true);
+            JALNERO.UI.Buttons.ConfigurableButton buildButton = Wiring.add<JALNERO.UI.Buttons.ConfigurableButton>("buildQueuesButton", queues.transform.parent.gameObject);
+            buildButton.shortcut = "OpenBuildQueues";
+            buildButton.setPrimaryAction(data => queues.toggle());
             // Templates hold further behaviours with templates of their own: fill, give the
             // templates their components, and again until nothing new is made.
             for (bool made = true; made;)

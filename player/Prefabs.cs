@@ -99,7 +99,7 @@ namespace Player
         /// <summary>
         /// A ship, station, asteroid or wormhole: UnitPrefabInfo on the root, a banking part holding
         /// the hull model (sized from the data's radius) with an aim point and one port marker per
-        /// slot, the pathfinding colliders on their layers, an engine point, hangar points for
+        /// slot (on top and, every second one, on the belly), the pathfinding colliders on their layers, an engine point, hangar points for
         /// carriers, surface dock points for what docks, mines or is captured, and the wormhole's
         /// animator.
         /// </summary>
@@ -120,7 +120,9 @@ namespace Player
             {
                 ShipData.Slot slot = data.slots[i];
                 float z = data.slots.Count > 1 ? -half.z * 0.8f + 1.6f * half.z * i / (data.slots.Count - 1) : 0f;
-                ReplaceMe port = child("port" + slot.slotId, info.shipModel, new Vector3(i % 2 == 0 ? half.x * 0.5f : -half.x * 0.5f, half.y, z)).AddComponent<ReplaceMe>();
+                // Every second port is on the belly, mounted upside down.
+                ReplaceMe port = child("port" + slot.slotId, info.shipModel, new Vector3(i % 2 == 0 ? half.x * 0.5f : -half.x * 0.5f, i % 2 == 0 ? half.y : -half.y, z)).AddComponent<ReplaceMe>();
+                port.transform.localRotation = Quaternion.Euler(0f, 0f, i % 2 == 0 ? 0f : 180f);
                 port.subsystemType = slot.subsystemType;
                 port.portSize = slot.portSize;
                 port.portNumber = slot.slotId;

@@ -122,6 +122,11 @@ public class LaserCollisionCheck : MonoBehaviour, IWeapon
                 extend = weaponData.range - transform.localPosition.z;
             }
 
+            // A pooled beam gets a new AutoDestruct for each shot; the one found at Start is gone.
+            if (autoDestruct == null)
+            {
+                autoDestruct = this.gameObject.GetComponent<AutoDestruct>();
+            }
             float elapsedTime = mapClockService.getMapTime() - autoDestruct.start;
             // Over the first half of warmUp the beam grows from zero to full length.
             if (elapsedTime < weaponData.warmUp / 2f) {

@@ -3,12 +3,14 @@ using System.Linq;
 using JALNERO;
 using JALNERO.Core;
 using JALNERO.Core.Data;
+using JALNERO.Core.DFScript;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
+using JALNERO.UI.CampaignManager;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -105,11 +107,126 @@ namespace DFCore.Tests
         public void FightDestroysTheRaidersAndTheWinReturnsToTheStarmapWithTheReport()
         {
             MapController map = battle();
+            List<ShipStock> raiders = ships(1).Select(o => o.databaseShip.shipStock).ToList();
+            OperationsControl knight = ship("Knight");
             Game.play("point Knight", "key Mouse0", "point bgDestroyer", "key Mouse1", "key Y", "key Y");
+
+            Assert.True(UnityEngine.StandIn.PlayerLoop.RunUntil(() => map.currentMission.missionState != ConditionCompletionState.Incomplete, 9000));
+            Assert.Equal(ConditionCompletionState.Complete, map.currentMission.missionState);
+            Game.play("wait 5s");
+            Assert.All(raiders, r => Assert.True(r.isDestroyed() && r.ops == null));
+            Assert.True(knight.hull.getHull() < knight.hull.getMaxHull());
+            MonoBehaviour overlay = Object.FindObjectsOfType<MonoBehaviour>().First(b => b.GetType().Name == "VictoryStateUIController");
+            Assert.True(((GameObject)overlay.GetType().GetField("victoryText").GetValue(overlay)).activeSelf);
+
+            BattleReport report = Service<BattleReportService>.GetInstance().getBattleReport();
+            Game.play("click VictoryStateUIController.returnToManager", "wait 3s");
+            Assert.Equal("manager", SceneManager.GetActiveScene().name);
+            Faction player = supervisor.match.state.factionStates.localPlayerFaction;
+            Assert.Contains(player, report.winners);
+            Assert.Equal(raiders.Count, report.lostEnemyShips.Count);
+            Assert.Contains("\"Ambush broken\"", Player.Program.screen());
+            StarSystem needle = supervisor.match.state.starMap.findByRefName("s-ambush");
+            Assert.Empty(needle.GetAllShips(supervisor.match.state.factionStates.factionDataCollection.getById(1), true));
+            Assert.Equal(5, needle.GetAllShips(player, true).Count);
+        }
+
+        [Fact]
+        public void AutoResolveGivesAReportAndResultsWithoutTheBattleScene()
+        {
+            Game.start();
+            Game.play(GameSpeedTests.toBattle.Take(GameSpeedTests.toBattle.Length - 2).ToArray());
+            Game.play("click MissionInfoController.autoResolveBattle", "wait 3s");
+
+            Assert.Equal("manager", SceneManager.GetActiveScene().name);
+            Assert.Contains("battleReportController/battleReport/systemName/textComponent: \"Needle\"", Player.Program.screen());
+            StarSystem needle = supervisor.match.state.starMap.findByRefName("s-ambush");
+            Assert.Empty(needle.GetAllShips(supervisor.match.state.factionStates.factionDataCollection.getById(1), true));
+            Assert.Equal(5, needle.GetAllShips(supervisor.match.state.factionStates.localPlayerFaction, true).Count);
+        }
+
+        [Fact]
+        public void CarrierLaunchesItsSquadronsAndRecallsThem()
+        {
+            battle("Prefabs/Units/Ships/odysseyCarrier");
+            OperationsControl carrier = ship("odysseyCarrier");
+            Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
+
+            Game.play("point odysseyCarrier", "key Mouse0", "click CarrierManagerController.launchAll", "wait 20s");
+            Assert.Equal(12, carrier.hangar.hangarGroupLaunched.Count);
+            Assert.Equal(4, carrier.hangar.getLaunchedSquadronLeaders().Count);
+            Assert.All(carrier.hangar.hangarGroupLaunched, f => Assert.Equal(carrier, f.launchedFrom));
+
+            Game.play("click CarrierManagerController.dockAll");
+            Assert.All(carrier.hangar.getLaunchedSquadronLeaders(), l => Assert.Equal(Job.Dock, l.ops.aiControl.state.GetJob()));
+        }
+
+        [Fact]
+        public void OutvaluedAiSummonsReinforcementsAndItsSquadsKeepTheirSurvivors()
+        {
+            const string knight = "Prefabs/Units/Ships/Knight";
+            MapController map = battle(knight, knight);
+            Faction enemy = supervisor.match.state.factionStates.factionDataCollection.getById(1);
+            // An AI that meets the raiders already in the battle, as the one set up with the battle meets those present.
+            map.tacticalAi[0].Dispose();
+            map.tacticalAi[0] = new JALNERO.Core.Tactical.TacticalAI.TacticalAI(enemy, supervisor.match.state);
             List<OperationsControl> raiders = ships(1);
-            int frames = 0;
-            bool won = UnityEngine.StandIn.PlayerLoop.RunUntil(() => { frames++; return map.currentMission.missionState != JALNERO.Core.DFScript.ConditionCompletionState.Incomplete; }, 12000);
-            System.Console.WriteLine("won " + won + " frames " + frames + " state " + map.currentMission.missionState + " raiders left " + raiders.Count(r => r != null) + " mine " + string.Join(",", ships(0).Select(o => o.name + ":" + o.hull.getHull())));
+
+            Game.play("wait 17s");
+            List<ShipStock> summoned = supervisor.match.state.getTacticalSystem().GetAllShips(enemy, true).Where(s => raiders.All(r => r.databaseShip.shipStock != s)).ToList();
+            Assert.NotEmpty(summoned);
+            Assert.All(summoned, s => Assert.Equal("s-enemy", s.arrivedFrom.refName));
+
+            raiders[0].hull.takeHit(raiders[0].hull.getMaxHull() * 2f, new Modifier(), raiders[0].transform.position, null);
+            Game.play("wait 6s");
+            JALNERO.Core.Tactical.TacticalAI.TacticalAI ai = map.tacticalAi[0];
+            Assert.Equal(raiders.Count - 1, ai.allMySquads.Sum(q => q.members.Count(m => raiders.Contains(m))));
+            Assert.Equal(ships(0).Count, ai.allEnemySquads.Sum(q => q.members.Count));
+        }
+
+        [Fact]
+        public void StationBesideTheBattleBuildsAShipThatDeploys()
+        {
+            Game.start();
+            Game.play(GameSpeedTests.toBattle.Take(GameSpeedTests.toBattle.Length - 2).ToArray());
+            JALNERO.Core.GameState.State state = supervisor.match.state;
+            Faction player = state.factionStates.localPlayerFaction;
+            StarSystem crossing = state.starMap.findByRefName("s-cross");
+            ShipStock station = new ShipStock(state.loadoutManager.GetDefaultLoadout("Prefabs/Units/Ships/bigStation", player), player, crossing, state);
+            crossing.GetMainStationFleet(player).Add(station);
+            station.setStatus(StockItemStatus.Active);
+            Game.play(GameSpeedTests.toBattle.Skip(GameSpeedTests.toBattle.Length - 2).ToArray());
+            Game.play("click ShipDeployListController.deployAll", "wait 5s");
+            int funds = state.factionStates.getFunds(player.factionId);
+
+            Game.play("key B", "click buildItemTemplate(Clone)", "wait 30s");
+            Assert.Equal(6, ships(0).Count);
+            Assert.True(state.factionStates.getFunds(player.factionId) < funds);
+        }
+
+        [Fact]
+        public void HitsScaleByTheTargetsWeightClassAndAKilledShipLeavesTheBattleForTheReport()
+        {
+            battle();
+            OperationsControl frigate = ship("recon-frigate");
+            ShipStock stock = frigate.databaseShip.shipStock;
+            Vector3 from = frigate.transform.position + frigate.transform.forward * 100f;
+            Modifier full = new Modifier(), halfOnFrigates = new Modifier();
+            halfOnFrigates.setModifier(WeightClass.Frigate, 0.5f);
+
+            float before = frigate.hull.getHull();
+            frigate.hull.takeHit(100f, full, from, null);
+            float fullHit = before - frigate.hull.getHull();
+            frigate.hull.takeHit(100f, halfOnFrigates, from, null);
+            Assert.True(fullHit > 0f);
+            Assert.Equal(fullHit / 2f, before - fullHit - frigate.hull.getHull(), 3);
+
+            frigate.hull.takeHit(frigate.hull.getMaxHull() * 10f, full, from, null);
+            Game.play("wait 5s");
+            Assert.True(stock.isDestroyed());
+            Assert.True(stock.ops == null);
+            Assert.DoesNotContain(frigate, ships(0));
+            Assert.Contains(stock, Service<BattleReportService>.GetInstance().getBattleReport().lostShips[supervisor.match.state.factionStates.localPlayerFaction]);
         }
     }
 }
