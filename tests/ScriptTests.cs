@@ -127,6 +127,20 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void FleetMovedInHyperspaceByTheScriptArrivesFromTheLastSystemOnTheRouteAndDeploys()
+        {
+            Campaign campaign = startCampaign("launchStoryCampaignAfterFade");
+            State state = supervisor.match.state;
+            JALNERO.Core.Starmap.StarSystem needle = state.starMap.findByRefName("s-ambush");
+            campaign.commandScheduler.run(command("go", "MoveShips", "faction", "0", "sourceStarSystem", "s-home", "destinationStarSystem", "s-ambush", "status", "Hyperspace"));
+            Assert.All(needle.GetAllShips(state.factionStates.localPlayerFaction, true), s => Assert.Equal("s-cross", s.arrivedFrom.refName));
+
+            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(needle));
+            Game.play("wait 10", "click ShipDeployListController.deployAll", "wait 10s");
+            Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().Count(o => o.iff.faction.factionId == 0 && o.databaseShip != null));
+        }
+
+        [Fact]
         public void ArrivingAtTheLaneWinsTheScoutObjectiveAndItsMessageLeavesTheTurnToEnd()
         {
             Campaign campaign = startCampaign("launchPreludeCampaignGame");

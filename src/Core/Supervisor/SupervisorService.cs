@@ -107,8 +107,6 @@ namespace JALNERO.Core.Supervisor
             if (mode == GameMode.Manager && payload == null && previous == GameMode.Tactical)
             {
                 payload = new ManagerPayload { battleReport = Service<BattleReportService>.GetInstance().getBattleReport() };
-                // The next battle gets a report of its own.
-                Service<BattleReportService>.Init();
             }
             startPayload = payload;
             string target = getSceneName(mode);
@@ -129,7 +127,6 @@ namespace JALNERO.Core.Supervisor
             restarted.resetTo(restartState);
             restarted.setupLoaded(restartState);
             replaceMatch(restarted);
-            Service<BattleReportService>.Init();
             gameMode = GameMode.Manager;
             TacticalPayload payload = new TacticalPayload(match.state.starMap.findByRefName(location));
             payload.restartState = restartState;

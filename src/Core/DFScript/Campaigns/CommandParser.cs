@@ -202,11 +202,11 @@ namespace JALNERO.Core.DFScript.Campaigns
                             {
                                 if (fleets[i].CanHyperspace())
                                 {
+                                    // Through the second-to-last path node, so the fleet and its
+                                    // ships are recorded as arriving from the neighbouring system
+                                    // along the route.
+                                    fleets[i].SetLocation((StarSystem)path.nodes[path.nodes.Count - 2], true);
                                     fleets[i].SetLocation(destinationStarSystem, true);
-                                    // The second-to-last path node becomes previousLocation, so
-                                    // the fleet is recorded as arriving from the neighbouring
-                                    // system along the route.
-                                    fleets[i].previousLocation = (StarSystem)path.nodes[path.nodes.Count - 2];
                                     switch (newStatus)
                                     {
                                         case ShipStarmapStatus.NormalSpace:
