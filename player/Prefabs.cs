@@ -107,8 +107,9 @@ namespace Player
         {
             GameObject root = PlayerLoop.NewPrefab(lastPart(data.prefabName));
             float radius = data.radius > 0f ? data.radius : 10f;
-            // A wormhole is a flat gate: ships come out just in front of it.
-            Vector3 half = data.isJumpGate ? new Vector3(radius, radius, radius * 0.05f) : new Vector3(radius * 0.3f, radius * 0.2f, radius * 0.9f);
+            // A wormhole is a flat gate: ships come out just in front of it. StarSystem.CreateWormhole
+            // scales it by wormholeScale (4), and the data radius is its size in the scene.
+            Vector3 half = data.isJumpGate ? new Vector3(radius, radius, radius * 0.05f) / 4f : new Vector3(radius * 0.3f, radius * 0.2f, radius * 0.9f);
 
             UnitPrefabInfo info = root.AddComponent<UnitPrefabInfo>();
             info.prefabName = data.prefabName;

@@ -132,6 +132,25 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void MarinesCaptureADisarmedRaiderThatTheReportCountsAsCaptured()
+        {
+            MapController map = battle();
+            // The raiders are disarmed, so the APC lives to dock.
+            foreach (OperationsControl raider in ships(1))
+                foreach (IShipWeaponController turret in raider.turretControllers)
+                    Object.Destroy(((Component)turret).gameObject);
+            OperationsControl gunship = ship("bggunship");
+            Faction player = supervisor.match.state.factionStates.localPlayerFaction;
+            Game.play("point ggapc", "key Mouse0", "key C", "point bggunship", "key Mouse1");
+
+            Assert.True(UnityEngine.StandIn.PlayerLoop.RunUntil(() => gunship.iff.faction == player, 12000));
+            Assert.True(gunship.databaseShip.shipStock.hasBeenCaptured);
+            Game.play("point Knight", "key Mouse0", "point bgDestroyer", "key Mouse1", "key Y", "key Y");
+            Assert.True(UnityEngine.StandIn.PlayerLoop.RunUntil(() => map.currentMission.missionState != ConditionCompletionState.Incomplete, 9000));
+            Assert.Contains(gunship.databaseShip.shipStock, Service<BattleReportService>.GetInstance().getBattleReport().getCapturedShipsFor(player));
+        }
+
+        [Fact]
         public void AutoResolveGivesAReportAndResultsWithoutTheBattleScene()
         {
             Game.start();
@@ -146,7 +165,7 @@ namespace DFCore.Tests
         }
 
         [Fact]
-        public void CarrierLaunchesItsSquadronsAndRecallsThem()
+        public void CarrierLaunchesItsSquadronsDocksThemOnRecallAndRebuildsALostFighter()
         {
             battle("Prefabs/Units/Ships/odysseyCarrier");
             OperationsControl carrier = ship("odysseyCarrier");
@@ -157,8 +176,20 @@ namespace DFCore.Tests
             Assert.Equal(4, carrier.hangar.getLaunchedSquadronLeaders().Count);
             Assert.All(carrier.hangar.hangarGroupLaunched, f => Assert.Equal(carrier, f.launchedFrom));
 
+            // One fighter is shot down out there; its squadron docks two strong and the carrier builds the third again.
+            ShipStock leader = carrier.hangar.getLaunchedSquadronLeaders()[0];
+            OperationsControl lost = leader.squadron.members.First(m => m != leader).ops;
+            lost.hull.takeHit(lost.hull.getMaxHull() * 10f, new Modifier(), lost.transform.position, null);
+            Game.play("wait 2s");
+            Assert.Equal(2, leader.squadron.members.Count);
+
             Game.play("click CarrierManagerController.dockAll");
             Assert.All(carrier.hangar.getLaunchedSquadronLeaders(), l => Assert.Equal(Job.Dock, l.ops.aiControl.state.GetJob()));
+            Game.play("wait 60s");
+            Assert.Empty(carrier.hangar.hangarGroupLaunched);
+            Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
+            Assert.Equal(3, leader.squadron.members.Count);
+            Assert.Equal(12, carrier.hangar.hangarGroupDocked.Count);
         }
 
         [Fact]

@@ -737,7 +737,7 @@ namespace JALNERO.Core.Tactical.Ship
                     ShipSelection.deselectSquadron(dockedShipOps.databaseShip.shipStock.squadron);
                 }
 
-                if (squadron != null)
+                if (squadron != null && squadron != dockedShipOps.databaseShip.shipStock.squadron)
                 {
                     if (dockedShipOps.databaseShip.shipStock.squadron != null)
                     {

@@ -65,7 +65,7 @@ namespace JALNERO.Core.Tactical.Ship {
 					// At zero tickets the ship changes to the attacking faction and its AI is
 					// reset.
 					if(tickets==0 && ops.iff.faction!=opposingFaction && opposingFaction!=null) {
-						ops.iff.setFaction(opposingFaction);
+						ops.iff.setFaction(opposingFaction, true, true, true);
 						ops.aiControl.reset();
 					}
 				} else if ( attackers.Count > 0 ) {
