@@ -71,6 +71,7 @@ namespace Player
             (typeof(JALNERO.UI.Tactical.ShipList.Ship.ModuleList), "template", new[] { typeof(AttributeListItem) }),
             (typeof(FighterList), "template", new[] { typeof(AttributeListItem) }),
             (typeof(WeaponList), "template", new[] { typeof(AttributeListItem) }),
+            (typeof(WeaponList), "destroyedTemplate", new[] { typeof(AttributeListItem) }),
             (typeof(ShipyardController), "buildButton", new[] { typeof(TutorialElement) }),
             (typeof(ShipyardController), "purchaseConfirm_purchaseButton", new[] { typeof(TutorialElement) }),
         };
@@ -106,6 +107,10 @@ namespace Player
                 if (typeof(MonoBehaviour).IsAssignableFrom(modal.FieldType) && modal.FieldType != typeof(ManagerController))
                     own(modals, modal.Name);
             own(root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController, "hangarItemListController");
+            // The outfitting screen: the loadout selector beside the list of ships fittable at the managed system.
+            LoadoutSelectorController selector = root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController;
+            own(selector, "loadoutListController");
+            Wiring.fill(Wiring.node("fittingShipList", selector.gameObject).AddComponent(typeof(ManagerController).Assembly.GetType("JALNERO.UI.CampaignManager.Fitting.ShipList.FittingShipList")).gameObject);
             foreach (HangarItemController row in root.GetComponentsInChildren<HangarItemController>(true))
                 own(row, "fighterBuildListController");
             for (bool added = true; added; )
@@ -150,7 +155,10 @@ namespace Player
                 modals.missionInfoController, modals.techTreeController, modals.loadoutEditorController, modals.turnProcessingController,
                 modals.popUpMessageController, modals.fleetSettingsController, modals.reverseEngineeringController, modals.hangarFittingListController })
                 modal.gameObject.SetActive(false);
-            root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController.gameObject.SetActive(false);
+            selector.gameObject.SetActive(false);
+            // The station's fitting link opens the outfitting screen on the selected system.
+            hubData.stationController.stationFittingLink.onClick.AddPersistentListener(hubData.stationController.outfittingButtonPressed);
+            hubData.stationController.stationFittingLink.onClick.AddPersistentListener(() => selector.gameObject.SetActive(true));
 
             // The system panel's mission summary opens the mission screen, whose buttons launch or auto-resolve the battle.
             MissionMiniInfoController missionMini = hubData.missionMiniInfoController;

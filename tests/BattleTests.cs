@@ -170,6 +170,10 @@ namespace DFCore.Tests
             battle("Prefabs/Units/Ships/odysseyCarrier");
             OperationsControl carrier = ship("odysseyCarrier");
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
+            // The carrier panel shows the carrier from the start: one slot per squadron, docked, with a light per fighter.
+            JALNERO.UI.Tactical.CarrierManager.CarrierManagerController panel = Object.FindObjectOfType<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>();
+            Assert.Equal(carrier.databaseShip.shipStock, panel.selectedCarrier.Single());
+            Assert.Equal(4, panel.listedHangarItems.Count(i => i.squadron != null && i.dockedIndicator.gameObject.activeSelf && i.listedUnits.Count(u => u.activeLight.gameObject.activeSelf) == 3));
 
             Game.play("point odysseyCarrier", "key Mouse0", "click CarrierManagerController.launchAll", "wait 20s");
             Assert.Equal(12, carrier.hangar.hangarGroupLaunched.Count);
@@ -182,6 +186,8 @@ namespace DFCore.Tests
             lost.hull.takeHit(lost.hull.getMaxHull() * 10f, new Modifier(), lost.transform.position, null);
             Game.play("wait 2s");
             Assert.Equal(2, leader.squadron.members.Count);
+            Assert.Equal(2, panel.listedHangarItems.Single(i => i.squadron == leader.squadron).listedUnits.Count(u => u.activeLight.gameObject.activeSelf));
+            Assert.All(panel.listedHangarItems, i => Assert.False(i.dockedIndicator.gameObject.activeSelf));
 
             Game.play("click CarrierManagerController.dockAll");
             Assert.All(carrier.hangar.getLaunchedSquadronLeaders(), l => Assert.Equal(Job.Dock, l.ops.aiControl.state.GetJob()));
@@ -190,6 +196,7 @@ namespace DFCore.Tests
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
             Assert.Equal(3, leader.squadron.members.Count);
             Assert.Equal(12, carrier.hangar.hangarGroupDocked.Count);
+            Assert.Equal(4, panel.listedHangarItems.Count(i => i.dockedIndicator.gameObject.activeSelf));
         }
 
         [Fact]

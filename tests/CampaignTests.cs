@@ -147,6 +147,20 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void OutfittingScreenRefitsTheChosenShipWithAPickedLoadout()
+        {
+            newPrelude();
+            Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + frigate, "click openLoadoutsButton", "click createButton",
+                "click portListItemTemplateTurret(Clone)", "click /Prefabs/Turrets/lightGun", "click addButton", "click saveLoadoutButton");
+            LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
+
+            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click stationFittingLink", "click shipListItemTemplate(Clone)");
+            Object.FindObjectsOfType<JALNERO.UI.CampaignManager.Fitting.Loadouts.LoadoutButton>().Single(b => b.loadoutData == design).selectLoadout();
+            Assert.Single(playerFleet("p-home").ships, s => s.getShipPreset().Matches(design.shipPresetData));
+            Assert.Equal(6000 + GameDataGlobal.find<TurretData>("Prefabs/Turrets/flak").tradeCost, funds);
+        }
+
+        [Fact]
         public void CarrierDesignTakesTheFightersAssignedToItsHangar()
         {
             newPrelude();

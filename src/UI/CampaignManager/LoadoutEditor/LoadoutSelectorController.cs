@@ -173,12 +173,11 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
         public OperationsControl loadShip()
         {
             Debug.Log("Loading...");
-            // The previous display ship and its stock copy are torn down first, so only one model
-            // is ever in the view.
+            // The previous display ship is torn down first, so only one model is ever in the view;
+            // its stock is the selected ship itself, which stays.
             if (displayingShip != null)
             {
                 displayingShip.preDestroy(false);
-                this.displayingShip.databaseShip.shipStock.destroy();
             }
 
             GameObject gameObject = Instantiate(Resources.Load(selectedShip.getGameData<ShipData>().prefabName), Vector3.zero, Quaternion.identity) as GameObject;

@@ -138,7 +138,7 @@ namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
 			{
 				if (loadoutController.inConfigurationMode)
 					cost = SupervisorService.GetInstance().match.state.loadoutManager.GetPresetCost(loadoutData.shipPresetData);
-				else
+				else if (shipSelectionController.getSelectedShip() != null) // none yet when the selector first opens
 					moneyDifference = SupervisorService.GetInstance().match.state.loadoutManager.GetCostDifference(shipSelectionController.getSelectedShip().getShipPreset(), loadoutData);
 			}
 
@@ -170,7 +170,7 @@ namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
 			} 
 			else
             {
-				if (loadoutController.canAffordLoadout(loadoutData))
+				if (shipSelectionController.getSelectedShip() == null || loadoutController.canAffordLoadout(loadoutData))
 				{
 					ourButton.interactable = true;
 				}
