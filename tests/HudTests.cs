@@ -65,6 +65,18 @@ namespace DFCore.Tests
             ShipUI overlay = hud.shipUiManager.GetComponentsInChildren<ShipUI>().Single(u => u.ops == knight.ss.ops);
             Assert.Equal(0.25f, knight.shipButtonInfo.healthBar.fillAmount, 3);
             Assert.Equal(0.25f, overlay.detailedHealthBar.fillAmount, 3);
+
+            // Its repair module shows as an ability button; pressing it starts the ability, which repairs the hull and then recharges.
+            AbilityButton repair = Object.FindObjectsOfType<AbilityButton>().Single();
+            Assert.Equal("Modules/repairDrones", repair.abilityTrackers.Single().moduleStock.getPrefabName());
+            Game.play("wait 30s");
+            float hull = knight.shipButtonInfo.healthBar.fillAmount;
+            Assert.True(repair.abilityTrackers[0].isReady());
+            repair.buttonActivate(null);
+            Assert.True(repair.abilityTrackers[0].isActivating());
+            Game.play("wait 3s");
+            Assert.False(repair.abilityTrackers[0].isActivating() || repair.abilityTrackers[0].isReady());
+            Assert.True(knight.shipButtonInfo.healthBar.fillAmount > hull);
         }
 
         [Fact]
