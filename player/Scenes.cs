@@ -62,6 +62,7 @@ namespace Player
             foreach (Type type in behaviours)
                 Wiring.node(type.Name, root).AddComponent(type);
             ConsoleWiring.wire(root);
+            PauseMenu.wire(root);
             SpeedControls.wire(root);
             if (cameraSetUp != null)
                 cameraSetUp(camera);

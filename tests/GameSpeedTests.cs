@@ -1,7 +1,10 @@
+using System.Linq;
 using JALNERO.Core;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
+using JALNERO.UI.SystemMenus;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace DFCore.Tests
@@ -17,13 +20,21 @@ namespace DFCore.Tests
             "click Hub: s-ambush", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s",
         };
 
+        /// <summary>Escape opens the pause menu on the starmap and in battle; the console's field holds the game keys.</summary>
         [Fact]
-        public void SpeedKeyCyclesTheBattleSpeedAndThePauseKeyStopsItsTime()
+        public void SpeedKeyCyclesTheBattleSpeedAndThePauseKeyAndPauseMenuStopItsTime()
         {
             Game.start();
-            Game.play(toBattle);
+            Game.play(toBattle.Take(2).ToArray());
+            Game.play("key Escape");
+            Assert.True(SupervisorService.GetInstance().match.IsPausedFromGlobal() && Object.FindObjectOfType<PauseMenuController>() != null);
+            Game.play("click resumeButton");
+            Assert.False(SupervisorService.GetInstance().match.IsPaused() || Object.FindObjectOfType<PauseMenuController>() != null);
+
+            Game.play(toBattle.Skip(2).ToArray());
             Match match = SupervisorService.GetInstance().match;
             GameSpeedController hud = Object.FindObjectOfType<GameSpeedController>();
+            Game.play("key LeftControl+BackQuote", "key Y", "key Pause", "type hide");
             Assert.Equal(1f, Time.timeScale);
 
             Game.play("key Y");
@@ -42,6 +53,13 @@ namespace DFCore.Tests
             Game.play("key Pause");
             Assert.Equal(2f, Time.timeScale);
             Assert.Equal("2x", hud.gameSpeedValue.text);
+
+            Game.play("key Escape");
+            Assert.True(Time.timeScale == 0f && match.IsPausedFromGlobal());
+            Game.play("key Escape");
+            Assert.Equal(2f, Time.timeScale);
+            Game.play("key Escape", "click quitToMenuButton", "wait 3s");
+            Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

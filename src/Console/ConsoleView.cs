@@ -1,3 +1,4 @@
+using JALNERO.Core.Supervisor;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -87,6 +88,9 @@ namespace JALNERO.Console
             if (viewContainer != null && viewContainer.activeSelf != visible)
             {
                 viewContainer.SetActive(visible);
+                // The input field takes or gives up the focus as the game's other edit fields do,
+                // so key shortcuts stand still while the console is typed in.
+                Service<SupervisorService>.GetInstance().events.FireEditFieldActive(visible);
             }
             if (visible && inputField != null)
             {
