@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using Epic.OnlineServices;
+using Epic.OnlineServices.Achievements;
+using Epic.OnlineServices.Stats;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
+using PlayEveryWare.EpicOnlineServices;
 using Steamworks;
 using Xunit;
 
@@ -54,6 +58,34 @@ namespace DFCore.Tests
                 ship.SetXp(1500);
                 Assert.True(unlocked("achvVeteran1"));
             });
+        }
+
+        /// <summary>Signed in to Epic by the test, the kills of the story's first battle and a saved loadout's unlock reach it.</summary>
+        [Fact]
+        public void FightsKillsAndALoadoutsUnlockReachEpicWhenSignedIn()
+        {
+            EOSManager.StandInLoginResult = Result.Success;
+            AchievementsInterface.StandInDefinitions.Add("achvEditLoadout");
+            try
+            {
+                Game.start();
+                Game.play(GameSpeedTests.toBattle);
+                Game.play("click ShipDeployListController.deployAll", "wait 10s", "point Knight", "key Mouse0", "point bgDestroyer", "key Mouse1", "key Y", "key Y", "wait 60s",
+                    "click VictoryStateUIController.returnToManager", "wait 3s", "click DesignButtonController.handleClick", "click LoadoutEditorController.saveLoadout");
+
+                ProductUserId user = EOSManager.Instance.GetProductUserId();
+                var stat = new CopyStatByNameOptions { TargetUserId = user, Name = "numFrigatesKilled" };
+                Assert.Equal(Result.Success, EOSManager.Instance.GetEOSPlatformInterface().GetStatsInterface().CopyStatByName(ref stat, out Stat? kills));
+                Assert.Equal(3, kills.Value.Value);
+                var unlock = new CopyPlayerAchievementByAchievementIdOptions { TargetUserId = user, LocalUserId = user, AchievementId = "achvEditLoadout" };
+                EOSManager.Instance.GetEOSPlatformInterface().GetAchievementsInterface().CopyPlayerAchievementByAchievementId(ref unlock, out PlayerAchievement? saved);
+                Assert.Equal(1.0, saved.Value.Progress);
+            }
+            finally
+            {
+                EOSManager.StandInLoginResult = Result.NotConfigured;
+                AchievementsInterface.StandInDefinitions.Clear();
+            }
         }
     }
 }

@@ -1,12 +1,15 @@
+using Epic.OnlineServices.Achievements;
+using Epic.OnlineServices.Stats;
+using PlayEveryWare.EpicOnlineServices;
 using System;
 using System.Collections.Generic;
 
 namespace JALNOTO.Platform
 {
     /// <summary>
-    /// Achievements and stats on Epic Online Services. Only made after an EOS login; signed out (as
-    /// headless) it keeps nothing on the platform: unlocks and stats are dropped, and a refresh
-    /// reports the (empty) definitions to the listeners.
+    /// Achievements and stats on Epic Online Services. Only made after an EOS login: unlocks and
+    /// stats go to the platform's achievements and stats for the signed-in user, and a refresh
+    /// tells the listeners the definitions may be read.
     /// </summary>
     public class EOSAchievementManager
     {
@@ -40,15 +43,38 @@ namespace JALNOTO.Platform
 
         public int GetAchievementDefinitionCount()
         {
-            return 0;
+            var options = new GetAchievementDefinitionCountOptions();
+            return (int)GetEOSAchievementInterface().GetAchievementDefinitionCount(ref options);
         }
 
         public void UnlockAchievementManually(string achievementId)
         {
+            var options = new UnlockAchievementsOptions
+            {
+                UserId = EOSManager.Instance.GetProductUserId(),
+                AchievementIds = new string[] { achievementId }
+            };
+            GetEOSAchievementInterface().UnlockAchievements(ref options, null, null);
         }
 
+        /// <summary>
+        /// Ingests the amount into the named stat of the signed-in user.
+        /// </summary>
         public void AddStat(string statName, int amount)
         {
+            var localUserId = EOSManager.Instance.GetProductUserId();
+            var options = new IngestStatOptions
+            {
+                LocalUserId = localUserId,
+                TargetUserId = localUserId,
+                Stats = new IngestData[] { new IngestData { StatName = statName, IngestAmount = amount } }
+            };
+            EOSManager.Instance.GetEOSPlatformInterface().GetStatsInterface().IngestStat(ref options, null, null);
+        }
+
+        private AchievementsInterface GetEOSAchievementInterface()
+        {
+            return EOSManager.Instance.GetEOSPlatformInterface().GetAchievementsInterface();
         }
     }
 }
