@@ -29,8 +29,8 @@ namespace JALNERO.UI.SystemMenus
         }
 
         /// <summary>
-        /// Toggles the menu. Photo mode started from a paused game fires the key at its end, which
-        /// brings the menu back.
+        /// Opens the menu when it is hidden (the end of photo mode begun under the menu's pause
+        /// fires the key too, to bring it back) and closes it when it is open.
         /// </summary>
         private void interruptKeyPressHandler(object sender, GameEventArgs e)
         {
