@@ -101,6 +101,12 @@ namespace Player
             // The modal screens first, so that the panels' references to their parts find them.
             Wiring.fill(root.GetComponentInChildren<ModalManager>(true).gameObject);
             Wiring.fill(root);
+            // The end-turn button ends the turn; the network status icon shows (PlayBackwards) and hides (Play) by scaling.
+            root.GetComponentInChildren<JALNERO.UI.CampaignManager.TurnButtonController>(true).turnButton.onClick.AddPersistentListener(root.GetComponentInChildren<ManagerController>(true).turnButtonHandler);
+            ScaleChange iconAnimation = starmap.networkStatusIconTemplate.gameObject.AddComponent<ScaleChange>();
+            iconAnimation.startSize = Vector3.one;
+            iconAnimation.endSize = Vector3.zero;
+            iconAnimation.setInactiveAtEnd = true;
             // Parts each modal, screen and hangar row has of its own, not shared with another's.
             ModalManager modals = root.GetComponentInChildren<ModalManager>(true);
             foreach (FieldInfo modal in typeof(ModalManager).GetFields())

@@ -70,7 +70,7 @@ namespace DFCore.Tests
             Game.play("click FactionFleet.checkboxClick", "rightclick Hub: p-field");
             Assert.Equal(new[] { "p-home", "p-field" }, fleet.GetPath().nodes.Select(n => ((StarSystem)n).refName));
 
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Game.play("click turnButton", "wait 3s");
             Assert.Equal(system("p-field"), fleet.location);
             Assert.Null(fleet.GetPath());
             Assert.True(system("p-field").IsExplored(player));
@@ -82,7 +82,8 @@ namespace DFCore.Tests
         public void EndTurnPaysIncomeRunsTheAiAndAutosaves()
         {
             newPrelude();
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            // The button is busy until the turn is done: a second click ends no second turn.
+            Game.play("click turnButton", "click turnButton", "wait 3s");
 
             Assert.Equal(2, state.turn);
             Assert.Equal(6440, funds);
@@ -106,10 +107,24 @@ namespace DFCore.Tests
             Assert.Equal(6000, funds);
 
             Game.play("click StationController.constructionButtonPressed", "click buildButton", "click purchaseConfirm_purchaseButton",
-                "click ManagerController.turnButtonHandler", "wait 3s");
+                "click turnButton", "wait 3s");
             Assert.Null(yard.getBuildOrder());
             Assert.Equal(3, system("p-home").GetAllShips(player, true).Count(s => s.getPrefabName() == frigate));
             Assert.Contains(state.notificationController.getNotifications(), n => n.notificationType == NotificationController.NotificationType.ShipBuilt);
+        }
+
+        [Fact]
+        public void StationBuiltBesideHarbourJoinsItsNetworkAndTheTurnGoesOn()
+        {
+            newPrelude();
+            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
+                "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
+                "click buildButton", "click turnButton", "wait 3s");
+            Assert.Equal(player, system("p-lane").GetStation(null, false).getFaction());
+            Assert.Contains(Object.FindObjectsOfType<JALNERO.UI.CampaignManager.Starmap.Network.NetworkStatusIcon>(), i => i.lastActiveState);
+
+            Game.play("click turnButton", "wait 3s");
+            Assert.Equal(4, state.turn);
         }
 
         [Fact]
@@ -123,7 +138,7 @@ namespace DFCore.Tests
             Assert.Equal(0, state.factionStates.getResearch(player.factionId));
 
             for (int turn = 0; turn < 4; turn++)
-                Game.play("click ManagerController.turnButtonHandler", "wait 2s");
+                Game.play("click turnButton", "wait 2s");
             Game.play("click ResearchCounterController.showTechTree", item, "click researchConfirmButton");
             Assert.True(state.tech.isUnlocked(player, knight));
             Assert.Equal(0, state.factionStates.getResearch(player.factionId));
@@ -196,28 +211,38 @@ namespace DFCore.Tests
         [Fact]
         public void AutosaveContinuesWithTheSameTurnFundsAndFleets()
         {
-            newPrelude();
-            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-field", "click ManagerController.turnButtonHandler", "wait 3s");
+            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
+            Game.start();
+            const string knight = "Prefabs/Units/Ships/Knight";
+            Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s",
+                "click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
+                "click ResearchCounterController.showTechTree", "click starmap/techTree/item/" + knight, "click researchConfirmButton",
+                "click Hub: s-home", "click StationController.constructionButtonPressed", "click buildButton", "click ShipyardController.incrementCount", "click purchaseConfirm_purchaseButton");
+            // A design, and a frigate refitted to it.
+            LoadoutData design = state.loadoutManager.AddLoadout(GameDataGlobal.find<ShipData>(frigate), player);
+            design.shipPresetData.turrets.Add(new ShipPresetData.ShipPresetTurret { turretPrefabName = "Prefabs/Turrets/mediumGun", port = 0 });
+            playerFleet("s-cross").ships.First(s => s.getPrefabName() == frigate).EquipForLoadout(design);
+            Game.play("click Hub: s-cross", "click FactionFleet.checkboxClick", "rightclick Hub: s-ambush", "click turnButton", "wait 5s");
+            int turn = state.turn, money = funds, research = state.factionStates.getResearch(player.factionId);
             Match saved = Service<SupervisorService>.GetInstance().match;
 
-            // A campaign pop-up offering to load the last save.
-            var popUp = new DFScriptController.CommandData { refName = "lost", command = "CampaignPopUpMessage" };
-            popUp.parameterData.setValue("messageActionType", "EndCampaign");
-            popUp.parameterData.setValue("title", "Defeat");
-            popUp.parameterData.setValue("bodyText", "Try again?");
-            popUp.parameterData.setValue("showLoadButton", "True");
-            state.campaign.commandScheduler.run(popUp);
-            Game.play("click loadButton", "wait 10");
+            // The lost battle loses the campaign, whose script offers to load the last save.
+            Game.play("click Hub: s-ambush", "click missionButton", "click startMissionButton", "wait 3s",
+                "key LeftControl+BackQuote", "type devtools", "type lose", "type hide", "click VictoryStateUIController.returnToManagerAfterFade", "wait 10",
+                "click loadButton", "wait 10");
 
             Assert.NotSame(saved, Service<SupervisorService>.GetInstance().match);
-            Assert.Equal(2, state.turn);
-            Assert.Equal(6440, funds);
-            Assert.Equal(4, playerFleet("p-field").ships.Count);
-            Assert.Equal(player, system("p-home").GetStation(null, false).getFaction());
+            Assert.Equal(turn, state.turn);
+            Assert.Equal(money, funds);
+            Assert.Equal(research, state.factionStates.getResearch(player.factionId));
+            Assert.True(state.tech.isUnlocked(player, GameDataGlobal.find<ShipData>(knight)));
+            Assert.Equal(5, playerFleet("s-ambush").ships.Count);
+            Assert.Equal(frigate, system("s-home").GetOutfittingStation(null).shipyard.getBuildOrder().buildItemPrefabName);
+            Assert.True(state.loadoutManager.Get(design.refName).shipPresetData.Matches(design.shipPresetData));
+            Assert.Single(playerFleet("s-ambush").ships, s => s.getShipPreset().Matches(design.shipPresetData));
 
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
-            Assert.Equal(3, state.turn);
-            Assert.Equal(6880, funds);
+            Game.play("click turnButton", "wait 3s");
+            Assert.Equal(turn + 1, state.turn);
         }
 
         [Fact]
@@ -242,7 +267,7 @@ namespace DFCore.Tests
                 newPrelude();
                 frigateData = GameDataGlobal.find<ShipData>(frigate);
                 frigateData.upkeepProtomatterCost = 3;
-                Game.play("click ManagerController.turnButtonHandler", "wait 2s");
+                Game.play("click turnButton", "wait 2s");
                 Assert.Equal(5, state.factionStates.getResearch(player.factionId));
                 Assert.Equal(-6, state.factionStates.getProtomatter(player.factionId));
             }
@@ -267,7 +292,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
             foreach (string[] leg in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-ambush" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             Game.play("click Hub: s-ambush", "click missionButton");
             var info = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Starmap.HubData.MissionInfoController>();
             Assert.Equal("Ambush at Needle", info.victoryName.text);

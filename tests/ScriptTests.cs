@@ -73,6 +73,14 @@ namespace DFCore.Tests
             return UnityEngine.Object.FindObjectOfType<MapController>().currentMission;
         }
 
+        /// <summary>The menu's default campaign, the sector assault, its D-SEC placed as in a fresh run.</summary>
+        static void sectorAssault()
+        {
+            PlayerLoop.SeedRandom(1);
+            Game.start();
+            Game.play("wait 2s", "click TitleMenu.launchGame", "wait 3s");
+        }
+
         /// <summary>The shipped mission with its timer cut to two seconds and its end wired to target.</summary>
         static void timerTo(MissionData mission, string target)
         {
@@ -120,9 +128,9 @@ namespace DFCore.Tests
 
             // The script's own reinforcements (AddShips) wait two turns.
             int ships = home.GetAllShips(player).Count;
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Game.play("click turnButton", "wait 3s");
             Assert.Equal(ships, home.GetAllShips(player).Count);
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Game.play("click turnButton", "wait 3s");
             Assert.Equal(ships + 2, home.GetAllShips(player).Count);
         }
 
@@ -146,7 +154,7 @@ namespace DFCore.Tests
             Campaign campaign = startCampaign("launchPreludeCampaignGame");
 
             Game.play("click messageButtonContainer", "click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane",
-                "click ManagerController.turnButtonHandler", "wait 8s");
+                "click turnButton", "wait 8s");
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["scout"].getConditionCompletionState());
             Assert.True(shows("Lane scouted"));
             // The turn of the arrival has ended: the player's end-turn button takes clicks again.
@@ -176,10 +184,10 @@ namespace DFCore.Tests
         {
             Campaign campaign = startCampaign("launchPreludeCampaignGame");
 
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Game.play("click turnButton", "wait 3s");
             Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
             Assert.False(shows("Campaign complete"));
-            Game.play("click ManagerController.turnButtonHandler", "wait 3s");
+            Game.play("click turnButton", "wait 3s");
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["survive"].getConditionCompletionState());
             Assert.Equal(ConditionState.Complete, campaign.campaignState);
@@ -188,6 +196,45 @@ namespace DFCore.Tests
             Game.play("click quitButton");
             Assert.True(PlayerLoop.quitRequested);
             Assert.Equal(0, PlayerLoop.quitExitCode);
+        }
+
+        [Fact]
+        public void SectorAssaultIsWonOnceD_SecHoldsNothingInTheSector()
+        {
+            sectorAssault();
+            Campaign campaign = supervisor.match.state.campaign;
+            Assert.Equal("campaign/sectorAssault", campaign.campaignData.campaignId);
+            Assert.Equal(new[] { "takeSector" }, campaign.mustCompleteObjectives.Keys);
+            Assert.Equal(new[] { "holdOn" }, campaign.mustNotFailObjectives.Keys);
+
+            // The Citadel has fallen; the task force beats D-SEC's last fleet at Core.
+            campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-enemy", "faction", "0"));
+            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click ModalManager.close", "wait 10");
+
+            Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["takeSector"].getConditionCompletionState());
+            Assert.Equal(ConditionState.Complete, campaign.campaignState);
+            Assert.True(shows("Campaign complete"));
+        }
+
+        [Fact]
+        public void SectorAssaultIsLostWithTheLastFootholdAndOffersTheAutosave()
+        {
+            sectorAssault();
+            Campaign campaign = supervisor.match.state.campaign;
+            // The task force leaves Bastion, which goes over to D-SEC, wins at Core and is beaten at the Citadel.
+            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-home", "faction", "1"));
+            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click ModalManager.close", "wait 10");
+            Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
+            Game.play("click Hub: a-core", "click FactionFleet.checkboxClick", "rightclick Hub: a-enemy", "click turnButton", "wait 5s",
+                "click Hub: a-enemy", "click battleButton", "click autoResolveButton", "wait 10");
+
+            Assert.Equal(ConditionCompletionState.Failed, campaign.objectives["holdOn"].getConditionCompletionState());
+            Assert.Equal(ConditionState.Failed, campaign.campaignState);
+            Assert.True(shows("Defeat") && UnityEngine.GameObject.Find("loadButton").activeInHierarchy);
         }
 
         [Fact]

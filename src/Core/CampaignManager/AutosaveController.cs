@@ -44,14 +44,14 @@ namespace JALNERO.Core.CampaignManager
                 Debug.Log("Collect data: " + (Time.realtimeSinceStartup - timel).ToString());
 
                 timel = Time.realtimeSinceStartup;
+
+                // The flag is set before the coroutine starts, since a small save may finish at
+                // once; it is cleared only at the end of finishAutosave.
+                autoSaveInProgress = true;
   
                 StartCoroutine(stateData.getJSONObjectCoroutine(false, continueAutoSave, true));
 
                 Debug.Log("Create JSON start: " + (Time.realtimeSinceStartup - timel).ToString());
-
-                // The flag is set only after the coroutine has started; it is cleared only at the
-                // end of finishAutosave.
-                autoSaveInProgress = true;
 
                 return true;
             }
