@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Assets.Script.Fleet.UI.SystemMenus;
 using JALNERO.Menu;
 using JALNERO.UI.Animation;
+using JALNERO.UI.Buttons;
 using JALNERO.UI.SystemMenus;
+using JALNERO.UI.SystemMenus.CustomCampaigns;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
@@ -12,8 +14,8 @@ namespace Player
 {
     /// <summary>
     /// What the title menu and the credits scenes hold beyond their root behaviours: the screens
-    /// the menu opens start hidden, the options' controls call their handlers, and the credits
-    /// have their lines and pairs.
+    /// the menu opens start hidden, the options' controls and the lists' buttons call their
+    /// handlers, and the credits have their lines and pairs and a way back.
     /// </summary>
     public static class Menus
     {
@@ -46,6 +48,13 @@ namespace Player
             o.bindingItemTemplate = Wiring.add<BindingItem>("bindingItemTemplate", options, false).gameObject;
             o.bindingCategoryTemplate = Wiring.add<Text>("bindingCategoryTemplate", options, false).gameObject;
             Wiring.fill(root);
+            // The rows' buttons: a controls row's two slots, a campaign row, and the campaign list's start.
+            BindingItem bindingRow = o.bindingItemTemplate.GetComponent<BindingItem>();
+            rowButton(bindingRow.binding1.gameObject, 1);
+            rowButton(bindingRow.binding2.gameObject, 2);
+            CustomCampaignListController campaigns = root.GetComponentInChildren<CustomCampaignListController>(true);
+            rowButton(campaigns.stockCampaignItemTemplate.gameObject, 0);
+            campaigns.startButton.onClick.AddPersistentListener(campaigns.startClicked);
 
             o.resolutionDropDown.onValueChanged.AddListener(o.resolutionSelected);
             o.qualityPresetDropDown.onValueChanged.AddListener(o.qualityPresetChange);
@@ -70,10 +79,24 @@ namespace Player
             o.uiVolumeSlider.onValueChanged.AddListener(o.uiVolumeChange);
         }
 
-        /// <summary>Scenes/credits: two printed lines (role, names) and the pairs they show.</summary>
+        static void rowButton(GameObject template, int slot)
+        {
+            template.AddComponent<Button>();
+            template.AddComponent<RowButton>().slot = slot;
+        }
+
+        /// <summary>
+        /// Scenes/credits: two printed lines (role, names) and the pairs they show, and the Back
+        /// button (Escape presses it) that loads the title menu as the splash's end does.
+        /// </summary>
         public static void credits(GameObject camera)
         {
             GameObject root = camera.transform.parent.gameObject;
+            Button back = Wiring.add<Button>("Back", root);
+            back.onClick.AddPersistentListener(back.gameObject.AddComponent<Splash>().onAnimationComplete);
+            ShortcutDisplayer escape = Wiring.add<ShortcutDisplayer>("shortcut", back.gameObject);
+            escape.shortcut = "ClosePhotoMode";
+            escape.elementToForceClick = back.gameObject;
             Credits credits = root.GetComponentInChildren<Credits>(true);
             credits.lines = new List<TextPrinter>();
             foreach (string line in new[] { "roleLine", "creditLine" })
@@ -88,6 +111,29 @@ namespace Player
                 new CreditPair { roleNameTranslation = new LocalizedString(), roleName = "Programming", roleCredit = new[] { "The programming team", "The tools team" } },
                 new CreditPair { roleNameTranslation = new LocalizedString(), roleName = "Thanks to all our players", roleCredit = new string[0] },
             };
+        }
+    }
+
+    /// <summary>
+    /// A list row's button as its prefab holds it, calling its own row once the game clones the
+    /// row from the template: a controls row's slot (1, 2) opens the rebinding window for that
+    /// slot (BindingItem.bindClick), a campaign row (0) selects its campaign.
+    /// </summary>
+    public class RowButton : MonoBehaviour
+    {
+        public int slot;
+
+        void Awake()
+        {
+            GetComponent<Button>().onClick.AddListener(click);
+        }
+
+        void click()
+        {
+            if (slot > 0)
+                GetComponentInParent<BindingItem>().bindClick(slot);
+            else
+                GetComponentInParent<CustomCampaignItem>().selectCampaign();
         }
     }
 }

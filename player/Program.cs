@@ -57,7 +57,8 @@ namespace Player
         ///   key KeyName             press a key (as KeyCode names it); key LeftControl+BackQuote a chord
         ///   click Behaviour.method [argument]   a button wired to a handler of an active behaviour
         ///   click ButtonName        press the active UI button (or clickable object) of that object name,
-        ///                           tutorial tag or shown text
+        ///                           tutorial tag or shown text; Row/ButtonName the one in the row (the
+        ///                           nearest group) around the object of that name or shown text
         ///   rightclick Name         right-click the active clickable object of that name, tag or text
         ///   point Name | point X Y  the mouse over a world object of that name (as the main camera
         ///                           shows it, turned to it if out of view; Name#2 the second of
@@ -117,13 +118,15 @@ namespace Player
             }
         }
 
-        /// <summary>A key, or a chord such as LeftControl+BackQuote: the keys before the last are held until it is released.</summary>
+        /// <summary>A key, or a chord such as LeftControl+BackQuote: the keys before the last are held a frame before it is pressed, and until it is released.</summary>
         static void key(string keys)
         {
             followPointed();
             KeyCode[] codes = keys.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
             for (int i = 0; i < codes.Length - 1; i++)
                 PlayerLoop.HoldKey(codes[i]);
+            if (codes.Length > 1)
+                PlayerLoop.Frame();
             PlayerLoop.PressKey(codes[codes.Length - 1]);
             if (codes.Length == 1)
                 return;
@@ -138,8 +141,29 @@ namespace Player
             int dot = parts[0].LastIndexOf('.');
             if (dot < 0)
             {
-                UnityEngine.UI.Button button = Object.FindObjectsOfType<UnityEngine.UI.Button>()
-                    .FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
+                UnityEngine.UI.Button[] buttons = Object.FindObjectsOfType<UnityEngine.UI.Button>();
+                MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
+                    .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
+                int slash = target.LastIndexOf('/');
+                if (slash > 0)
+                {
+                    // Row/Name: the button or clickable Name (by name or shown text) in the nearest
+                    // group around the object of that name or shown text (a list row).
+                    string row = target.Substring(0, slash);
+                    string name = target.Substring(slash + 1);
+                    Transform group = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy
+                        && (t.name == row || t.GetComponents<TMPro.TMP_Text>().Any(x => x.text == row) || t.GetComponents<UnityEngine.UI.Text>().Any(x => x.text == row)));
+                    if (group == null)
+                        throw new ArgumentException("no object " + row);
+                    while (group != null && !clickables.Any(b => b.transform.IsChildOf(group) && (b.name == name || shows(b, name))))
+                        group = group.parent;
+                    if (group == null)
+                        throw new ArgumentException("no active button " + target);
+                    buttons = buttons.Where(b => b.transform.IsChildOf(group)).ToArray();
+                    clickables = clickables.Where(b => b.transform.IsChildOf(group)).ToArray();
+                    target = name;
+                }
+                UnityEngine.UI.Button button = buttons.FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
                 if (button != null && mouseButton == UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 {
                     // A greyed-out button takes no click.
@@ -151,10 +175,8 @@ namespace Player
                 // Else an object that takes pointer clicks (a starmap hub, a list entry), by its name,
                 // by the tag the game's tutorials address it with, or by the text it shows; each of its
                 // handlers gets the click.
-                MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
-                    .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
                 MonoBehaviour clickable = clickables.FirstOrDefault(b => b.name == target || b is JALNERO.Core.Tactical.Tutorial.TutorialElement e && e.tutorialTag == target)
-                    ?? clickables.FirstOrDefault(b => b.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == target) || b.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == target));
+                    ?? clickables.FirstOrDefault(b => shows(b, target));
                 if (clickable == null)
                     throw new ArgumentException("no active button " + target);
                 foreach (UnityEngine.EventSystems.IPointerClickHandler handler in clickable.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
@@ -176,6 +198,11 @@ namespace Player
                     ? Enum.Parse(parameters[i].ParameterType, (string)arguments[i])
                     : Convert.ChangeType(arguments[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
             method.Invoke(behaviour, arguments);
+        }
+
+        static bool shows(Component c, string text)
+        {
+            return c.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == text) || c.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == text);
         }
 
         // The world object the mouse follows (set by point), until the mouse is put elsewhere.

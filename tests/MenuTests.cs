@@ -37,6 +37,7 @@ namespace DFCore.Tests
         {
             // The key map and language as booted, for the tests that follow.
             GBInputManager.set("TacticalOverview", KeyCode.Space);
+            GBInputManager.set("OrderStop", KeyCode.X);
             GBInputManager.BuildPriorities();
             LocalizationSettings.SelectedLocale = Localize.getLocaleFromCode("en-GB");
             Directory.Delete(PlayerLoop.dataRoot, true);
@@ -131,27 +132,23 @@ namespace DFCore.Tests
             Assert.Equal(GBInputManager.getBindings().Values.Select(b => b.category).Distinct().Count(),
                 Object.FindObjectsOfType<UnityEngine.UI.Text>().Count(t => t.name.StartsWith("bindingCategoryTemplate(")));
 
-            Game.play("click BindingItem.bindClick 1", "key K", "click OptionsController.applyOptions");
-            PlayerLoop.HoldKey(KeyCode.K);
+            // A row further down, by its shown name and its primary slot's button.
+            Game.play("click controlOrderStop/binding1", "key P", "click OptionsController.applyOptions");
+            PlayerLoop.HoldKey(KeyCode.P);
             PlayerLoop.Frame();
-            Assert.True(GBInputManager.get("TacticalOverview"));
-            PlayerLoop.ReleaseKey(KeyCode.K);
+            Assert.True(GBInputManager.get("OrderStop"));
+            PlayerLoop.ReleaseKey(KeyCode.P);
 
-            GBInputManager.set("TacticalOverview", KeyCode.Space);
+            GBInputManager.set("OrderStop", KeyCode.X);
             nextStart();
-            Assert.Equal(KeyCode.K, GBInputManager.getBindings()["TacticalOverview"].keyCode);
+            Assert.Equal(KeyCode.P, GBInputManager.getBindings()["OrderStop"].keyCode);
         }
 
         [Fact]
         public void BindingWindowTakesTheLastKeyWithTheHeldOnesAsModifiersAndEscapeClears()
         {
             Game.start();
-            Game.play("click TitleMenu.showOptions", "click BindingItem.bindClick 2");
-            PlayerLoop.HoldKey(KeyCode.LeftControl);
-            PlayerLoop.Frame();
-            PlayerLoop.PressKey(KeyCode.K);
-            PlayerLoop.RunFrames(3);
-            PlayerLoop.ReleaseKey(KeyCode.LeftControl);
+            Game.play("click TitleMenu.showOptions", "click BindingItem.bindClick 2", "key LeftControl+K");
             GBInput draft = Service<OptionsService>.GetInstance().tempOptions.keyBindings["TacticalOverview"];
             Assert.Equal((KeyCode.K, KeyCode.LeftControl), (draft.keyCode2, draft.modifiers2.Single()));
             Assert.False(Object.FindObjectOfType<BindingController>(true).gameObject.activeSelf);
@@ -191,6 +188,20 @@ namespace DFCore.Tests
             Assert.Equal(("Programming", "The programming team\nThe tools team"), (credits.lines[0].text, credits.lines[1].text));
             Game.play("wait 10s");
             Assert.Equal("Design", credits.lines[0].text);
+
+            // Escape, or the Back button, leads back to the title menu.
+            Game.play("key Escape", "wait 2s");
+            Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+            Game.play("click HomeScreenMenuController.launchCredits", "wait 2s", "click Back", "wait 2s");
+            Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ACampaignPickedFromTheListStarts()
+        {
+            Game.start();
+            Game.play("click HomeScreenMenuController.openCustomMenu", "click Story", "click startButton", "wait 3s");
+            Assert.Equal("campaign/story", Service<SupervisorService>.GetInstance().match.state.campaignPackage.campaignData.campaignId);
         }
     }
 }
