@@ -141,29 +141,8 @@ namespace Player
             int dot = parts[0].LastIndexOf('.');
             if (dot < 0)
             {
-                UnityEngine.UI.Button[] buttons = Object.FindObjectsOfType<UnityEngine.UI.Button>();
-                MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
-                    .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
-                int slash = target.LastIndexOf('/');
-                if (slash > 0)
-                {
-                    // Row/Name: the button or clickable Name (by name or shown text) in the nearest
-                    // group around the object of that name or shown text (a list row).
-                    string row = target.Substring(0, slash);
-                    string name = target.Substring(slash + 1);
-                    Transform group = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy
-                        && (t.name == row || t.GetComponents<TMPro.TMP_Text>().Any(x => x.text == row) || t.GetComponents<UnityEngine.UI.Text>().Any(x => x.text == row)));
-                    if (group == null)
-                        throw new ArgumentException("no object " + row);
-                    while (group != null && !clickables.Any(b => b.transform.IsChildOf(group) && (b.name == name || shows(b, name))))
-                        group = group.parent;
-                    if (group == null)
-                        throw new ArgumentException("no active button " + target);
-                    buttons = buttons.Where(b => b.transform.IsChildOf(group)).ToArray();
-                    clickables = clickables.Where(b => b.transform.IsChildOf(group)).ToArray();
-                    target = name;
-                }
-                UnityEngine.UI.Button button = buttons.FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
+                UnityEngine.UI.Button button = Object.FindObjectsOfType<UnityEngine.UI.Button>()
+                    .FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
                 if (button != null && mouseButton == UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 {
                     // A greyed-out button takes no click.
@@ -174,9 +153,11 @@ namespace Player
                 }
                 // Else an object that takes pointer clicks (a starmap hub, a list entry), by its name,
                 // by the tag the game's tutorials address it with, or by the text it shows; each of its
-                // handlers gets the click.
+                // handlers gets the click; Row/Name, Name in a row.
+                MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
+                    .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
                 MonoBehaviour clickable = clickables.FirstOrDefault(b => b.name == target || b is JALNERO.Core.Tactical.Tutorial.TutorialElement e && e.tutorialTag == target)
-                    ?? clickables.FirstOrDefault(b => shows(b, target));
+                    ?? clickables.FirstOrDefault(b => shows(b, target)) ?? inRow(clickables, target);
                 if (clickable == null)
                     throw new ArgumentException("no active button " + target);
                 foreach (UnityEngine.EventSystems.IPointerClickHandler handler in clickable.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
@@ -198,6 +179,27 @@ namespace Player
                     ? Enum.Parse(parameters[i].ParameterType, (string)arguments[i])
                     : Convert.ChangeType(arguments[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
             method.Invoke(behaviour, arguments);
+        }
+
+        /// <summary>
+        /// Row/Name: the clickable of that name or shown text in the nearest group around the object
+        /// of the row's name or shown text (a list row), or null.
+        /// </summary>
+        static MonoBehaviour inRow(MonoBehaviour[] clickables, string target)
+        {
+            int slash = target.LastIndexOf('/');
+            if (slash <= 0)
+                return null;
+            string row = target.Substring(0, slash), name = target.Substring(slash + 1);
+            Transform group = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy
+                && (t.name == row || t.GetComponents<TMPro.TMP_Text>().Any(x => x.text == row) || t.GetComponents<UnityEngine.UI.Text>().Any(x => x.text == row)));
+            for (; group != null; group = group.parent)
+            {
+                MonoBehaviour found = clickables.FirstOrDefault(b => b.transform.IsChildOf(group) && (b.name == name || shows(b, name)));
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         static bool shows(Component c, string text)
