@@ -60,6 +60,11 @@ namespace DFCore.Tests
             Assert.False(UnityEngine.Object.FindObjectOfType<ConsoleView>().viewContainer.activeSelf);
             Game.play("key LeftControl+BackQuote");
             Assert.True(console.amVisible);
+
+            // The revealed map shows the systems no fleet has reached once the turn ends.
+            Assert.DoesNotContain("Hub: p-raid", Player.Program.screen());
+            Game.play("type hide", "click ManagerController.turnButtonHandler", "wait 3s");
+            Assert.Contains("Hub: p-raid", Player.Program.screen());
         }
 
         [Fact]

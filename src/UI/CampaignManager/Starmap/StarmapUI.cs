@@ -539,6 +539,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
 
         private void turnIncrementHandler(object sender, GameEventArgs e)
         {
+            updateVisiblityUI(state.factionStates.localPlayerFaction);
             for (int i = 0; i < hubs.Count; i++)
             {
                 hubs[i].updateFleetIcons();
