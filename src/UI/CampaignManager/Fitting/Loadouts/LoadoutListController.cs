@@ -14,8 +14,8 @@ using UnityEngine.Localization.Tables;
 namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
 {
 	/// <summary>
-	/// Builds the list of loadouts for every unlocked, non-station hull that has at least one slot,
-	/// and passes the chosen loadout to the ship selection controller.
+	/// Builds the list of loadouts for every unlocked, non-station hull that has at least one slot
+	/// (in selection mode, the selected ship's hull only), and passes the chosen loadout to the ship selection controller.
 	/// </summary>
 	public class LoadoutListController : MonoBehaviour
 	{
@@ -130,7 +130,8 @@ namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
 			
 			foreach (var shipDataEntry in ShipData.list)
 			{
-				if (shipDataEntry.Value.slots.Count > 0 && state.tech.isUnlocked(state.factionStates.localPlayerFaction, shipDataEntry.Value) && !shipDataEntry.Value.isStation)
+				if (shipDataEntry.Value.slots.Count > 0 && state.tech.isUnlocked(state.factionStates.localPlayerFaction, shipDataEntry.Value) && !shipDataEntry.Value.isStation
+					&& (inConfigurationMode || shipDataEntry.Value == shipSelectionController.getSelectedShip()?.getGameData<ShipData>()))
 				{
 					availableHulls.Add(shipDataEntry.Value);
 				}
