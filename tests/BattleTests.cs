@@ -209,10 +209,13 @@ namespace DFCore.Tests
             map.tacticalAi[0].Dispose();
             map.tacticalAi[0] = new JALNERO.Core.Tactical.TacticalAI.TacticalAI(enemy, supervisor.match.state);
             List<OperationsControl> raiders = ships(1);
+            int preferred = enemy.getPreferredShips().Count;
 
             Game.play("wait 17s");
             List<ShipStock> summoned = supervisor.match.state.getTacticalSystem().GetAllShips(enemy, true).Where(s => raiders.All(r => r.databaseShip.shipStock != s)).ToList();
             Assert.NotEmpty(summoned);
+            // Summoning leaves the faction's ships to build from as they were.
+            Assert.Equal(preferred, enemy.getPreferredShips().Count);
             Assert.All(summoned, s => Assert.Equal("s-enemy", s.arrivedFrom.refName));
 
             raiders[0].hull.takeHit(raiders[0].hull.getMaxHull() * 2f, new Modifier(), raiders[0].transform.position, null);
