@@ -7,9 +7,11 @@ using JALNERO.UI.Buttons;
 using JALNERO.UI.CampaignManager.Components.ShipHullList;
 using JALNERO.UI.CampaignManager.Fitting;
 using JALNERO.UI.CampaignManager.Fitting.Equipment;
+using JALNERO.UI.CampaignManager.Fitting.Loadouts;
 using JALNERO.UI.CampaignManager.Fitting.PortList;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals.BR;
+using JALNERO.UI.CampaignManager.Modals.FleetSettings;
 using JALNERO.UI.CampaignManager.Modals.TechTree;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.Shipyard.ShipList;
@@ -185,6 +187,23 @@ namespace Player
             button("openLoadoutsButton", editor.gameObject, () => editor.loadoutListController.gameObject.SetActive(true));
             editor.loadoutListController.createButton.AddComponent<Button>().onClick.AddPersistentListener(editor.loadoutListController.createNewBlank);
             button("saveLoadoutButton", editor.gameObject, editor.saveLoadout);
+            // A loadout entry is a button showing the loadout's name; the design's name field renames it on submit; the
+            // hull button opens the hull list again.
+            foreach (LoadoutListController list in root.GetComponentsInChildren<LoadoutListController>(true))
+            {
+                UnityEngine.Object.DestroyImmediate(list.loadoutButtonTemplate.ourButton.gameObject);
+                list.loadoutButtonTemplate.ourButton = list.loadoutButtonTemplate.gameObject.AddComponent<Button>();
+                list.loadoutButtonTemplate.ourButton.onClick.AddPersistentListener(list.loadoutButtonTemplate.selectLoadout);
+            }
+            editor.nameField.onSubmit.AddPersistentListener(name => editor.setSelectedLoadoutName());
+            editor.hullButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(() => editor.shipHullListController.gameObject.SetActive(true));
+            // Each ship row's refit and reverse-engineer buttons (the latter in its panel, its confirm in its dialog).
+            ShipRow shipRow = modals.fleetSettingsController.shipRowTemplate;
+            shipRow.refitButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.RefitButtonHandler);
+            shipRow.reverseEngineerButton.transform.SetParent(shipRow.reverseEngineerContainer.transform, false);
+            shipRow.reverseEngineerButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.ReverseEngineerButtonHandler);
+            shipRow.reverseEngineerButtonDialog.SetActive(false);
+            button("reverseEngineerConfirmButton", shipRow.reverseEngineerButtonDialog, shipRow.ReverseEngineerButtonConfirmHandler);
             foreach (EquipmentInfo equipment in root.GetComponentsInChildren<EquipmentInfo>(true))
             {
                 equipment.addButton.onClick.AddPersistentListener(equipment.doAttachButton);

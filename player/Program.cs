@@ -57,7 +57,7 @@ namespace Player
         ///   key KeyName             press a key (as KeyCode names it); key LeftControl+BackQuote a chord
         ///   click Behaviour.method [argument]   a button wired to a handler of an active behaviour
         ///   click ButtonName        press the active UI button (or clickable object) of that object name,
-        ///                           tutorial tag or shown text
+        ///                           tutorial tag or shown text; ButtonName#2 the second such button
         ///   rightclick Name         right-click the active clickable object of that name, tag or text
         ///   point Name | point X Y  the mouse over a world object of that name (as the main camera
         ///                           shows it, turned to it if out of view; Name#2 the second of
@@ -138,8 +138,14 @@ namespace Player
             int dot = parts[0].LastIndexOf('.');
             if (dot < 0)
             {
+                // Name#2: the second active button of that name (a list's rows have the same buttons).
+                int hash = target.LastIndexOf('#'), index;
+                if (hash <= 0 || !int.TryParse(target.Substring(hash + 1), out index))
+                    index = 1;
+                else
+                    target = target.Substring(0, hash);
                 UnityEngine.UI.Button button = Object.FindObjectsOfType<UnityEngine.UI.Button>()
-                    .FirstOrDefault(b => b.name == target && b.isActiveAndEnabled);
+                    .Where(b => b.name == target && b.isActiveAndEnabled).Skip(index - 1).FirstOrDefault();
                 if (button != null && mouseButton == UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 {
                     // A greyed-out button takes no click.

@@ -129,19 +129,25 @@ namespace DFCore.Tests
             Assert.Equal(0, state.factionStates.getResearch(player.factionId));
         }
 
+        /// <summary>A frigate design with a light gun for the flak battery, named Flak Picket.</summary>
+        static readonly string[] designFlakPicket = { "click DesignButtonController.handleClick", "click shipyard/shipbutton/" + frigate, "click openLoadoutsButton",
+            "click createButton", "click portListItemTemplateTurret(Clone)", "click /Prefabs/Turrets/lightGun", "click addButton", "click saveLoadoutButton",
+            "click LoadoutEditorController.showNameForm", "type Flak Picket" };
+
         [Fact]
         public void DesignedLoadoutCostsNothingUntilAShipIsRefittedWithIt()
         {
             newPrelude();
-            Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + frigate, "click openLoadoutsButton", "click createButton",
-                "click portListItemTemplateTurret(Clone)", "click /Prefabs/Turrets/lightGun", "click addButton", "click saveLoadoutButton");
+            Game.play(designFlakPicket);
             LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
             Assert.Equal("0=Prefabs/Turrets/lightGun", string.Join(",", design.shipPresetData.turrets.Select(t => t.port + "=" + t.turretPrefabName)));
+            Assert.Equal("Flak Picket", design.displayName);
             Assert.Equal(6000, funds);
 
             Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click FactionFleet.FleetManagerButtonHandler",
-                "click ShipRow.RefitButtonHandler", "click " + design.displayName);
-            Assert.Single(playerFleet("p-home").ships, s => s.getShipPreset().Matches(design.shipPresetData));
+                "click refitButton#2", "click Flak Picket");
+            // The second frigate's row refits that frigate.
+            Assert.Equal(new[] { false, true }, playerFleet("p-home").ships.Where(s => s.getPrefabName() == frigate).Select(s => s.getShipPreset().Matches(design.shipPresetData)));
             // The flak battery taken off is paid back.
             Assert.Equal(6000 + GameDataGlobal.find<TurretData>("Prefabs/Turrets/flak").tradeCost, funds);
         }
@@ -150,12 +156,16 @@ namespace DFCore.Tests
         public void OutfittingScreenRefitsTheChosenShipWithAPickedLoadout()
         {
             newPrelude();
-            Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + frigate, "click openLoadoutsButton", "click createButton",
-                "click portListItemTemplateTurret(Clone)", "click /Prefabs/Turrets/lightGun", "click addButton", "click saveLoadoutButton");
+            // A second hull designed in the same visit, from the hull button.
+            Game.play(designFlakPicket);
+            Game.play("click hullButton", "click shipyard/shipbutton/Prefabs/Units/Ships/utility", "click openLoadoutsButton", "click createButton", "click saveLoadoutButton");
+            Assert.Equal(2, state.loadoutManager.GetLoadouts("Prefabs/Units/Ships/utility", player).Count);
             LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
 
-            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click stationFittingLink", "click shipListItemTemplate(Clone)");
-            Object.FindObjectsOfType<JALNERO.UI.CampaignManager.Fitting.Loadouts.LoadoutButton>().Single(b => b.loadoutData == design).selectLoadout();
+            // The list offers the chosen ship's hull's loadouts only.
+            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click stationFittingLink", "click shipListItemTemplate(Clone)", "wait 1s");
+            Assert.All(Object.FindObjectsOfType<JALNERO.UI.CampaignManager.Fitting.Loadouts.LoadoutButton>(), b => Assert.Equal(frigate, b.loadoutData.shipPresetData.shipPrefabName));
+            Game.play("click Flak Picket");
             Assert.Single(playerFleet("p-home").ships, s => s.getShipPreset().Matches(design.shipPresetData));
             Assert.Equal(6000 + GameDataGlobal.find<TurretData>("Prefabs/Turrets/flak").tradeCost, funds);
         }
@@ -176,18 +186,24 @@ namespace DFCore.Tests
         [Fact]
         public void ScrappingACapturedHullReverseEngineersIt()
         {
-            newPrelude();
+            // The story's fleet wins at Needle, then captures the heavy cruiser at Stronghold by the console.
+            PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
+            Game.start();
+            Game.play("key LeftControl+BackQuote", "type devtools", "type hide");
+            Game.play(GameSpeedTests.toBattle);
+            Game.play("key LeftControl+BackQuote", "type win", "type hide", "wait 5s", "click VictoryStateUIController.returnToManager", "wait 3s",
+                "click Hub: s-ambush", "click FactionFleet.checkboxClick", "rightclick Hub: s-enemy", "click ManagerController.turnButtonHandler", "wait 5s",
+                "click Hub: s-enemy", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s",
+                "click ShipDeployListController.deployAll", "wait 3s", "point bgHeavyCruiser", "key Mouse0",
+                "key LeftControl+BackQuote", "type capture 0", "type win", "type hide", "wait 5s", "click VictoryStateUIController.returnToManager", "wait 3s");
             const string cruiser = "Prefabs/Units/Ships/bgHeavyCruiser";
-            StarFleet prize = new StarFleet(system("p-home"), player);
-            ShipStock captured = new ShipStock(state.loadoutManager.GetDefaultLoadout(cruiser, player), player, system("p-home"), state);
-            prize.Add(captured, true);
-            int scrapValue = captured.GetScrapValue();
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.FleetSettings, prize);
-            Game.play("click ShipRow.ReverseEngineerButtonHandler", "click ShipRow.ReverseEngineerButtonConfirmHandler",
+            ShipStock captured = system("s-enemy").GetAllShips(player, true).Single(s => s.getPrefabName() == cruiser);
+            int scrapValue = captured.GetScrapValue(), before = funds;
+            Game.play("click Hub: s-enemy", "click FactionFleet.FleetManagerButtonHandler", "click reverseEngineerButton", "click reverseEngineerConfirmButton",
                 "click ReverseEngineeringStatusButtonController.handleClick");
 
-            Assert.Empty(prize.ships);
-            Assert.Equal(6000 + scrapValue, funds);
+            Assert.True(captured.isDestroyed());
+            Assert.Equal(before + scrapValue, funds);
             Assert.Equal(1, state.tech.GetForFaction(player, cruiser).reverseEngineeringProgress);
             Assert.False(state.tech.isUnlocked(player, GameDataGlobal.find<ShipData>(cruiser)));
             Assert.Contains("reProgressText: \"1/3\"", Player.Program.screen());

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0..T2>
 // (listener lists). "Persistent" listeners (the ones a scene file would carry) are added with the
 // stand-in method AddPersistentListener and counted by GetPersistentEventCount; Invoke runs the
-// persistent listeners first, then the runtime ones, as the engine does.
+// persistent listeners first, then the runtime ones, as the engine does. Instantiate copies only the
+// persistent listeners (a runtime listener is not serialized), pointed at the clone's own object where
+// their target lies inside the cloned tree.
 using System;
 using System.Collections.Generic;
 
@@ -18,8 +20,14 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() { return persistentCount; }
     }
 
+    /// <summary>A listener list as Instantiate copies it: its persistent listeners, each through retarget.</summary>
+    internal interface IPersistentListeners
+    {
+        object CopyPersistent(Func<Delegate, Delegate> retarget);
+    }
+
     /// <summary>Shared listener list: persistent listeners first, runtime listeners after.</summary>
-    internal sealed class ListenerList<TDelegate> where TDelegate : class
+    internal sealed class ListenerList<TDelegate> : IPersistentListeners where TDelegate : class
     {
         private readonly List<TDelegate> persistent = new List<TDelegate>();
         private readonly List<TDelegate> runtime = new List<TDelegate>();
@@ -29,6 +37,13 @@ namespace UnityEngine.Events
         public void Add(TDelegate d) { if (d != null) runtime.Add(d); }
         public void Remove(TDelegate d) { runtime.Remove(d); }
         public void RemoveAll() { runtime.Clear(); }
+
+        public object CopyPersistent(Func<Delegate, Delegate> retarget)
+        {
+            var copy = new ListenerList<TDelegate>();
+            foreach (TDelegate d in persistent) copy.persistent.Add((TDelegate)(object)retarget((Delegate)(object)d));
+            return copy;
+        }
 
         /// <summary>Snapshot, so listeners may add or remove listeners while being called.</summary>
         public TDelegate[] Snapshot()

@@ -7,6 +7,8 @@
 // set), otherwise only the fields the engine would serialize (public or [SerializeField], not
 // [NonSerialized], not readonly). Delegates are never copied onto a component (the clone keeps its
 // constructor value). Plain [Serializable] class values (and stand-in class values) are deep-copied.
+// A UnityEvent keeps only its persistent listeners; one whose target is an object or component of the
+// cloned tree calls the clone's matching one (runtime AddListener listeners are not copied).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -164,6 +166,14 @@ namespace UnityEngine.StandIn
             return !(ns == "System" || ns.StartsWith("System.") || ns.StartsWith("Microsoft.") || ns.StartsWith("Newtonsoft."));
         }
 
+        static Delegate Retarget(Delegate d, Ctx ctx)
+        {
+            object clone;
+            Object target = d.Target as Object;
+            if ((object)target == null || !ctx.map.TryGetValue(target, out clone)) return d;
+            return Delegate.CreateDelegate(d.GetType(), clone, d.Method);
+        }
+
         static object CopyValue(object v, Ctx ctx, int depth)
         {
             if (v == null) return null;
@@ -177,6 +187,8 @@ namespace UnityEngine.StandIn
             if (t.IsPrimitive || t.IsEnum || t.IsValueType || v is string || v is Delegate || v is Type) return v;
             object seen;
             if (ctx.map.TryGetValue(v, out seen)) return seen;
+            UnityEngine.Events.IPersistentListeners listeners = v as UnityEngine.Events.IPersistentListeners;
+            if (listeners != null) return ctx.map[v] = listeners.CopyPersistent(d => Retarget(d, ctx));
             if (depth > 10) return v;
 
             Array arr = v as Array;
