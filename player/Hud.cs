@@ -61,7 +61,7 @@ namespace Player
             palette.AddComponent(type("CommandPalette"));
             Wiring.add<ModulePanelController>("moduleContainer", palette);
             Wiring.node("Weapons", palette).AddComponent(type("Weapons"));
-            Wiring.node("Hangars", palette).AddComponent(type("Hangars"));
+            hangars(palette, root.GetComponentInChildren<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>(true));
             tactics(palette);
             refs.shortcutController = Wiring.add<ShortcutController>("shortcutController", ui);
             refs.shortcutController.modulePanelController = palette.GetComponentInChildren<ModulePanelController>(true);
@@ -79,6 +79,27 @@ namespace Player
             if (build)
                 list.stationItemTemplate.buildProgressUIController = Wiring.add<BuildProgressUIController>("buildProgressUIController", list.stationItemTemplate.gameObject);
             return list;
+        }
+
+        /// <summary>
+        /// The hangars page: launch all (the page's own launch) and dock all (the carrier panel's),
+        /// each with its shortcut.
+        /// </summary>
+        static void hangars(GameObject palette, JALNERO.UI.Tactical.CarrierManager.CarrierManagerController carriers)
+        {
+            GameObject page = Wiring.node("Hangars", palette);
+            Component component = page.AddComponent(type("Hangars"));
+            UnityEngine.Events.UnityAction launch = (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), component, "launchButton");
+            foreach (var (name, input, action) in new[] { ("LaunchAll", "OrderLaunchAll", launch), ("DockAll", "OrderDockAll", (UnityEngine.Events.UnityAction)carriers.dockAll) })
+            {
+                GameObject button = Wiring.node(name, page);
+                UnityEngine.UI.Button click = button.AddComponent<UnityEngine.UI.Button>();
+                ConfigurableButton configurable = button.AddComponent<ConfigurableButton>();
+                configurable.button = click;
+                configurable.shortcut = input;
+                button.AddComponent(type("CommandPaletteButton"));
+                click.onClick.AddPersistentListener(action);
+            }
         }
 
         /// <summary>

@@ -153,15 +153,24 @@ namespace DFCore.Tests
         [Fact]
         public void AutoResolveGivesAReportAndResultsWithoutTheBattleScene()
         {
+            // The sector assault's fleet meets the defence of Core: contested, where the game offers auto-resolve.
             Game.start();
-            Game.play(GameSpeedTests.toBattle.Take(GameSpeedTests.toBattle.Length - 2).ToArray());
-            Game.play("click MissionInfoController.autoResolveBattle", "wait 3s");
+            Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
+            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
+            StarSystem core = supervisor.match.state.starMap.findByRefName("a-core");
+            Assert.True(core.IsContested());
+            Game.play("click Hub: a-core", "click MissionMiniInfoController.viewDetails");
+            Assert.True(Object.FindObjectOfType<JALNERO.UI.CampaignManager.Starmap.HubData.MissionInfoController>().autoResolveButton.activeInHierarchy);
+            Game.play("click autoResolveButton", "wait 3s");
 
             Assert.Equal("manager", SceneManager.GetActiveScene().name);
-            Assert.Contains("battleReportController/battleReport/systemName/textComponent: \"Needle\"", Player.Program.screen());
-            StarSystem needle = supervisor.match.state.starMap.findByRefName("s-ambush");
-            Assert.Empty(needle.GetAllShips(supervisor.match.state.factionStates.factionDataCollection.getById(1), true));
-            Assert.Equal(5, needle.GetAllShips(supervisor.match.state.factionStates.localPlayerFaction, true).Count);
+            Assert.Contains("battleReportController/battleReport/systemName/textComponent: \"Core\"", Player.Program.screen());
+            BattleReport report = Service<BattleReportService>.GetInstance().getBattleReport();
+            Assert.True(report.autoBattle);
+            Assert.False(core.IsContested());
+            Assert.All(report.lostShips.Values.SelectMany(l => l), s => Assert.True(s.isDestroyed()));
+            Assert.NotEmpty(report.lostShips.Values.SelectMany(l => l));
         }
 
         [Fact]
@@ -175,26 +184,28 @@ namespace DFCore.Tests
             Assert.Equal(carrier.databaseShip.shipStock, panel.selectedCarrier.Single());
             Assert.Equal(4, panel.listedHangarItems.Count(i => i.squadron != null && i.dockedIndicator.gameObject.activeSelf && i.listedUnits.Count(u => u.activeLight.gameObject.activeSelf) == 3));
 
-            Game.play("point odysseyCarrier", "key Mouse0", "click CarrierManagerController.launchAll", "wait 20s");
+            Game.play("point odysseyCarrier", "key Mouse0", "key LeftShift+T", "wait 20s");
             Assert.Equal(12, carrier.hangar.hangarGroupLaunched.Count);
             Assert.Equal(4, carrier.hangar.getLaunchedSquadronLeaders().Count);
             Assert.All(carrier.hangar.hangarGroupLaunched, f => Assert.Equal(carrier, f.launchedFrom));
 
-            // One fighter is shot down out there; its squadron docks two strong and the carrier builds the third again.
-            ShipStock leader = carrier.hangar.getLaunchedSquadronLeaders()[0];
-            OperationsControl lost = leader.squadron.members.First(m => m != leader).ops;
-            lost.hull.takeHit(lost.hull.getMaxHull() * 10f, new Modifier(), lost.transform.position, null);
-            Game.play("wait 2s");
-            Assert.Equal(2, leader.squadron.members.Count);
-            Assert.Equal(2, panel.listedHangarItems.Single(i => i.squadron == leader.squadron).listedUnits.Count(u => u.activeLight.gameObject.activeSelf));
+            // A squadron's leader is shot down out there (the console's klf): a wingman takes the lead, the squadron
+            // docks two strong and the carrier builds the third again.
+            Game.play("click HangarItem.squadronSelectButtonHandler");
+            Squadron squadron = ShipSelection.selectedShipOps[0].databaseShip.shipStock.squadron;
+            ShipStock leader = squadron.leader;
+            Game.play("key LeftControl+BackQuote", "type devtools", "type klf", "key LeftControl+BackQuote", "point odysseyCarrier", "key Mouse0", "wait 2s");
+            Assert.Equal(2, squadron.members.Count);
+            Assert.Contains(squadron.leader, squadron.members.Where(m => m != leader));
+            Assert.Equal(2, panel.listedHangarItems.Single(i => i.squadron == squadron).listedUnits.Count(u => u.activeLight.gameObject.activeSelf));
             Assert.All(panel.listedHangarItems, i => Assert.False(i.dockedIndicator.gameObject.activeSelf));
 
-            Game.play("click CarrierManagerController.dockAll");
+            Game.play("key LeftShift+R");
             Assert.All(carrier.hangar.getLaunchedSquadronLeaders(), l => Assert.Equal(Job.Dock, l.ops.aiControl.state.GetJob()));
             Game.play("wait 60s");
             Assert.Empty(carrier.hangar.hangarGroupLaunched);
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
-            Assert.Equal(3, leader.squadron.members.Count);
+            Assert.Equal(3, squadron.members.Count);
             Assert.Equal(12, carrier.hangar.hangarGroupDocked.Count);
             Assert.Equal(4, panel.listedHangarItems.Count(i => i.dockedIndicator.gameObject.activeSelf));
         }
@@ -205,9 +216,6 @@ namespace DFCore.Tests
             const string knight = "Prefabs/Units/Ships/Knight";
             MapController map = battle(knight, knight);
             Faction enemy = supervisor.match.state.factionStates.factionDataCollection.getById(1);
-            // An AI that meets the raiders already in the battle, as the one set up with the battle meets those present.
-            map.tacticalAi[0].Dispose();
-            map.tacticalAi[0] = new JALNERO.Core.Tactical.TacticalAI.TacticalAI(enemy, supervisor.match.state);
             List<OperationsControl> raiders = ships(1);
 
             Game.play("wait 17s");

@@ -7,9 +7,10 @@
 //   PlayerLoop.RunFrames(60);   // or Frame(dt), RunSeconds(s)
 //
 // One frame: Time advances (deltaTime = dt * timeScale, unscaledDeltaTime = dt), input state steps,
-// pending Start()s, Update, coroutines (yield null / nested IEnumerator / Coroutine / WaitForSeconds /
+// pending Start()s, Hooks.BeforeUpdate (physics triggers, as Unity's physics step comes before Update),
+// Update, coroutines (yield null / nested IEnumerator / Coroutine / WaitForSeconds /
 // CustomYieldInstruction such as WaitForSecondsRealtime), Invoke timers, LateUpdate,
-// Hooks.AfterLateUpdate (physics triggers, tweens: implemented by the other stand-in files),
+// Hooks.AfterLateUpdate (tweens; the hooks are implemented by the other stand-in files),
 // WaitForEndOfFrame coroutines, deferred destroys, then a pending scene load.
 //
 // Scene builders: Awake/OnEnable run as objects get components (AddComponent on an active object).
@@ -27,7 +28,8 @@ namespace UnityEngine.StandIn
     {
         static partial void stepPhysics();
         static partial void stepTweens();
-        internal static void AfterLateUpdate() { stepPhysics(); stepTweens(); }
+        internal static void BeforeUpdate() { stepPhysics(); }
+        internal static void AfterLateUpdate() { stepTweens(); }
     }
 
     public static class PlayerLoop
@@ -90,6 +92,7 @@ namespace UnityEngine.StandIn
                 Input.BeginFrame();
 
                 RunStarts();
+                try { Hooks.BeforeUpdate(); } catch (Exception e) { Runtime.Report(e); }
                 RunUpdates(false);
                 Runtime.RunCoroutines();
                 Runtime.RunInvokes();

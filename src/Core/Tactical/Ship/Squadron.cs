@@ -162,6 +162,10 @@ namespace JALNERO.Core.Tactical.Ship {
 						return members[i];
 					}
 				}
+				// A fully launched squadron has no docked member: a surviving member takes the lead.
+				if(members.Count > 0) {
+					return members[0];
+				}
 			}
 
 			Debug.LogError("Could not find replacement squadron leader!");

@@ -196,8 +196,12 @@ namespace JALNERO.Core.Tactical.TacticalAI
                 // since the last tick are grouped.
                 if (!this.firstUpdateComplete)
                 {
+                    // The summoner values the sides again now that the starting ships have jumped in.
+                    summoner = new Summoner(this.faction, this.victoryService.location, Service<SupervisorService>.GetInstance().match.state);
                     this.newMySquads = AITools.createSquads(shipsByGroup(getMyShips(), true));
                     this.newEnemySquads = AITools.createSquads(shipsByGroup(getVisibleEnemyShips()));
+                    this.arrivedMyShips.Clear();
+                    this.arrivedEnemyShips.Clear();
                     this.firstUpdateComplete = true;
                 }
                 else
