@@ -70,7 +70,9 @@ namespace Player
             Wiring.add<JALNERO.Menu.Fader>("Fader", root);
             // The carrier panel, and the order palette: one button per order, by the name the
             // palette looks it up by, with the input that is its shortcut.
-            Wiring.add<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>("CarrierManagerController", root);
+            JALNERO.UI.Tactical.CarrierManager.CarrierManagerController carriers = Wiring.add<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>("CarrierManagerController", root);
+            // Its hangar readout (refnames, status and leader of each craft) is a developer's aid, left hidden.
+            carriers.carrierContent = Wiring.add<UnityEngine.UI.Text>("carrierContent", carriers.gameObject, false);
             GameObject orders = Wiring.node("Orders", root);
             for (int i = 0; i < orderButtons.Length; i += 2)
             {

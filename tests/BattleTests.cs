@@ -176,7 +176,10 @@ namespace DFCore.Tests
         [Fact]
         public void CarrierLaunchesItsSquadronsDocksThemOnRecallAndRebuildsALostFighter()
         {
-            battle("Prefabs/Units/Ships/odysseyCarrier");
+            // The story's carrier group joins at Haven after two turns, and goes with the fleet.
+            Game.start();
+            Game.play(GameSpeedTests.toBattle.Take(2).Concat(new[] { "click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s" }).Concat(GameSpeedTests.toBattle.Skip(2)).ToArray());
+            Game.play("click ShipDeployListController.deployAll", "wait 10s");
             OperationsControl carrier = ship("odysseyCarrier");
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
             // The carrier panel shows the carrier from the start: one slot per squadron, docked, with a light per fighter.
@@ -184,7 +187,8 @@ namespace DFCore.Tests
             Assert.Equal(carrier.databaseShip.shipStock, panel.selectedCarrier.Single());
             Assert.Equal(4, panel.listedHangarItems.Count(i => i.squadron != null && i.dockedIndicator.gameObject.activeSelf && i.listedUnits.Count(u => u.activeLight.gameObject.activeSelf) == 3));
 
-            Game.play("point odysseyCarrier", "key Mouse0", "key LeftShift+T", "wait 20s");
+            // Launched as the carrier goes into the fight.
+            Game.play("point odysseyCarrier", "key Mouse0", "key LeftShift+T", "point bgDestroyer", "key Mouse1", "wait 20s");
             Assert.Equal(12, carrier.hangar.hangarGroupLaunched.Count);
             Assert.Equal(4, carrier.hangar.getLaunchedSquadronLeaders().Count);
             Assert.All(carrier.hangar.hangarGroupLaunched, f => Assert.Equal(carrier, f.launchedFrom));
@@ -194,6 +198,7 @@ namespace DFCore.Tests
             Game.play("click HangarItem.squadronSelectButtonHandler");
             Squadron squadron = ShipSelection.selectedShipOps[0].databaseShip.shipStock.squadron;
             ShipStock leader = squadron.leader;
+            int exceptions = UnityEngine.StandIn.PlayerLoop.exceptionCount;
             Game.play("key LeftControl+BackQuote", "type devtools", "type klf", "key LeftControl+BackQuote", "point odysseyCarrier", "key Mouse0", "wait 2s");
             Assert.Equal(2, squadron.members.Count);
             Assert.Contains(squadron.leader, squadron.members.Where(m => m != leader));
@@ -203,6 +208,9 @@ namespace DFCore.Tests
             Game.play("key LeftShift+R");
             Assert.All(carrier.hangar.getLaunchedSquadronLeaders(), l => Assert.Equal(Job.Dock, l.ops.aiControl.state.GetJob()));
             Game.play("wait 60s");
+            // Nothing thrown on the way: not for the lost leader, nor for the fighters that dock into the fighting carrier
+            // (their flow boxes are gone before its next trigger step).
+            Assert.Equal(exceptions, UnityEngine.StandIn.PlayerLoop.exceptionCount);
             Assert.Empty(carrier.hangar.hangarGroupLaunched);
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
             Assert.Equal(3, squadron.members.Count);
