@@ -8,6 +8,7 @@ using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Tactical.ShipUI;
 using JALNERO.UI.Widgets.Dropdown;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Player
 {
@@ -62,12 +63,20 @@ namespace Player
 
         public static void tactical(GameObject camera)
         {
-            camera.AddComponent<CameraPosition>();
+            // The camera starts out from the map's centre, beyond the biggest station there (radius 250).
+            CameraPosition view = camera.AddComponent<CameraPosition>();
+            view.cameraDistance = view.cameraDistanceFollower = 500f;
             Wiring.runtimeOnly.Add(typeof(ShipUI));
             GameObject root = camera.transform.parent.gameObject;
             // The deploy list (player ships waiting in hyperspace) beside the ship list.
             // The screen fader the end-of-battle overlay fades out with.
             Wiring.add<JALNERO.Menu.Fader>("Fader", root);
+            endScreen(root);
+            withdraw(root);
+            // A notification on screen is a line of text.
+            JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager notifications = root.GetComponentInChildren<JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager>(true);
+            notifications.notificationTemplate = Wiring.node("notificationTemplate", notifications.gameObject, false);
+            Wiring.add<TMPro.TextMeshProUGUI>("text", notifications.notificationTemplate);
             // The carrier panel, and the order palette: one button per order, by the name the
             // palette looks it up by, with the input that is its shortcut.
             Wiring.add<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>("CarrierManagerController", root);
@@ -99,6 +108,48 @@ namespace Player
                                 made |= template(behaviour, templateFields[i][j], templates[i][j + 1]);
             }
             ((ShipList)deployList.GetType().GetField("shipList").GetValue(deployList)).operatingMode = ShipList.OperatingMode.Deploy;
+        }
+
+        /// <summary>
+        /// The end-of-battle overlay: its background, the victory and defeat texts, and the
+        /// continue, load and restart buttons, all off until the mission ends.
+        /// </summary>
+        static void endScreen(GameObject root)
+        {
+            Component overlay = root.GetComponentInChildren(game("Assets.Script.Fleet.UI.Tactical.VictoryStateUIController"), true);
+            Wiring.set(overlay, "background", Wiring.node("background", overlay.gameObject, false));
+            Wiring.set(overlay, "victoryText", label(Wiring.node("victoryText", overlay.gameObject, false), "Victory"));
+            Wiring.set(overlay, "defeatText", label(Wiring.node("defeatText", overlay.gameObject, false), "Defeat"));
+            GameObject buttons = Wiring.node("buttonsContainer", overlay.gameObject, false);
+            Wiring.set(overlay, "buttonsContainer", buttons);
+            Wiring.set(overlay, "continueButton", button(buttons, "continueButton", "Continue", false, (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), overlay, "returnToManager")));
+            Wiring.set(overlay, "loadButton", button(buttons, "loadButton", "Load", false, () => JALNERO.Service<JALNERO.Core.Supervisor.SupervisorService>.GetInstance().loadAutosave()));
+            Wiring.set(overlay, "restartButton", button(buttons, "restartButton", "Restart", false, (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), overlay, "restartMission")));
+        }
+
+        /// <summary>The withdraw button, shown once the player has no ship left to fight, and its countdown with a cancel button.</summary>
+        static void withdraw(GameObject root)
+        {
+            Assets.Script.Fleet.Game.Tactical.WithdrawController withdraw = root.GetComponentInChildren<Assets.Script.Fleet.Game.Tactical.WithdrawController>(true);
+            withdraw.withdrawContainer = Wiring.node("withdrawContainer", withdraw.gameObject);
+            button(withdraw.withdrawContainer, "withdrawButton", "Withdraw", true, withdraw.withdrawButtonHandler);
+            withdraw.withdrawCancelContainer = Wiring.node("withdrawCancelContainer", withdraw.gameObject, false);
+            button(withdraw.withdrawCancelContainer, "withdrawCancelButton", "Cancel", true, withdraw.withdrawCancelHandler);
+            withdraw.withdrawCancelCounter = Wiring.add<TMPro.TextMeshProUGUI>("withdrawCancelCounter", withdraw.withdrawCancelContainer);
+        }
+
+        static GameObject button(GameObject parent, string name, string text, bool active, UnityAction onClick)
+        {
+            GameObject go = Wiring.node(name, parent, active);
+            go.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(onClick);
+            label(Wiring.node("label", go), text);
+            return go;
+        }
+
+        static GameObject label(GameObject go, string text)
+        {
+            go.AddComponent<TMPro.TextMeshProUGUI>().text = text;
+            return go;
         }
 
         static bool template(MonoBehaviour owner, string field, Type component)

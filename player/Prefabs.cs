@@ -99,9 +99,9 @@ namespace Player
         /// <summary>
         /// A ship, station, asteroid or wormhole: UnitPrefabInfo on the root, a banking part holding
         /// the hull model (sized from the data's radius) with an aim point and one port marker per
-        /// slot (on top and, every second one, on the belly), the pathfinding colliders on their layers, an engine point, hangar points for
-        /// carriers, surface dock points for what docks, mines or is captured, and the wormhole's
-        /// animator.
+        /// slot (on top and, every second one, on the belly), the pathfinding colliders on their layers
+        /// (none for the wormhole, no obstacle), an engine point, hangar points for carriers, surface
+        /// dock points for what docks, mines or is captured, and the wormhole's animator.
         /// </summary>
         static GameObject ship(ShipData data)
         {
@@ -131,10 +131,15 @@ namespace Player
             }
 
             info.turretFollower = child("turretFollower", root, new Vector3(0f, 0f, radius * 4f));
-            BoxCollider pathfinding = child("pathfinding", root, Vector3.zero, "PathfindingCollider").AddComponent<BoxCollider>();
-            pathfinding.size = half * 2f;
-            pathfinding.isTrigger = true;
-            info.pathfindingCollider = pathfinding;
+            // A wormhole is no obstacle: ships leaving fly up to its face, where WormholeExitTraffic
+            // places their exit slots.
+            if (!data.isJumpGate)
+            {
+                BoxCollider pathfinding = child("pathfinding", root, Vector3.zero, "PathfindingCollider").AddComponent<BoxCollider>();
+                pathfinding.size = half * 2f;
+                pathfinding.isTrigger = true;
+                info.pathfindingCollider = pathfinding;
+            }
             BoxCollider destination = child("pathfindingDestination", root, Vector3.zero, "PathfindingDestinationCollider").AddComponent<BoxCollider>();
             destination.size = half * 2f;
             info.pathfindingDestinationCollider = destination;

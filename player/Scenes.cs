@@ -44,6 +44,7 @@ namespace Player
                 typeof(ReverseEngineeringStatusButtonController), typeof(Fader)));
             PlayerLoop.RegisterScene(SupervisorService.tacticalSceneName, () => build(Battle.tactical,
                 typeof(MusicPlayer), typeof(MapController), typeof(GameUIReferences), typeof(MapController).Assembly.GetType("Assets.Script.Fleet.UI.Tactical.VictoryStateUIController"),
+                typeof(Assets.Script.Fleet.Game.Tactical.WithdrawController),
                 typeof(JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationManager), typeof(ConsoleView)));
         }
 

@@ -67,7 +67,9 @@ namespace DFCore.Tests
             Assert.Equal(5, waiting.Count);
             Assert.Empty(ships(0));
 
-            Game.play("click ShipDeployListController.deployAll", "wait 10s");
+            Game.play("click ShipDeployListController.deployAll", "wait 2s");
+            Assert.Contains("TacticalNotificationManager/notificationTemplate(Clone)/text: \"5 ships have arrived\"", Player.Program.screen());
+            Game.play("wait 8s");
             OperationsControl crossing = MapController.getWormholeByDestination(supervisor.match.state.starMap.findByRefName("s-cross"));
             Assert.Equal(5, ships(0).Count);
             Assert.All(waiting, s => Assert.Equal(StockItemStatus.Active, s.getStatus()));
@@ -109,6 +111,9 @@ namespace DFCore.Tests
             MapController map = battle();
             List<ShipStock> raiders = ships(1).Select(o => o.databaseShip.shipStock).ToList();
             OperationsControl knight = ship("Knight");
+            MonoBehaviour overlay = Object.FindObjectsOfType<MonoBehaviour>().First(b => b.GetType().Name == "VictoryStateUIController");
+            System.Func<string, bool> shown = field => ((GameObject)overlay.GetType().GetField(field).GetValue(overlay)).activeInHierarchy;
+            Assert.All(new[] { "victoryText", "defeatText", "buttonsContainer" }, field => Assert.False(shown(field)));
             Game.play("point Knight", "key Mouse0", "point bgDestroyer", "key Mouse1", "key Y", "key Y");
 
             Assert.True(UnityEngine.StandIn.PlayerLoop.RunUntil(() => map.currentMission.missionState != ConditionCompletionState.Incomplete, 9000));
@@ -116,11 +121,11 @@ namespace DFCore.Tests
             Game.play("wait 5s");
             Assert.All(raiders, r => Assert.True(r.isDestroyed() && r.ops == null));
             Assert.True(knight.hull.getHull() < knight.hull.getMaxHull());
-            MonoBehaviour overlay = Object.FindObjectsOfType<MonoBehaviour>().First(b => b.GetType().Name == "VictoryStateUIController");
-            Assert.True(((GameObject)overlay.GetType().GetField("victoryText").GetValue(overlay)).activeSelf);
+            Assert.Contains("VictoryStateUIController/victoryText: \"Victory\"", Player.Program.screen());
+            Assert.False(shown("defeatText"));
 
             BattleReport report = Service<BattleReportService>.GetInstance().getBattleReport();
-            Game.play("click VictoryStateUIController.returnToManager", "wait 3s");
+            Game.play("click continueButton", "wait 3s");
             Assert.Equal("manager", SceneManager.GetActiveScene().name);
             Faction player = supervisor.match.state.factionStates.localPlayerFaction;
             Assert.Contains(player, report.winners);
@@ -129,6 +134,25 @@ namespace DFCore.Tests
             StarSystem needle = supervisor.match.state.starMap.findByRefName("s-ambush");
             Assert.Empty(needle.GetAllShips(supervisor.match.state.factionStates.factionDataCollection.getById(1), true));
             Assert.Equal(5, needle.GetAllShips(player, true).Count);
+        }
+
+        [Fact]
+        public void WithEveryShipLostTheWithdrawButtonLosesTheBattleAndLoadGoesBackToTheStarmap()
+        {
+            MapController map = battle();
+            Assert.DoesNotContain("withdrawButton", Player.Program.screen());
+            foreach (OperationsControl o in ships(0))
+                o.hull.takeHit(o.hull.getMaxHull() * 10f, new Modifier(), o.transform.position, null);
+            Game.play("wait 2s", "click withdrawButton", "wait 3s");
+            Assert.Equal(ConditionCompletionState.Incomplete, map.currentMission.missionState);
+
+            Game.play("wait 3s");
+            Assert.Equal(ConditionCompletionState.Failed, map.currentMission.missionState);
+            string screen = Player.Program.screen();
+            Assert.Contains("VictoryStateUIController/defeatText: \"Defeat\"", screen);
+            Assert.DoesNotContain("victoryText", screen);
+            Game.play("click loadButton", "wait 3s");
+            Assert.Equal("manager", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -148,6 +172,17 @@ namespace DFCore.Tests
             Game.play("point Knight", "key Mouse0", "point bgDestroyer", "key Mouse1", "key Y", "key Y");
             Assert.True(UnityEngine.StandIn.PlayerLoop.RunUntil(() => map.currentMission.missionState != ConditionCompletionState.Incomplete, 9000));
             Assert.Contains(gunship.databaseShip.shipStock, Service<BattleReportService>.GetInstance().getBattleReport().getCapturedShipsFor(player));
+        }
+
+        [Fact]
+        public void BothFrigatesSentThroughAWormholeJumpOut()
+        {
+            battle();
+            List<ShipStock> frigates = ships(0).Where(o => o.name.StartsWith("recon-frigate")).Select(o => o.databaseShip.shipStock).ToList();
+            Game.play("click shipListStackItemTemplate(Clone)", "point Crossing", "key Mouse1", "wait 60s");
+
+            Assert.Equal(2, frigates.Count);
+            Assert.All(frigates, f => Assert.True(f.ops == null && f.getStatus() == StockItemStatus.Hyperspace));
         }
 
         [Fact]
@@ -240,6 +275,22 @@ namespace DFCore.Tests
             Game.play("key B", "click buildItemTemplate(Clone)", "wait 30s");
             Assert.Equal(6, ships(0).Count);
             Assert.True(state.factionStates.getFunds(player.factionId) < funds);
+        }
+
+        [Fact]
+        public void StationAtTheCentreOfStrongholdIsPointedAtAndAttacked()
+        {
+            Game.start();
+            Game.play("click HomeScreenMenuController.launchStoryCampaignGame", "wait 3s", "key LeftControl+BackQuote", "type devtools", "type revealmap on", "type hide");
+            foreach (string[] move in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-belt" }, new[] { "s-belt", "s-enemy" } })
+                Game.play("click Hub: " + move[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + move[1], "click ManagerController.turnButtonHandler", "wait 5s");
+            Game.play("click Hub: s-enemy", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s");
+            Game.play("click ShipDeployListController.deployAll", "wait 10s");
+            JALNERO.Core.Common.DevTools.cheatsEnable = JALNERO.Core.Common.DevTools.mapReveal = false;
+
+            Game.play("click Knight", "point bigStation", "key Mouse1");
+            Assert.Equal(Job.Attack, ship("Knight").aiControl.state.GetJob());
+            Assert.Equal(ship("bigStation").gameObject, ship("Knight").aiControl.getSingleTarget());
         }
 
         [Fact]
