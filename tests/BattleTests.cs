@@ -249,6 +249,8 @@ namespace DFCore.Tests
             List<ShipStock> summoned = supervisor.match.state.getTacticalSystem().GetAllShips(enemy, true).Where(s => raiders.All(r => r.databaseShip.shipStock != s)).ToList();
             Assert.NotEmpty(summoned);
             Assert.All(summoned, s => Assert.Equal("s-enemy", s.arrivedFrom.refName));
+            // The summons leave the faction's ships to choose from for its next battle.
+            Assert.NotEmpty(enemy.getPreferredShips());
 
             raiders[0].hull.takeHit(raiders[0].hull.getMaxHull() * 2f, new Modifier(), raiders[0].transform.position, null);
             Game.play("wait 6s");

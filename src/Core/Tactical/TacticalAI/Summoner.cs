@@ -191,7 +191,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
             if (canDo)
             {
                 float leftToSummon = value;
-                List<ShipData> preferredShips = this.faction.getPreferredShips();
+                List<ShipData> preferredShips = new List<ShipData>(this.faction.getPreferredShips());
 
                 // Each pass drops ships costing more than the credits left. The loop ends when
                 // nothing affordable remains, so a ship with zero or negative tradeCost would keep
