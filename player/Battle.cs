@@ -14,7 +14,8 @@ namespace Player
 {
     /// <summary>
     /// What the battle scene holds beyond its root behaviours: the camera's CameraPosition, a
-    /// screen fader, the deploy list (its ship list in deploy mode), the carrier panel, the order
+    /// screen fader, the end-of-battle overlay's texts and buttons, the withdraw button, the
+    /// notification template, the deploy list (its ship list in deploy mode), the carrier panel, the order
     /// palette, the build queues button, and the HUD's templates, each carrying the component the
     /// code clones it for.
     /// </summary>
