@@ -14,6 +14,8 @@ namespace DFCore.Tests
         public static void start()
         {
             PlayerLoop.ResetWorld();
+            // The same random draws whichever tests ran before (the AI places fleets at random).
+            PlayerLoop.SeedRandom(1);
             Service<SupervisorService>.Init();
             Service<ConsoleController>.Init();
             Player.Program.start();

@@ -73,10 +73,9 @@ namespace DFCore.Tests
             return UnityEngine.Object.FindObjectOfType<MapController>().currentMission;
         }
 
-        /// <summary>The menu's default campaign, the sector assault, its D-SEC placed as in a fresh run.</summary>
+        /// <summary>The menu's default campaign, the sector assault.</summary>
         static void sectorAssault()
         {
-            PlayerLoop.SeedRandom(1);
             Game.start();
             Game.play("wait 2s", "click TitleMenu.launchGame", "wait 3s");
         }
