@@ -230,14 +230,14 @@ namespace DFCore.Tests
             PlayerLoop.dataRoot = Path.Combine(Path.GetTempPath(), "df-campaign-" + Guid.NewGuid().ToString("N"));
             Game.start();
             const string knight = "Prefabs/Units/Ships/Knight";
-            Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s",
-                "click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
+            Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
+            // A design, and the fleet's first frigate (its second row) refitted to it.
+            Game.play(designFlakPicket);
+            Game.play("click DesignButtonController.handleClick", "click Hub: s-home", "click FactionFleet.FleetManagerButtonHandler", "click refitButton#2", "wait 1s", "click Flak Picket");
+            LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
+            Game.play("click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
                 "click ResearchCounterController.showTechTree", "click starmap/techTree/item/" + knight, "click researchConfirmButton",
                 "click Hub: s-home", "click StationController.constructionButtonPressed", "click buildButton", "click ShipyardController.incrementCount", "click purchaseConfirm_purchaseButton");
-            // A design, and a frigate refitted to it.
-            LoadoutData design = state.loadoutManager.AddLoadout(GameDataGlobal.find<ShipData>(frigate), player);
-            design.shipPresetData.turrets.Add(new ShipPresetData.ShipPresetTurret { turretPrefabName = "Prefabs/Turrets/mediumGun", port = 0 });
-            playerFleet("s-cross").ships.First(s => s.getPrefabName() == frigate).EquipForLoadout(design);
             Game.play("click Hub: s-cross", "click FactionFleet.checkboxClick", "rightclick Hub: s-ambush", "click turnButton", "wait 5s");
             int turn = state.turn, money = funds, research = state.factionStates.getResearch(player.factionId);
             Match saved = Service<SupervisorService>.GetInstance().match;
