@@ -156,6 +156,23 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void WithdrawLosesTheKillAllBattleOfAContestedSystemWithNoMissionOfItsOwn()
+        {
+            Game.start();
+            Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
+            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
+                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            Game.play("click Hub: a-core", "click battleButton", "click startBattleButton", "wait 5s", "click ShipDeployListController.deployAll", "wait 15s");
+            MapController map = Object.FindObjectOfType<MapController>();
+            foreach (OperationsControl o in ships(0))
+                o.hull.takeHit(o.hull.getMaxHull() * 10f, new Modifier(), o.transform.position, null);
+            Game.play("wait 2s", "click withdrawButton", "wait 8s");
+
+            Assert.Equal(ConditionCompletionState.Failed, map.currentMission.missionState);
+            Assert.Contains("VictoryStateUIController/defeatText: \"Defeat\"", Player.Program.screen());
+        }
+
+        [Fact]
         public void MarinesCaptureADisarmedRaiderThatTheReportCountsAsCaptured()
         {
             MapController map = battle();

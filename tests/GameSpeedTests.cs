@@ -60,6 +60,9 @@ namespace DFCore.Tests
             Assert.Equal(2f, Time.timeScale);
             Game.play("key Escape", "click quitToMenuButton", "wait 3s");
             Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+            // The next game starts at the default speed.
+            Game.play(toBattle);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]

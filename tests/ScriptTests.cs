@@ -218,6 +218,14 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void EnemyFleetsArePlacedWithoutTakingTheMinersFromTheFactionsShips()
+        {
+            sectorAssault();
+            Faction dsec = supervisor.match.state.factionStates.factionDataCollection.getById(1);
+            Assert.Contains(dsec.getPreferredShips(), s => s.canMine);
+        }
+
+        [Fact]
         public void SectorAssaultIsLostWithTheLastFootholdAndOffersTheAutosave()
         {
             sectorAssault();

@@ -40,8 +40,8 @@ namespace JALNERO.Core.Starmap
                 {
                     var enemy = enemies[e]; //setup enemy faction
 
-                    var enemyShips = enemy.getPreferredShips();
-                    // Mining ships are dropped so generated fleets hold only non-mining ships.
+                    var enemyShips = new List<ShipData>(enemy.getPreferredShips());
+                    // Mining ships are dropped (from a copy) so generated fleets hold only non-mining ships.
                     enemyShips.RemoveAll(item => item.canMine); //remove all mining ships
                     // Called once per enemy, so every enemy rolls over the same candidate systems;
                     // a later enemy's fleet at a system already in fleetLocations makes Add throw

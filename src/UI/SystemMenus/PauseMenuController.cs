@@ -64,6 +64,7 @@ namespace JALNERO.UI.SystemMenus
             SupervisorService supervisor = Service<SupervisorService>.GetInstance();
             if (supervisor.match != null)
             {
+                supervisor.match.resetGameSpeed();
                 supervisor.match.SetPausedFromGlobal(false);
             }
             gameObject.SetActive(false);

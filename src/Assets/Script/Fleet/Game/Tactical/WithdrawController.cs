@@ -91,7 +91,7 @@ namespace Assets.Script.Fleet.Game.Tactical
 
 		private void doWithdraw()
 		{
-			Service<SupervisorService>.GetInstance().match.state.getTacticalSystem().GetPlayableMission().setMissionState(ConditionCompletionState.Failed);
+			mapController.currentMission.setMissionState(ConditionCompletionState.Failed);
 		}
 
         private void shipAddHandler(object sender, GameEventArgsOps e)
