@@ -103,6 +103,9 @@ namespace Player
             // The modal screens first, so that the panels' references to their parts find them.
             Wiring.fill(root.GetComponentInChildren<ModalManager>(true).gameObject);
             Wiring.fill(root);
+            // The station's build progress sits in the section shown while an order is under way, the station's own in its building section.
+            hubData.stationController.underConstructionController.transform.SetParent(hubData.stationController.yesConstruction.transform, false);
+            hubData.stationController.stationUnderConstructionController.transform.SetParent(hubData.stationController.buildingStationContainer.transform, false);
             // The end-turn button ends the turn; the network status icon shows (PlayBackwards) and hides (Play) by scaling.
             root.GetComponentInChildren<JALNERO.UI.CampaignManager.TurnButtonController>(true).turnButton.onClick.AddPersistentListener(root.GetComponentInChildren<ManagerController>(true).turnButtonHandler);
             ScaleChange iconAnimation = starmap.networkStatusIconTemplate.gameObject.AddComponent<ScaleChange>();
@@ -203,6 +206,14 @@ namespace Player
             }
             editor.nameField.onSubmit.AddPersistentListener(name => editor.setSelectedLoadoutName());
             editor.hullButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(() => editor.shipHullListController.gameObject.SetActive(true));
+            // Each fleet row's select box (its check inside it), settings button, and name, which opens the name
+            // field; the field's end of edit renames the fleet.
+            FactionFleet fleetRow = hubData.factionTemplate.GetComponent<FactionContainer>().factionFleetTemplate.GetComponent<FactionFleet>();
+            fleetRow.selectedCheck.transform.SetParent(fleetRow.checkBox.transform, false);
+            fleetRow.checkBox.AddComponent<Button>().onClick.AddPersistentListener(fleetRow.checkboxClick);
+            fleetRow.fleetManagerButton.AddComponent<Button>().onClick.AddPersistentListener(fleetRow.FleetManagerButtonHandler);
+            fleetRow.fleetName.gameObject.AddComponent<Button>().onClick.AddPersistentListener(fleetRow.activateEditField);
+            fleetRow.fleetNameField.onEndEdit.AddPersistentListener(fleetRow.endEdit);
             // Each ship row's refit and reverse-engineer buttons (the latter in its panel, its confirm in its dialog).
             ShipRow shipRow = modals.fleetSettingsController.shipRowTemplate;
             shipRow.refitButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.RefitButtonHandler);
@@ -210,6 +221,13 @@ namespace Player
             shipRow.reverseEngineerButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.ReverseEngineerButtonHandler);
             shipRow.reverseEngineerButtonDialog.SetActive(false);
             button("reverseEngineerConfirmButton", shipRow.reverseEngineerButtonDialog, shipRow.ReverseEngineerButtonConfirmHandler);
+            // Its promote, upgrade and scrap buttons; the scrap's dialog, shut until asked, shows the value and confirms.
+            shipRow.promoteButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.PromoteButtonHandler);
+            shipRow.upgradeButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.UpgradeButtonHandler);
+            shipRow.scrapButton.AddComponent<Button>().onClick.AddPersistentListener(shipRow.ScrapButtonHandler);
+            shipRow.scrapButtonDialog.SetActive(false);
+            shipRow.scrapConfirmValue.transform.SetParent(shipRow.scrapButtonDialog.transform, false);
+            button("scrapConfirmButton", shipRow.scrapButtonDialog, shipRow.ScrapButtonConfirmHandler);
             foreach (EquipmentInfo equipment in root.GetComponentsInChildren<EquipmentInfo>(true))
             {
                 equipment.addButton.onClick.AddPersistentListener(equipment.doAttachButton);

@@ -263,21 +263,23 @@ namespace Player
             PlayerLoop.SetMousePosition(new Vector3(onScreen.x, onScreen.y, 0f));
         }
 
+        /// <summary>The text typed into the field that has the focus (else the one open), then Enter: its end of edit and submit.</summary>
         static void type(string text)
         {
             GameObject focused = UnityEngine.EventSystems.EventSystem.current != null ? UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject : null;
-            UnityEngine.UI.InputField field = focused != null ? focused.GetComponent<UnityEngine.UI.InputField>() : null;
+            UnityEngine.UI.Selectable field = focused != null && focused.activeInHierarchy
+                ? (UnityEngine.UI.Selectable)focused.GetComponent<UnityEngine.UI.InputField>() ?? focused.GetComponent<TMPro.TMP_InputField>() : null;
             if (field == null)
-                field = Object.FindObjectsOfType<UnityEngine.UI.InputField>().Where(f => f.isActiveAndEnabled).OrderBy(f => !f.isFocused).FirstOrDefault();
-            if (field != null)
-            {
-                field.SubmitText(text);
-                return;
-            }
-            TMPro.TMP_InputField tmpField = Object.FindObjectsOfType<TMPro.TMP_InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
-            if (tmpField == null)
+                field = Object.FindObjectsOfType<UnityEngine.UI.Selectable>()
+                    .Where(f => f.isActiveAndEnabled && (f is UnityEngine.UI.InputField || f is TMPro.TMP_InputField))
+                    .OrderBy(f => !(f is UnityEngine.UI.InputField u ? u.isFocused : ((TMPro.TMP_InputField)f).isFocused))
+                    .ThenBy(f => f is TMPro.TMP_InputField).FirstOrDefault();
+            if (field is UnityEngine.UI.InputField inputField)
+                inputField.SubmitText(text);
+            else if (field is TMPro.TMP_InputField tmpField)
+                tmpField.SubmitText(text);
+            else
                 throw new ArgumentException("no focused text field");
-            tmpField.SubmitText(text);
         }
 
         /// <summary>The texts, values and images' names of the active UI components, by object.</summary>

@@ -67,7 +67,7 @@ namespace DFCore.Tests
             Assert.Contains("+400", Player.Program.screen());
 
             StarFleet fleet = playerFleet("p-home");
-            Game.play("click FactionFleet.checkboxClick", "rightclick Hub: p-field");
+            Game.play("click checkBox", "rightclick Hub: p-field");
             Assert.Equal(new[] { "p-home", "p-field" }, fleet.GetPath().nodes.Select(n => ((StarSystem)n).refName));
 
             Game.play("click turnButton", "wait 3s");
@@ -105,19 +105,41 @@ namespace DFCore.Tests
             Game.play("click cancelBuildButton");
             Assert.Null(yard.getBuildOrder());
             Assert.Equal(6000, funds);
+            Assert.False(stationShowsBuildProgress());
 
             Game.play("click StationController.constructionButtonPressed", "click buildButton", "click purchaseConfirm_purchaseButton",
-                "click turnButton", "wait 3s");
+                "click turnButton", "wait 3s", "click Hub: p-home");
             Assert.Null(yard.getBuildOrder());
             Assert.Equal(3, system("p-home").GetAllShips(player, true).Count(s => s.getPrefabName() == frigate));
             Assert.Contains(state.notificationController.getNotifications(), n => n.notificationType == NotificationController.NotificationType.ShipBuilt);
+            Assert.False(stationShowsBuildProgress());
+        }
+
+        /// <summary>The system panel's station section shows an order's progress.</summary>
+        static bool stationShowsBuildProgress()
+        {
+            return Player.Program.screen().Split('\n').Any(l => l.Contains("/stationController/") && l.Contains("OverallProgress"));
+        }
+
+        [Fact]
+        public void SecondFleetAtAHubIsRenamedAndMovedFromItsOwnRow()
+        {
+            newPrelude();
+            Game.play("click Hub: p-home", "click StationController.constructionButtonPressed", "click buildButton", "click purchaseConfirm_purchaseButton",
+                "click turnButton", "wait 3s", "click Hub: p-home");
+            StarFleet[] fleets = system("p-home").GetFleets(player).Where(f => !f.IsMainStationFleet()).ToArray();
+
+            // The second row's name opens its field, which takes the typed name; its box selects it to move.
+            Game.play("click fleetName#2", "type Pickets", "click checkBox#2", "rightclick Hub: p-field", "click turnButton", "wait 3s");
+            Assert.Equal(new[] { "New fleet", "Pickets" }, fleets.Select(f => f.GetName()));
+            Assert.Equal(new[] { system("p-home"), system("p-field") }, fleets.Select(f => f.location));
         }
 
         [Fact]
         public void StationBuiltBesideHarbourJoinsItsNetworkAndTheTurnGoesOn()
         {
             newPrelude();
-            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
+            Game.play("click Hub: p-home", "click checkBox", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
                 "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
                 "click buildButton", "click turnButton", "wait 3s");
             Assert.Equal(player, system("p-lane").GetStation(null, false).getFaction());
@@ -159,7 +181,7 @@ namespace DFCore.Tests
             Assert.Equal("Flak Picket", design.displayName);
             Assert.Equal(6000, funds);
 
-            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click FactionFleet.FleetManagerButtonHandler",
+            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click fleetManagerButton",
                 "click refitButton#2", "click Flak Picket");
             // The second frigate's row refits that frigate.
             Assert.Equal(new[] { false, true }, playerFleet("p-home").ships.Where(s => s.getPrefabName() == frigate).Select(s => s.getShipPreset().Matches(design.shipPresetData)));
@@ -199,6 +221,22 @@ namespace DFCore.Tests
         }
 
         [Fact]
+        public void FleetSettingsPromotesAndScrapsTheSecondRowsShip()
+        {
+            newPrelude();
+            // The rows list the fleet's ships lightest first.
+            var ships = playerFleet("p-home").ships.OrderBy(s => s.getGameData<ShipData>().weightClass).ToList();
+            Game.play("click Hub: p-home", "click fleetManagerButton", "click promoteButton#2");
+            Assert.Equal(new[] { 0, 1, 0, 0 }, ships.Select(s => s.veterancyData.rankIndex));
+            Assert.Equal(6000 - 250, funds);
+
+            int scrapValue = ships[1].GetScrapValue();
+            Game.play("click scrapButton#2", "click scrapConfirmButton");
+            Assert.Equal(new[] { false, true, false, false }, ships.Select(s => s.isDestroyed()));
+            Assert.Equal(6000 - 250 + scrapValue, funds);
+        }
+
+        [Fact]
         public void ScrappingACapturedHullReverseEngineersIt()
         {
             // The story's fleet wins at Needle, then captures the heavy cruiser at Stronghold by the console.
@@ -207,14 +245,14 @@ namespace DFCore.Tests
             Game.play("key LeftControl+BackQuote", "type devtools", "type hide");
             Game.play(GameSpeedTests.toBattle);
             Game.play("key LeftControl+BackQuote", "type win", "type hide", "wait 5s", "click VictoryStateUIController.returnToManager", "wait 3s",
-                "click Hub: s-ambush", "click FactionFleet.checkboxClick", "rightclick Hub: s-enemy", "click ManagerController.turnButtonHandler", "wait 5s",
+                "click Hub: s-ambush", "click checkBox", "rightclick Hub: s-enemy", "click ManagerController.turnButtonHandler", "wait 5s",
                 "click Hub: s-enemy", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s",
                 "click ShipDeployListController.deployAll", "wait 3s", "point bgHeavyCruiser", "key Mouse0",
                 "key LeftControl+BackQuote", "type capture 0", "type win", "type hide", "wait 5s", "click VictoryStateUIController.returnToManager", "wait 3s");
             const string cruiser = "Prefabs/Units/Ships/bgHeavyCruiser";
             ShipStock captured = system("s-enemy").GetAllShips(player, true).Single(s => s.getPrefabName() == cruiser);
             int scrapValue = captured.GetScrapValue(), before = funds;
-            Game.play("click Hub: s-enemy", "click FactionFleet.FleetManagerButtonHandler", "click reverseEngineerButton", "click reverseEngineerConfirmButton",
+            Game.play("click Hub: s-enemy", "click fleetManagerButton", "click reverseEngineerButton", "click reverseEngineerConfirmButton",
                 "click ReverseEngineeringStatusButtonController.handleClick");
 
             Assert.True(captured.isDestroyed());
@@ -233,12 +271,12 @@ namespace DFCore.Tests
             Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
             // A design, and the fleet's first frigate (its second row) refitted to it.
             Game.play(designFlakPicket);
-            Game.play("click DesignButtonController.handleClick", "click Hub: s-home", "click FactionFleet.FleetManagerButtonHandler", "click refitButton#2", "wait 1s", "click Flak Picket");
+            Game.play("click DesignButtonController.handleClick", "click Hub: s-home", "click fleetManagerButton", "click refitButton#2", "wait 1s", "click Flak Picket");
             LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
-            Game.play("click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
+            Game.play("click Hub: s-home", "click checkBox", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
                 "click ResearchCounterController.showTechTree", "click starmap/techTree/item/" + knight, "click researchConfirmButton",
                 "click Hub: s-home", "click StationController.constructionButtonPressed", "click buildButton", "click ShipyardController.incrementCount", "click purchaseConfirm_purchaseButton");
-            Game.play("click Hub: s-cross", "click FactionFleet.checkboxClick", "rightclick Hub: s-ambush", "click turnButton", "wait 5s");
+            Game.play("click Hub: s-cross", "click checkBox", "rightclick Hub: s-ambush", "click turnButton", "wait 5s");
             int turn = state.turn, money = funds, research = state.factionStates.getResearch(player.factionId);
             Match saved = Service<SupervisorService>.GetInstance().match;
 
@@ -308,7 +346,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
             foreach (string[] leg in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-ambush" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             Game.play("click Hub: s-ambush", "click missionButton");
             var info = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Starmap.HubData.MissionInfoController>();
             Assert.Equal("Ambush at Needle", info.victoryName.text);

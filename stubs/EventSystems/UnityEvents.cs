@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0..T2>
 // (listener lists). "Persistent" listeners (the ones a scene file would carry) are added with the
-// stand-in method AddPersistentListener and counted by GetPersistentEventCount; Invoke runs the
+// stand-in method AddPersistentListener (on an event with an argument, also to a method without it,
+// as the editor's void mode) and counted by GetPersistentEventCount; Invoke runs the
 // persistent listeners first, then the runtime ones, as the engine does. Instantiate copies only the
 // persistent listeners (a runtime listener is not serialized), pointed at the clone's own object where
 // their target lies inside the cloned tree.
@@ -71,11 +72,14 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         private readonly ListenerList<UnityAction<T0>> calls = new ListenerList<UnityAction<T0>>();
+        // Persistent listeners to a method without the argument (the editor's "void" mode).
+        private readonly ListenerList<UnityAction> voidCalls = new ListenerList<UnityAction>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.RemoveAll(); }
-        public void AddPersistentListener(UnityAction<T0> call) { calls.AddPersistent(call); persistentCount = calls.PersistentCount; }
-        public void Invoke(T0 arg0) { foreach (var c in calls.Snapshot()) c(arg0); }
+        public void AddPersistentListener(UnityAction<T0> call) { calls.AddPersistent(call); persistentCount = calls.PersistentCount + voidCalls.PersistentCount; }
+        public void AddPersistentListener(UnityAction call) { voidCalls.AddPersistent(call); persistentCount = calls.PersistentCount + voidCalls.PersistentCount; }
+        public void Invoke(T0 arg0) { foreach (var c in voidCalls.Snapshot()) c(); foreach (var c in calls.Snapshot()) c(arg0); }
     }
 
     [Serializable]
