@@ -111,6 +111,32 @@ namespace Player
                                 made |= template(behaviour, templateFields[i][j], templates[i][j + 1]);
             }
             ((ShipList)deployList.GetType().GetField("shipList").GetValue(deployList)).operatingMode = ShipList.OperatingMode.Deploy;
+            hangarRow(carriers.templateHangarItem);
+            // A build queue row's click promotes its order; the cancel button on it, and on the current build, cancels it.
+            JALNERO.UI.Tactical.ShipBuild.BuildManagerUIController yard = queues.queueItemTemplate;
+            foreach (JALNERO.UI.Tactical.ShipBuild.BuildQueueUIItem row in new[] { yard.buildQueueItemTemplate, yard.currentItemTemplate })
+                row.cancelButton.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(row.clickCancel);
+            yard.buildQueueItemTemplate.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(yard.buildQueueItemTemplate.clickPromote);
+        }
+
+        /// <summary>
+        /// A hangar row of the carrier panel: its squadron button, with the row's own tutorial tag (a click selects the
+        /// launched squadron or opens the docked-actions menu, a right click cancels its build), the menu's launch and
+        /// retire buttons, and, shown while the slot is empty, its build button and the change button that opens the
+        /// row's fighter list.
+        /// </summary>
+        static void hangarRow(JALNERO.UI.Tactical.CarrierManager.HangarItem row)
+        {
+            GameObject squadronButton = Wiring.node("squadronButton", row.aliveState);
+            squadronButton.AddComponent<JALNERO.UI.Tactical.CarrierManager.SquadronButtonHandler>().hangarItem = row;
+            row.tutorialElement = squadronButton.AddComponent<JALNERO.Core.Tactical.Tutorial.TutorialElement>();
+            button(row.dockedActionsMenu.gameObject, "launchButton", "Launch", true, row.dockedActionsMenu.launchButtonClick);
+            button(row.dockedActionsMenu.gameObject, "retireButton", "Retire", true, row.dockedActionsMenu.retireButtonClick);
+            JALNERO.UI.Tactical.CarrierManager.HangarItemBuildController build = row.hangarItemBuildController;
+            build.transform.SetParent(row.destroyedState.transform, false);
+            build.buildButton.onClick.AddPersistentListener(build.buildButtonHandler);
+            button(build.gameObject, "changeButton", "Change", true, build.changeButtonHandler);
+            Manager.fighterList(build.fighterBuildListController);
         }
 
         /// <summary>

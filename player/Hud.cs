@@ -41,6 +41,8 @@ namespace Player
                 Wiring.leftEmpty.Add(typeof(StationListItem).GetField(field));
             Wiring.leftEmpty.Add(typeof(StationListManager).GetField("buildQueuesUi"));
             Wiring.leftEmpty.Add(typeof(GameUIReferences).GetField("buildManagerUiController"));
+            // The build queues' current build is made from its template once an order is queued.
+            Wiring.leftEmpty.Add(typeof(BuildManagerUIController).GetField("currentItem"));
             refs.stationPanel = Wiring.add<StationPanel>("stationPanel", ui);
             refs.stationBuildListManager = stationList("stationBuildListManager", refs.stationPanel.gameObject, false, true);
             refs.stationModuleListManager = stationList("stationModuleListManager", refs.stationPanel.gameObject, true, false);

@@ -22,6 +22,7 @@ using JALNERO.UI.CampaignManager.Starmap.ModuleEditor;
 using JALNERO.UI.CampaignManager.Starmap;
 using JALNERO.UI.CampaignManager.TechTree;
 using JALNERO.UI.Common.BarStats;
+using JALNERO.UI.Common.FighterBuildList;
 using JALNERO.UI.Common;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Widgets.Pagination;
@@ -119,8 +120,13 @@ namespace Player
             LoadoutSelectorController selector = root.GetComponentInChildren<ManagerController>(true).loadoutSelectorController;
             own(selector, "loadoutListController");
             Wiring.fill(Wiring.node("fittingShipList", selector.gameObject).AddComponent(typeof(ManagerController).Assembly.GetType("JALNERO.UI.CampaignManager.Fitting.ShipList.FittingShipList")).gameObject);
+            // Each hangar slot's change button opens its own fighter list.
             foreach (HangarItemController row in root.GetComponentsInChildren<HangarItemController>(true))
+            {
                 own(row, "fighterBuildListController");
+                button("changeButton", row.gameObject, row.changeButtonHandler);
+                fighterList(row.fighterBuildListController);
+            }
             for (bool added = true; added; )
             {
                 added = false;
@@ -217,6 +223,15 @@ namespace Player
             }
             foreach (UnderConstructionController construction in root.GetComponentsInChildren<UnderConstructionController>(true))
                 button("cancelBuildButton", construction.gameObject, construction.cancelButtonHandler);
+        }
+
+        /// <summary>A fighter list row's build button picks its fighter for the slot, its equip-all button for every slot.</summary>
+        public static void fighterList(FighterBuildListController list)
+        {
+            FighterBuildListItem item = list.fighterBuildListItemTemplate;
+            item.buildButton.onClick.AddPersistentListener(item.itemClickHandler);
+            item.equipAllButton.transform.SetParent(item.equipAllContainer.transform, false);
+            item.equipAllButton.onClick.AddPersistentListener(item.itemClickAllHandler);
         }
 
         static void button(string name, GameObject parent, UnityEngine.Events.UnityAction handler)

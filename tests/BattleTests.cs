@@ -208,14 +208,19 @@ namespace DFCore.Tests
             Assert.NotEmpty(report.lostShips.Values.SelectMany(l => l));
         }
 
-        [Fact]
-        public void CarrierLaunchesItsSquadronsDocksThemOnRecallAndRebuildsALostFighter()
+        /// <summary>The story's carrier group joins at Haven after two turns, and goes with the fleet into its first battle.</summary>
+        static OperationsControl carrierBattle()
         {
-            // The story's carrier group joins at Haven after two turns, and goes with the fleet.
             Game.start();
             Game.play(GameSpeedTests.toBattle.Take(2).Concat(new[] { "click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s" }).Concat(GameSpeedTests.toBattle.Skip(2)).ToArray());
             Game.play("click ShipDeployListController.deployAll", "wait 10s");
-            OperationsControl carrier = ship("odysseyCarrier");
+            return ship("odysseyCarrier");
+        }
+
+        [Fact]
+        public void CarrierLaunchesItsSquadronsDocksThemOnRecallAndRebuildsALostFighter()
+        {
+            OperationsControl carrier = carrierBattle();
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
             // The carrier panel shows the carrier from the start: one slot per squadron, docked, with a light per fighter.
             JALNERO.UI.Tactical.CarrierManager.CarrierManagerController panel = Object.FindObjectOfType<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>();
@@ -230,7 +235,7 @@ namespace DFCore.Tests
 
             // A squadron's leader is shot down out there (the console's klf): a wingman takes the lead, the squadron
             // docks two strong and the carrier builds the third again.
-            Game.play("click HangarItem.squadronSelectButtonHandler");
+            Game.play("click carrier/squadronButton/0");
             Squadron squadron = ShipSelection.selectedShipOps[0].databaseShip.shipStock.squadron;
             ShipStock leader = squadron.leader;
             int exceptions = UnityEngine.StandIn.PlayerLoop.exceptionCount;
@@ -251,6 +256,48 @@ namespace DFCore.Tests
             Assert.Equal(3, squadron.members.Count);
             Assert.Equal(12, carrier.hangar.hangarGroupDocked.Count);
             Assert.Equal(4, panel.listedHangarItems.Count(i => i.dockedIndicator.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void HangarRowLaunchesAndRetiresItsOwnSquadronAndItsFighterListRebuildsTheSlot()
+        {
+            OperationsControl carrier = carrierBattle();
+            JALNERO.UI.Tactical.CarrierManager.CarrierManagerController panel = Object.FindObjectOfType<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>();
+            Squadron second = panel.listedHangarItems[1].squadron;
+            int exceptions = UnityEngine.StandIn.PlayerLoop.exceptionCount;
+
+            // Slot 2 alone is launched from its docked-actions menu.
+            Game.play("click carrier/squadronButton/1", "click Launch", "wait 20s");
+            Assert.True(second.isLaunched());
+            Assert.Equal(3, carrier.hangar.getDockedSquadronLeaders().Count);
+            // Docked again, it is retired from its menu; the empty slot's fighter list builds raider bombers there.
+            Game.play("key LeftShift+R", "wait 60s", "click carrier/squadronButton/1", "click Retire");
+            Assert.Empty(second.members);
+            Assert.Equal(3, carrier.hangar.getDockedSquadronLeaders().Count);
+            Game.play("key LeftControl+BackQuote", "type devtools", "type unlockall", "type hide", "click changeButton", "click Raider Bomber/buildButton");
+            Assert.Equal("Prefabs/Units/Ships/bgbomber", panel.listedHangarItems[1].squadron.leader.getPrefabName());
+            Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
+            Assert.Equal(exceptions, UnityEngine.StandIn.PlayerLoop.exceptionCount);
+        }
+
+        [Fact]
+        public void BuildQueueRowsCancelAndPromoteTheirOwnOrders()
+        {
+            // The prelude's fleet attacks Ridge, beside a station built at Lane on the way.
+            Game.start();
+            Game.play("click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s",
+                "click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
+                "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
+                "click buildButton", "click turnButton", "wait 3s",
+                "click Hub: p-lane", "click FactionFleet.checkboxClick", "rightclick Hub: p-raid", "click turnButton", "wait 5s",
+                "click Hub: p-raid", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s");
+            Game.play("key B", "wait 1s", "click Utility Miner", "click Recon Frigate", "click Assault Carrier");
+            JALNERO.Core.Tactical.ShipBuild.BuildQueue queue = Object.FindObjectsOfType<JALNERO.UI.Tactical.ShipBuild.BuildManagerUIController>().Single(c => c.isActiveAndEnabled).buildManager.buildQueue;
+            Assert.Equal(new[] { "Utility Miner", "Recon Frigate", "Assault Carrier" }, queue.buildQueueItems.Select(i => i.shipData.displayName));
+
+            // The third order's cancel button cancels it; the second's row, clicked, goes before the current build.
+            Game.play("click cancelButton#3", "click buildQueueItemTemplate(Clone)");
+            Assert.Equal(new[] { "Recon Frigate", "Utility Miner" }, queue.buildQueueItems.Select(i => i.shipData.displayName));
         }
 
         [Fact]

@@ -189,13 +189,14 @@ namespace DFCore.Tests
         public void CarrierDesignTakesTheFightersAssignedToItsHangar()
         {
             newPrelude();
-            const string carrier = "Prefabs/Units/Ships/odysseyCarrier", fighter = "Prefabs/Units/Ships/bomber2";
-            state.tech.Unlock(player, GameDataGlobal.find<ShipData>(carrier));
-            state.tech.Unlock(player, GameDataGlobal.find<ShipData>(fighter));
+            const string carrier = "Prefabs/Units/Ships/odysseyCarrier", fighter = "Prefabs/Units/Ships/bomber2", raider = "Prefabs/Units/Ships/bgbomber";
+            foreach (string unlocked in new[] { carrier, fighter, raider })
+                state.tech.Unlock(player, GameDataGlobal.find<ShipData>(unlocked));
+            // Slot 2's list fits raider bombers in every slot; slot 3's puts an interceptor in slot 3 alone.
             Game.play("click DesignButtonController.handleClick", "click shipyard/shipbutton/" + carrier, "click openLoadoutsButton", "click createButton",
-                "click HangarItemController.changeButtonHandler", "click FighterBuildListItem.itemClickAllHandler", "click saveLoadoutButton");
+                "click changeButton#2", "click Raider Bomber/equipAllButton", "click changeButton#3", "click Interceptor/buildButton", "click saveLoadoutButton");
             LoadoutData design = state.loadoutManager.GetLoadouts(carrier, player).Single(l => !state.loadoutManager.IsDefault(l));
-            Assert.Equal(Enumerable.Repeat(fighter, 4), design.shipPresetData.fighters.Select(f => f.fighterPrefabName));
+            Assert.Equal(new[] { raider, raider, fighter, raider }, design.shipPresetData.fighters.Select(f => f.fighterPrefabName));
         }
 
         [Fact]
