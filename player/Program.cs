@@ -142,7 +142,7 @@ namespace Player
             int dot = parts[0].LastIndexOf('.');
             if (dot < 0)
             {
-                // Name#2: the second active button of that name (a list's rows have the same buttons).
+                // Name#2: the second active button (or clickable object) of that name (a list's rows have the same buttons).
                 int hash = target.LastIndexOf('#'), index;
                 if (hash <= 0 || !int.TryParse(target.Substring(hash + 1), out index))
                     index = 1;
@@ -163,7 +163,7 @@ namespace Player
                 // handlers gets the click; Row/Name, Name in a row.
                 MonoBehaviour[] clickables = Object.FindObjectsOfType<MonoBehaviour>()
                     .Where(b => b.isActiveAndEnabled && b is UnityEngine.EventSystems.IPointerClickHandler).ToArray();
-                MonoBehaviour clickable = clickables.FirstOrDefault(b => b.name == target || b is JALNERO.Core.Tactical.Tutorial.TutorialElement e && e.tutorialTag == target)
+                MonoBehaviour clickable = clickables.Where(b => b.name == target || b is JALNERO.Core.Tactical.Tutorial.TutorialElement e && e.tutorialTag == target).GroupBy(b => b.gameObject).Select(g => g.First()).Skip(index - 1).FirstOrDefault()
                     ?? clickables.FirstOrDefault(b => shows(b, target)) ?? inRow(clickables, target);
                 if (clickable == null)
                     throw new ArgumentException("no active button " + target);

@@ -284,11 +284,11 @@ namespace DFCore.Tests
             int exceptions = UnityEngine.StandIn.PlayerLoop.exceptionCount;
 
             // Slot 2 alone is launched from its docked-actions menu.
-            Game.play("click carrier/squadronButton/1", "click Launch", "wait 20s");
+            Game.play("click squadronButton#2", "click Launch", "wait 20s");
             Assert.True(second.isLaunched());
             Assert.Equal(3, carrier.hangar.getDockedSquadronLeaders().Count);
             // Docked again, it is retired from its menu; the empty slot's fighter list builds raider bombers there.
-            Game.play("key LeftShift+R", "wait 60s", "click carrier/squadronButton/1", "click Retire");
+            Game.play("key LeftShift+R", "wait 60s", "click squadronButton#2", "click Retire");
             Assert.Empty(second.members);
             Assert.Equal(3, carrier.hangar.getDockedSquadronLeaders().Count);
             Game.play("key LeftControl+BackQuote", "type devtools", "type unlockall", "type hide", "click changeButton", "click Raider Bomber/buildButton");
