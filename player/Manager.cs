@@ -76,6 +76,8 @@ namespace Player
             (typeof(WeaponList), "destroyedTemplate", new[] { typeof(AttributeListItem) }),
             (typeof(ShipyardController), "buildButton", new[] { typeof(TutorialElement) }),
             (typeof(ShipyardController), "purchaseConfirm_purchaseButton", new[] { typeof(TutorialElement) }),
+            (typeof(BattleReportUI), "closeButton", new[] { typeof(TutorialElement) }),
+            (typeof(SalvageReportUI), "closeButton", new[] { typeof(TutorialElement) }),
         };
 
         public static void scene(GameObject camera)
@@ -178,6 +180,16 @@ namespace Player
             missionInfo.startMissionButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.launchMission);
             missionInfo.startBattleButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.launchMission);
             missionInfo.autoResolveButton.AddComponent<Button>().onClick.AddPersistentListener(missionInfo.autoResolveBattle);
+
+            // The battle report's pages: the mission report on to the battle report, back to it, on to the salvage
+            // (its boxes revealed), and closed.
+            BattleReportController report = modals.battleReportController;
+            button("nextButton", report.missionReport.gameObject, report.showBattleReport);
+            report.battleReport.backButton.AddComponent<Button>().onClick.AddPersistentListener(report.showMissionReport);
+            report.battleReport.nextButton.AddComponent<Button>().onClick.AddPersistentListener(report.showSalvageReport);
+            report.battleReport.closeButton.AddComponent<Button>().onClick.AddPersistentListener(modals.close);
+            report.salvageReport.revealAllButton.AddComponent<Button>().onClick.AddPersistentListener(report.salvageReport.revealAll);
+            report.salvageReport.closeButton.AddComponent<Button>().onClick.AddPersistentListener(modals.close);
 
             // The buttons of the screens' confirm steps, shown with their dialogs, as the scene wires them.
             TechTreeController techTree = modals.techTreeController;

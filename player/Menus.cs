@@ -48,13 +48,19 @@ namespace Player
             o.bindingItemTemplate = Wiring.add<BindingItem>("bindingItemTemplate", options, false).gameObject;
             o.bindingCategoryTemplate = Wiring.add<Text>("bindingCategoryTemplate", options, false).gameObject;
             Wiring.fill(root);
-            // The rows' buttons: a controls row's two slots, a campaign row, and the campaign list's start.
+            // The rows' buttons: a controls row's two slots, a campaign row, and the campaign list's start and cancel.
             BindingItem bindingRow = o.bindingItemTemplate.GetComponent<BindingItem>();
             rowButton(bindingRow.binding1.gameObject, 1);
             rowButton(bindingRow.binding2.gameObject, 2);
             CustomCampaignListController campaigns = root.GetComponentInChildren<CustomCampaignListController>(true);
             rowButton(campaigns.stockCampaignItemTemplate.gameObject, 0);
             campaigns.startButton.onClick.AddPersistentListener(campaigns.startClicked);
+            // The list's cancel, which Escape presses as in the credits.
+            Button cancel = Wiring.add<Button>("cancelButton", campaigns.gameObject);
+            cancel.onClick.AddPersistentListener(campaigns.cancelClicked);
+            ShortcutDisplayer cancelKey = Wiring.add<ShortcutDisplayer>("shortcut", cancel.gameObject);
+            cancelKey.shortcut = "ClosePhotoMode";
+            cancelKey.elementToForceClick = cancel.gameObject;
 
             o.resolutionDropDown.onValueChanged.AddListener(o.resolutionSelected);
             o.qualityPresetDropDown.onValueChanged.AddListener(o.qualityPresetChange);

@@ -45,10 +45,10 @@ namespace Player
 
             ModalManager modals = root.GetComponentInChildren<ModalManager>(true);
             PopUpMessageController popUp = modals.popUpMessageController;
-            popUp.continueButton = button(popUp.gameObject, "continueButton", modals.close);
-            popUp.loadButton = button(popUp.gameObject, "loadButton", () => Service<SupervisorService>.GetInstance().loadAutosave());
-            popUp.quitButton = button(popUp.gameObject, "quitButton", quit);
-            popUp.quitWithCreditsButton = button(popUp.gameObject, "quitWithCreditsButton", () => SceneManager.LoadScene("Scenes/credits"));
+            button(popUp.continueButton, modals.close);
+            button(popUp.loadButton, () => Service<SupervisorService>.GetInstance().loadAutosave());
+            button(popUp.quitButton, quit);
+            button(popUp.quitWithCreditsButton, () => SceneManager.LoadScene("Scenes/credits"));
         }
 
         /// <summary>Quit ends the run; its exit code is 1 when the campaign was lost.</summary>
@@ -65,14 +65,12 @@ namespace Player
             container.AddComponent<Button>().onClick.AddPersistentListener(element.manualTrigger);
         }
 
-        /// <summary>A pop-up button of its own, its Button on the same object, calling handler.</summary>
-        static ConfigurableButton button(GameObject parent, string name, UnityAction handler)
+        /// <summary>A pop-up button (the one the scene's fields hold), its Button on the same object, calling handler.</summary>
+        static void button(ConfigurableButton configurable, UnityAction handler)
         {
-            ConfigurableButton configurable = Wiring.add<ConfigurableButton>(name, parent);
+            Object.DestroyImmediate(configurable.button.gameObject);
             configurable.button = configurable.gameObject.AddComponent<Button>();
-            if (handler != null)
-                configurable.button.onClick.AddPersistentListener(handler);
-            return configurable;
+            configurable.button.onClick.AddPersistentListener(handler);
         }
     }
 }

@@ -37,6 +37,12 @@ namespace DFCore.Tests
             Game.play("wait 2s", "click HomeScreenMenuController.launchPreludeCampaignGame", "wait 2s");
         }
 
+        /// <summary>The prelude kept going past its third turn, where it is won and its end pop-up stops the game.</summary>
+        static void playOn()
+        {
+            ((JALNERO.Core.DFScript.Campaigns.ICampaignCondition)state.campaign.objectives["survive"]).deactivate();
+        }
+
         static StarFleet playerFleet(string at)
         {
             return system(at).GetFleets(player).First(f => !f.IsMainStationFleet());
@@ -117,6 +123,7 @@ namespace DFCore.Tests
         public void StationBuiltBesideHarbourJoinsItsNetworkAndTheTurnGoesOn()
         {
             newPrelude();
+            playOn();
             Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
                 "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
                 "click buildButton", "click turnButton", "wait 3s");
@@ -131,6 +138,7 @@ namespace DFCore.Tests
         public void ResearchIsRefusedUntilItsPointsAreThere()
         {
             newPrelude();
+            playOn();
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
             const string item = "click starmap/techTree/item/Prefabs/Units/Ships/Knight";
             Game.play("click ResearchCounterController.showTechTree", item, "click researchConfirmButton", "click ResearchCounterController.showTechTree");

@@ -10,6 +10,7 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Menu;
 using JALNERO.Sys;
 using JALNERO.UI.SystemMenus;
+using JALNERO.UI.SystemMenus.CustomCampaigns;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Localization.Settings;
@@ -200,6 +201,12 @@ namespace DFCore.Tests
         public void ACampaignPickedFromTheListStarts()
         {
             Game.start();
+            // Escape, or the list's cancel button, closes the list.
+            GameObject list = Object.FindObjectOfType<CustomCampaignListController>(true).gameObject;
+            Game.play("click HomeScreenMenuController.openCustomMenu", "key Escape");
+            Assert.False(list.activeSelf);
+            Game.play("click HomeScreenMenuController.openCustomMenu", "click cancelButton");
+            Assert.False(list.activeSelf);
             Game.play("click HomeScreenMenuController.openCustomMenu", "click Story", "click startButton", "wait 3s");
             Assert.Equal("campaign/story", Service<SupervisorService>.GetInstance().match.state.campaignPackage.campaignData.campaignId);
         }

@@ -171,8 +171,7 @@ namespace DFCore.Tests
             Assert.Equal(ConditionCompletionState.Failed, campaign.objectives["winAmbush"].getConditionCompletionState());
             Assert.Equal(ConditionCompletionState.Incomplete, campaign.objectives["holdHaven"].getConditionCompletionState());
             Assert.Equal(ConditionState.Failed, campaign.campaignState);
-            Game.play("click ModalManager.close");
-            Assert.True(shows("Campaign failed"));
+            Assert.True(shows("Defeat"));
             Game.play("click quitButton");
             Assert.True(PlayerLoop.quitRequested);
             Assert.Equal(1, PlayerLoop.quitExitCode);
@@ -190,8 +189,30 @@ namespace DFCore.Tests
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["survive"].getConditionCompletionState());
             Assert.Equal(ConditionState.Complete, campaign.campaignState);
-            Game.play("click continueButton");
-            Assert.True(shows("Campaign complete"));
+            // One pop-up, the script's, with no dead continue button beside its quit.
+            Assert.True(shows("Campaign complete") && UnityEngine.GameObject.Find("continueButton") == null);
+            Game.play("click quitButton");
+            Assert.True(PlayerLoop.quitRequested);
+            Assert.Equal(0, PlayerLoop.quitExitCode);
+        }
+
+        [Fact]
+        public void BreakingTheAmbushAndHoldingOutFiveTurnsWinsTheStoryOnOnePopUp()
+        {
+            Game.start();
+            Game.play(GameSpeedTests.toBattle);
+            Game.play("key LeftControl+BackQuote", "type devtools", "type win", "type hide", "wait 5s", "click VictoryStateUIController.returnToManager", "wait 3s");
+            // The battle report's own buttons: on from the mission report, back, on to the salvage, closed.
+            Assert.True(shows("Ambush broken"));
+            Game.play("click nextButton", "click backButton", "click nextButton", "click nextButton", "click closeButton");
+            Assert.Equal(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.None, UnityEngine.Object.FindObjectOfType<JALNERO.UI.CampaignManager.Modals.ModalManager>().GetCurrentModal());
+            Campaign campaign = supervisor.match.state.campaign;
+            Game.play("click turnButton", "wait 5s");
+            Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
+            Game.play("click turnButton", "wait 5s");
+
+            Assert.Equal(ConditionState.Complete, campaign.campaignState);
+            Assert.True(shows("D-SEC is pushed back and Haven has held."));
             Game.play("click quitButton");
             Assert.True(PlayerLoop.quitRequested);
             Assert.Equal(0, PlayerLoop.quitExitCode);
@@ -210,7 +231,7 @@ namespace DFCore.Tests
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-enemy", "faction", "0"));
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
                 Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
-            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click ModalManager.close", "wait 10");
+            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["takeSector"].getConditionCompletionState());
             Assert.Equal(ConditionState.Complete, campaign.campaignState);
@@ -226,7 +247,7 @@ namespace DFCore.Tests
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
                 Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-home", "faction", "1"));
-            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click ModalManager.close", "wait 10");
+            Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
             Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
             Game.play("click Hub: a-core", "click FactionFleet.checkboxClick", "rightclick Hub: a-enemy", "click turnButton", "wait 5s",
                 "click Hub: a-enemy", "click battleButton", "click autoResolveButton", "wait 10");

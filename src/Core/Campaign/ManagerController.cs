@@ -47,7 +47,6 @@ namespace JALNERO.Core.Campaign
         State state;
         GameInputs gameInputs;
         bool guidedModeEnabled = false;
-        bool campaignEnded;
 
         /// <summary>
         /// Runs before Start, so the match is booted in Manager mode if this scene was loaded
@@ -160,7 +159,6 @@ namespace JALNERO.Core.Campaign
             Service<SupervisorService>.GetInstance().events.Turn += turnStartHandler;
             Service<SupervisorService>.GetInstance().events.TurnComplete += turnEndHandler;
             Service<SupervisorService>.GetInstance().events.TutorialSetGuidedMode += guidedModeChange;
-            Service<SupervisorService>.GetInstance().events.CampaignStateChange += campaignStateChangeHandler;
         }
 
         /// <summary>
@@ -173,7 +171,6 @@ namespace JALNERO.Core.Campaign
             Service<SupervisorService>.GetInstance().events.Turn -= turnStartHandler;
             Service<SupervisorService>.GetInstance().events.TurnComplete -= turnEndHandler;
             Service<SupervisorService>.GetInstance().events.TutorialSetGuidedMode -= guidedModeChange;
-            Service<SupervisorService>.GetInstance().events.CampaignStateChange -= campaignStateChangeHandler;
 
             // A tutorial is tied to this scene and is not left running when the manager is
             // disabled.
@@ -185,23 +182,6 @@ namespace JALNERO.Core.Campaign
             guidedModeEnabled = e.setting;
             // The starmap shortcut keys are switched off for as long as guided mode is on.
             GBInputManager.setCategorySetEnabled("StarmapShortcuts", !guidedModeEnabled);
-        }
-
-        /// <summary>
-        /// The campaign's end, won or lost, is shown by Update as the end-of-campaign pop-up.
-        /// </summary>
-        void campaignStateChangeHandler(System.Object sender, CampaignArgs e)
-        {
-            campaignEnded = e.campaign.campaignState != DFScript.Campaigns.ConditionState.Incomplete;
-        }
-
-        void showCampaignEnd()
-        {
-            DFScriptController.CommandData endMessage = new DFScriptController.CommandData { refName = "campaignEnd", command = "CampaignPopUpMessage" };
-            endMessage.parameterData.setValue("messageActionType", DFScript.Campaigns.Commands.CampaignPopUpMessageActionType.EndCampaign.ToString());
-            endMessage.parameterData.setValue("title", state.campaign.campaignState == DFScript.Campaigns.ConditionState.Complete ? "Campaign complete" : "Campaign failed");
-            endMessage.parameterData.setValue("bodyText", state.campaign.campaignData.displayName);
-            state.campaign.commandScheduler.run(endMessage);
         }
 
         public bool InGuidedMode()
@@ -292,12 +272,6 @@ namespace JALNERO.Core.Campaign
             updateFleets();
             gameInputs.update();
             notificationController.update();
-            // The end waits until no other screen, such as the turn's, is open.
-            if (campaignEnded && modalManager.GetCurrentModal() == ModalManager.ModalTypes.None)
-            {
-                campaignEnded = false;
-                showCampaignEnd();
-            }
         }
 
         /// <summary>
