@@ -302,8 +302,9 @@ namespace DFCore.Tests
         {
             // The prelude's fleet attacks Ridge, beside a station built at Lane on the way.
             Game.start();
-            Game.play("click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s",
-                "click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
+            Game.play("click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s");
+            CampaignTests.playOn();
+            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
                 "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
                 "click buildButton", "click turnButton", "wait 3s",
                 "click Hub: p-lane", "click FactionFleet.checkboxClick", "rightclick Hub: p-raid", "click turnButton", "wait 5s",

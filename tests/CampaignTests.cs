@@ -38,7 +38,7 @@ namespace DFCore.Tests
         }
 
         /// <summary>The prelude kept going past its third turn, where it is won and its end pop-up stops the game.</summary>
-        static void playOn()
+        internal static void playOn()
         {
             ((JALNERO.Core.DFScript.Campaigns.ICampaignCondition)state.campaign.objectives["survive"]).deactivate();
         }
