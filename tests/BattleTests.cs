@@ -161,7 +161,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             Game.play("click Hub: a-core", "click battleButton", "click startBattleButton", "wait 5s", "click ShipDeployListController.deployAll", "wait 15s");
             MapController map = Object.FindObjectOfType<MapController>();
             foreach (OperationsControl o in ships(0))
@@ -209,7 +209,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
             StarSystem core = supervisor.match.state.starMap.findByRefName("a-core");
             Assert.True(core.IsContested());
             Game.play("click Hub: a-core", "click MissionMiniInfoController.viewDetails");
@@ -304,10 +304,10 @@ namespace DFCore.Tests
             Game.start();
             Game.play("click HomeScreenMenuController.launchPreludeCampaignGame", "wait 3s");
             CampaignTests.playOn();
-            Game.play("click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
+            Game.play("click Hub: p-home", "click checkBox", "rightclick Hub: p-lane", "click turnButton", "wait 3s",
                 "click Hub: p-lane", "click StationController.stationConstructionButtonPressed", "click shipyard/shipbutton/Prefabs/Units/Ships/bigStation",
                 "click buildButton", "click turnButton", "wait 3s",
-                "click Hub: p-lane", "click FactionFleet.checkboxClick", "rightclick Hub: p-raid", "click turnButton", "wait 5s",
+                "click Hub: p-lane", "click checkBox", "rightclick Hub: p-raid", "click turnButton", "wait 5s",
                 "click Hub: p-raid", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s");
             Game.play("key B", "wait 1s", "click Utility Miner", "click Recon Frigate", "click Assault Carrier");
             JALNERO.Core.Tactical.ShipBuild.BuildQueue queue = Object.FindObjectsOfType<JALNERO.UI.Tactical.ShipBuild.BuildManagerUIController>().Single(c => c.isActiveAndEnabled).buildManager.buildQueue;
@@ -367,7 +367,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("click HomeScreenMenuController.launchStoryCampaignGame", "wait 3s", "key LeftControl+BackQuote", "type devtools", "type revealmap on", "type hide");
             foreach (string[] move in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-belt" }, new[] { "s-belt", "s-enemy" } })
-                Game.play("click Hub: " + move[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + move[1], "click ManagerController.turnButtonHandler", "wait 5s");
+                Game.play("click Hub: " + move[0], "click checkBox", "rightclick Hub: " + move[1], "click ManagerController.turnButtonHandler", "wait 5s");
             Game.play("click Hub: s-enemy", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s");
             Game.play("click ShipDeployListController.deployAll", "wait 10s");
             JALNERO.Core.Common.DevTools.cheatsEnable = JALNERO.Core.Common.DevTools.mapReveal = false;

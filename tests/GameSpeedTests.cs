@@ -15,8 +15,8 @@ namespace DFCore.Tests
         internal static readonly string[] toBattle =
         {
             "click HomeScreenMenuController.launchStoryCampaignGame", "wait 3s",
-            "click Hub: s-home", "click FactionFleet.checkboxClick", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
-            "click Hub: s-cross", "click FactionFleet.checkboxClick", "rightclick Hub: s-ambush", "click turnButton", "wait 5s",
+            "click Hub: s-home", "click checkBox", "rightclick Hub: s-cross", "click turnButton", "wait 5s",
+            "click Hub: s-cross", "click checkBox", "rightclick Hub: s-ambush", "click turnButton", "wait 5s",
             "click Hub: s-ambush", "click MissionMiniInfoController.viewDetails", "click MissionInfoController.launchMission", "wait 3s",
         };
 

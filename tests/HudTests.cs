@@ -36,7 +36,7 @@ namespace DFCore.Tests
             Game.start();
             Game.play("wait 2s", "click HomeScreenMenuController.launchStoryCampaignAfterFade", "wait 3s");
             foreach (string[] leg in new[] { new[] { "s-home", "s-cross" }, new[] { "s-cross", "s-ambush" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             Game.play("click Hub: s-ambush", "click missionButton", "click startMissionButton", "wait 3s");
             Assert.Matches(@"^1:5\d$", hud.missionTimerManager.timerText.text);
             Assert.Equal("Destroy the raiders ", hud.missionDetailsUi.GetComponentsInChildren<MissionDetailsItemUI>().Single().description.text);

@@ -152,7 +152,7 @@ namespace DFCore.Tests
         {
             Campaign campaign = startCampaign("launchPreludeCampaignGame");
 
-            Game.play("click messageButtonContainer", "click Hub: p-home", "click FactionFleet.checkboxClick", "rightclick Hub: p-lane",
+            Game.play("click messageButtonContainer", "click Hub: p-home", "click checkBox", "rightclick Hub: p-lane",
                 "click turnButton", "wait 8s");
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["scout"].getConditionCompletionState());
             Assert.True(shows("Lane scouted"));
@@ -230,7 +230,7 @@ namespace DFCore.Tests
             // The Citadel has fallen; the task force beats D-SEC's last fleet at Core.
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-enemy", "faction", "0"));
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["takeSector"].getConditionCompletionState());
@@ -253,11 +253,11 @@ namespace DFCore.Tests
             Campaign campaign = supervisor.match.state.campaign;
             // The task force leaves Bastion, which goes over to D-SEC, wins at Core and is beaten at the Citadel.
             foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click FactionFleet.checkboxClick", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-home", "faction", "1"));
             Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
             Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
-            Game.play("click Hub: a-core", "click FactionFleet.checkboxClick", "rightclick Hub: a-enemy", "click turnButton", "wait 5s",
+            Game.play("click Hub: a-core", "click checkBox", "rightclick Hub: a-enemy", "click turnButton", "wait 5s",
                 "click Hub: a-enemy", "click battleButton", "click autoResolveButton", "wait 10");
 
             Assert.Equal(ConditionCompletionState.Failed, campaign.objectives["holdOn"].getConditionCompletionState());
