@@ -16,6 +16,8 @@ namespace DFCore.Tests
             PlayerLoop.ResetWorld();
             // The same random draws whichever tests ran before (the AI places fleets at random).
             PlayerLoop.SeedRandom(1);
+            // The last test's campaign handlers sit on the process-wide events: a new process has none.
+            Service<JALNERO.Core.Events.GameEvents>.Init();
             Service<SupervisorService>.Init();
             Service<ConsoleController>.Init();
             Player.Program.start();
