@@ -13,11 +13,11 @@ namespace DFCore.Tests
     {
         public static void start()
         {
+            // The last test's campaign is let go as a new match lets it go: its handlers sit on the process-wide events.
+            Service<SupervisorService>.GetInstance().match?.state?.campaign?.deactivateCampaign();
             PlayerLoop.ResetWorld();
             // The same random draws whichever tests ran before (the AI places fleets at random).
             PlayerLoop.SeedRandom(1);
-            // The last test's campaign handlers sit on the process-wide events: a new process has none.
-            Service<JALNERO.Core.Events.GameEvents>.Init();
             Service<SupervisorService>.Init();
             Service<ConsoleController>.Init();
             Player.Program.start();
