@@ -58,9 +58,7 @@ namespace Player
             // The list's cancel, which Escape presses as in the credits.
             Button cancel = Wiring.add<Button>("cancelButton", campaigns.gameObject);
             cancel.onClick.AddPersistentListener(campaigns.cancelClicked);
-            ShortcutDisplayer cancelKey = Wiring.add<ShortcutDisplayer>("shortcut", cancel.gameObject);
-            cancelKey.shortcut = "ClosePhotoMode";
-            cancelKey.elementToForceClick = cancel.gameObject;
+            escapePresses(cancel);
 
             o.resolutionDropDown.onValueChanged.AddListener(o.resolutionSelected);
             o.qualityPresetDropDown.onValueChanged.AddListener(o.qualityPresetChange);
@@ -85,6 +83,14 @@ namespace Player
             o.uiVolumeSlider.onValueChanged.AddListener(o.uiVolumeChange);
         }
 
+        /// <summary>Escape presses the button, through the key map's only Escape action (ClosePhotoMode).</summary>
+        static void escapePresses(Button button)
+        {
+            ShortcutDisplayer escape = Wiring.add<ShortcutDisplayer>("shortcut", button.gameObject);
+            escape.shortcut = "ClosePhotoMode";
+            escape.elementToForceClick = button.gameObject;
+        }
+
         static void rowButton(GameObject template, int slot)
         {
             template.AddComponent<Button>();
@@ -100,9 +106,7 @@ namespace Player
             GameObject root = camera.transform.parent.gameObject;
             Button back = Wiring.add<Button>("Back", root);
             back.onClick.AddPersistentListener(back.gameObject.AddComponent<Splash>().onAnimationComplete);
-            ShortcutDisplayer escape = Wiring.add<ShortcutDisplayer>("shortcut", back.gameObject);
-            escape.shortcut = "ClosePhotoMode";
-            escape.elementToForceClick = back.gameObject;
+            escapePresses(back);
             Credits credits = root.GetComponentInChildren<Credits>(true);
             credits.lines = new List<TextPrinter>();
             foreach (string line in new[] { "roleLine", "creditLine" })

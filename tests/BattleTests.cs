@@ -27,6 +27,13 @@ namespace DFCore.Tests
             return Object.FindObjectsOfType<OperationsControl>().Where(o => o.iff.faction.factionId == factionId && o.databaseShip != null).ToList();
         }
 
+        /// <summary>The sector assault's fleet from Bastion through North reach to Core, where D-SEC's defence holds the system.</summary>
+        internal static readonly string[] toCore =
+        {
+            "click Hub: a-home", "click checkBox", "rightclick Hub: a-north", "click turnButton", "wait 5s",
+            "click Hub: a-north", "click checkBox", "rightclick Hub: a-core", "click turnButton", "wait 5s",
+        };
+
         static OperationsControl ship(string prefab)
         {
             return Object.FindObjectsOfType<OperationsControl>().First(o => o.name.StartsWith(prefab));
@@ -160,8 +167,7 @@ namespace DFCore.Tests
         {
             Game.start();
             Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
-            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            Game.play(toCore);
             Game.play("click Hub: a-core", "click battleButton", "click startBattleButton", "wait 5s", "click ShipDeployListController.deployAll", "wait 15s");
             MapController map = Object.FindObjectOfType<MapController>();
             foreach (OperationsControl o in ships(0))
@@ -208,8 +214,7 @@ namespace DFCore.Tests
             // The sector assault's fleet meets the defence of Core: contested, where the game offers auto-resolve.
             Game.start();
             Game.play("click HomeScreenMenuController.launchCustomCampaignGame campaign/sectorAssault", "wait 3s");
-            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click ManagerController.turnButtonHandler", "wait 5s");
+            Game.play(toCore);
             StarSystem core = supervisor.match.state.starMap.findByRefName("a-core");
             Assert.True(core.IsContested());
             Game.play("click Hub: a-core", "click MissionMiniInfoController.viewDetails");

@@ -44,6 +44,14 @@ namespace DFCore.Tests
             return new Output { targetRefName = target, targetInputName = input };
         }
 
+        /// <summary>The pop-up's quit ends the run with that exit code.</summary>
+        static void quitsWith(int exitCode)
+        {
+            Game.play("click quitButton");
+            Assert.True(PlayerLoop.quitRequested);
+            Assert.Equal(exitCode, PlayerLoop.quitExitCode);
+        }
+
         static bool shows(string text)
         {
             return Player.Program.screen().Contains(text);
@@ -172,9 +180,7 @@ namespace DFCore.Tests
             Assert.Equal(ConditionCompletionState.Incomplete, campaign.objectives["holdHaven"].getConditionCompletionState());
             Assert.Equal(ConditionState.Failed, campaign.campaignState);
             Assert.True(shows("Defeat"));
-            Game.play("click quitButton");
-            Assert.True(PlayerLoop.quitRequested);
-            Assert.Equal(1, PlayerLoop.quitExitCode);
+            quitsWith(1);
         }
 
         [Fact]
@@ -191,9 +197,7 @@ namespace DFCore.Tests
             Assert.Equal(ConditionState.Complete, campaign.campaignState);
             // One pop-up, the script's, with no dead continue button beside its quit.
             Assert.True(shows("Campaign complete") && UnityEngine.GameObject.Find("continueButton") == null);
-            Game.play("click quitButton");
-            Assert.True(PlayerLoop.quitRequested);
-            Assert.Equal(0, PlayerLoop.quitExitCode);
+            quitsWith(0);
         }
 
         [Fact]
@@ -213,9 +217,7 @@ namespace DFCore.Tests
 
             Assert.Equal(ConditionState.Complete, campaign.campaignState);
             Assert.True(shows("D-SEC is pushed back and Haven has held."));
-            Game.play("click quitButton");
-            Assert.True(PlayerLoop.quitRequested);
-            Assert.Equal(0, PlayerLoop.quitExitCode);
+            quitsWith(0);
         }
 
         [Fact]
@@ -229,8 +231,7 @@ namespace DFCore.Tests
 
             // The Citadel has fallen; the task force beats D-SEC's last fleet at Core.
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-enemy", "faction", "0"));
-            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            Game.play(BattleTests.toCore);
             Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.objectives["takeSector"].getConditionCompletionState());
@@ -252,8 +253,7 @@ namespace DFCore.Tests
             sectorAssault();
             Campaign campaign = supervisor.match.state.campaign;
             // The task force leaves Bastion, which goes over to D-SEC, wins at Core and is beaten at the Citadel.
-            foreach (string[] leg in new[] { new[] { "a-home", "a-north" }, new[] { "a-north", "a-core" } })
-                Game.play("click Hub: " + leg[0], "click checkBox", "rightclick Hub: " + leg[1], "click turnButton", "wait 5s");
+            Game.play(BattleTests.toCore);
             campaign.commandScheduler.run(command("e", "SetFaction", "location", "a-home", "faction", "1"));
             Game.play("click Hub: a-core", "click battleButton", "click autoResolveButton", "wait 10", "click nextButton", "click closeButton", "wait 10");
             Assert.Equal(ConditionState.Incomplete, campaign.campaignState);
