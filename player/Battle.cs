@@ -112,8 +112,13 @@ namespace Player
             }
             ((ShipList)deployList.GetType().GetField("shipList").GetValue(deployList)).operatingMode = ShipList.OperatingMode.Deploy;
             hangarRow(carriers.templateHangarItem);
-            // A build queue row's click promotes its order; the cancel button on it, and on the current build, cancels it.
+            // A stack of launched squadrons of one type (with two or more carriers selected) is its own button, with its own tag.
+            JALNERO.UI.Tactical.CarrierManager.HangarItemLaunchedStack stack = carriers.templateHangarItemLaunchedStack;
+            stack.gameObject.AddComponent<JALNERO.UI.Tactical.CarrierManager.SquadronStackButtonHandler>().hangarItemLaunchedStack = stack;
+            stack.tutorialElement = stack.gameObject.AddComponent<JALNERO.Core.Tactical.Tutorial.TutorialElement>();
+            // A build queue row's click promotes its order; the cancel button on it, and on the current build's slot, cancels it.
             JALNERO.UI.Tactical.ShipBuild.BuildManagerUIController yard = queues.queueItemTemplate;
+            yard.currentItemTemplate.isDisplayedItem = true;
             foreach (JALNERO.UI.Tactical.ShipBuild.BuildQueueUIItem row in new[] { yard.buildQueueItemTemplate, yard.currentItemTemplate })
                 row.cancelButton.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(row.clickCancel);
             yard.buildQueueItemTemplate.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(yard.buildQueueItemTemplate.clickPromote);
@@ -136,6 +141,15 @@ namespace Player
             build.transform.SetParent(row.destroyedState.transform, false);
             build.buildButton.onClick.AddPersistentListener(build.buildButtonHandler);
             button(build.gameObject, "changeButton", "Change", true, build.changeButtonHandler);
+            // Its fighter list picks a fighter for this slot alone: it has no equip-all parts.
+            JALNERO.UI.Common.FighterBuildList.FighterBuildListItem item = build.fighterBuildListController.fighterBuildListItemTemplate;
+            foreach (string part in new[] { "equipAllContainer", "equipAllButton", "equipAllCost", "equipAllCostIcon" })
+            {
+                FieldInfo field = item.GetType().GetField(part);
+                UnityEngine.Object.DestroyImmediate(field.GetValue(item) is Component component ? component.gameObject : (GameObject)field.GetValue(item));
+                field.SetValue(item, null);
+                Wiring.leftEmptyOn.Add((item, part));
+            }
             Manager.fighterList(build.fighterBuildListController);
         }
 

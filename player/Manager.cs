@@ -255,11 +255,13 @@ namespace Player
                 button("cancelBuildButton", construction.gameObject, construction.cancelButtonHandler);
         }
 
-        /// <summary>A fighter list row's build button picks its fighter for the slot, its equip-all button for every slot.</summary>
+        /// <summary>A fighter list row's build button picks its fighter for the slot, its equip-all button (where the list has one) for every slot.</summary>
         public static void fighterList(FighterBuildListController list)
         {
             FighterBuildListItem item = list.fighterBuildListItemTemplate;
             item.buildButton.onClick.AddPersistentListener(item.itemClickHandler);
+            if (item.equipAllContainer == null)
+                return;
             item.equipAllButton.transform.SetParent(item.equipAllContainer.transform, false);
             item.equipAllButton.onClick.AddPersistentListener(item.itemClickAllHandler);
         }

@@ -296,10 +296,46 @@ namespace DFCore.Tests
             Game.play("key LeftShift+R", "wait 60s", "click squadronButton#2", "click Retire");
             Assert.Empty(second.members);
             Assert.Equal(3, carrier.hangar.getDockedSquadronLeaders().Count);
-            Game.play("key LeftControl+BackQuote", "type devtools", "type unlockall", "type hide", "click changeButton", "click Raider Bomber/buildButton");
+            Game.play("key LeftControl+BackQuote", "type devtools", "type unlockall", "type hide", "click changeButton");
+            // The battle's list fills the one slot: it has no equip-all button.
+            Assert.DoesNotContain(Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.name == "equipAllButton");
+            Game.play("click Raider Bomber/buildButton");
             Assert.Equal("Prefabs/Units/Ships/bgbomber", panel.listedHangarItems[1].squadron.leader.getPrefabName());
             Assert.Equal(4, carrier.hangar.getDockedSquadronLeaders().Count);
             Assert.Equal(exceptions, UnityEngine.StandIn.PlayerLoop.exceptionCount);
+        }
+
+        [Fact]
+        public void ASquadronStackOfTwoCarriersSelectsItsOwnTypeAlone()
+        {
+            // A user copy of the story whose reinforcements bring a second carrier.
+            string copy = System.IO.Path.Combine(Application.persistentDataPath, "customData/campaigns/carriers");
+            string story = System.IO.Path.Combine(Application.streamingAssetsPath, "Data/campaigns/official-story");
+            foreach (string file in System.IO.Directory.GetFiles(story, "*", System.IO.SearchOption.AllDirectories))
+            {
+                string to = System.IO.Path.Combine(copy, System.IO.Path.GetRelativePath(story, file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
+                System.IO.File.Copy(file, to, true);
+            }
+            string campaign = System.IO.File.ReadAllText(System.IO.Path.Combine(copy, "main.campaign"));
+            int carrier = campaign.IndexOf("odysseyCarrier");
+            campaign = campaign.Substring(0, carrier) + new System.Text.RegularExpressions.Regex("\"count\": 1").Replace(campaign.Substring(carrier), "\"count\": 2", 1);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(copy, "main.campaign"), campaign.Replace("\"displayName\": \"Story\"", "\"displayName\": \"Carriers\"").Replace("campaign/story", "campaign/carriers"));
+            Game.start();
+            Game.play("click HomeScreenMenuController.openCustomMenu", "click Carriers", "click startButton", "wait 3s");
+            System.IO.Directory.Delete(copy, true);
+            Game.play("click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s");
+            Game.play(GameSpeedTests.toBattle.Skip(2).Append("click ShipDeployListController.deployAll").Append("wait 10s").ToArray());
+            Game.play("point odysseyCarrier", "key Mouse0", "point odysseyCarrier#2", "key LeftShift+Mouse0", "key LeftShift+T", "point bgDestroyer", "key Mouse1", "wait 20s");
+            JALNERO.UI.Tactical.CarrierManager.CarrierManagerController panel = Object.FindObjectOfType<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>();
+            Assert.Equal(2, panel.listedHangerStackItems.Count);
+
+            Game.play("click carrier/squadronStackButton/Prefabs/Units/Ships/bomber2");
+            List<Squadron> interceptors = panel.listedHangerStackItems.Values.Single(i => i.getFighterType().displayName == "Interceptor").squadron;
+            Assert.Equal(interceptors.ToHashSet(), ShipSelection.selectedShipOps.Select(o => o.databaseShip.shipStock.squadron).ToHashSet());
+            Game.play("key LeftControl+BackQuote", "type devtools", "type klf", "key LeftControl+BackQuote");
+            Assert.All(interceptors, q => Assert.Equal(2, q.members.Count));
+            Assert.All(panel.listedHangerStackItems.Values.Single(i => i.getFighterType().displayName == "Bomber").squadron, q => Assert.Equal(3, q.members.Count));
         }
 
         [Fact]
@@ -321,6 +357,14 @@ namespace DFCore.Tests
             // The third order's cancel button cancels it; the second's row, clicked, goes before the current build.
             Game.play("click cancelButton#3", "click buildQueueItemTemplate(Clone)");
             Assert.Equal(new[] { "Recon Frigate", "Utility Miner" }, queue.buildQueueItems.Select(i => i.shipData.displayName));
+
+            // The current build's slot fills its progress bar; once both have arrived, no slot is left to cancel.
+            Game.play("wait 30");
+            float progress = Object.FindObjectsOfType<JALNERO.UI.Tactical.ShipBuild.BuildQueueUIItem>().Single(i => i.isDisplayedItem && i.buildQueueItem == queue.buildQueueItems[0]).progressBar.fillAmount;
+            Assert.InRange(progress, 0.01f, 0.99f);
+            Game.play("wait 10s");
+            Assert.Empty(queue.buildQueueItems);
+            Assert.Empty(Object.FindObjectsOfType<JALNERO.UI.Tactical.ShipBuild.BuildQueueUIItem>());
         }
 
         [Fact]
