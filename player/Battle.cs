@@ -146,7 +146,7 @@ namespace Player
             foreach (string part in new[] { "equipAllContainer", "equipAllButton", "equipAllCost", "equipAllCostIcon" })
             {
                 FieldInfo field = item.GetType().GetField(part);
-                UnityEngine.Object.DestroyImmediate(field.GetValue(item) is Component component ? component.gameObject : (GameObject)field.GetValue(item));
+                UnityEngine.Object.DestroyImmediate(Manager.objectOf(field.GetValue(item)));
                 field.SetValue(item, null);
                 Wiring.leftEmptyOn.Add((item, part));
             }

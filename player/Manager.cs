@@ -283,7 +283,7 @@ namespace Player
             Wiring.fill(part);
         }
 
-        static GameObject objectOf(object value)
+        public static GameObject objectOf(object value)
         {
             return value is Component component ? component.gameObject : value as GameObject;
         }

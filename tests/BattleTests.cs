@@ -230,11 +230,14 @@ namespace DFCore.Tests
             Assert.NotEmpty(report.lostShips.Values.SelectMany(l => l));
         }
 
-        /// <summary>The story's carrier group joins at Haven after two turns, and goes with the fleet into its first battle.</summary>
-        static OperationsControl carrierBattle()
+        /// <summary>
+        /// The story's carrier group joins at Haven after two turns, and goes with the fleet into its first battle;
+        /// launch, where given, starts another campaign with the story's map in its place.
+        /// </summary>
+        static OperationsControl carrierBattle(params string[] launch)
         {
             Game.start();
-            Game.play(GameSpeedTests.toBattle.Take(2).Concat(new[] { "click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s" }).Concat(GameSpeedTests.toBattle.Skip(2)).ToArray());
+            Game.play((launch.Length > 0 ? launch : GameSpeedTests.toBattle.Take(2)).Concat(new[] { "click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s" }).Concat(GameSpeedTests.toBattle.Skip(2)).ToArray());
             Game.play("click ShipDeployListController.deployAll", "wait 10s");
             return ship("odysseyCarrier");
         }
@@ -321,11 +324,8 @@ namespace DFCore.Tests
             int carrier = campaign.IndexOf("odysseyCarrier");
             campaign = campaign.Substring(0, carrier) + new System.Text.RegularExpressions.Regex("\"count\": 1").Replace(campaign.Substring(carrier), "\"count\": 2", 1);
             System.IO.File.WriteAllText(System.IO.Path.Combine(copy, "main.campaign"), campaign.Replace("\"displayName\": \"Story\"", "\"displayName\": \"Carriers\"").Replace("campaign/story", "campaign/carriers"));
-            Game.start();
-            Game.play("click HomeScreenMenuController.openCustomMenu", "click Carriers", "click startButton", "wait 3s");
+            carrierBattle("click HomeScreenMenuController.openCustomMenu", "click Carriers", "click startButton", "wait 3s");
             System.IO.Directory.Delete(copy, true);
-            Game.play("click ManagerController.turnButtonHandler", "wait 5s", "click ManagerController.turnButtonHandler", "wait 5s");
-            Game.play(GameSpeedTests.toBattle.Skip(2).Append("click ShipDeployListController.deployAll").Append("wait 10s").ToArray());
             Game.play("point odysseyCarrier", "key Mouse0", "point odysseyCarrier#2", "key LeftShift+Mouse0", "key LeftShift+T", "point bgDestroyer", "key Mouse1", "wait 20s");
             JALNERO.UI.Tactical.CarrierManager.CarrierManagerController panel = Object.FindObjectOfType<JALNERO.UI.Tactical.CarrierManager.CarrierManagerController>();
             Assert.Equal(2, panel.listedHangerStackItems.Count);
