@@ -84,6 +84,11 @@ namespace Assets.Scripts.DF.Core.Tactical
 
             if (nextTrack != null)
             {
+                // A fade already under way will play the track chosen here when it ends.
+                if (nextTrackIsBeingPrepped)
+                {
+                    return;
+                }
                 if (audioSource.isPlaying == true)
                 {
                     nextTrackIsBeingPrepped = true;
