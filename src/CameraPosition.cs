@@ -319,8 +319,9 @@ public class CameraPosition : MonoBehaviour, IGameState<CameraStateData>
         Debug.Log(cameraFocusPointRotation);
 
         // Followers restart from the cutscene's final pose with zero distance, so gameplay
-        // smoothing glides the view from there back to the orbit.
-        cameraFocusRotationFollower = Quaternion.Inverse(transform.rotation);
+        // smoothing glides the view from there back to the orbit. The orbit looks back along the
+        // follower's forward, so the follower faces opposite the camera.
+        cameraFocusRotationFollower = Quaternion.LookRotation(-transform.forward);
         cameraFocusPointFollower = transform.position;
         cameraDistanceFollower = 0.0f;
         cameraIsLocked = false;
