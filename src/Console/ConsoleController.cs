@@ -36,7 +36,7 @@ namespace JALNERO.Console
         // A index of commands that can be executed.
         Dictionary<string, CommandRegistration> commands = new Dictionary<string, CommandRegistration>();
         /// <summary>
-        /// repeatCommand compares history entries against this exact string so that it never
+        /// repeatCommand compares the command name of history entries against this string so that it never
         /// re-runs itself.
         /// </summary>
         const string repeatCmdName = "!!";
@@ -346,7 +346,8 @@ namespace JALNERO.Console
             for(var i = commandHistory.Count - 1; i >= 0; i--)
             {
                 var command = commandHistory[i];
-                if(!String.Equals(repeatCmdName, command))
+                var parts = parseArguments(command);
+                if(parts.Length < 1 || !String.Equals(repeatCmdName, parts[0].ToLower()))
                 {
                     runCommandString(command);
                     return;
