@@ -72,15 +72,14 @@ namespace JALNERO.Core.Campaign.AI {
                     }
                     break;
                 case TaskType.Attack:
-                    // Attack tasks read assignedTo without a null check, so they must be assigned
-                    // before this runs.
-                    if (assignedTo.location == taskDestination) {
+                    // Attack tasks end once the assigned fleet is at the destination.
+                    if (assignedTo != null && assignedTo.location == taskDestination) {
                         return true;
                     }
                     break;
                 case TaskType.Defend:
                     // Defence ends once the faction no longer has a station at the destination.
-                    if (taskDestination != null && taskDestination.GetStation(assignedTo.GetFaction()) == null) {
+                    if (taskDestination != null && assignedTo != null && taskDestination.GetStation(assignedTo.GetFaction()) == null) {
                         return true;
                     }
                     break;
