@@ -21,8 +21,8 @@ namespace JALNERO.Core.Common.DropAwards
 		private int awardedLevel;
 
 		/// <summary>
-		/// The pool is filled from ShipData entries at or above the max tech level and handed to
-		/// the ModuleData pick; an empty pick leaves fulfilled false.
+		/// Modules already at or above the max tech level are passed to the ModuleData pick as its
+		/// exclude list; an empty pick leaves fulfilled false.
 		/// </summary>
 		public ModuleBlueprintAward(ItemDropFactory.Rarity rarity)
 		{
@@ -30,7 +30,7 @@ namespace JALNERO.Core.Common.DropAwards
 			List<GameDataLootable> list = new List<GameDataLootable>();
 			Tech tech=Service<SupervisorService>.GetInstance().match.state.tech;
 			Faction faction = Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction;
-			foreach (KeyValuePair<string, ShipData> entry in ShipData.list)
+			foreach (KeyValuePair<string, ModuleData> entry in ModuleData.list)
 			{
 				if (tech.getLevel(faction, entry.Value) >= tech.getMaxTechLevel())
 				{
