@@ -25,7 +25,7 @@ namespace JALNERO.Core.Common.DropAwards
 			amount = 100;
 			if (resourcesImage == null)
 			{
-				resourcesImage = Resources.Load("Resources/UI/icons/managerIcons/resources") as Sprite;
+				resourcesImage = Resources.Load<Sprite>("UI/icons/managerIcons/resources");
 			}
 		
 		}
