@@ -51,6 +51,11 @@ namespace JALNERO.Core.DFScript.Campaigns
                         Faction faction = ((Faction)campaign.state.factionStates.factionDataCollection.getById(factionId));
                         StarSystem location = campaign.state.starMap.findByRefName(commandData.parameterData.getValue("location"));
                         ItemGroupData itemGroupData = campaign.campaignData.GetItemGroupData(commandData.parameterData.getValue("itemGroup"));
+                        if (location is null || itemGroupData is null)
+                        {
+                            Service<ConsoleController>.GetInstance().logError("AddShips: failed - unable to find location with refName " + commandData.parameterData.getValue("location") + " or item group with refName " + commandData.parameterData.getValue("itemGroup") + ".");
+                            break;
+                        }
                         // Each item adds count ships. Example: two items with counts 3 and 2
                         // create 5 ships, all set Active at the location.
                         for (int itemIndex = 0; itemIndex < itemGroupData.items.Count; itemIndex++)
@@ -272,6 +277,11 @@ namespace JALNERO.Core.DFScript.Campaigns
                 case "SetFaction":
                     {
                         StarSystem starSystem = campaign.state.starMap.findByRefName(commandData.parameterData.getValue("location"));
+                        if (starSystem is null)
+                        {
+                            Service<ConsoleController>.GetInstance().logError("SetFaction: failed - unable to find location with refName " + commandData.parameterData.getValue("location") + ".");
+                            break;
+                        }
                         if (!int.TryParse(commandData.parameterData.getValue("faction"), out int factionId)) factionId = 0;
                         Faction faction = ((Faction)campaign.state.factionStates.factionDataCollection.getById(factionId));
 
@@ -339,8 +349,12 @@ namespace JALNERO.Core.DFScript.Campaigns
                 case "SpawnMission":
                     {
                         StarSystem system = campaign.state.starMap.findByRefName(commandData.parameterData.getValue("starSystem"));
-                        // The system is not null-checked here, so an unknown starSystem refName
-                        // throws.
+                        // An unknown starSystem refName is logged and the mission is not spawned.
+                        if (system is null)
+                        {
+                            Service<ConsoleController>.GetInstance().logError("SpawnMission: failed - unable to find star system with refName " + commandData.parameterData.getValue("starSystem") + ".");
+                            break;
+                        }
                         system.SetMission(campaign.campaignPackage.findMission(commandData.parameterData.getValue("mission")));
                         Service<SupervisorService>.GetInstance().events.FireStarmapHubChange(system);
                         break;
