@@ -129,6 +129,9 @@ namespace JALNERO.Core.DFScript.Missions.Conditions {
 		/// <returns>The ships of the approaching item group.</returns>
 		private IList<ShipStock> getApproachingItemgroupShips() {
 			IList<ShipStock> ships = new List<ShipStock>();
+			if (test_approachedByGroup == null) {
+				return ships;
+			}
 			for (int i = 0; i < test_approachedByGroup.createdShips.Count; i++) {
 				ships.Add(test_approachedByGroup.createdShips[i]);
 			}
