@@ -45,9 +45,10 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             for (int i = 0; i < sourceShips.Count; i++) {
                 if (sourceShips[i].ops != null)
                 {
+                    destroyedShipCount = 0;
                     for (int c = 0; c < targetShips.Count; c++) {
-                        // Destroyed targets are counted once for each source ship that has ops, so
-                        // with 2 such sources 1 destroyed target counts as 2.
+                        // Destroyed targets are counted again for each source ship that has ops,
+                        // after the count is reset, so each one counts once.
                         if (targetShips[c].isDestroyed()) {
                             destroyedShipCount++;
                             continue;
