@@ -151,7 +151,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
             bool test = false;
 
-            // A docking by any faction other than the docking faction marks otherDockingOccurred.
+            // A docking with a target ship by any other faction marks otherDockingOccurred.
             // This causes failure only when failOnOtherDocking parsed true.
             if (args.source.databaseShip.shipStock.getFaction() == test_dockingFaction)
             {
@@ -174,8 +174,14 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             }
             else
             {
-                otherDockingOccurred = true;
-                test = true;
+                for (int i = 0; i < args.ops.Count; i++)
+                {
+                    if (targetShips.Contains(args.ops[i].databaseShip.shipStock))
+                    {
+                        otherDockingOccurred = true;
+                        test = true;
+                    }
+                }
             }
          
 
