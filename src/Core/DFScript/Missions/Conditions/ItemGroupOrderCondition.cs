@@ -81,11 +81,11 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 {
                     if (sourceShips[s].ops != null)
                     {
+                        shipsFailedCount = 0;
                         for (int t = 0; t < targetShips.Count; t++)
                         {
-                            // A destroyed target is counted once for each source ship with ops, so
-                            // with 2 such ships and 3 targets, one of them destroyed, the count
-                            // reaches 2 of 3.
+                            // The count restarts for each source ship with ops, so each destroyed
+                            // target is counted once.
                             if (targetShips[t].isDestroyed())
                             {
                                 shipsFailedCount++;
