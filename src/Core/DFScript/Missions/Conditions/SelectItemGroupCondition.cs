@@ -45,12 +45,12 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 List<ShipStock> shipStocks = new List<ShipStock>();
                 for (int g = 0; g < missionConditionData.itemGroups.Count; g++)
                 {
-                    // Destroyed ships are filtered out, so the failed count below stays zero and
-                    // Failed is never set.
-                    shipStocks.AddRange(mission.missionItemGroups[missionConditionData.itemGroups[g]].createdShips.Where(x=>x.isDestroyed() == false).ToList());
+                    // Destroyed ships are kept so the failed count below can reach the total and
+                    // set Failed.
+                    shipStocks.AddRange(mission.missionItemGroups[missionConditionData.itemGroups[g]].createdShips.ToList());
                 }
 
-                // With no live ships in the groups, the selection cannot match and the condition
+                // With no ships in the groups, the selection cannot match and the condition
                 // stays Incomplete.
                 if (shipStocks.Count == 0)
                 {
@@ -63,7 +63,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                         
                         // Every live group ship must be selected; extra selected ships outside the
                         // groups do not prevent completion.
-                        if (ShipSelection.selectedShipOps.Contains(shipStocks[s].ops) == false)
+                        if (shipStocks[s].isDestroyed() == false && ShipSelection.selectedShipOps.Contains(shipStocks[s].ops) == false)
                         {
                             allMatch = false;
                         }
