@@ -318,8 +318,11 @@ namespace JALNERO.Core.Data
         {
             for (int i = 0; i < folders.Count; i++) {
                 CampaignPackage pkg = new CampaignPackage(folders[i]);
-                // Throws if the folder had no readable main.campaign, because campaignData is then
-                // null.
+                // A folder without a readable main.campaign has no campaignData and is skipped.
+                if (pkg.campaignData == null) {
+                    Debug.LogError("Unable to load campaign data from: "+folders[i]);
+                    continue;
+                }
                 if (destinationList.ContainsKey(pkg.campaignData.campaignId)) {
                     destinationList[pkg.campaignData.campaignId] = pkg;
                 } else {
@@ -403,10 +406,9 @@ namespace JALNERO.Core.Data
                     outData.parse(factionData[0]);
                     outData.setCampaignPackage(this);
                     this.factionData = outData;
+                    // Runs only when factions.json held data.
+                    this.factionData.prepare();
                 }
-                // Runs even when factions.json was empty, so factionData is then null here unless
-                // it was already set.
-                this.factionData.prepare();
             }
 
             if (File.Exists(System.IO.Path.Combine(folderFilename, "stars.starmap"))) {
