@@ -46,14 +46,16 @@ namespace JALNERO.Core.Data {
         
         public void Add(StrategicEffect b)
         {
-            // Only some fields are folded in. resourceExtract, researchProductionBuff,
-            // protomatterProductionBuff, fallbackProductivity and protomatterProductionBuff's
-            // siblings beyond this list keep this instance's own value.
+            // Only some fields are folded in. fallbackProductivity keeps this instance's own
+            // value.
             resourceBonus += b.resourceBonus;
+            resourceExtract += b.resourceExtract;
             researchBonus += b.researchBonus;
             protomatterBonus += b.protomatterBonus;
             buildSpeedBuff += b.buildSpeedBuff;
             resourceProductionBuff += b.resourceProductionBuff;
+            researchProductionBuff += b.researchProductionBuff;
+            protomatterProductionBuff += b.protomatterProductionBuff;
             starmapScanRange += b.starmapScanRange;
             // Repair rate is not summed like the other stats: the combined effect keeps only the
             // highest single rate. For example, 2 and 3 combine to 3, not 5.
