@@ -117,12 +117,14 @@ namespace JALNERO.Core.Data
 
 
 
-		// Only the cached lists for the relationship being added are cleared; the other cache can
-		// still list the faction until it is rebuilt.
+		// Both cached lists are cleared, so neither can still list the faction once it is
+		// rebuilt.
 		private void removeRelationship(Faction f)
 		{
 			enemies.RemoveAll(item => item.factionId == f.factionId);
 			allies.RemoveAll(item => item.factionId == f.factionId);
+			allyLookUp = null;
+			enemyLookUp = null;
 		}
 
 		private void buildAlliesLookup(List<Faction> allFactions)
