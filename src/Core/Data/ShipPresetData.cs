@@ -253,7 +253,7 @@ namespace JALNERO.Core.Data
 
 		/// <summary>
 		/// Works on a clone of source; each overlay slot replaces the same port or slot, or is
-		/// appended if absent.
+		/// appended if absent. Empty fighter slots in the overlay are skipped.
 		/// </summary>
 		public static ShipPresetData overlay(ShipPresetData source, ShipPresetData overlay)
 		{
@@ -268,6 +268,10 @@ namespace JALNERO.Core.Data
 			}
 			for (int i = 0; i < overlay.fighters.Count; i++)
 			{
+				if (overlay.fighters[i].fighterPrefabName == "")
+				{
+					continue;
+				}
 				cl.setEquipmentById(GameDataGlobal.find<JALNERO.Core.Data.Ship.ShipData>(overlay.fighters[i].fighterPrefabName), overlay.fighters[i].hangarSlot);
 			}
 			return cl;
