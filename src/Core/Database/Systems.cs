@@ -111,6 +111,8 @@ namespace JALNERO.Core.Database
 		}
 		public void tacticalinit(){
 			temporaryBuffs.Clear();
+			clearBuffCache();
+			recalculateTemporaryBuffTotal();
 		}
 		public void tacticalUpdate(){	//Updates temp buffs
 				// Keys are gathered first and removed afterwards because removing from a
