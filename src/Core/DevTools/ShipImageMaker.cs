@@ -230,7 +230,10 @@ namespace JALNERO.Core.DevViewers
 						Destroy(componentsInChildren4[i].gameObject);
 					}
 				}
-				component.updateBounds();
+				if (component != null)
+				{
+					component.updateBounds();
+				}
 				// Brings collider bounds up to date with the new transforms before they are read
 				// below.
 				Physics.SyncTransforms();
@@ -242,7 +245,11 @@ namespace JALNERO.Core.DevViewers
 				// Framing bounds prefer the pathfinding destination collider, then the pathfinding
 				// collider, each grown to include its child colliders, then the first model
 				// renderer, and finally a unit cube at the origin.
-				if (upi.pathfindingDestinationCollider != null)
+				if (upi == null)
+				{
+					bounds = new Bounds(Vector3.zero, Vector3.one);
+				}
+				else if (upi.pathfindingDestinationCollider != null)
 				{
 					Debug.Log("PathfDest");
 					var b = upi.pathfindingDestinationCollider.bounds;
@@ -280,7 +287,7 @@ namespace JALNERO.Core.DevViewers
 					bounds = new Bounds(Vector3.zero, Vector3.one);
 				}
 			
-				if (upi.shipModel != null)
+				if (upi != null && upi.shipModel != null)
 				{
 					q = upi.shipModel.GetComponentInChildren<Renderer>().bounds;
 				}
@@ -328,9 +335,9 @@ namespace JALNERO.Core.DevViewers
 			else
 			{
 				Debug.LogWarning("Could not load: " + result);
+				return "";
 			}
-			// Runs after a failed load too, in which case it moves whichever lastLoaded object is
-			// still held.
+			// Runs only after a successful load.
 			lastLoaded.transform.SetParent(positioner.transform);
 			setToLocalZero(lastLoaded, GameDataGlobal.find<ShipData>(result).isStation);
 			return result;
