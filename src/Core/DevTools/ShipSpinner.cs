@@ -192,11 +192,18 @@ namespace JALNERO.Core.DevViewers
 					}
 					upi.engines = new EngineInfo[0];
 				}
-				component.updateBounds();
+				if (component != null)
+				{
+					component.updateBounds();
+				}
 				Physics.SyncTransforms();
 				Bounds bounds;
 				Debug.Log(result);
-				if (upi.pathfindingDestinationCollider != null)
+				if (upi == null)
+				{
+					bounds = new Bounds(Vector3.zero, Vector3.one);
+				}
+				else if (upi.pathfindingDestinationCollider != null)
 				{
 					Debug.Log("PathfDest");
 					var b = upi.pathfindingDestinationCollider.bounds;
@@ -252,6 +259,7 @@ namespace JALNERO.Core.DevViewers
 			else
 			{
 				Debug.LogWarning("Could not load: " + result);
+				return result;
 			}
 			lastLoaded.transform.SetParent(positioner.transform);
 			setToLocalZero(lastLoaded, GameDataGlobal.find<ShipData>(result).isStation);
