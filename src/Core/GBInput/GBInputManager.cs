@@ -308,10 +308,9 @@ namespace JALNERO.Core.GBInput {
 
                     if (input_toCompare.Value.priority > input.Value.priority) {
 
-                        // A shared KeyCode.None also counts as a match, so two inputs with no
-                        // second key block each other by priority.
-                        if (input_toCompare.Value.keyCode == input.Value.keyCode || input_toCompare.Value.keyCode == input.Value.keyCode2 ||
-                            input_toCompare.Value.keyCode2 == input.Value.keyCode || input_toCompare.Value.keyCode2 == input.Value.keyCode2)
+                        // An empty slot (KeyCode.None) never counts as a shared key.
+                        if ((input_toCompare.Value.keyCode != KeyCode.None && (input_toCompare.Value.keyCode == input.Value.keyCode || input_toCompare.Value.keyCode == input.Value.keyCode2)) ||
+                            (input_toCompare.Value.keyCode2 != KeyCode.None && (input_toCompare.Value.keyCode2 == input.Value.keyCode || input_toCompare.Value.keyCode2 == input.Value.keyCode2)))
                         {
 
 
