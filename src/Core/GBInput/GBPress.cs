@@ -190,6 +190,10 @@ namespace JALNERO.Core.GBInput
 				this.lastPressTimes[1] = this.lastPressTimes[2];
 				this.lastPressTimes[2] = Time.unscaledTime;
 			}
+			else
+			{
+				return;
+			}
 
 			// Once a pair of presses has counted as a double, the flag is cleared so the next
 			// press cannot pair with the second of them into another double.
