@@ -137,7 +137,7 @@ namespace JALNERO.Core.GameState.Stock
 		}
 
 		/// <summary>
-		/// Worked example: new fighter tradeCost 100, squadronSize 3, old tradeCost 60, refund 0.5.
+		/// Worked example: new fighter tradeCost 100, squadronSize 3, old tradeCost 60, old squadronSize 3, refund 0.5.
 		/// That gives 300 - RoundToInt(60*3*0.5) = 300 - 90 = 210. The refund is taken off only
 		/// when the slot is occupied and either the fighter differs or ignoreContents is set.
 		/// </summary>
@@ -147,7 +147,7 @@ namespace JALNERO.Core.GameState.Stock
 			{
 				if(withRefund)
 				{
-					return (newShipData.tradeCost * newShipData.squadronSize) - Mathf.RoundToInt((slots[slotId].tradeCost * newShipData.squadronSize) * refundAmount);
+					return (newShipData.tradeCost * newShipData.squadronSize) - Mathf.RoundToInt((slots[slotId].tradeCost * slots[slotId].squadronSize) * refundAmount);
 				}
 
 				return (newShipData.tradeCost * newShipData.squadronSize);
