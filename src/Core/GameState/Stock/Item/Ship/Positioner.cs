@@ -100,7 +100,7 @@ namespace JALNERO.Core.GameState.Stock.Item.Ship
          */
         public static bool isPositionObstructed(Vector3 suppliedPosition, float suppliedRadius = 0f)
         {
-            return Physics.OverlapSphereNonAlloc(suppliedPosition, suppliedRadius, null, GameManager.layers.pathfindingColliders) > 0;
+            return Physics.CheckSphere(suppliedPosition, suppliedRadius, GameManager.layers.pathfindingColliders);
         }
 
         /// <summary>
