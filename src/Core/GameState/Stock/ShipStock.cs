@@ -359,7 +359,8 @@ namespace JALNERO.Core.GameState.Stock {
         /// <summary>
         /// Restores the saved state onto a ship that is already built. Turrets and modules are
         /// attached on top of whatever is already fitted. The hangar is replaced, and veterancy is
-        /// recomputed last so that rank follows the restored xp.
+        /// recomputed near the end so that rank follows the restored xp. The saved hull is applied
+        /// again after that, once max hull includes parts and rank.
         /// </summary>
         public void configureFromState(Data.GameState.ShipStateData shipStateData)
         {
@@ -475,6 +476,9 @@ namespace JALNERO.Core.GameState.Stock {
             this.uiLabel = shipStateData.uiLabel;
             this.hasBeenCaptured = shipStateData.hasBeenCaptured;
             this.UpdateVeterancy();
+            // Max hull now reflects attached parts and rank, so the saved hull is not clamped to
+            // the base value or refilled.
+            this.setHull(shipStateData.hull);
         }
 
         public void configureFromLoadout(LoadoutData loadoutData)
