@@ -66,7 +66,7 @@ namespace JALNERO.Core.GameState.Stock
             }
             else
             {
-                this.faction.Clear();
+                this.faction = new List<Faction>();
             }
             this.indexString = null;
         }
@@ -81,7 +81,7 @@ namespace JALNERO.Core.GameState.Stock
             }
             else
             {
-                this.faction.Clear();
+                this.faction = new List<Faction>();
             }
             
             this.indexString = null;
@@ -95,7 +95,7 @@ namespace JALNERO.Core.GameState.Stock
             }
             else
             {
-                this.location.Clear();
+                this.location = new List<StarSystem>();
             }
             this.indexString = null;
         }
@@ -108,7 +108,7 @@ namespace JALNERO.Core.GameState.Stock
             }
             else
             {
-                this.location.Clear();
+                this.location = new List<StarSystem>();
             }
             
             this.indexString = null;
