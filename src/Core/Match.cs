@@ -242,9 +242,9 @@ namespace JALNERO.Core {
             } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithAlliedStation) {
                 starSystem = state.starMap.getRandomSystemWithStation(new List<Data.Faction>() { state.factionStates.localPlayerFaction });
             } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.NextToAlliedStation) {
-                // Takes the first link of a system holding a player station; this needs such a
-                // system to exist and to have at least one link.
-                starSystem = state.starMap.getRandomSystemWithStation(new List<Data.Faction>() { state.factionStates.localPlayerFaction }).links[0];
+                // Takes the first link of a system holding a player station, or null when there is
+                // none.
+                starSystem = state.starMap.getRandomSystemWithStation(new List<Data.Faction>() { state.factionStates.localPlayerFaction })?.links.FirstOrDefault();
             } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.Anywhere) {
                 starSystem = state.starMap.getRandomSystem();
             } else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.StarmapDefined) {
@@ -256,7 +256,7 @@ namespace JALNERO.Core {
             }
 
             // starSystem may be null here, for example when no system matched the start rule.
-            if (state.campaignPackage.campaignData.claimStation) {
+            if (state.campaignPackage.campaignData.claimStation && starSystem != null) {
                 setSystemStationFaction(starSystem, state.factionStates.localPlayerFaction);
             }
 
