@@ -44,8 +44,7 @@ namespace JALNERO.Core.Starmap
                     // Mining ships are dropped (from a copy) so generated fleets hold only non-mining ships.
                     enemyShips.RemoveAll(item => item.canMine); //remove all mining ships
                     // Called once per enemy, so every enemy rolls over the same candidate systems;
-                    // a later enemy's fleet at a system already in fleetLocations makes Add throw
-                    // on the duplicate key.
+                    // a system already in fleetLocations is skipped for later enemies.
                     var locations = getUsableLocations();
 
                     if (locations.Count > 0)
@@ -72,7 +71,7 @@ namespace JALNERO.Core.Starmap
                             var fleetSize = fleetSizeCurve.Evaluate(distCoef);
                             // Cost budget for this fleet; e.g. fleetSize 0.4 of 750 rounds to 300.
                             var gridSize = Mathf.RoundToInt(fleetSize * totalForces);
-                            if (Random.Range(0f, 1f) < spawnWeight)
+                            if (!fleetLocations.ContainsKey(location) && Random.Range(0f, 1f) < spawnWeight)
                             {
                                 var fleet = new StarFleet(location, enemy);
                                 // Name thresholds follow fleetSize, not the ships actually bought,
@@ -151,10 +150,11 @@ namespace JALNERO.Core.Starmap
                             }
                         }
 
-                        //perform arrival processing for starting hub
-                        foreach (var fl in fleetLocations) fl.Key.ProcessArrival(fl.Value);
                     }
                 }
+
+                //perform arrival processing for starting hub
+                foreach (var fl in fleetLocations) fl.Key.ProcessArrival(fl.Value);
             }
 
             // Returns the systems that received a fleet, across all enemies.
