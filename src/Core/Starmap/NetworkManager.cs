@@ -78,8 +78,8 @@ namespace JALNERO.Core.Starmap
                             var modules = allConsumers[j].station.getAllAttached<ModuleStock>().Values.OrderByDescending(x => GameDataGlobal.find<ModuleData>(x.getPrefabName()).ability.strategicEffect.powerNetwork).ToList();
                             for (var k = 0; k < modules.Count; k++)
                             {
-                                var powerUse = Mathf.Abs(GameDataGlobal.find<ModuleData>(modules[k].getPrefabName()).ability.strategicEffect.powerNetwork);
-                                // Zero-cost modules are always powered; others need the power
+                                var powerUse = Mathf.Abs(Mathf.Min(0, GameDataGlobal.find<ModuleData>(modules[k].getPrefabName()).ability.strategicEffect.powerNetwork));
+                                // Zero-cost and supplying modules are always powered; others need the power
                                 // still left. For example, 5 supply with modules using 3 and 4:
                                 // the first is powered, leaving 2, and the second goes unpowered.
                                 if (powerUse == 0 || supply >= powerUse)
