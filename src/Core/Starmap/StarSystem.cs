@@ -117,7 +117,7 @@ namespace JALNERO.Core.Starmap
             // Are you allowed to jump there
             if (
                 !target.isUsable &&
-                !forFaction.isAi
+                (forFaction == null || !forFaction.isAi)
             )
             {
                 return false;
