@@ -159,15 +159,15 @@ namespace JALNERO.Core.Tactical
                         {
                             applyEffect = true;
                         }
-                        else if (ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.AlliesAndSelf 
-                                || (ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.EnemiesAndSelf && moduleStock.getAttachedShip() == foundNearbyShips[i])
+                        else if ((ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.AlliesAndSelf 
+                                || ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.EnemiesAndSelf) && moduleStock.getAttachedShip() == foundNearbyShips[i]
                             )
                         {
                             applyEffect = true;
                         }
                         else if (moduleStock.getAttachedShip() != foundNearbyShips[i])
                         {
-                            if (ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.Allies 
+                            if ((ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.Allies || ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.AlliesAndSelf)
                                     && (moduleStock.getAttachedShip().getFaction() == foundNearbyShips[i].getFaction() 
                                         || moduleStock.getAttachedShip().getFaction().hasAlly(foundNearbyShips[i].getFaction().factionId)
                                     )
@@ -176,7 +176,7 @@ namespace JALNERO.Core.Tactical
                                 applyEffect = true;
                             }
 
-                            if (ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.Enemies 
+                            if ((ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.Enemies || ability.radiusSelectFaction == AbilityData.RadiusSelectFaction.EnemiesAndSelf)
                                     && moduleStock.getAttachedShip().getFaction().hasEnemy(foundNearbyShips[i].getFaction().factionId)
                                 )
                             {
