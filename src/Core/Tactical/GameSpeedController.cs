@@ -124,8 +124,11 @@ namespace JALNERO.Core.Tactical
 
         public void OnEnable()
         {
-            // This runs before the null check on match, so enabling the object before init throws
-            // here.
+            // Nothing is shown until init has set match.
+            if (match == null)
+            {
+                return;
+            }
             Debug.Log("Speed control enable: " + match.getGameSpeed()  + "x");
             if (!editorMode && match != null)
             {
