@@ -94,10 +94,10 @@ namespace JALNERO.Core.Tactical {
 
                 JALNERO.Editors.Unity.Mission.MissionDataHolder missionDataHolder = FindObjectOfType<JALNERO.Editors.Unity.Mission.MissionDataHolder>();
 
-                if (missionDataHolder != null)
+                if (missionDataHolder != null && missionDataHolder.runMission)
                 {
-                    // With a mission data holder present, setup only happens when runMission is
-                    // set, and runSetup is called here directly rather than through OnSceneLoaded.
+                    // A mission data holder is only used when runMission is set, and runSetup is
+                    // then called here directly rather than through OnSceneLoaded.
                     if (missionDataHolder.runMission)
                     {
                         JALNERO.Core.Data.CampaignData campaignData = JALNERO.Core.Data.CampaignPackage.getCampaign(missionDataHolder.campaignData).campaignData;
@@ -108,6 +108,8 @@ namespace JALNERO.Core.Tactical {
                         battleReportService = Service<BattleReportService>.GetInstance();
 
                         runSetup();
+
+                        this.abortInit = true;
                     }
                 }
                 else
@@ -618,7 +620,7 @@ namespace JALNERO.Core.Tactical {
         void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
             // abortInit is set in Awake for title screen and manager scenes, so they never build
-            // the map.
+            // the map, and after a direct mission setup, so the map is not built twice.
             if (!this.abortInit)
             {
                 this.runSetup();
