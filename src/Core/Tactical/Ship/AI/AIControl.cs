@@ -232,15 +232,15 @@ namespace JALNERO.Core.Tactical.Ship.AI
 								if (!built)
 								{
 									found = false;
-									// The inner loop doesn't stop at the first match, so one slot
-									// can consume several leaders of the same type, which can
-									// leave later slots looking unfilled.
+									// The inner loop stops at the first match, so each slot
+									// consumes at most one leader of its type.
 									for (int t = 0; t < squadronLeaders.Count; t++)
 									{
 										if (!used.Contains(t) && squadronLeaders[t].getGameData<ShipData>() == slots[i])
 										{
 											used.Add(t);
 											found = true;
+											break;
 										}
 									}
 
@@ -942,7 +942,7 @@ namespace JALNERO.Core.Tactical.Ship.AI
 						result = goal.singleTargetOps.formationNode.getAssignedFormation(goal.targetFormationType);
 						break;
 					case Job.FormationShapeSet:
-						FormationType which = GetActiveGoal().targetFormationType;
+						FormationType which = goal.targetFormationType;
 						result = ops.formationNode.getMyFormation(which);
 						break;
 				}
