@@ -127,6 +127,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
             // Reset on every call so the formation allowance is taken off once per call and does
             // not build up.
             finalActiveAngle = activeAngle;
+            _destinationInsideFlowBox = false;
             if (ownerDirection != Vector3.zero)
             {
                 directionToAvoidGlobal = flowboxColliderTransform.TransformDirection(ownerDirection);
@@ -186,8 +187,8 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 {
                     _destinationInsideFlowBox = true;
                 }
-                // _destinationInsideFlowBox is only ever set true in this method, never back to
-                // false, except for centre boxes.
+                // _destinationInsideFlowBox is cleared at the start of each call and only set
+                // true here.
                 if (_destinationInsideFlowBox)
                 {
                     // if destination is inside this flow box, don't apply venctor
