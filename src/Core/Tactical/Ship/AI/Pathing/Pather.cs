@@ -1119,9 +1119,9 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 {
                     if (waypoints.Count > 0)//we might not actually have a path at this point due to the formation check in Interpret.
                     {
-                        // Ships that are not locked in get their limit reset to full on the first
-                        // waypoint, overriding both limits above.
-                        if (waypoints[0].speedLimit != 1.0f)
+                        // Ships that are not locked in have the limit on the first waypoint capped
+                        // at full speed, keeping any lower limit set above.
+                        if (waypoints[0].speedLimit > 1.0f)
                         {
                             waypoints[0].speedLimit = 1.0f;
                         }
