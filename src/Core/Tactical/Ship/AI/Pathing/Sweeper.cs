@@ -169,7 +169,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing {
             Vector3 lookAtDiff = targetTransform.position - targetPosition;
             // When the point equals the target the direction is zero, so identity rotation is used
             // to keep LookRotation valid.
-            int hitColliderCount = Physics.OverlapBoxNonAlloc(Vector3.Lerp(targetPosition, targetTransform.position, 0.5f), new Vector3(ops.extents.x * 1.5f, ops.extents.y *1.5f, Vector3.Distance(targetPosition, targetTransform.position)), hitColliders,
+            int hitColliderCount = Physics.OverlapBoxNonAlloc(Vector3.Lerp(targetPosition, targetTransform.position, 0.5f), new Vector3(ops.extents.x * 1.5f, ops.extents.y *1.5f, Vector3.Distance(targetPosition, targetTransform.position) * 0.5f), hitColliders,
                  (lookAtDiff != Vector3.zero) ? Quaternion.LookRotation(lookAtDiff, Vector3.up): Quaternion.identity, (int)GameManager.layers.pathfindingDestinationColliders, QueryTriggerInteraction.Ignore);
 
             int result = hitColliderCount;
