@@ -158,7 +158,7 @@ namespace JALNERO.Core.Tactical.Ship {
                     ops.surfaceDock.getAirlock(SurfaceDockPoint.PointType.Drill).deactivateFX();
                     Debug.Log("Hold full");
                     return true;
-                } else if (mineTarget != null && mineTarget.databaseShip.shipStock.getOre() == 0) {
+                } else if (mineTarget != null && mineTarget.databaseShip.shipStock.getOre() <= 0) {
                     ops.surfaceDock.getAirlock(SurfaceDockPoint.PointType.Drill).deactivateFX();
                     Debug.Log("Target empty");
                     return true;
@@ -170,7 +170,7 @@ namespace JALNERO.Core.Tactical.Ship {
         }
 
         public bool mineTargetIsEmpty(OperationsControl mineTarget) {
-            if (mineTarget != null && mineTarget.databaseShip.shipStock.getOre() == 0) {
+            if (mineTarget != null && mineTarget.databaseShip.shipStock.getOre() <= 0) {
                 return true;
             } else {
                 return false;
