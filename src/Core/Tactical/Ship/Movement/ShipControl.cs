@@ -273,7 +273,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement
                                 if (ops.aiControl.pather.broadsideOption == BroadsideOptions.Unset)
                                 {
                                     //this is where we do the logic as to which side to face the target
-                                    if (targetRotation.y > 0)
+                                    if (targetRotation.y > 0 && targetRotation.y < 180)
                                     {
                                         ops.aiControl.pather.broadsideOption = BroadsideOptions.Port;
                                     }
