@@ -53,8 +53,17 @@ namespace JALNERO.Core.Tactical.Ship
             this.preDestroyComplete = hsd.preDestroyComplete;
             this.showDamage = hsd.showDamage;
 
-            // ad is only non-null once the hull has hit zero in update, so saved AutoDestruct data
-            // is dropped if this hull has not yet been given one.
+            // ad is only non-null once the hull has hit zero in update, so a hull restored as marked
+            // for death is given one here before its saved AutoDestruct data is applied.
+            if (this.ad == null && this.markedForDeath)
+            {
+                this.ad = gameObject.AddComponent<AutoDestruct>();
+                if (this.stockHull is JALNERO.Core.GameState.Stock.ShipStock)
+                {
+                    this.ad.setOperationsControl(ops);
+                    ops.ad = this.ad;
+                }
+            }
             if (this.ad != null)
             {
                 this.ad.importStateData(hsd.ad);
@@ -397,6 +406,7 @@ namespace JALNERO.Core.Tactical.Ship
         public void takeHit(float damage, Data.Modifier modifier, Vector3 hitSourcePosition, JALNERO.Core.GameState.Stock.ShipStock hitBy)
         {
             float weightMod = modifier.getModifier(this.getMyWeightClass());
+            float shipDataMod = modifier.getModifier(this.getMyShipData());
 			float attackerDamageMod;
 			if (hitBy != null)
 			{
@@ -409,7 +419,7 @@ namespace JALNERO.Core.Tactical.Ship
 
 			float curHull = stockHull.getHull();
 
-            this._calculatedDamageAmount = (damage * attackerDamageMod * weightMod * (1 - this.ops.databaseShip.shipStock.GetSystems().getDamageNegationValue()));
+            this._calculatedDamageAmount = (damage * attackerDamageMod * (weightMod * shipDataMod) * (1 - this.ops.databaseShip.shipStock.GetSystems().getDamageNegationValue()));
             this._calculatedDamageAmount = this._calculatedDamageAmount * this.ops.databaseShip.shipData.armourFacings.GetModifierValue(this.GetHitCardinalDirection(hitSourcePosition));
             this._cappedDamageAmount = this._calculatedDamageAmount;
             // cap the damage logged to the max hull available to the enemy
