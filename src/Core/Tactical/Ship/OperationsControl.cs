@@ -301,7 +301,7 @@ namespace JALNERO.Core.Tactical.Ship
 				hangar.setDemoItems(status);
 			}
 			else
-				setAsDemoItemWhenCreated = true;
+				setAsDemoItemWhenCreated = status;
 
 			// Demo items are always shown in display mode, which switches the turrets off.
 			if (status)
