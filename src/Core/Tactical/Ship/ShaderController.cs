@@ -77,9 +77,13 @@ namespace JALNERO.Core.Tactical.Ship {
 					pulseStart = Time.unscaledTime;
 				}
 				for (int i = 0; i < rendererList.Length; i++) {
-					// Accessing .material instantiates a per-renderer copy, so the colour change
+					// Accessing .materials instantiates per-renderer copies, so the colour change
 					// never touches the shared asset.
-					rendererList[i].material.SetColor("_OutlineColor", Color.Lerp(pulseColor1, pulseColor2, step));
+					foreach (Material m in rendererList[i].materials) {
+						if (m.shader == supervisor.media.starshipShaders["outline"]) {
+							m.SetColor("_OutlineColor", Color.Lerp(pulseColor1, pulseColor2, step));
+						}
+					}
 				}
 			}
 
@@ -106,6 +110,10 @@ namespace JALNERO.Core.Tactical.Ship {
 						}
 					}
 					rendererList[i].materials = materials.ToArray();
+				}
+
+				if(rendererList[i].sharedMaterial.shader != originalShaders[rendererList[i]]) {
+					rendererList[i].material.shader = originalShaders[rendererList[i]];
 				}
 			}
 
@@ -157,8 +165,8 @@ namespace JALNERO.Core.Tactical.Ship {
 		public void schematic (Color baseColor, Color setColor) {
 			for(int i = 0; i < rendererList.Length; i++) {
 				Material mat = rendererList[i].sharedMaterial;
-				// Replaces the shader on the first material only; normal() does not restore it,
-				// since it only removes outline materials.
+				// Replaces the shader on the first material only; normal() restores the recorded
+				// original shader.
 				rendererList[i].material.shader = supervisor.media.starshipShaders["schematic"];
 				rendererList[i].material.SetColor ("_Color", baseColor);
 				rendererList[i].material.SetColor("_OutlineColor",setColor);
