@@ -183,10 +183,10 @@ namespace JALNERO.Core.Tactical.Ship
             {
                 horizontalArc = replaceMe.horizontalArc;
                 // The yaw limits wrap through zero. Example: arc 120 gives max 60, min 300, middle
-                // 120, so the allowed yaw is 0..60 and 300..360.
+                // 180, so the allowed yaw is 0..60 and 300..360.
                 maxLocalYaw = horizontalArc / 2;
                 minLocalYaw = 360 - maxLocalYaw;
-                localYawMiddle = (360 - horizontalArc)*0.5f;
+                localYawMiddle = maxLocalYaw + (360 - horizontalArc)*0.5f;
             }
 
             startingUp = this.transform.up;
@@ -211,6 +211,8 @@ namespace JALNERO.Core.Tactical.Ship
 
         public void clearTarget()
         {
+            if (targetOps != null && getOps() != null && getTurretData().targetShare == TargetShare.Exclusive)
+                exclusiveTargetService.deRegister(this, targetOps);
             target = null;
             targetOps = null;
             targetPoint = null;
@@ -264,9 +266,9 @@ namespace JALNERO.Core.Tactical.Ship
                                 }
 
                                 // targetHittable is given targetPoint, which can be null if only
-                                // targetOps is set. Order matters: the null test on targetOps must
-                                // stay first.
-                                if (targetOps == null || !targetHittable(targetPoint) || targetOps.getHullObject().stockHull.isHullRepaired() || (OrderTargetExists() && !OrderTargetMatchesTurretTarget()))
+                                // targetOps is set. Order matters: the null tests on targetOps and
+                                // targetPoint must stay first.
+                                if (targetOps == null || targetPoint == null || !targetHittable(targetPoint) || targetOps.getHullObject().stockHull.isHullRepaired() || (OrderTargetExists() && !OrderTargetMatchesTurretTarget()))
                                 {
                                     findTarget();
                                 }
@@ -610,8 +612,8 @@ namespace JALNERO.Core.Tactical.Ship
                 Vector3 lerEuler = localrot.eulerAngles;
                 // Local yaw is 0..360 with 0 at the mount's rest heading. The dead zone lies
                 // between maxLocalYaw and minLocalYaw, split at localYawMiddle. Example: a 90
-                // degree arc gives max 45, min 315, middle 135, so 46..135 is past max and
-                // 136..314 is past min.
+                // degree arc gives max 45, min 315, middle 180, so 46..180 is past max and
+                // 181..314 is past min.
                 if (lerEuler.y > localYawMiddle && lerEuler.y < minLocalYaw)
                 {
                     hittable = false;
@@ -677,8 +679,8 @@ namespace JALNERO.Core.Tactical.Ship
 
                 doRotation(barrel.transform, weaponTargetPosition, getTurnRate(), "barrel");
 
-                // This angle is measured against the target point's facing, not the line to it.
-                float newAngleToTarget = Quaternion.Angle(barrel.transform.rotation, targPoint.transform.rotation);
+                // This angle is measured between the barrel's forward and the line to the aim position.
+                float newAngleToTarget = Vector3.Angle(barrel.transform.forward, weaponTargetPosition - barrel.transform.position);
                 gunner.angleToTarget = newAngleToTarget;
             }
         }
