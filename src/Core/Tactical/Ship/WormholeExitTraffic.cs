@@ -173,6 +173,8 @@ namespace JALNERO.Core.Tactical.Ship
         public void addToQueueIfNotPresent(OperationsControl otherOps)
         {
             //Final Check.
+            foreach (OperationsControl gone in jumpOutQueuedUsers.Where(u => u == null).ToList())
+                removeFromLayer(gone);
             jumpOutQueuedUsers.RemoveAll(item => item == null);
 
             if (!jumpOutQueuedUsers.Contains(otherOps))
@@ -185,6 +187,8 @@ namespace JALNERO.Core.Tactical.Ship
         public void removeFromQueue(OperationsControl otherOps)
         {
             //Final Check.
+            foreach (OperationsControl gone in jumpOutQueuedUsers.Where(u => u == null).ToList())
+                removeFromLayer(gone);
             jumpOutQueuedUsers.RemoveAll(item => item == null);
 
             if (jumpOutQueuedUsers.Contains(otherOps))
@@ -269,7 +273,7 @@ namespace JALNERO.Core.Tactical.Ship
 
             if(jumpOutQueuedUsers.Count > 0)
             {
-                // All the steps use the first queued ship's radius, not each ship's own.
+                // The start offset uses the first queued ship's radius; each step uses that ship's own.
                 distanceFromStart = distanceFromStart + (jumpOutQueuedUsers[0].radius);
             }
 
@@ -277,7 +281,7 @@ namespace JALNERO.Core.Tactical.Ship
             {
                 if(!pastOurShip)
                 {
-                    distanceFromStart = distanceFromStart + (jumpOutQueuedUsers[0].radius);
+                    distanceFromStart = distanceFromStart + (jumpOutQueuedUsers[i].radius);
                 }
 
                 if (jumpOutQueuedUsers[i] == otherOps)
@@ -287,7 +291,7 @@ namespace JALNERO.Core.Tactical.Ship
 
                 if (!pastOurShip)
                 {
-                    distanceFromStart = distanceFromStart + (jumpOutQueuedUsers[0].radius*1.2f);
+                    distanceFromStart = distanceFromStart + (jumpOutQueuedUsers[i].radius*1.2f);
                 }
             }
 
