@@ -35,10 +35,10 @@ namespace JALNERO.Core.Tactical.ShipBuild {
 
         public void addItem(LoadoutData loadoutData) {
             bool inc = false;
-            // Repeated orders for the same prefab are merged into the last entry as an extra
+            // Repeated orders for the same prefab and loadout are merged into the last entry as an extra
             // count. Only the tail is checked, so identical ships that are not adjacent stay as
             // separate entries.
-            if (buildQueueItems.Count > 0 && buildQueueItems[buildQueueItems.Count - 1].shipData.prefabName == loadoutData.shipPresetData.shipPrefabName) {
+            if (buildQueueItems.Count > 0 && buildQueueItems[buildQueueItems.Count - 1].shipData.prefabName == loadoutData.shipPresetData.shipPrefabName && buildQueueItems[buildQueueItems.Count - 1].loadoutData == loadoutData) {
                 buildQueueItems[buildQueueItems.Count - 1].addCount();
                 inc = true;
             }
