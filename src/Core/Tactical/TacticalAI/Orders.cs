@@ -25,8 +25,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
         public enum QueueMethod { New, Add, Insert }
 
         /// <summary>
-        /// Each loaded miner gets its own dropoff order, yet the item's team is the whole list, so
-        /// each order names every ship.
+        /// Each loaded miner gets its own dropoff order, and the item's team is that ship alone.
         /// </summary>
         public static void giveResourceDropoffNearestOrder(List<OperationsControl> shipsToOrder, QueueMethod queueMethod = QueueMethod.New, bool givenByLocalPlayer = true, bool silent = false)
         {
@@ -52,7 +51,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
                         }
 
                         queueItem.setTargets(new List<GameObject> { resourceObj });
-                        queueItem.actionTeam = new ActionTeam(shipsToOrder, null);
+                        queueItem.actionTeam = new ActionTeam(new List<OperationsControl> { shipsToOrder[s] }, null);
                         queueItem.queueMethod = queueMethod;
                         Service<SupervisorService>.GetInstance().events.FireNewOrder(queueItem);
                     }
