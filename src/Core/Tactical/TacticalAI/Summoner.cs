@@ -94,11 +94,13 @@ namespace JALNERO.Core.Tactical.TacticalAI
             float playerCostCredit = ShipStock.getCreditValue(playerShips);
             // Scales reinforcements by how far the player out-values this faction: player 3000
             // against own 1000 gives 3 * 1.25 = 3.75. With no owned links, or none of our ships,
-            // totalCreditCost is zero and the ratio becomes infinite or NaN.
-            advantageMultiplier = (playerCostCredit / totalCreditCost) * advantageMultiplierMultiplier;
+            // totalCreditCost is zero and the multiplier stays at 1.
+            if (totalCreditCost > 0)
+            {
+                advantageMultiplier = (playerCostCredit / totalCreditCost) * advantageMultiplierMultiplier;
+            }
 
-            // Clamped so reinforcements are never scaled down when this faction is ahead. A NaN
-            // ratio fails this test and stays NaN.
+            // Clamped so reinforcements are never scaled down when this faction is ahead.
             if(advantageMultiplier < 1)
             {
                 advantageMultiplier = 1;
