@@ -183,9 +183,9 @@ namespace JALNERO.Core.Tactical.TacticalAI
 
                 if (squadIndexToRemove > -1)
                 {
-                    // This swaps the pending list for the squad's own members list, so anything
-                    // arrivals added before this point is dropped.
-                    this.arrivedEnemyShips = this.allEnemySquads[squadIndexToRemove].members;
+                    // The squad's members join the pending arrivals so they are regrouped below
+                    // together with any ships that arrived since the last tick.
+                    this.arrivedEnemyShips.AddRange(this.allEnemySquads[squadIndexToRemove].members);
                     this.allEnemySquads.RemoveAt(squadIndexToRemove);
                 }
 
@@ -276,7 +276,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
                 {
                     if (!isSquadAlreadyMining(mySquads[i]))
                     {                        
-                        Orders.giveMineNearestOrder(mySquads[i].members);
+                        Orders.giveMineNearestOrder(squadMines);
                     }                   
                 }
                 else
