@@ -110,10 +110,7 @@ namespace JALNERO.Core.Tactical.Tutorial {
                         highlightedTutorialElements[e.tutorialItemTag] != e.tutorialElement) {
                         //The updated element was highlighted
                         if (highlightedTutorialElements[e.tutorialItemTag] != null) {
-                            highlightHandler(null, new GameEventArgsTutorialElement() {
-                                elementName = e.tutorialItemTag,
-                                setting = false
-                            });
+                            highlightedTutorialElements[e.tutorialItemTag].highlightOff();
                         }
 
                         highlightHandler(null, new GameEventArgsTutorialElement() {
