@@ -68,7 +68,7 @@ namespace JALNERO.FX
 					var newPos = UnityEngine.Vector3.MoveTowards(lastPos, endPos, UnityEngine.Vector3.Distance(endPos, startPos) / totalPoints);
 					Debug.Log((((distance / 2 - UnityEngine.Vector3.Distance(newPos, halfway)) * jaggedness)));
 
-					lastPos = jitter(newPos, ((distance / 2) - UnityEngine.Vector3.Distance(newPos, halfway)) * jaggedness, UnityEngine.Vector3.MoveTowards(startPos, endPos, (distance) * (i / (float)distance)));
+					lastPos = jitter(newPos, ((distance / 2) - UnityEngine.Vector3.Distance(newPos, halfway)) * jaggedness, UnityEngine.Vector3.MoveTowards(startPos, endPos, (distance) * (i / (float)totalPoints)));
 					line.SetPosition(i, lastPos);
 				}
 				
