@@ -139,6 +139,10 @@ namespace JALNOTO.Platform
                                 EOSManager.Instance.StartConnectLoginWithEpicAccount(loginCallbackInfo.LocalUserId,
                                     (retryConnectLoginCallbackInfo) =>
                                     {
+                                        if (retryConnectLoginCallbackInfo.ResultCode == Epic.OnlineServices.Result.Success)
+                                        {
+                                            OnLogin(loginCallbackInfo);
+                                        }
                                     });
                             });
                     }
