@@ -320,7 +320,9 @@ namespace JALNERO.UI.CampaignManager
                             if (pair.Value < remainingShipsCount[pair.Key])
                             {
                                 List<ShipStock> removables = survivingShips[f]
-                                    .Where(x => x.getGameData<ShipData>() == pair.Key && !x.missionTemporary && !x.hasBeenCaptured)
+                                    .Where(x => x.getGameData<ShipData>() == pair.Key && !x.missionTemporary && !x.hasBeenCaptured &&
+                                                !exemptFromScrappage.Contains(x) && !x.temporary &&
+                                                x.getGameData<ShipData>().weightClass < JALNERO.Constants.WeightClasses.MOTHER_WEIGHT)
                                     .OrderBy(x => x.GetXp()).ToList();
                                 
                                 int numToRemove = remainingShipsCount[pair.Key] - pair.Value;
