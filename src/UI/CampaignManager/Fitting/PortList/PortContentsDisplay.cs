@@ -68,7 +68,10 @@ namespace JALNERO.UI.CampaignManager.Fitting.PortList
 					if (weaponIcon != null)
 						weaponIcon.sprite = noTurret;
 					if (sizeIcon != null)
+					{
+						sizeIcon.gameObject.SetActive(true);
 						sizeIcon.sprite = UIController.getSizeIcon(slot.portSize.ToString());
+					}
 				}
 			}
 			else if (slot.subsystemType == SubsystemTypes.Module)
