@@ -20,7 +20,8 @@ namespace JALNERO.UI.CampaignManager.Fitting.TechUnlocks
         {
             itemName.setText(Localize.GetText(gameData.getTranslationKey("displayName"), gameData.displayName));
 
-            // Only ship and turret data get stats; other types update the name alone.
+            // Only ship and turret data get stats; the stat list is hidden for other types.
+            statListController.gameObject.SetActive(gameData is ShipData || gameData is TurretData);
             if (gameData is ShipData)
             {
                 statListController.init((ShipData)gameData);
