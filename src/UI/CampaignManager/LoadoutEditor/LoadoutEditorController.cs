@@ -181,6 +181,10 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
 
         public void updateCreateButtonText()
         {
+            if (selectedHull == null)
+            {
+                return;
+            }
             Debug.Log(selectedHull.getDisplayName());
             createButtonText.setText(string.Format(strategicStringTable.GetTable()
                 .GetEntry("newBlankLoadoutFromHull").LocalizedValue,
@@ -262,10 +266,10 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
                 this.selectedHull = shipData;
             }
             
-            // The comparison is against the saved loadout's hull, not the copy's. When the hull
+            // The comparison is against the editable copy's hull. When the hull
             // differs, the copy starts with an empty preset for the new hull, so fittings from
             // another hull are not carried over.
-            if (this.selectedHull != null && this.selectedHull.prefabName != this.selectedLoadoutData.shipPresetData.shipPrefabName)
+            if (this.selectedHull != null && this.selectedHull.prefabName != this.selectedLoadoutDataEditableCopy.shipPresetData.shipPrefabName)
             {
                 Debug.Log("New hull, clearing preset data: " + this.selectedHull.prefabName + " vs " + this.selectedLoadoutDataEditableCopy.shipPresetData.shipPrefabName);
                 this.selectedLoadoutDataEditableCopy.shipPresetData = new ShipPresetData();
