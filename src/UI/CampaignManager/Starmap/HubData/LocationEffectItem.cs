@@ -55,7 +55,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
             }
 
             // Adds an explicit "+" for gains. Zero gets no sign.
-            effectValue.text = (value > 0 ? "+" : (value < 0 ? "-" : "")) + value.ToString() + valueStat.unit;
+            effectValue.text = (value > 0 ? "+" : "") + value.ToString() + valueStat.unit;
             
             descriptionToolTip.setLabel(Localize.GetText(locationEffect.getTranslationKey("description"), locationEffect.description));
             valueToolTip.setLabel(valueStat.statName);
