@@ -823,7 +823,11 @@ namespace JALNERO.UI.CampaignManager.Starmap
         {
             // One scroll notch changes the scale by the scroll delta, which is typically 1 per
             // notch. Every position is then recalculated from model coordinates.
-            scale += data.scrollDelta.y;
+            float newScale = scale + data.scrollDelta.y;
+            if (newScale > 0)
+            {
+                scale = newScale;
+            }
             updateScale();
         }
 
@@ -994,10 +998,10 @@ namespace JALNERO.UI.CampaignManager.Starmap
                 // rather than the view's.
                 clickLocal -= (Vector2)starmapRT.localPosition;
 
-                // Only the margin is subtracted here, not divided by scale. This matches the hub
-                // placement in updateScale only while the scale is 1.
-                Vector2 modelCoords = new Vector2(clickLocal.x - displayMargin.x,
-                    clickLocal.y - displayMargin.y);
+                // The scale is divided out and the margin subtracted, reversing the hub
+                // placement in updateScale.
+                Vector2 modelCoords = new Vector2(clickLocal.x / scale - displayMargin.x,
+                    clickLocal.y / scale - displayMargin.y);
 
                 Debug.Log(clickLocal);
 
@@ -1015,7 +1019,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
                     // Scrolls by the difference between the stored coordinates of the new system
                     // and the point that was clicked. This keeps the view lined up with the system
                     // if fixMargins changed its coordinates.
-                    scrollBy(newSystem.coords - modelCoords, true);
+                    scrollBy((newSystem.coords - modelCoords) * scale, true);
                 }
                 else
                 {
