@@ -488,9 +488,13 @@ namespace JALNERO.UI.CampaignManager.TechTree
 
         void addConnector(string techPrefabName)
         {
-            // A parent name with no UI item gives null here, and the connector is then set up with
-            // a null parent.
+            // A parent name with no UI item gives null here, and no connector is made for it.
             TechTreeUIItem parentItem = techTreeUi.getUiItemForTech(techPrefabName);
+
+            if (parentItem == null)
+            {
+                return;
+            }
 
             TechTreeConnector newC = UIController.createFromTemplate<TechTreeConnector>(techTreeUi.techTreeConnectorTemplate.gameObject, true, true);
             // Connectors share a parent with the template rather than with this item, so they are
