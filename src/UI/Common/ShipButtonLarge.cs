@@ -40,6 +40,7 @@ namespace JALNERO.UI.Common {
 		public void UpdateName() {
 			if (loadoutName != null) {
 				loadoutName.text = state.loadoutManager.GetName(loadoutData, shipData);
+				loadoutName.gameObject.SetActive(true);
 			}
 
 			// The hull name is shown only for a custom loadout; a default loadout already carries
@@ -70,16 +71,16 @@ namespace JALNERO.UI.Common {
 		}
 
 		/// <summary>
-		/// The stock overload runs the ShipData init first, then sets databaseShip, so
-		/// updateLockedState inside that call still sees no owned ship.
+		/// The stock overload sets databaseShip before running the ShipData init, so
+		/// updateLockedState inside that call sees the owned ship.
 		/// </summary>
 		public void init(ShipStock shipStock, IShipSelectController shipListController) {
 			this.loadoutData = shipStock.loadoutData;
 			state = SERVICE.match.state;
 			shipData = shipStock.getGameData<ShipData>();
+			databaseShip = new DatabaseShip(shipStock);
 			init(shipData, shipListController);
 			UpdateName();
-			databaseShip = new DatabaseShip(shipStock);
 			if (healthBarBg != null) {
 				// Hull as a fraction of max, for example 30 of 120 gives 0.25. A max hull of 0
 				// gives a non-finite fill.
