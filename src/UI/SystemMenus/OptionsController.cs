@@ -299,9 +299,11 @@ namespace JALNERO.UI.SystemMenus
         public void applyOptions()
         {
             var optionsService = Service<OptionsService>.GetInstance();
-            // The draft itself becomes the live options; no copy is made, so tempOptions and
-            // systemOptions point to the same object until the next getBindingsByCategory call.
-            optionsService.systemOptions = optionsService.tempOptions;
+            // A copy of the draft becomes the live options, so later edits to tempOptions do not
+            // reach systemOptions.
+            optionsService.systemOptions = new SystemOptions(optionsService.tempOptions);
+            // The copy constructor leaves titleMusicVolume out, so it is carried over here.
+            optionsService.systemOptions.titleMusicVolume = optionsService.tempOptions.titleMusicVolume;
             optionsService.systemOptions.save();
             // Save comes first, then the settings and key bindings are activated; post-process
             // controllers are also looked up among inactive objects, so hidden ones get the new
