@@ -279,17 +279,20 @@ namespace JALNERO.UI.Tactical.CarrierManager
         public void prevClick()
         {
             List<ShipStock> carrierList = getCarrierList();
+            // With no listed carrier (e.g. the shown one can no longer take orders) there is
+            // nothing to cycle to.
+            if (carrierList.Count == 0)
+                return;
             if (this.selectedCarrier.Count == 0)
             {
-                // If there are no carriers, carrierList is empty and this indexing throws.
                 this.selectedCarrier.Add(carrierList[carrierList.Count - 1]);
             }
             else
             {
                 int idx = carrierList.IndexOf((this.selectedCarrier[0]));
-                // Wraps to the last carrier. If the current carrier is not in the list, idx is -1
-                // and that also throws here.
-                if (idx != 0)
+                // Wraps to the last carrier. An idx of -1 (not in the list) also moves to the
+                // last carrier.
+                if (idx > 0)
                     this.selectedCarrier[0] = carrierList[idx - 1];
                 else
                     this.selectedCarrier[0] = carrierList[carrierList.Count-1];
@@ -301,6 +304,8 @@ namespace JALNERO.UI.Tactical.CarrierManager
         public void nextClick()
         {
             List<ShipStock> carrierList = getCarrierList();
+            if (carrierList.Count == 0)
+                return;
             if (this.selectedCarrier.Count == 0)
             {
                 this.selectedCarrier.Add(carrierList[0]);
