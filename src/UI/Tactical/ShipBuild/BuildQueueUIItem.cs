@@ -63,6 +63,7 @@ using JALNERO.Core.Tactical.ShipBuild;
                     }
                 }
                 else {
+                    itemName.gameObject.SetActive(true);
                     itemName.text = buildQueueItem.buildCount.ToString();
                 }
             }
