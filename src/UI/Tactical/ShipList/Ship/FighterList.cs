@@ -59,7 +59,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
         }
 
         /// <summary>
-        /// Unlike the ShipStock overload, this version does not skip entries with an empty prefab
+        /// Like the ShipStock overload, this version skips entries with an empty prefab
         /// name.
         /// </summary>
         public void init(LoadoutData loadoutData)
@@ -71,6 +71,7 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
 
             for (int i = 0; i < loadoutData.shipPresetData.fighters.Count; i++)
             {
+                if (loadoutData.shipPresetData.fighters[i].fighterPrefabName == "") continue;
                 var shipData = GameDataGlobal.find<ShipData>(loadoutData.shipPresetData.fighters[i].fighterPrefabName);
 
                 if (!fighterTypeCount.ContainsKey(shipData))
