@@ -356,6 +356,8 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
         public void setDeploying()
         {
             button.interactable = false;
+            spinner.enabled = true;
+            spinner.gameObject.SetActive(true);
             spinner.color = new Color(1, 1, 1, 1);
             Color colorTemp = healthBar.color;
             colorTemp.a = 0;
