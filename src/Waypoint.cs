@@ -40,8 +40,8 @@ public class Waypoint
     /// </summary>
     public float distanceWithSpeedFactor(Vector3 otherPosition, float speed)
     {
-        float originalDistance = Vector3.Distance(otherPosition, position);
-        Vector3 metadistance = this.position + (this.movementRateVector * (originalDistance / speed));
+        float originalDistance = Vector3.Distance(otherPosition, getPosition());
+        Vector3 metadistance = getPosition() + (this.movementRateVector * (originalDistance / speed));
 
         return Vector3.Distance(otherPosition, metadistance);
 
@@ -55,12 +55,12 @@ public class Waypoint
     {
         if(distance>0f && speed>0f)
         {
-            Vector3 metadistance = this.position + (this.movementRateVector * (distance / speed));
+            Vector3 metadistance = getPosition() + (this.movementRateVector * (distance / speed));
             return metadistance;
         }
         else
         {
-            return position;
+            return getPosition();
         }
     }
 
