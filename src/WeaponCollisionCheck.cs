@@ -119,8 +119,8 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
     {
         if (distanceToCheck > 0)
         {
-            // RaycastAll returns hits in no set order, and each accepted hit damages and destroys,
-            // so one sweep can apply several hits.
+            // RaycastAll returns hits in no set order, and the first accepted hit damages and
+            // destroys, so one sweep applies at most one hit.
             RaycastHit[] hitList = Physics.RaycastAll(transformToCheck.position, transformToCheck.forward, distanceToCheck, collsionLayers);
             for (int i = 0; i < hitList.Length; i++)
             {
@@ -206,6 +206,7 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
                         
                     }
                     destroy(hitPoint, hitOrientation);
+                    return;
                 }
                 else
                 {
@@ -256,7 +257,7 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
 
         for (int i = 0; i < hits.Length; i++) {
             Core.Tactical.Ship.OperationsControl hitOps = hits[i].transform.root.gameObject.GetComponent<Core.Tactical.Ship.OperationsControl>();
-            if (!opsInRadius.Contains(hitOps)) {
+            if (hitOps != null && !opsInRadius.Contains(hitOps)) {
                 opsInRadius.Add(hitOps);
             }
         }
@@ -272,8 +273,8 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
                     if (distance < weaponData.blastRadius)
                     {
                         // Damage falls off linearly with distance. Example: damage 200, radius 50,
-                        // distance 20 gives 200 × 0.6 = 120. firedBy must be set here.
-                        components[k].getHullObject().takeHit(weaponData.effectToOther.damage * (1f - (distance / weaponData.blastRadius)), modifier, transform.position, firedBy.databaseShip.shipStock);
+                        // distance 20 gives 200 × 0.6 = 120. firedBy may be unset.
+                        components[k].getHullObject().takeHit(weaponData.effectToOther.damage * (1f - (distance / weaponData.blastRadius)), modifier, transform.position, firedBy == null ? null : firedBy.databaseShip.shipStock);
                     }
                 }
             }
@@ -442,8 +443,11 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
         wccsd.turretScale = this.turretScale;
         wccsd.turretLevel = this.turretLevel;
         wccsd.owner = this.owner;
-        // Requires ops with a stock record; a projectile without its own ship would fail here.
-        wccsd.ops = this.ops.databaseShip.shipStock.refName;
+        // A projectile without its own ship stores no ops reference.
+        if (this.ops != null)
+        {
+            wccsd.ops = this.ops.databaseShip.shipStock.refName;
+        }
         if(this.firedBy != null)
         {
             wccsd.firedBy = this.firedBy.databaseShip.shipStock.refName;
@@ -461,7 +465,10 @@ public class WeaponCollisionCheck : MonoBehaviour, Core.Tactical.Ship.Weapons.IW
         this.owner = wccsd.owner;
         // Restores references by stock refName. If the shooter no longer exists, firedBy stays
         // unset.
-        this.ops = Core.GameState.Stock.ShipStock.findByRefName(wccsd.ops).ops;
+        if (wccsd.ops != null)
+        {
+            this.ops = Core.GameState.Stock.ShipStock.findByRefName(wccsd.ops).ops;
+        }
         if (wccsd.firedBy != null)
         {
             Core.GameState.Stock.ShipStock firedByStock = Core.GameState.Stock.ShipStock.findByRefName(wccsd.firedBy);
