@@ -208,7 +208,9 @@ namespace DFCore.Tests
             LoadoutData design = state.loadoutManager.GetLoadouts(frigate, player).Single(l => !state.loadoutManager.IsDefault(l));
 
             // The list offers the chosen ship's hull's loadouts only.
-            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click stationFittingLink", "click shipListItemTemplate(Clone)", "wait 1s");
+            Game.play("click DesignButtonController.handleClick", "click Hub: p-home", "click stationFittingLink");
+            Assert.Contains("shipListItemTemplate(Clone)/loadoutName: \"Recon Frigate\"", Player.Program.screen());
+            Game.play("click shipListItemTemplate(Clone)", "wait 1s");
             Assert.All(Object.FindObjectsOfType<JALNERO.UI.CampaignManager.Fitting.Loadouts.LoadoutButton>(), b => Assert.Equal(frigate, b.loadoutData.shipPresetData.shipPrefabName));
             Game.play("click Flak Picket");
             Assert.Single(playerFleet("p-home").ships, s => s.getShipPreset().Matches(design.shipPresetData));

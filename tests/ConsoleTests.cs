@@ -90,6 +90,10 @@ namespace DFCore.Tests
             factions.setFunds(0, 1);
             console.runCommandString("!!");
             Assert.Equal(45, factions.getFunds(0));
+            factions.setFunds(0, 1);
+            console.runCommandString("!! again");
+            console.runCommandString("!!");
+            Assert.Equal(45, factions.getFunds(0));
 
             string[][] refused = {
                 new[] { "setfunds 0 -1", "Amount must be 0 or greater" }, new[] { "setresearch 99 1", "Not a valid faction id" },

@@ -39,6 +39,7 @@ namespace DFCore.Tests
             // The key map and language as booted, for the tests that follow.
             GBInputManager.set("TacticalOverview", KeyCode.Space);
             GBInputManager.set("OrderStop", KeyCode.X);
+            GBInputManager.set("MoveOrderDirectionModifier", KeyCode.LeftControl, default, KeyCode.RightControl);
             GBInputManager.BuildPriorities();
             LocalizationSettings.SelectedLocale = Localize.getLocaleFromCode("en-GB");
             Directory.Delete(PlayerLoop.dataRoot, true);
@@ -99,6 +100,12 @@ namespace DFCore.Tests
             Assert.Equal(0, options().vSyncDropDown.value);
             Game.play("click OptionsController.applyOptions");
             Assert.Equal(0, nextStart().vSyncCount);
+
+            // After an apply, cancelling a later edit leaves the applied values live.
+            Game.play("click TitleMenu.showOptions", "click OptionsController.titleMusicVolumeChange 0.2", "click OptionsController.applyOptions",
+                "click OptionsController.musicVolumeChange 0.9", "click OptionsController.cancel");
+            SystemOptions live = Service<OptionsService>.GetInstance().systemOptions;
+            Assert.Equal((0.25f, 0.2f), (live.musicVolume, live.titleMusicVolume));
         }
 
         [Fact]
@@ -143,6 +150,10 @@ namespace DFCore.Tests
             GBInputManager.set("OrderStop", KeyCode.X);
             nextStart();
             Assert.Equal(KeyCode.P, GBInputManager.getBindings()["OrderStop"].keyCode);
+
+            // A cleared slot of the one higher-priority action shares no key with the others.
+            Game.play("click controlMoveOrderDirectionModifier/binding1", "key Escape", "click OptionsController.applyOptions");
+            Assert.Empty(GBInputManager.getBindings()["Select"].higherPriorityInputs);
         }
 
         [Fact]
@@ -200,6 +211,10 @@ namespace DFCore.Tests
         [Fact]
         public void ACampaignPickedFromTheListStarts()
         {
+            // A user campaign whose main file is damaged is left out of the list.
+            string damaged = Path.Combine(Application.persistentDataPath, "customData/campaigns/damaged");
+            Directory.CreateDirectory(damaged);
+            File.WriteAllText(Path.Combine(damaged, "main.campaign"), "not json");
             Game.start();
             // Escape, or the list's cancel button, closes the list.
             GameObject list = Object.FindObjectOfType<CustomCampaignListController>(true).gameObject;
