@@ -315,26 +315,26 @@ namespace JALNERO.Core.Tactical.Ship {
                 ad.setOperationsControl(opCon);
             }
 
-            List<Collider> temptColliders2;
+            List<Collider> friendlyColliders;
             if (ops.formationNode.getAssignedFormation(FormationType.Squadron).ships.Count > 0) {
-                temptColliders2 = ops.formationNode.getAssignedFormation(FormationType.Squadron).getColliders();
+                friendlyColliders = ops.formationNode.getAssignedFormation(FormationType.Squadron).getColliders();
             } else {
-                temptColliders2 = new List<Collider>(gameObject.transform.root.GetComponentsInChildren<Collider>());
+                friendlyColliders = new List<Collider>(gameObject.transform.root.GetComponentsInChildren<Collider>());
             }
-            Collider[] temptColliders = go.GetComponentsInChildren<Collider>();
+            Collider[] shotColliders = go.GetComponentsInChildren<Collider>();
             // Every collider of the shot ignores every collider of the squadron (or of this ship
             // when it has no squadron), so shells spawned inside the hull or among wingmen do not
             // hit them; the cost is squadron colliders times shot colliders.
-            for (int i=0; i<temptColliders2.Count; i++) {
-                for (int j=0; j<temptColliders.Length; j++) {
-                    Physics.IgnoreCollision(temptColliders[j], temptColliders2[i]);
+            for (int i=0; i<friendlyColliders.Count; i++) {
+                for (int j=0; j<shotColliders.Length; j++) {
+                    Physics.IgnoreCollision(shotColliders[j], friendlyColliders[i]);
                 }
             }
 
             if (wc) {
                 // The same list is handed to the collision check so it can skip these colliders as
                 // well.
-                wc.collidersToIgnore = temptColliders2;
+                wc.collidersToIgnore = friendlyColliders;
             }
         }
 
