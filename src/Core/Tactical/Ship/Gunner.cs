@@ -128,9 +128,9 @@ namespace JALNERO.Core.Tactical.Ship {
             // follows turret motion; it lasts the weapon duration minus warm-up.
             firePointEffects = new IEffectObject[tempFirePoints.Count];
             for (int i = 0; i < firePoints.Length; i++) {
-                GameObject det = oPool.get(tController.getTurretData().launchFXIntName, firePoints[i].position, firePoints[i].rotation);
-                det.transform.parent = firePoints[i].parent;
-                firePointEffects[i] = det.GetComponent<IEffectObject>();
+                GameObject launchEffect = oPool.get(tController.getTurretData().launchFXIntName, firePoints[i].position, firePoints[i].rotation);
+                launchEffect.transform.parent = firePoints[i].parent;
+                firePointEffects[i] = launchEffect.GetComponent<IEffectObject>();
                 firePointEffects[i].setDuration(tController.getWeaponData().duration - tController.getWeaponData().warmUp);
             }
             // Stores the midpoint of the pitch limits, e.g. pitchMin -10 and pitchMax 50 gives 20.
