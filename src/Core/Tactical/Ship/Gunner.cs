@@ -78,11 +78,11 @@ namespace JALNERO.Core.Tactical.Ship {
         /// </summary>
         public float getWeaponRange() {
             if (weaponRange < 0) {
-                IShipWeaponController tC = getController();
-                if (tC.getWeaponData().range > 0) {
-                    weaponRange = tC.getWeaponData().range * 0.95f;
+                IShipWeaponController weaponController = getController();
+                if (weaponController.getWeaponData().range > 0) {
+                    weaponRange = weaponController.getWeaponData().range * 0.95f;
                 } else {
-                    weaponRange = tC.getWeaponData().range * 0.95f;
+                    weaponRange = weaponController.getWeaponData().range * 0.95f;
                 }
 
 
@@ -264,10 +264,10 @@ namespace JALNERO.Core.Tactical.Ship {
                 }
             }
 
-            ProjectileFlight mp = go.GetComponent<ProjectileFlight>();
-            if (mp) {
-                mp.additionalMovementRate = ops.shipControl.movementRate;
-                mp.weaponData = tController.getWeaponData();
+            ProjectileFlight projectile = go.GetComponent<ProjectileFlight>();
+            if (projectile) {
+                projectile.additionalMovementRate = ops.shipControl.movementRate;
+                projectile.weaponData = tController.getWeaponData();
             } else {
                 LaserCollisionCheck lc = go.GetComponent<LaserCollisionCheck>();
                 if (lc) {
