@@ -72,19 +72,19 @@ namespace JALNERO.Core.Tactical.TacticalAI
         /// </summary>
         public static Dictionary<FlightModes, float> getShipTypesAndArmour(List<OperationsControl> ships)
         {
-            Dictionary<FlightModes, float> fworths = new Dictionary<FlightModes, float>();
+            Dictionary<FlightModes, float> hullByFlightMode = new Dictionary<FlightModes, float>();
 
             for (int i = 0, len = flightModes.Length; i < len; i++)
             {
-                fworths.Add(flightModes[i], 0f);
+                hullByFlightMode.Add(flightModes[i], 0f);
             }
 
             for (int i = 0; i < ships.Count; i++)
             {
-                fworths[ships[i].shipData.flightMode] += ships[i].shipData.hull;
+                hullByFlightMode[ships[i].shipData.flightMode] += ships[i].shipData.hull;
             }
 
-            return fworths;
+            return hullByFlightMode;
         }
 
         public static List<Squad> createSquads(List<List<OperationsControl>> shipsByGroup)
