@@ -37,13 +37,13 @@ namespace JALNERO.Core.CampaignManager
             if (!autoSaveInProgress) {
                 Directory.CreateDirectory(paths.getSavePath());
 
-                float timel = Time.realtimeSinceStartup;
+                float stageStart = Time.realtimeSinceStartup;
 
                 StateData stateData = Service<SupervisorService>.GetInstance().match.state.exportStateData();
                 
-                Debug.Log("Collect data: " + (Time.realtimeSinceStartup - timel).ToString());
+                Debug.Log("Collect data: " + (Time.realtimeSinceStartup - stageStart).ToString());
 
-                timel = Time.realtimeSinceStartup;
+                stageStart = Time.realtimeSinceStartup;
 
                 // The flag is set before the coroutine starts, since a small save may finish at
                 // once; it is cleared only at the end of finishAutosave.
@@ -51,7 +51,7 @@ namespace JALNERO.Core.CampaignManager
   
                 StartCoroutine(stateData.getJSONObjectCoroutine(false, continueAutoSave, true));
 
-                Debug.Log("Create JSON start: " + (Time.realtimeSinceStartup - timel).ToString());
+                Debug.Log("Create JSON start: " + (Time.realtimeSinceStartup - stageStart).ToString());
 
                 return true;
             }
