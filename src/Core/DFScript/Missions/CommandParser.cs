@@ -437,10 +437,10 @@ namespace JALNERO.Core.DFScript.Missions
 				case "SetHangarMode":
 					{
 						var itemGroup = commandData.parameterData.getValue("itemGroup");
-						var response = mission.missionItemGroups[itemGroup];
-						var response2 = (HangarLaunchMode)Enum.Parse(typeof(HangarLaunchMode), commandData.parameterData.getValue("hangarLaunchMode"), true);
+						var group = mission.missionItemGroups[itemGroup];
+						var launchMode = (HangarLaunchMode)Enum.Parse(typeof(HangarLaunchMode), commandData.parameterData.getValue("hangarLaunchMode"), true);
 
-						response.setHangarMode(response2);
+						group.setHangarMode(launchMode);
 					}
 					break;
 				case "SetHudSprite":
