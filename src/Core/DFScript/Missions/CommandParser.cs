@@ -449,14 +449,14 @@ namespace JALNERO.Core.DFScript.Missions
 						// Names with no matching group are skipped here, unlike the label,
 						// targeting and faction commands, where an unknown name throws.
 						var itemGroups = commandData.parameterData.getValue("itemGroups").Split(',').ToArray();
-						if (!bool.TryParse(commandData.parameterData.getValue("visibility"), out bool response2)) response2 = false;
+						if (!bool.TryParse(commandData.parameterData.getValue("visibility"), out bool visible)) visible = false;
 
 						for (int i = 0; i < itemGroups.Length; i++)
 						{
 							var mig = mission.GetItemGroupByName(itemGroups[i]);
 							if (mig != null)
 							{
-								mig.SetHudSprite(response2);
+								mig.SetHudSprite(visible);
 							}
 						}
 					}
