@@ -22,11 +22,11 @@ namespace JALNERO.Core.Tactical
 
         public void Awake()
         {
-            SupervisorService msm = Service<SupervisorService>.GetInstance();
+            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
 
-            f = msm.match.state.factionStates;
+            f = supervisor.match.state.factionStates;
             
-            msm.events.MissionMessageAudio += playMissionMessage;
+            supervisor.events.MissionMessageAudio += playMissionMessage;
             // A dedicated AudioSource is added so stopping a message does not cut other audio on
             // this object.
             radioAudio = gameObject.AddComponent<AudioSource>();
