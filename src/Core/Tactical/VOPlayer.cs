@@ -16,7 +16,7 @@ namespace JALNERO.Core.Tactical
 
         private AudioSource radioAudio;
 
-        FactionStates f;
+        FactionStates factionStates;
 
         private const float messageEndDelay = 6f;
 
@@ -24,7 +24,7 @@ namespace JALNERO.Core.Tactical
         {
             SupervisorService supervisor = Service<SupervisorService>.GetInstance();
 
-            f = supervisor.match.state.factionStates;
+            factionStates = supervisor.match.state.factionStates;
             
             supervisor.events.MissionMessageAudio += playMissionMessage;
             // A dedicated AudioSource is added so stopping a message does not cut other audio on
