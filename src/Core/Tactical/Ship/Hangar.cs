@@ -377,15 +377,15 @@ namespace JALNERO.Core.Tactical.Ship
             {
                 // filling hanger with hangarAssignments
 
-                HangarAssignment hAss = ops.databaseShip.shipStock.hangarAssignment;
+                HangarAssignment assignment = ops.databaseShip.shipStock.hangarAssignment;
 
                 // Each filled assignment slot, up to hangar capacity, becomes a new docked craft.
                 // It takes the carrier's faction, order permission, demo flag and XP.
                 for (int i = 0; i < ops.shipData.hangerCapacity; i++)
                 {
-                    if (hAss.getSlot(i) != null)
+                    if (assignment.getSlot(i) != null)
                     {
-                        ShipStock newShipStock = new ShipStock(hAss.getSlot(i).prefabName, ops.iff.faction, match.state.getTacticalSystem(), match.state, "");
+                        ShipStock newShipStock = new ShipStock(assignment.getSlot(i).prefabName, ops.iff.faction, match.state.getTacticalSystem(), match.state, "");
                         newShipStock.setStatus(StockItemStatus.Docked);
                         newShipStock.arrivedFrom = null;
                         newShipStock.allowNewOrders = ops.databaseShip.shipStock.allowNewOrders;
