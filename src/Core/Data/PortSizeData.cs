@@ -33,9 +33,9 @@ namespace JALNERO.Core.Data
         /// <summary>
         /// Throws KeyNotFoundException if init has not loaded this size.
         /// </summary>
-        public static PortSizeData getFromEnum(PortSizes wc)
+        public static PortSizeData getFromEnum(PortSizes size)
         {
-            return listByEnum[wc];
+            return listByEnum[size];
         }
         
     }
