@@ -110,24 +110,24 @@ namespace JALNERO.UI.CampaignManager.Fitting
         /// unbought item can be previewed; flushDisplayItem destroys it at the next selection
         /// change.
         /// </summary>
-        public static void selectModule(ModuleData ms)
+        public static void selectModule(ModuleData moduleData)
         {
             Match m = Service<SupervisorService>.GetInstance().match;
             flushDisplayItem();
             // Reads the match and its state directly, so this overload needs a running match.
-            selectedEquipment = new ModuleStock(ms.prefabName, m.state.factionStates.localPlayerFaction, m.state);
+            selectedEquipment = new ModuleStock(moduleData.prefabName, m.state.factionStates.localPlayerFaction, m.state);
             selectedEquipment.setStatus(StockItemStatus.Market);
-            selectedEquipmentData = ms;
+            selectedEquipmentData = moduleData;
             Service<SupervisorService>.GetInstance().events.FireFittingTurretSelectionChange();
         }
 
-        public static void selectTurret(TurretData ts)
+        public static void selectTurret(TurretData turretData)
         {
             Match m = Service<SupervisorService>.GetInstance().match;
             flushDisplayItem();
-            selectedEquipment = new TurretStock(ts.prefabName, m.state.factionStates.localPlayerFaction, m.state);
+            selectedEquipment = new TurretStock(turretData.prefabName, m.state.factionStates.localPlayerFaction, m.state);
             selectedEquipment.setStatus(StockItemStatus.Market);
-            selectedEquipmentData = ts;
+            selectedEquipmentData = turretData;
             Service<SupervisorService>.GetInstance().events.FireFittingTurretSelectionChange();
         }
 
