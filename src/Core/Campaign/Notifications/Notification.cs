@@ -189,15 +189,15 @@ namespace JALNERO.Core.Campaign.Notifications
                 // leaves the text unchanged.
                 if (data is JALNERO.Core.GameState.Stock.ShipStock)
                 {
-                    ShipData ss = ((JALNERO.Core.GameState.Stock.ShipStock)data).getGameData<ShipData>();
-                    title = title.Replace("[SHIP_TYPE]", Localize.GetText(ss.getTranslationKey("displayName"),ss.displayName));
-                    desc = desc.Replace("[SHIP_TYPE]", Localize.GetText(ss.getTranslationKey("displayName"), ss.displayName));
+                    ShipData shipData = ((JALNERO.Core.GameState.Stock.ShipStock)data).getGameData<ShipData>();
+                    title = title.Replace("[SHIP_TYPE]", Localize.GetText(shipData.getTranslationKey("displayName"),shipData.displayName));
+                    desc = desc.Replace("[SHIP_TYPE]", Localize.GetText(shipData.getTranslationKey("displayName"), shipData.displayName));
                 }
                 else if (data is IGameDataTechUnlock)
                 {
-                    IGameDataTechUnlock gdd = (IGameDataTechUnlock)data;
-                    title = title.Replace("[RESEARCH_ITEM]", gdd.getDisplayName());
-                    desc = desc.Replace("[RESEARCH_ITEM]", gdd.getDisplayName());
+                    IGameDataTechUnlock techUnlock = (IGameDataTechUnlock)data;
+                    title = title.Replace("[RESEARCH_ITEM]", techUnlock.getDisplayName());
+                    desc = desc.Replace("[RESEARCH_ITEM]", techUnlock.getDisplayName());
                 }
             }
 
