@@ -128,13 +128,13 @@ namespace JALNERO.UI.Tactical.ShipList
                 {
                     if (listedStacks.ContainsKey(toRemoveStacks[i]))
                     {
-                        var noc = listedStacks[toRemoveStacks[i]];
+                        var removedStack = listedStacks[toRemoveStacks[i]];
 
-                        selectables.Remove(noc);
+                        selectables.Remove(removedStack);
 
                         // A stack holding one ship or none is destroyed at once instead of
                         // animated, even when animation is allowed.
-                        if (!skipAnimation && noc.ss.Count > 1)
+                        if (!skipAnimation && removedStack.ss.Count > 1)
                         {
                             UIController.removeButton(listedStacks[toRemoveStacks[i]].gameObject, null, listedStacks[toRemoveStacks[i]].animatedPart);
                         }
