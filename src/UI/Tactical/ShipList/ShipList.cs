@@ -269,10 +269,10 @@ namespace JALNERO.UI.Tactical.ShipList
                     }
                     
                     // update existing stack if it perchance was split again so the animation can be played on revert
-                    ShipButtonStack sncs = FindShipStack(item.Value[0].GetLoadout());
-                    if (sncs != null)
+                    ShipButtonStack existingStack = FindShipStack(item.Value[0].GetLoadout());
+                    if (existingStack != null)
                     {
-                        sncs.setShips(item.Value);
+                        existingStack.setShips(item.Value);
                     }
                 }
                 else
@@ -280,29 +280,29 @@ namespace JALNERO.UI.Tactical.ShipList
                     requiresNewGrid = false;
 
                     // find existing or create stack
-                    ShipButtonStack sncs = FindShipStack(item.Value[0].GetLoadout());
-                    if (sncs == null)
+                    ShipButtonStack stack = FindShipStack(item.Value[0].GetLoadout());
+                    if (stack == null)
                     {
-                        sncs = CreateShipStack(item.Value[0].GetLoadout());
-                        sncs.gameObject.transform.SetParent(currentGrid.GetTransform(), false);
+                        stack = CreateShipStack(item.Value[0].GetLoadout());
+                        stack.gameObject.transform.SetParent(currentGrid.GetTransform(), false);
                         // A newly created stack gets its highlight state refreshed after its ships
                         // are set.
                         requiresNewGrid = true;
-                    } else if (sncs.gameObject.transform.parent != currentGrid.GetTransform())
+                    } else if (stack.gameObject.transform.parent != currentGrid.GetTransform())
                     {
-                        sncs.gameObject.transform.SetParent(currentGrid.GetTransform(), false);
+                        stack.gameObject.transform.SetParent(currentGrid.GetTransform(), false);
                     }
 
-                    sncs.SetSiblingIndex(prevStackIndex);
-                    sncs.setShips(item.Value);
+                    stack.SetSiblingIndex(prevStackIndex);
+                    stack.setShips(item.Value);
 
                     // check that the nested grid exists
-                    if (sncs.stackContentsGrid == null)
+                    if (stack.stackContentsGrid == null)
                     {
-                        sncs.stackContentsGrid = CreateGrid(ShipGridType.Stack);
+                        stack.stackContentsGrid = CreateGrid(ShipGridType.Stack);
                     }
 
-                    sncs.stackContentsGrid.GetTransform().SetSiblingIndex(currentSiblingIndex);
+                    stack.stackContentsGrid.GetTransform().SetSiblingIndex(currentSiblingIndex);
                     currentSiblingIndex++;
 
                     // add the ships
@@ -312,11 +312,11 @@ namespace JALNERO.UI.Tactical.ShipList
                         if (snc == null)
                         {
                             snc = CreateShipButton(item.Value[i]);
-                            snc.gameObject.transform.SetParent(sncs.stackContentsGrid.GetTransform(), false);
+                            snc.gameObject.transform.SetParent(stack.stackContentsGrid.GetTransform(), false);
                         }
-                        else if (snc.gameObject.transform.parent != sncs.stackContentsGrid.GetTransform())
+                        else if (snc.gameObject.transform.parent != stack.stackContentsGrid.GetTransform())
                         {
-                            snc.gameObject.transform.SetParent(sncs.stackContentsGrid.GetTransform(), false);
+                            snc.gameObject.transform.SetParent(stack.stackContentsGrid.GetTransform(), false);
                         }
                         snc.SetSiblingIndex(i);
                         
@@ -326,12 +326,12 @@ namespace JALNERO.UI.Tactical.ShipList
 
                     if (requiresNewGrid)
                     {
-                        sncs.updateHighlightState();
+                        stack.updateHighlightState();
                     }
                     
                     // Checking activeSelf as well means a nested grid that is still shown also
                     // ends the current grid, even when the stack reports it is not expanded.
-                    if (sncs.expanded || sncs.stackContentsGrid.GetTransform().gameObject.activeSelf)
+                    if (stack.expanded || stack.stackContentsGrid.GetTransform().gameObject.activeSelf)
                     {
                         createNewGrid = true;
                     }
