@@ -155,15 +155,15 @@ namespace JALNERO.Core.Campaign.AI.Steps
           {
             Debug.Log("We got low power");
             //Check each for neighbours with slots
-            List<StarSystem> nets1Neighbours = strategicAi.GetNetworkNeighbours(nets[i]);
-            for (int j = 0; j < nets1Neighbours.Count; j++)
+            List<StarSystem> neighbours = strategicAi.GetNetworkNeighbours(nets[i]);
+            for (int j = 0; j < neighbours.Count; j++)
             {
-              if (nets1Neighbours[j].SuitableForStationBuilding(f, false))
+              if (neighbours[j].SuitableForStationBuilding(f, false))
               {
                 for (int k = 0; k < systemsWithFleets.Count; k++)
                 {
                   // Any one reachable, safe neighbour is enough to report a fix.
-                  var path = strategicAi.state.starMap.getPathTo(systemsWithFleets[k], nets1Neighbours[j], f);
+                  var path = strategicAi.state.starMap.getPathTo(systemsWithFleets[k], neighbours[j], f);
                   if (path == null)
                   {
                     Debug.Log("Journey was not possible");
@@ -196,9 +196,9 @@ namespace JALNERO.Core.Campaign.AI.Steps
             // Counts neighbour stations, not slots, that have any empty slot accepting a power
             // module type.
             int canFixCount = 0;
-            for (int j = 0; j < nets1Neighbours.Count; j++)
+            for (int j = 0; j < neighbours.Count; j++)
             {
-              ShipStock st = nets1Neighbours[j].GetStation(f, false);
+              ShipStock st = neighbours[j].GetStation(f, false);
               if (st != null)
               {
                 List<ShipData.Slot> stationSlotData = new List<ShipData.Slot>(st.getGameData<ShipData>().slots);
@@ -276,12 +276,12 @@ namespace JALNERO.Core.Campaign.AI.Steps
           }
           //Check for (visible/undefeated) unmined neighbour systems with resources
 
-          List<StarSystem> nets1Neighbours = strategicAi.GetNetworkNeighbours(net);
-          for (int i = 0; i < nets1Neighbours.Count; i++)
+          List<StarSystem> neighbours = strategicAi.GetNetworkNeighbours(net);
+          for (int i = 0; i < neighbours.Count; i++)
           {
             // Only visible neighbours with no enemies and something left to mine count.
-            if (nets1Neighbours[i].isVisibleOnStarmap && nets1Neighbours[i].HasNoEnemies(f)
-                && nets1Neighbours[i].GetMineableItemsWithResources().Count > 0)
+            if (neighbours[i].isVisibleOnStarmap && neighbours[i].HasNoEnemies(f)
+                && neighbours[i].GetMineableItemsWithResources().Count > 0)
             {
               return true;
             }
