@@ -379,12 +379,12 @@ namespace JALNERO.Core.Campaign.AI {
 
         public List<StarSystem> GetNetworkNeighbours(Network n) {
             // Systems next to the network but not part of it, each listed once.
-            List<StarSystem> ns = n.allItems.Select(x => x.location).ToList();
+            List<StarSystem> networkSystems = n.allItems.Select(x => x.location).ToList();
             List<StarSystem> connectedLinks = new List<StarSystem>();
-            for (int i = 0; i < ns.Count; i++) {
-                for (int j = 0; j < ns[i].links.Count; j++) {
-                    if (!ns.Contains(ns[i].links[j]) && !connectedLinks.Contains(ns[i].links[j])) {
-                        connectedLinks.Add(ns[i].links[j]);
+            for (int i = 0; i < networkSystems.Count; i++) {
+                for (int j = 0; j < networkSystems[i].links.Count; j++) {
+                    if (!networkSystems.Contains(networkSystems[i].links[j]) && !connectedLinks.Contains(networkSystems[i].links[j])) {
+                        connectedLinks.Add(networkSystems[i].links[j]);
                     }
                 }
             }
