@@ -217,28 +217,28 @@ namespace JALNERO.Core
         /// </summary>
         private void initEditorNodeIcons()
         {
-            Sprite[] sprites2 = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Commands");
-            foreach (Sprite sprite in sprites2)
+            Sprite[] nodeSprites = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Commands");
+            foreach (Sprite sprite in nodeSprites)
             {
                 editorNodeIcons.Add($"MissionData/nodes/Commands/{sprite.name}", sprite);
             }
-            sprites2 = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Conditions");
-            foreach (Sprite sprite in sprites2)
+            nodeSprites = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Conditions");
+            foreach (Sprite sprite in nodeSprites)
             {
                 editorNodeIcons.Add($"MissionData/nodes/Conditions/{sprite.name}", sprite);
             }
-            sprites2 = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Timers");
-            foreach (Sprite sprite in sprites2)
+            nodeSprites = Resources.LoadAll<Sprite>($"UI/editors/MissionData/nodes/Timers");
+            foreach (Sprite sprite in nodeSprites)
             {
                 editorNodeIcons.Add($"MissionData/nodes/Timers/{sprite.name}", sprite);
             }
-            sprites2 = Resources.LoadAll<Sprite>($"UI/editors/CampaignData/nodes/Commands");
-            foreach (Sprite sprite in sprites2)
+            nodeSprites = Resources.LoadAll<Sprite>($"UI/editors/CampaignData/nodes/Commands");
+            foreach (Sprite sprite in nodeSprites)
             {
                 editorNodeIcons.Add($"CampaignData/nodes/Commands/{sprite.name}", sprite);
             }
-            sprites2 = Resources.LoadAll<Sprite>($"UI/editors/CampaignData/nodes/Conditions");
-            foreach (Sprite sprite in sprites2)
+            nodeSprites = Resources.LoadAll<Sprite>($"UI/editors/CampaignData/nodes/Conditions");
+            foreach (Sprite sprite in nodeSprites)
             {
                 editorNodeIcons.Add($"CampaignData/nodes/Conditions/{sprite.name}", sprite);
             }
