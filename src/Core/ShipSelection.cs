@@ -1298,11 +1298,11 @@ namespace JALNERO.Core
 
             for (int i = 0; i < selectedShipOpsPlayer.Count; ++i)
             {
-                AIControl.SubsystemPriorities fp = selectedShipOpsPlayer[i].aiControl.getSubsystemPriority();
+                AIControl.SubsystemPriorities priority = selectedShipOpsPlayer[i].aiControl.getSubsystemPriority();
 
-                if (!subsystemToggles.Contains(fp))
+                if (!subsystemToggles.Contains(priority))
                 {
-                    subsystemToggles.Add(fp);
+                    subsystemToggles.Add(priority);
                 }
             }
 
@@ -1330,11 +1330,11 @@ namespace JALNERO.Core
 
             for (int i = 0; i < selectedShipOpsPlayer.Count; ++i)
             {
-                AIControl.EnemyPriorities fp = selectedShipOpsPlayer[i].aiControl.getEnemyPriority();
+                AIControl.EnemyPriorities priority = selectedShipOpsPlayer[i].aiControl.getEnemyPriority();
 
-                if (!enemyToggles.Contains(fp))
+                if (!enemyToggles.Contains(priority))
                 {
-                    enemyToggles.Add(fp);
+                    enemyToggles.Add(priority);
                 }
             }
 
