@@ -246,9 +246,9 @@ public class SystemOptions {
 			// The locale is only changed once localization has finished initializing; before that
 			// the saved locale is left unapplied.
 			if (UnityEngine.Localization.Settings.LocalizationSettings.InitializationOperation.IsDone) {
-				UnityEngine.Localization.Locale set = Localize.getLocaleFromCode(this.locale);
-				if (set != null) {
-					UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = set;
+				UnityEngine.Localization.Locale savedLocale = Localize.getLocaleFromCode(this.locale);
+				if (savedLocale != null) {
+					UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = savedLocale;
 				} else {
 					// An unknown saved locale code falls back to English (United Kingdom).
 					UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = Localize.getLocaleFromIdentifier("English (United Kingdom)(en-GB)");
