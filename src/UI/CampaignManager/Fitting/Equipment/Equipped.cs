@@ -17,7 +17,7 @@ namespace JALNERO.UI.CampaignManager.Fitting.Equipment
         public LocalizedStringTable statStrings;
 
         IFittingShipSelectionController selectedShipDataSource;
-        List<string> portModuleTypeName;
+        List<string> portModuleTypeNames;
 
         public void init(IFittingShipSelectionController selectedShipDataSource)
         {
@@ -52,14 +52,14 @@ namespace JALNERO.UI.CampaignManager.Fitting.Equipment
                     case SubsystemTypes.Module:
                         portTypeText.text = Localize.GetTranslatedText("module", statStrings, "Module");
                         ShipData.Slot fittingSlot = selectedShipDataSource.getSelectedShip().getGameData<ShipData>().getSlot(currentFittingPort.portNumber);
-                        portModuleTypeName = new List<string>();
+                        portModuleTypeNames = new List<string>();
                         for (int i = 0; i < fittingSlot.portModuleType.Count; i++)
                         {
                             // Each type is looked up with the key "moduleType<Type>" and falls
                             // back to the enum name. The results are joined with " / ".
-                            portModuleTypeName.Add(Localize.GetTranslatedText("moduleType" + fittingSlot.portModuleType[i].ToString(), statStrings, fittingSlot.portModuleType[i].ToString()));
+                            portModuleTypeNames.Add(Localize.GetTranslatedText("moduleType" + fittingSlot.portModuleType[i].ToString(), statStrings, fittingSlot.portModuleType[i].ToString()));
                         }
-                        portSubtypeText.text = string.Join(" / ", portModuleTypeName);
+                        portSubtypeText.text = string.Join(" / ", portModuleTypeNames);
                         break;
                 }
             }
