@@ -34,39 +34,39 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
           StarmapUI starmapUi)
         {
             List<DFScriptController.ConditionData> allConditions = (List<DFScriptController.ConditionData>) scriptController.getAllConditions();
-            for (int index1 = 0; index1 < allConditions.Count; ++index1)
+            for (int i = 0; i < allConditions.Count; ++i)
             {
-                bool flag = false;
+                bool listedHere = false;
                 // A CompleteMission condition is listed here only when the mission it waits for is
                 // spawned at this location, according to the map built from SpawnMission commands.
-                if (allConditions[index1].conditionType == "CompleteMission" && allConditions[index1].parameterData.parameters.Count > 0 && location != null)
+                if (allConditions[i].conditionType == "CompleteMission" && allConditions[i].parameterData.parameters.Count > 0 && location != null)
                 {
-                    string conditionParameters = allConditions[index1].parameterData.getValue(ConditionInfo.getMissionParameter(allConditions[index1], scriptController.getConditionsPool()));
+                    string conditionParameters = allConditions[i].parameterData.getValue(ConditionInfo.getMissionParameter(allConditions[i], scriptController.getConditionsPool()));
                     if (missionSpawnLocations.ContainsKey(location.refName) && missionSpawnLocations[location.refName].Contains(conditionParameters))
                     {
-                        Actuator template = UIController.createFromTemplate<Actuator>(this.actuatorTemplate.gameObject, true, true);
-                        template.init(allConditions[index1], scriptController);
-                        this.actuators.Add(template);
-                        flag = true;
+                        Actuator actuator = UIController.createFromTemplate<Actuator>(this.actuatorTemplate.gameObject, true, true);
+                        actuator.init(allConditions[i], scriptController);
+                        this.actuators.Add(actuator);
+                        listedHere = true;
                     }
                 }
-                else if (allConditions[index1].conditionType == "CampaignStart" && location == null)
+                else if (allConditions[i].conditionType == "CampaignStart" && location == null)
                 {
-                    Actuator template = UIController.createFromTemplate<Actuator>(this.actuatorTemplate.gameObject, true, true);
-                    template.init(allConditions[index1], scriptController);
-                    this.actuators.Add(template);
-                    flag = true;
+                    Actuator actuator = UIController.createFromTemplate<Actuator>(this.actuatorTemplate.gameObject, true, true);
+                    actuator.init(allConditions[i], scriptController);
+                    this.actuators.Add(actuator);
+                    listedHere = true;
                 }
                 // Command entries are added only when the controller is a MissionData and this
                 // condition was listed at this location.
-                if (flag && scriptController is MissionData)
+                if (listedHere && scriptController is MissionData)
                 {
-                    List<DFScriptController.Output> outputs = allConditions[index1].GetOutputs();
-                    for (int index2 = 0; index2 < outputs.Count; ++index2)
+                    List<DFScriptController.Output> outputs = allConditions[i].GetOutputs();
+                    for (int j = 0; j < outputs.Count; ++j)
                     {
                         // Each output names a command by refName; only SpawnMission commands with
                         // parameters produce an entry.
-                        DFScriptController.CommandData command = scriptController.GetCommand(outputs[index2].targetRefName);
+                        DFScriptController.CommandData command = scriptController.GetCommand(outputs[j].targetRefName);
                         if (command.command == "SpawnMission" && command.parameterData.parameters.Count > 0)
                         {
                             string commandParameter = CommandInfo.getLocationParameter(command, scriptController.getCommandPool());
@@ -78,9 +78,9 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
                                 // The command entry is created from the target hub's own template
                                 // and added to that hub's list, so it is cleaned up when that
                                 // hub's lists are cleared.
-                                Command template = UIController.createFromTemplate<Command>(spawnLocation.editorInfoContainer.editorCommandList.commandTemplate.gameObject, true, true);
-                                template.init(command, scriptController);
-                                spawnLocation.editorInfoContainer.editorCommandList.commands.Add(template);
+                                Command commandEntry = UIController.createFromTemplate<Command>(spawnLocation.editorInfoContainer.editorCommandList.commandTemplate.gameObject, true, true);
+                                commandEntry.init(command, scriptController);
+                                spawnLocation.editorInfoContainer.editorCommandList.commands.Add(commandEntry);
                             }
                         }
                     }
