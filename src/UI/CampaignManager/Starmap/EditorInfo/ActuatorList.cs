@@ -33,7 +33,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
           Dictionary<string, List<string>> missionSpawnLocations,
           StarmapUI starmapUi)
         {
-            List<DFScriptController.ConditionData> allConditions = (List<DFScriptController.ConditionData>) scriptController.getAllConditions();
+            List<DFScriptController.ConditionData> allConditions = scriptController.getAllConditions();
             for (int i = 0; i < allConditions.Count; ++i)
             {
                 bool listedHere = false;
@@ -73,7 +73,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
                             string conditionParameters = command.parameterData.getValue(commandParameter);
                             JALNERO.UI.CampaignManager.Starmap.Hubs.Hub spawnLocation = starmapUi.findHub(starmapUi.starMapObject.findByRefName(conditionParameters));
                             // Skip commands whose target location has no hub on the starmap.
-                            if (!((UnityEngine.Object) spawnLocation == (UnityEngine.Object) null))
+                            if (spawnLocation != null)
                             {
                                 // The command entry is created from the target hub's own template
                                 // and added to that hub's list, so it is cleaned up when that
