@@ -26,12 +26,12 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
             if (this.editorCommandList.commands == null)
                 this.editorCommandList.commands = new List<Command>();
             for (int index = 0; index < this.editorCommandList.commands.Count; ++index)
-                Destroy((Object) this.editorCommandList.commands[index].gameObject);
+                Destroy(this.editorCommandList.commands[index].gameObject);
             this.editorCommandList.commands.Clear();
             if (this.editorActuatorList.actuators == null)
                 this.editorActuatorList.actuators = new List<Actuator>();
             for (int index = 0; index < this.editorActuatorList.actuators.Count; ++index)
-                Destroy((Object) this.editorActuatorList.actuators[index].gameObject);
+                Destroy(this.editorActuatorList.actuators[index].gameObject);
             this.editorActuatorList.actuators.Clear();
         }
 
@@ -63,7 +63,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.EditorInfo
         private Dictionary<string, List<string>> getMissionSpawnLocations()
         {
             Dictionary<string, List<string>> missionSpawnLocations = new Dictionary<string, List<string>>();
-            List<DFScriptController.CommandData> allCommands = (List<DFScriptController.CommandData>) this.scriptController.getAllCommands();
+            List<DFScriptController.CommandData> allCommands = this.scriptController.getAllCommands();
             for (int index = 0; index < allCommands.Count; ++index)
             {
                 if (allCommands[index].command == "SpawnMission")
