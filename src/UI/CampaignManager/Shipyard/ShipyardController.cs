@@ -119,7 +119,7 @@ namespace JALNERO.UI.CampaignManager.Shipyard
         {
             // The preview ship is owned by this controller and is torn down whenever the panel
             // closes.
-            if ((Object)this.displayingShip != (Object)null)
+            if (this.displayingShip != null)
                 this.ClearDisplayingShip();
             Service<ItemViewService>.GetInstance().disable();
         }
@@ -140,11 +140,11 @@ namespace JALNERO.UI.CampaignManager.Shipyard
             this.loadoutName.text = this.state.loadoutManager.GetName(selectedDesign, selectedShipData);
             if (this.state.loadoutManager.IsDefault(selectedDesign))
             {
-                ((Component)this.hullName).gameObject.SetActive(false);
+                this.hullName.gameObject.SetActive(false);
             }
             else
             {
-                ((Component)this.hullName).gameObject.SetActive(true);
+                this.hullName.gameObject.SetActive(true);
                 this.hullName.text = selectedShipData.getDisplayName();
             }
             // Stations are priced by their trade cost and other ships by the design's preset cost.
@@ -152,13 +152,13 @@ namespace JALNERO.UI.CampaignManager.Shipyard
             if (!selectedShipData.isStation)
                 this.shipCost.text = this.state.loadoutManager.GetPresetCost(selectedDesign.shipPresetData).ToString();
             else
-                ((TMP_Text)this.shipCost).text = selectedShipData.tradeCost.ToString();
+                this.shipCost.text = selectedShipData.tradeCost.ToString();
             this.shipIcon.sprite = selectedShipData.sprite;
-            ((Component)this.buildButton).GetComponent<TutorialElement>().SetTutorialTag("shipyard/buildbutton/" + selectedShipData.prefabName);
+            this.buildButton.GetComponent<TutorialElement>().SetTutorialTag("shipyard/buildbutton/" + selectedShipData.prefabName);
             this.updateActionButtons();
             this.loadShip(selectedShipData, selectedDesign);
             Camera camera = Service<ItemViewService>.GetInstance().getCamera();
-            ((Component)camera).gameObject.SetActive(true);
+            camera.gameObject.SetActive(true);
             // The camera distance and height scale with the ship radius. For example, a radius of
             // 10 with a radius modifier of 3 puts the camera 30 units away.
             camera.fieldOfView = 40f;
@@ -237,34 +237,34 @@ namespace JALNERO.UI.CampaignManager.Shipyard
                     if (this.shipData.isStation && shipStock != null && (object)this.shipData == (object)shipStock.getGameData<ShipData>())
                     {
                         this.buildButton.interactable = false;
-                        ((Component)this.buildButtonText).gameObject.SetActive(false);
-                        ((Component)this.buildButtonAlreadyPresentText).gameObject.SetActive(true);
-                        ((Component)this.buildButtonInsufficientFunds).gameObject.SetActive(false);
+                        this.buildButtonText.gameObject.SetActive(false);
+                        this.buildButtonAlreadyPresentText.gameObject.SetActive(true);
+                        this.buildButtonInsufficientFunds.gameObject.SetActive(false);
                     }
                     else if (this.shipData.isStation && this.shipData.tradeCost > this.state.factionStates.getFunds(this.state.factionStates.localPlayerFaction.factionId) || !this.shipData.isStation && state.loadoutManager.GetPresetCost(selectedDesign.shipPresetData) > this.state.factionStates.getFunds(this.state.factionStates.localPlayerFaction.factionId))
                     {
                         this.buildButton.interactable = false;
-                        ((Component)this.buildButtonText).gameObject.SetActive(false);
-                        ((Component)this.buildButtonAlreadyPresentText).gameObject.SetActive(false);
-                        ((Component)this.buildButtonInsufficientFunds).gameObject.SetActive(true);
+                        this.buildButtonText.gameObject.SetActive(false);
+                        this.buildButtonAlreadyPresentText.gameObject.SetActive(false);
+                        this.buildButtonInsufficientFunds.gameObject.SetActive(true);
                     }
                     else
                     {
                         this.buildButton.interactable = true;
-                        ((Component)this.buildButtonText).gameObject.SetActive(true);
-                        ((Component)this.buildButtonAlreadyPresentText).gameObject.SetActive(false);
-                        ((Component)this.buildButtonInsufficientFunds).gameObject.SetActive(false);
+                        this.buildButtonText.gameObject.SetActive(true);
+                        this.buildButtonAlreadyPresentText.gameObject.SetActive(false);
+                        this.buildButtonInsufficientFunds.gameObject.SetActive(false);
                     }
-                    ((Component)this.buildButtonBusyText).gameObject.SetActive(false);
+                    this.buildButtonBusyText.gameObject.SetActive(false);
                 }
                 else
                 {
                     this.buttonContainer.SetActive(false);
                     this.buildButton.interactable = false;
-                    ((Component)this.buildButtonText).gameObject.SetActive(false);
-                    ((Component)this.buildButtonAlreadyPresentText).gameObject.SetActive(false);
-                    ((Component)this.buildButtonInsufficientFunds).gameObject.SetActive(false);
-                    ((Component)this.buildButtonBusyText).gameObject.SetActive(true);
+                    this.buildButtonText.gameObject.SetActive(false);
+                    this.buildButtonAlreadyPresentText.gameObject.SetActive(false);
+                    this.buildButtonInsufficientFunds.gameObject.SetActive(false);
+                    this.buildButtonBusyText.gameObject.SetActive(true);
                 }
             }
         }
@@ -275,12 +275,11 @@ namespace JALNERO.UI.CampaignManager.Shipyard
         /// </summary>
         public OperationsControl loadShip(ShipData shipData, LoadoutData loadoutData)
         {
-            if ((Object)this.displayingShip != (Object)null)
+            if (this.displayingShip != null)
                 this.ClearDisplayingShip();
-            ShipData shipData1 = shipData;
-            GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(shipData1.prefabName), Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(shipData.prefabName), Vector3.zero, Quaternion.identity) as GameObject;
             OperationsControl component = gameObject.GetComponent<OperationsControl>();
-            component.unitPrefabInfo.prefabName = shipData1.prefabName;
+            component.unitPrefabInfo.prefabName = shipData.prefabName;
             component.createFromNothing(false, true);
             // The stock is configured from the loadout before assembly, because the assembler
             // builds the model from that stock.
@@ -299,7 +298,7 @@ namespace JALNERO.UI.CampaignManager.Shipyard
             // and loadShip do not clear it twice.
             this.displayingShip.preDestroy(false);
             this.displayingShip.databaseShip.shipStock.destroy();
-            this.displayingShip = (OperationsControl)null;
+            this.displayingShip = null;
         }
 
         /// <summary>
