@@ -330,35 +330,35 @@ namespace JALNERO.UI.CampaignManager.Shipyard
         public void updatePurchaseConfirmData()
         {
             this.purchaseConfirm_selectedLoadout = Service<ShipyardUIService>.GetInstance().getSelectedDesign();
-            int num1 = this.state.loadoutManager.GetPresetCost(this.purchaseConfirm_selectedLoadout.shipPresetData);
+            int unitCost = this.state.loadoutManager.GetPresetCost(this.purchaseConfirm_selectedLoadout.shipPresetData);
             // The remaining funds are the current funds minus the unit cost times the count. For
             // example, 1000 funds with 3 ships at 300 each leaves 100, and a 4th ship would leave
             // -200 and block the purchase.
-            int num2 = this.state.factionStates.getFunds(this.state.factionStates.localPlayerFaction.factionId) - num1 * this.purchaseConfirm_count;
-            bool flag = true;
+            int remainingFunds = this.state.factionStates.getFunds(this.state.factionStates.localPlayerFaction.factionId) - unitCost * this.purchaseConfirm_count;
+            bool affordable = true;
             this.purchaseConfirm_purchaseButton.GetComponent<TutorialElement>().SetTutorialTag("shipyard/purchase/buildbutton/" + this.shipData.prefabName);
             this.purchaseConfirm_actions.SetActive(false);
             this.purchaseConfirm_actionsUnavailable.SetActive(false);
             this.purchaseConfirm_actionsUnavailable_funds.SetActive(false);
             this.purchaseConfirm_shipName.text = this.state.loadoutManager.GetName(this.purchaseConfirm_selectedLoadout, this.shipData);
-            this.purchaseConfirmButton_shipCost.text = (num1 * this.purchaseConfirm_count).ToString();
+            this.purchaseConfirmButton_shipCost.text = (unitCost * this.purchaseConfirm_count).ToString();
             this.purchaseConfirm_shipImage.sprite = this.shipData.renderedSprite;
             this.purchaseConfirmSum_resources.text = this.state.factionStates.getFunds(this.state.factionStates.localPlayerFaction.factionId).ToString();
-            this.purchaseConfirmSum_shipCost.text = (num1 * this.purchaseConfirm_count).ToString();
-            this.purchaseConfirmSum_remaining.text = num2.ToString();
+            this.purchaseConfirmSum_shipCost.text = (unitCost * this.purchaseConfirm_count).ToString();
+            this.purchaseConfirmSum_remaining.text = remainingFunds.ToString();
             this.purchaseConfirm_amountLabel.text = this.purchaseConfirm_count.ToString();
-            if (num2 < 0)
+            if (remainingFunds < 0)
             {
-                flag = false;
+                affordable = false;
                 this.purchaseConfirm_actionsUnavailable.SetActive(true);
                 this.purchaseConfirm_actionsUnavailable_funds.SetActive(true);
             }
             else
             {
-                flag = true;
+                affordable = true;
                 this.purchaseConfirm_actionsUnavailable.SetActive(false);
             }
-            if (flag)
+            if (affordable)
                 this.purchaseConfirm_actions.SetActive(true);
             else
                 this.purchaseConfirm_actions.SetActive(false);
