@@ -12,17 +12,16 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
         /// </summary>
         public void setColour(Color c)
         {
-            TextMeshProUGUI text1 = (TextMeshProUGUI) base.gameObject.GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI text1 = gameObject.GetComponent<TextMeshProUGUI>();
             if (text1 != null)
             {
-                ((Graphic) text1).color = c;
+                text1.color = c;
             }
             else
             {
-                Text text2 = (Text) base.gameObject.GetComponent<Text>();
-                if (!(text2 != null))
-                    return;
-                ((Graphic) text2).color = c;
+                Text text2 = gameObject.GetComponent<Text>();
+                if (text2 != null)
+                    text2.color = c;
             }
         }
     }
