@@ -12,16 +12,16 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
         /// </summary>
         public void setColour(Color c)
         {
-            TextMeshProUGUI text1 = gameObject.GetComponent<TextMeshProUGUI>();
-            if (text1 != null)
+            TextMeshProUGUI tmpText = gameObject.GetComponent<TextMeshProUGUI>();
+            if (tmpText != null)
             {
-                text1.color = c;
+                tmpText.color = c;
             }
             else
             {
-                Text text2 = gameObject.GetComponent<Text>();
-                if (text2 != null)
-                    text2.color = c;
+                Text legacyText = gameObject.GetComponent<Text>();
+                if (legacyText != null)
+                    legacyText.color = c;
             }
         }
     }
