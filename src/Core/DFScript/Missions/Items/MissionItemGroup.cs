@@ -145,7 +145,7 @@ namespace JALNERO.Core.DFScript.Missions.Items {
 					scratch = new Vector3(position.x, position.y, position.z);
 					// Spread scales with ship size: pip is the ship's diameter, so each axis
 					// offset lies in (-pip, pip).
-					float pip = (float)(newlyCreatedShips[i].getGameData<Data.Ship.ShipData>().radius*2);
+					float pip = newlyCreatedShips[i].getGameData<Data.Ship.ShipData>().radius*2;
 					float randomPipX = ((float)random.NextDouble() - 0.5f) * 2 * pip;
 					float randomPipY = ((float)random.NextDouble() - 0.5f) * 2 * pip;
 					float randomPipZ = ((float)random.NextDouble() - 0.5f) * 2 * pip;
