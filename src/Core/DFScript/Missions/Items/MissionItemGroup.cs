@@ -143,26 +143,26 @@ namespace JALNERO.Core.DFScript.Missions.Items {
 				if (positioning == CommandPositionTypes.Random || positioning == CommandPositionTypes.RandomRadius) {
 					// Reset for each ship so offsets never build up from the ship before.
 					scratch = new Vector3(position.x, position.y, position.z);
-					// Spread scales with ship size: pip is the ship's diameter, so each axis
-					// offset lies in (-pip, pip).
-					float pip = newlyCreatedShips[i].getGameData<Data.Ship.ShipData>().radius*2;
-					float randomPipX = ((float)random.NextDouble() - 0.5f) * 2 * pip;
-					float randomPipY = ((float)random.NextDouble() - 0.5f) * 2 * pip;
-					float randomPipZ = ((float)random.NextDouble() - 0.5f) * 2 * pip;
+					// Spread scales with ship size: diameter is twice the ship's radius, so each axis
+					// offset lies in (-diameter, diameter).
+					float diameter = newlyCreatedShips[i].getGameData<Data.Ship.ShipData>().radius*2;
+					float offsetX = ((float)random.NextDouble() - 0.5f) * 2 * diameter;
+					float offsetY = ((float)random.NextDouble() - 0.5f) * 2 * diameter;
+					float offsetZ = ((float)random.NextDouble() - 0.5f) * 2 * diameter;
 					if (positioning == CommandPositionTypes.Random) {
 						// Offset is multiplied by the ship index, so ship 0 always lands on the
-						// position and later ships spread further out. With pip 10, a draw of 0.7
+						// position and later ships spread further out. With diameter 10, a draw of 0.7
 						// on ship 3 moves x by 0.4*10*3 = 12.
-						scratch.x = position.x + randomPipX * i;
-						scratch.y = position.y + randomPipY * i;
-						scratch.z = position.z + randomPipZ * i;
+						scratch.x = position.x + offsetX * i;
+						scratch.y = position.y + offsetY * i;
+						scratch.z = position.z + offsetZ * i;
 					} else {
-						// skim is a fraction of radius in (-radius, radius), shared by all three
+						// spread is a fraction of radius in (-radius, radius), shared by all three
 						// axes, so RandomRadius spread grows with both radius and ship size.
-						float skim = ((float)random.NextDouble() - 0.5f) * 2 * radius;
-						scratch.x = position.x + randomPipX * skim;
-						scratch.y = position.y + randomPipY * skim;
-						scratch.z = position.z + randomPipZ * skim;
+						float spread = ((float)random.NextDouble() - 0.5f) * 2 * radius;
+						scratch.x = position.x + offsetX * spread;
+						scratch.y = position.y + offsetY * spread;
+						scratch.z = position.z + offsetZ * spread;
 					}
 				} else if (positioning == CommandPositionTypes.Circle || positioning == CommandPositionTypes.VerticalCircle) {
 					// circularCoords has one entry per newly created ship, so index i always
