@@ -79,7 +79,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
 					var links = miningFleets[i].location.links.OrderByDescending(x => x.GetUnminedValue()).Where(x => x.GetUnminedValue() > 0 && x.isVisibleOnStarmap).ToList();
 					if (links.Count > 0)
 					{
-						GetDestinationForAssignedFleet(miningFleets[i], links);
+						SendAssignedFleetToFirstSafeTarget(miningFleets[i], links);
 					}
 				}
 			}
@@ -112,7 +112,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
 											// is skipped, so each task gets at most one fleet.
 											if (!foundFleet)
 											{
-												GetDestinationForAssignedFleet(fleets[k], strategicAi.fleetTasks[i].candidateLocations);
+												SendAssignedFleetToFirstSafeTarget(fleets[k], strategicAi.fleetTasks[i].candidateLocations);
 												if (fleets[k].GetPath() != null)
 												{
 													// The task destination is the last node of the path,
@@ -407,7 +407,7 @@ namespace JALNERO.Core.Campaign.AI.Steps
 		/// Sets a journey towards the first target that can be reached safely, in list order; the
 		/// fleet stays put if there is none or if it cannot hyperspace.
 		/// </summary>
-		private void GetDestinationForAssignedFleet(StarFleet fleet, List<StarSystem> targets)
+		private void SendAssignedFleetToFirstSafeTarget(StarFleet fleet, List<StarSystem> targets)
 		{
 			StarSystem selectedTarget = null;
 			Path selectedTargetPath = null;
