@@ -46,7 +46,7 @@ namespace JALNERO.UI.Tactical.Notifications
         {
             if (notifications.Count > 0 && currentNotification == null)
             {
-                getNextNotification();
+                showNextNotification();
             }
 
             if (currentNotification != null)
@@ -63,7 +63,7 @@ namespace JALNERO.UI.Tactical.Notifications
             }
         }
 
-        private void getNextNotification()
+        private void showNextNotification()
         {
             currentNotification = notifications.Dequeue();
             if (currentNotification.title != null)
