@@ -101,7 +101,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 							campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName]
 								.wasActive())) {
 						clearMessage();
-						getNextMessageIfNeededAvailable();
+						showNextMessageIfAny();
 						return;
 					}
 				}
@@ -125,7 +125,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 							campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName]
 								.wasActive())) {
 						clearMessage();
-						getNextMessageIfNeededAvailable();
+						showNextMessageIfAny();
 						return;
 					}
 				}
@@ -157,7 +157,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 		/// Dequeue first so a newly shown message is checked against its trigger in the same frame.
 		/// </summary>
 		void Update() {
-			getNextMessageIfNeededAvailable();
+			showNextMessageIfAny();
 			if (currentCampaignMessage != null) {
 				checkCurrentMessageTrigger();
 			}
@@ -173,21 +173,21 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
 					clearMessage();
 					// Pulls the next queued message at once so there is no empty frame between
 					// messages.
-					getNextMessageIfNeededAvailable();
+					showNextMessageIfAny();
 				}
 			}
 		}
 
-		void getNextMessageIfNeededAvailable() {
+		void showNextMessageIfAny() {
 			if (campaignMessages.Count > 0 && currentCampaignMessage == null) {
-				getNextNotification();
+				showNextNotification();
 			}
 		}
 
 		/// <summary>
 		/// Callers must make sure the queue is not empty; Dequeue throws otherwise.
 		/// </summary>
-		void getNextNotification() {
+		void showNextNotification() {
 			currentCampaignMessage = campaignMessages.Dequeue();
 
 			// Any command other than "TutorialMessage" goes to the campaign box and reads cm, so
