@@ -102,7 +102,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
                     || (!mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].isActive() && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].wasActive()))    //was active, but is now inactive
                 {
                     clearMessage();
-                    getNextMessageIfNeededAvailable();
+                    showNextMessageIfAny();
                     return;
                 }
             }
@@ -133,7 +133,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
         /// </summary>
         void Update()
         {
-            getNextMessageIfNeededAvailable();
+            showNextMessageIfAny();
 
             if (currentMissionMessage != null)
             {
@@ -149,21 +149,21 @@ namespace JALNERO.UI.Tactical.MissionMessages
                     || (currentMissionMessage.showDuration == 0 && missionMessageStartTime + missionMessageShowTime < Time.unscaledTime))    //if message is up and sonner or later than show time, clear it and do next, if any messages are left
                 {
                     clearMessage();
-                    getNextMessageIfNeededAvailable();
+                    showNextMessageIfAny();
                 }
             }
         }
 
-        void getNextMessageIfNeededAvailable()
+        void showNextMessageIfAny()
         {
             if (missionMessages.Count > 0 && currentMissionMessage == null)     //no messages on screen, send another into the message box, if any are left in the que
             {
-                getNextNotification();
+                showNextNotification();
             }
         }
 
         //gets the top item from the que and puts it on screen, setting the infornmation about it in the UI
-        void getNextNotification()
+        void showNextNotification()
         {
             currentMissionMessage = missionMessages.Dequeue();
             // Tutorial messages are recognised by sourceFilter, in any letter case. Every other
