@@ -65,7 +65,7 @@ namespace JALNERO.UI.Tactical {
     /// </summary>
     public void ManualUpdate() {
       if (missionTimers.Count > 0 && currentMissionTimer == null) {
-        getNextTimer();
+        showNextTimer();
       }
       if (currentMissionTimer != null) {
         // Whole minutes and zero-padded seconds; for example 125.7 seconds shows "2:05".
@@ -75,7 +75,7 @@ namespace JALNERO.UI.Tactical {
       }
     }
 
-    private void getNextTimer() {
+    private void showNextTimer() {
       // Always takes the oldest remaining timer.
       currentMissionTimer = missionTimers[0];
       gameObject.SetActive(true);
