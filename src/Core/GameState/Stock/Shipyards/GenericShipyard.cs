@@ -201,14 +201,14 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             {
                 // Time converted into whole turns, rounded up. Example: 7 at a turnTime of 3 gives
                 // 3 turns.
-                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime  );
+                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime  );
                 this.buildOrder.currentBuildStartedTurn = state.turn - buildTurns;
             }
         }
 
         public float getTurnProgressAmount()
         {
-            return 1f / (float)Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime  );
+            return 1f / Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime  );
         }
 
         public float getBuildProgress()
@@ -219,7 +219,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             }
             else
             {
-                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime  );
+                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime  );
                 int currentTurn = state.turn - this.buildOrder.currentBuildStartedTurn;
 
                 // No turn has passed since the start.
@@ -242,7 +242,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             }
             else
             {
-                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime  );
+                int buildTurns = Mathf.CeilToInt(  (float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime  );
                 int currentTurn = state.turn - this.buildOrder.currentBuildStartedTurn;
                 return (buildTurns - currentTurn);
             }
@@ -258,7 +258,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             {
                 ShipData sd = GameDataGlobal.find<ShipData>(this.buildOrder.buildItemPrefabName);
                 int buildTurnsRemaining = this.getBuildTurnsRemaining();
-                int buildTurns = Mathf.CeilToInt((float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime);
+                int buildTurns = Mathf.CeilToInt((float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime);
                 int currentTurn = state.turn - this.buildOrder.currentBuildStartedTurn;
                 return Mathf.CeilToInt((1f - ((float)currentTurn / (float)buildTurns)) * (sd.tradeCost * 0.06f));
             }
@@ -278,7 +278,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             {
                 // Counts every remaining unit, including the one in progress. Example: 3 turns
                 // times 2 units, minus 1 elapsed turn, gives 5.
-                int buildTurns = (Mathf.CeilToInt((float)this.getOrderBuildTimeHere() / (float)state.gameOptions.turnTime) * this.buildOrderCount);
+                int buildTurns = (Mathf.CeilToInt((float)this.getOrderBuildTimeHere() / state.gameOptions.turnTime) * this.buildOrderCount);
                 int currentTurn = state.turn - this.buildOrder.currentBuildStartedTurn;
                 return (buildTurns - currentTurn);
             }
