@@ -395,7 +395,7 @@ namespace JALNERO.UI.Tactical.ShipUI {
                     // tickets is the defender's share of the maximum, and the capturing bar fills
                     // the rest. If a quarter of the tickets remain, defending shows 0.25 and
                     // capturing shows 0.75.
-                    float tickets = (float)captureTarget.marines.tickets / (float)Marines.maxTickets;
+                    float tickets = (float)captureTarget.marines.tickets / Marines.maxTickets;
                     detailedCaptureBarCapturing.fillAmount = 1 - tickets;
                     detailedCaptureBarDefending.fillAmount = tickets;
                     detailedCaptureBarDefending.color = captureTarget.iff.faction.mapColor;
