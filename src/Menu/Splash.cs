@@ -37,7 +37,7 @@ namespace JALNERO.Menu
 				}
             
 			if (!launchInEditorMode)
-				SceneManager.LoadScene("mainMenu");
+				SceneManager.LoadScene(PauseMenuController.mainMenuSceneName);
 		}
 		
 	}
