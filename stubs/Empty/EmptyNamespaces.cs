@@ -1,4 +1,4 @@
-// Stands in for outside libraries that game files import but use nothing from (gaps-vendor.md §14).
+// Stands in for outside libraries that game files import but use nothing from.
 // Each namespace only has to exist; a namespace without a public type does not reach the compiled
 // assembly, so each holds one unused public marker type. (DG.Tweening lives in Tween/DOTween.cs and
 // UnityEngine.Localization.Metadata in Localization/Localization.cs.)
