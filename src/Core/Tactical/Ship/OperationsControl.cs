@@ -1516,18 +1516,15 @@ namespace JALNERO.Core.Tactical.Ship
 		/// </summary>
 		public void stopInternalCollision()
 		{
-			Collider[] CollList1;
-			Collider[] CollList2;
 			// Uses the root hierarchy, so colliders of the parent object count as well. This costs
 			// n² IgnoreCollision calls.
-			var sourceObjects = myTransform.root.GetComponentsInChildren<Collider>();
-			CollList1 = CollList2 = sourceObjects;
-			for (int i1 = 0; i1 < CollList1.Length; i1++)
+			var colliders = myTransform.root.GetComponentsInChildren<Collider>();
+			for (int i = 0; i < colliders.Length; i++)
 			{
-				for (int i2 = 0; i2 < CollList2.Length; i2++)
+				for (int j = 0; j < colliders.Length; j++)
 				{
-					if (CollList2[i2] != CollList1[i1])
-					Physics.IgnoreCollision(CollList2[i2], CollList1[i1]);
+					if (colliders[j] != colliders[i])
+					Physics.IgnoreCollision(colliders[j], colliders[i]);
 				}
 			}
 		}
