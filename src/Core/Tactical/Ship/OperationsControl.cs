@@ -1539,17 +1539,17 @@ namespace JALNERO.Core.Tactical.Ship
 				// Layer 2 is Unity's Ignore Raycast. Only colliders currently on it are restored,
 				// and a collider missing from the cache falls back to layer 0.
 				int layer = 0;
-				foreach (var gameObjectCollider in cl)
+				foreach (var collider in cl)
 				{
 	
-						if (gameObjectCollider != null)
+						if (collider != null)
 						{
-							var gameObjectCollider1 = gameObjectCollider.gameObject;
+							var colliderObject = collider.gameObject;
 							
-							if (gameObjectCollider1.layer == 2)
+							if (colliderObject.layer == 2)
 							{
-								layerCache.TryGetValue(gameObjectCollider, out layer);
-								gameObjectCollider1.layer = layer;
+								layerCache.TryGetValue(collider, out layer);
+								colliderObject.layer = layer;
 							}
 						}
 						else
@@ -1562,13 +1562,13 @@ namespace JALNERO.Core.Tactical.Ship
 				// The cache is rebuilt each time raycasts are turned off. Two "off" calls in a row
 				// would cache layer 2 as the original layer.
 				layerCache.Clear();
-				foreach (var gameObjectCollider in cl)
+				foreach (var collider in cl)
 				{
-					if (gameObjectCollider != null)
+					if (collider != null)
 					{
-						var gameObjectCollider1 = gameObjectCollider.gameObject;
-						layerCache.Add(gameObjectCollider, gameObjectCollider1.layer);
-						gameObjectCollider1.layer = 2; // Ignore raycast.
+						var colliderObject = collider.gameObject;
+						layerCache.Add(collider, colliderObject.layer);
+						colliderObject.layer = 2; // Ignore raycast.
 					}
 					else
 						hasNull = true;
