@@ -208,13 +208,13 @@ namespace JALNERO.Core.Tactical
             {
 // Make the squad of ships
                 Squadron abilityShipsSquad = new Squadron();
-                JobQueueItem hack = null;
+                JobQueueItem summonedShipJob = null;
                 if (jobQueueItem != null)
                 {
 // The job queue item to be given to the summoned ship needs to be cloned since the player might want to use the ability repeatedly, however with the clone method
 // Nested lists works, however not dictionary! Therefore the shipTarget dictionary does not get copied to the clone, therefore passed to the summoned, hence the hack!
 // Also the targets do work for the summoned ship.
-                    hack = jobQueueItem.clone(false);
+                    summonedShipJob = jobQueueItem.clone(false);
                 }
                 for (int i = 0; i < abilityToLaunch.spawnInfo.count; i++)
                 {
@@ -222,11 +222,11 @@ namespace JALNERO.Core.Tactical
                     // owns the module.
                     ShipStock abilityShip = new ShipStock(match.state.loadoutManager.GetDefaultLoadout(abilityToLaunch.spawnInfo.shipPresetData.shipPrefabName, match.state.factionStates.localPlayerFaction), match.state.factionStates.localPlayerFaction, match.state.getTacticalSystem(), match.state, "", false);
 // Give the summoned ship the job queue item as its first job
-                    if (hack != null)
+                    if (summonedShipJob != null)
                     {
 // Give the ship the job, which has been cloned.
                         abilityShip.firstJobs = new List<JobQueueItem>();
-                        abilityShip.firstJobs.Add(hack);
+                        abilityShip.firstJobs.Add(summonedShipJob);
                         var jumpHomeJOb = new JobQueueItem(Ship.AI.Job.Jump, null, "");
                         jumpHomeJOb.setTargets(new List<GameObject>() { this.location.localWormhole });
                         jumpHomeJOb.setJumpDestination(location);
