@@ -145,30 +145,30 @@ namespace JALNERO.Core.GameState.Stock.Item.Ship
             } else {
                 this.setPoiVectorAlignment(suppliedPoi);
 
-                int limiter = 0;
-                int pLimiter = 0;
+                int stepsTaken = 0;
+                int turnsTaken = 0;
                 // Run length grows by one every second turn, giving a square spiral of 1, 1, 2, 2,
                 // 3, 3 steps.
-                int perlimiter = 1;
+                int runLength = 1;
                 Vector3 direction = getNextSweepStartDirection();
                 do {
-                    for (int i = 0; i < perlimiter; ++i) {
+                    for (int i = 0; i < runLength; ++i) {
                         finalPosition = finalPosition + (direction * (myRadius * 2));
                         if (!isPositionObstructedNoPhysics(finalPosition, myRadius, ships))
                         {
                             shipStock.position = finalPosition;
                             return;
                         }
-                        ++limiter;
+                        ++stepsTaken;
                     }
 
                     direction =  getNextPoiAlignedSweepDirection();
-                    ++pLimiter;
-                    if (pLimiter % 2 == 0)
+                    ++turnsTaken;
+                    if (turnsTaken % 2 == 0)
                     {
-                        ++perlimiter;
+                        ++runLength;
                     }
-                } while (limiter < 500);
+                } while (stepsTaken < 500);
 
                 shipStock.position = finalPosition;
             }
