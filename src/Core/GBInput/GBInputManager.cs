@@ -395,20 +395,17 @@ namespace JALNERO.Core.GBInput {
         public static bool @get(string inputType)
         {
             GBInput input = inputs[inputType];
-            bool earlyOut = IsEnabled(input);
+            bool enabled = IsEnabled(input);
 
-            if (earlyOut)
+            if (enabled)
             {
-                bool bool1 = false;
-                bool bool2 = false;
-
-                bool1 = GBInput.getKeySafe(input.keyCode) && areModifiersCorrect(inputType, 1);
+                bool primaryActive = GBInput.getKeySafe(input.keyCode) && areModifiersCorrect(inputType, 1);
 
                 // An unused second slot is KeyCode.None, which Input.GetKey reports as not held,
                 // so the slot never fires.
-                bool2 = GBInput.getKeySafe(input.keyCode2) && areModifiersCorrect(inputType, 2);
+                bool secondaryActive = GBInput.getKeySafe(input.keyCode2) && areModifiersCorrect(inputType, 2);
 
-                return bool1 || bool2;
+                return primaryActive || secondaryActive;
             }
 
             return false;
@@ -418,29 +415,29 @@ namespace JALNERO.Core.GBInput {
         public static bool getDown(string inputType)
         {
             GBInput input = inputs[inputType];
-            bool earlyOut = IsEnabled(input);
+            bool enabled = IsEnabled(input);
 
-            if (earlyOut)
+            if (enabled)
             {
 
-                bool bool1 = false;
-                bool bool2 = false;
+                bool primaryActive = false;
+                bool secondaryActive = false;
 
-                bool keyDown1 = Input.GetKeyDown(input.keyCode);
-                bool keyDown2 = Input.GetKeyDown(input.keyCode2);
+                bool primaryKeyDown = Input.GetKeyDown(input.keyCode);
+                bool secondaryKeyDown = Input.GetKeyDown(input.keyCode2);
 
-                if (keyDown1)
+                if (primaryKeyDown)
                 {
-                    bool1 = areModifiersCorrect(inputType, 1);
+                    primaryActive = areModifiersCorrect(inputType, 1);
                 }
 
-                if (keyDown2)
+                if (secondaryKeyDown)
                 {
 
-                    bool2 = areModifiersCorrect(inputType, 2);
+                    secondaryActive = areModifiersCorrect(inputType, 2);
                 }
 
-                return keyDown1 && bool1 || keyDown2 && bool2;
+                return primaryKeyDown && primaryActive || secondaryKeyDown && secondaryActive;
             }
 
             return false;
@@ -451,17 +448,17 @@ namespace JALNERO.Core.GBInput {
         {
 
             GBInput input = inputs[inputType];
-            bool earlyOut = IsEnabled(input);
+            bool enabled = IsEnabled(input);
 
-            if (earlyOut)
+            if (enabled)
             {
                 bool check = false;
 
-                bool bool1 = Input.GetKeyUp(input.keyCode) && areModifiersCorrect(inputType, 1);
+                bool primaryActive = Input.GetKeyUp(input.keyCode) && areModifiersCorrect(inputType, 1);
 
-                bool bool2 = Input.GetKeyUp(input.keyCode2) && areModifiersCorrect(inputType, 2);
+                bool secondaryActive = Input.GetKeyUp(input.keyCode2) && areModifiersCorrect(inputType, 2);
 
-                check = bool1 || bool2;
+                check = primaryActive || secondaryActive;
 
                 // A dampened release is dropped and the dampening cleared; otherwise the press is
                 // timed for double and triple press checks.
@@ -478,11 +475,11 @@ namespace JALNERO.Core.GBInput {
                     {
                         pressTimes[inputType].recordPress();
 
-                        if (bool1)
+                        if (primaryActive)
                         {
                             dampenInputsUsingModifierKeys(inputType, 1);
                         }
-                        else if (bool2)
+                        else if (secondaryActive)
                         {
                             dampenInputsUsingModifierKeys(inputType, 2);
                         }
