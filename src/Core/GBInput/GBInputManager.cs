@@ -550,31 +550,31 @@ namespace JALNERO.Core.GBInput {
                 foreach (KeyValuePair<string, GBInput> entry in inputs)
                 {
 
-                    // inc 1 checks each entry's primary slot, inc 2 its secondary slot, against
+                    // slot 1 checks each entry's primary slot, slot 2 its secondary slot, against
                     // this input's key.
-                    for (int inc = 1; inc < 3; inc++)
+                    for (int slot = 1; slot < 3; slot++)
                     {
-                        if ((inc == 1 && entry.Value.keyCode == keyCode) || (inc == 2 && entry.Value.keyCode2 == keyCode))
+                        if ((slot == 1 && entry.Value.keyCode == keyCode) || (slot == 2 && entry.Value.keyCode2 == keyCode))
                         {
 
-                            List<KeyCode> modifiersSet2;
+                            List<KeyCode> slotModifiers;
 
-                            if (inc == 1)
+                            if (slot == 1)
                             {
-                                modifiersSet2 = entry.Value.modifiers;
+                                slotModifiers = entry.Value.modifiers;
                             }
                             else
                             {
-                                modifiersSet2 = entry.Value.modifiers2;
+                                slotModifiers = entry.Value.modifiers2;
                             }
 
-                            if (modifiersSet2.Count > 0)
+                            if (slotModifiers.Count > 0)
                             {
                                 bool missing = false;
 
-                                for (int i = 0; i < modifiersSet2.Count; i++)
+                                for (int i = 0; i < slotModifiers.Count; i++)
                                 {
-                                    if (!GBInput.getKeySafe(modifiersSet2[i]))
+                                    if (!GBInput.getKeySafe(slotModifiers[i]))
                                     {
                                         missing = true;
                                     }
@@ -598,23 +598,23 @@ namespace JALNERO.Core.GBInput {
                         (set == 2 && inputOther.Value.modifiers2.Contains(input.keyCode2) && GBInput.getKeySafe(inputOther.Value.keyCode2))             )
                     {
 
-                        List<KeyCode> modifiersSet3;
+                        List<KeyCode> otherModifiers;
                         if (set == 1)
                         {
-                            modifiersSet3 = inputOther.Value.modifiers;
+                            otherModifiers = inputOther.Value.modifiers;
                         }
                         else
                         {
-                            modifiersSet3 = inputOther.Value.modifiers2;
+                            otherModifiers = inputOther.Value.modifiers2;
                         }
 
-                        if (modifiersSet3.Count > 0)
+                        if (otherModifiers.Count > 0)
                         {
                             bool missing = false;
 
-                            for (int i = 0; i < modifiersSet3.Count; i++)
+                            for (int i = 0; i < otherModifiers.Count; i++)
                             {
-                                if (!GBInput.getKeySafe(modifiersSet3[i]))
+                                if (!GBInput.getKeySafe(otherModifiers[i]))
                                 {
                                     missing = true;
                                 }
