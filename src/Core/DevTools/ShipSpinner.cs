@@ -172,17 +172,17 @@ namespace JALNERO.Core.DevViewers
 				{
 					shipWeaponController.setOn(false);
 				}
-				foreach (AudioSource gameObject2 in lastLoaded.GetComponentsInChildren<AudioSource>())
+				foreach (AudioSource audioSource in lastLoaded.GetComponentsInChildren<AudioSource>())
 				{
-					Destroy(gameObject2);
+					Destroy(audioSource);
 				}
 				foreach (LensFlare lensFlare in lastLoaded.GetComponentsInChildren<LensFlare>())
 				{
 					lensFlare.brightness = 0.1f;
 				}
-				foreach (RunningLight gameObject3 in lastLoaded.GetComponentsInChildren<RunningLight>())
+				foreach (RunningLight runningLight in lastLoaded.GetComponentsInChildren<RunningLight>())
 				{
-					Destroy(gameObject3.gameObject);
+					Destroy(runningLight.gameObject);
 				}
 				if (upi != null)
 				{
