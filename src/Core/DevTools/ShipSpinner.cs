@@ -206,30 +206,30 @@ namespace JALNERO.Core.DevViewers
 				else if (upi.pathfindingDestinationCollider != null)
 				{
 					Debug.Log("PathfDest");
-					var b = upi.pathfindingDestinationCollider.bounds;
-					Bounds bounds2 = new Bounds(b.center, b.size);
+					var colliderBounds = upi.pathfindingDestinationCollider.bounds;
+					Bounds combined = new Bounds(colliderBounds.center, colliderBounds.size);
 					foreach (Collider collider in upi.pathfindingDestinationCollider.GetComponentsInChildren<Collider>())
 					{
 						if (collider != upi.pathfindingDestinationCollider)
 						{
-							bounds2.Encapsulate(collider.bounds);
+							combined.Encapsulate(collider.bounds);
 						}
 					}
-					bounds = bounds2;
+					bounds = combined;
 				}
 				else if (upi.pathfindingCollider != null)
 				{
 					Debug.Log("Pathf");
-					var b1 = upi.pathfindingCollider.bounds;
-					Bounds bounds2 = new Bounds(b1.center, b1.size);
+					var colliderBounds = upi.pathfindingCollider.bounds;
+					Bounds combined = new Bounds(colliderBounds.center, colliderBounds.size);
 					foreach (Collider collider in upi.pathfindingCollider.GetComponentsInChildren<Collider>())
 					{
 						if (collider != upi.pathfindingCollider)
 						{
-							bounds2.Encapsulate(collider.bounds);
+							combined.Encapsulate(collider.bounds);
 						}
 					}
-					bounds = bounds2;
+					bounds = combined;
 				}
 				else if (upi.shipModel != null)
 				{
