@@ -224,10 +224,10 @@ namespace JALNERO.Core.DevViewers
 				}
 				if (component != null)
 				{
-					ReplaceMe[] componentsInChildren4 = component.gameObject.GetComponentsInChildren<ReplaceMe>();
-					for (int i = 0; i < componentsInChildren4.Length; i++)
+					ReplaceMe[] placeholders = component.gameObject.GetComponentsInChildren<ReplaceMe>();
+					for (int i = 0; i < placeholders.Length; i++)
 					{
-						Destroy(componentsInChildren4[i].gameObject);
+						Destroy(placeholders[i].gameObject);
 					}
 				}
 				if (component != null)
