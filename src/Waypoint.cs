@@ -41,9 +41,9 @@ public class Waypoint
     public float distanceWithSpeedFactor(Vector3 otherPosition, float speed)
     {
         float originalDistance = Vector3.Distance(otherPosition, getPosition());
-        Vector3 metadistance = getPosition() + (this.movementRateVector * (originalDistance / speed));
+        Vector3 predictedPosition = getPosition() + (this.movementRateVector * (originalDistance / speed));
 
-        return Vector3.Distance(otherPosition, metadistance);
+        return Vector3.Distance(otherPosition, predictedPosition);
 
     }
 
@@ -55,8 +55,7 @@ public class Waypoint
     {
         if(distance>0f && speed>0f)
         {
-            Vector3 metadistance = getPosition() + (this.movementRateVector * (distance / speed));
-            return metadistance;
+            return getPosition() + (this.movementRateVector * (distance / speed));
         }
         else
         {
