@@ -505,22 +505,22 @@ namespace JALNERO.Core {
                 if (state.starMap.starSystems[n].victoryCondition == VictoryConditionInfo.VictoryCondition.ZoneControl) {
                     StarSystem sys = state.starMap.starSystems[n];
                     for (int i = 0; i < sys.links.Count; i++) {
-                        StarSystem oci;
+                        StarSystem previousLink;
                         if (i == 0) {
                             if (sys.links.Count > 1) {
                                 // Each relay is paired with the previous link, wrapping from the
                                 // first link to the last; a system with a single link is paired
                                 // with itself.
-                                oci = sys.links[sys.links.Count - 1];                //Wrap around the list
+                                previousLink = sys.links[sys.links.Count - 1];                //Wrap around the list
                             } else {
-                                oci = sys;
+                                previousLink = sys;
                             }
                         } else {
-                            oci = sys.links[i - 1];
+                            previousLink = sys.links[i - 1];
                         }
 
                         Vector3 wormhole = sys.GetWormholeCoords(sys.links[i]);
-                        Vector3 neighbour = sys.GetWormholeCoords(oci);
+                        Vector3 neighbour = sys.GetWormholeCoords(previousLink);
 
                         StarFleet station = new StarFleet(sys, state.factionStates.worldFaction);
                         station.SetName("Relay station");
