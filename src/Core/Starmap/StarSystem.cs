@@ -1113,10 +1113,10 @@ namespace JALNERO.Core.Starmap
         // Not enemies. Own/Allied/Empty
         public bool IsFriendlyOrNeutral(Faction forFaction)
         {
-            List<Faction> self = GetOwners();
-            for (int i = 0; i < self.Count; i++)
+            List<Faction> owners = GetOwners();
+            for (int i = 0; i < owners.Count; i++)
             {
-                if (forFaction.hasEnemy(self[i].factionId))
+                if (forFaction.hasEnemy(owners[i].factionId))
                 {
                     return false;
                 }
