@@ -180,17 +180,17 @@ namespace JALNERO.Core.Tactical.TacticalAI
                                 {
                                     queueItems.Add(fmCorrectTargetsStr.ToString(), new JobQueueItem(jobType, new ActionTeam(null, null), ""));
 
-                                    List<OperationsControl> cop = new List<OperationsControl>();
+                                    List<OperationsControl> targets = new List<OperationsControl>();
                                     for (var i = 0; i < shipsToOrder[s].databaseShip.shipData.canTarget.Count; i++)
                                     {
                                         if (se.ContainsKey(shipsToOrder[s].databaseShip.shipData.canTarget[i]))
                                         {
-                                            cop.AddRange(se[shipsToOrder[s].databaseShip.shipData.canTarget[i]]);
+                                            targets.AddRange(se[shipsToOrder[s].databaseShip.shipData.canTarget[i]]);
                                         }
                                     }
                                     // A group whose modes match no target still gets an item with
                                     // an empty target list.
-                                    queueItems[fmCorrectTargetsStr.ToString()].setTargets(cop);
+                                    queueItems[fmCorrectTargetsStr.ToString()].setTargets(targets);
                                 }
 
                                 queueItems[fmCorrectTargetsStr.ToString()].actionTeam.add(shipsToOrder[s], false);
