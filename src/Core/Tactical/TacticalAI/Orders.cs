@@ -176,9 +176,9 @@ namespace JALNERO.Core.Tactical.TacticalAI
                                 fmCorrectTargetsStrNames.Sort();
                                 string fmCorrectTargetsStr = String.Concat(fmCorrectTargetsStrNames);
 
-                                if (!queueItems.ContainsKey(fmCorrectTargetsStr.ToString()))
+                                if (!queueItems.ContainsKey(fmCorrectTargetsStr))
                                 {
-                                    queueItems.Add(fmCorrectTargetsStr.ToString(), new JobQueueItem(jobType, new ActionTeam(null, null), ""));
+                                    queueItems.Add(fmCorrectTargetsStr, new JobQueueItem(jobType, new ActionTeam(null, null), ""));
 
                                     List<OperationsControl> targets = new List<OperationsControl>();
                                     for (var i = 0; i < shipsToOrder[s].databaseShip.shipData.canTarget.Count; i++)
@@ -190,10 +190,10 @@ namespace JALNERO.Core.Tactical.TacticalAI
                                     }
                                     // A group whose modes match no target still gets an item with
                                     // an empty target list.
-                                    queueItems[fmCorrectTargetsStr.ToString()].setTargets(targets);
+                                    queueItems[fmCorrectTargetsStr].setTargets(targets);
                                 }
 
-                                queueItems[fmCorrectTargetsStr.ToString()].actionTeam.add(shipsToOrder[s], false);
+                                queueItems[fmCorrectTargetsStr].actionTeam.add(shipsToOrder[s], false);
                             }
                         }
 
