@@ -1477,32 +1477,32 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
 
             IList<OperationsControl> obstacles = obstaclesInfo.getObstacleOps();
 
-            OperationsControl ops1 = obstaclesInfo.getNearestObstacle();//the nearest obstacle which is used to work out which angle might be best to pass through.
+            OperationsControl nearestObstacle = obstaclesInfo.getNearestObstacle();//the nearest obstacle which is used to work out which angle might be best to pass through.
 
-            RaycastHit hit = obstaclesInfo.getHitForObstacle(ops1.gameObject);
+            RaycastHit hit = obstaclesInfo.getHitForObstacle(nearestObstacle.gameObject);
 
 
-            Vector3 hitPoint1 = hit.point;
+            Vector3 hitPoint = hit.point;
             // A hit point of exactly Vector3.zero is treated as "no surface hit", meaning the ship
             // is already inside the collider, so the obstacle origin stands in as the hit; a real
             // hit at the world origin is treated the same way.
-            if (hitPoint1 == Vector3.zero)//if the pos is zero then this is a calculated check where we are inside the collider. We use the coords of the object itself in this case. 
+            if (hitPoint == Vector3.zero)//if the pos is zero then this is a calculated check where we are inside the collider. We use the coords of the object itself in this case. 
             {
-                hitPoint1 = obstaclesInfo.getOrigin();
+                hitPoint = obstaclesInfo.getOrigin();
             }
-            Vector3 hitPoint1Local = Vector3.zero;
-            Vector3 hitPoint1Fixed = Vector3.zero;
+            Vector3 hitPointLocal = Vector3.zero;
+            Vector3 hitPointFixed = Vector3.zero;
             // A new obstacle root restarts the hit history; the same root keeps a rolling average
             // of the last numberOfHitsToAverage hits (3), so the avoid point does not jitter from
             // frame to frame.
             if (previousObstacleCollider == null || previousObstacleCollider != hit.collider.transform.root.gameObject)
             {
-                hitPoint1Local = ops1.transform.InverseTransformPoint(hitPoint1);
-                hitPoint1Fixed = hitPoint1;
+                hitPointLocal = nearestObstacle.transform.InverseTransformPoint(hitPoint);
+                hitPointFixed = hitPoint;
                 previousObstacleCollider = hit.collider.transform.root.gameObject;
                 obstacleHits.Clear();
-                obstacleHits.Add(hitPoint1);
-                GizmoDisplayer.gizmoPoint(hitPoint1, ops.GetHashCode().ToString() + "pfhit");
+                obstacleHits.Add(hitPoint);
+                GizmoDisplayer.gizmoPoint(hitPoint, ops.GetHashCode().ToString() + "pfhit");
             }
             else if (previousObstacleCollider == hit.collider.transform.root.gameObject)
             {
@@ -1512,7 +1512,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                     // most numberOfHitsToAverage points.
                     obstacleHits.Remove(obstacleHits.First()); //now continuously averaging hits
                 }
-                obstacleHits.Add(hitPoint1);
+                obstacleHits.Add(hitPoint);
                 Vector3 hitHitAverage = Vector3.zero;
 
                 for (int i = 0; i< obstacleHits.Count; i++)
@@ -1521,8 +1521,8 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 }
                 // Example: hits (0,0,10), (0,0,12) and (0,0,14) average to (0,0,12), which is then
                 // taken into the obstacle's local space.
-                hitPoint1Local = ops1.transform.InverseTransformPoint(hitHitAverage / obstacleHits.Count);//regular hit during average
-                hitPoint1Fixed = hitHitAverage / obstacleHits.Count;
+                hitPointLocal = nearestObstacle.transform.InverseTransformPoint(hitHitAverage / obstacleHits.Count);//regular hit during average
+                hitPointFixed = hitHitAverage / obstacleHits.Count;
 
                 GizmoDisplayer.gizmoPoint((hitHitAverage / obstacleHits.Count), ops.GetHashCode().ToString() + "pfhit");
             }
@@ -1536,13 +1536,13 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 bool sign = false;
                 float distanceFromExtent = -1;
                 Vector3 ext;
-                if (ops1.unitPrefabInfo.pathfindingCollider == null)
+                if (nearestObstacle.unitPrefabInfo.pathfindingCollider == null)
                 {
-                    ext = ops1.extents;
+                    ext = nearestObstacle.extents;
                 }
                 else
                 {
-                    ext = ops1.unitPrefabInfo.pathfindingCollider.bounds.extents;
+                    ext = nearestObstacle.unitPrefabInfo.pathfindingCollider.bounds.extents;
                 }
 
                 //work out which face of the bounds the hit is closest to
@@ -1551,13 +1551,13 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                     // The axis whose extent is nearest the hit coordinate is the face that was
                     // hit. Example: extents (10,5,20) and local hit (9,1,-3) give distances 1, 4
                     // and 17, so axis 0 on the positive side.
-                    float dist = Mathf.Abs(Mathf.Abs(ext[i]) - Mathf.Abs(hitPoint1Local[i]));
+                    float dist = Mathf.Abs(Mathf.Abs(ext[i]) - Mathf.Abs(hitPointLocal[i]));
                     // distanceFromExtent starts at -1 so the first axis is always taken.
                     if (distanceFromExtent > dist || distanceFromExtent < 0)
                     {
                         distanceFromExtent = dist;
                         indexForSmallestDistance = i;
-                        sign = (hitPoint1Local[i] > 0.0f);
+                        sign = (hitPointLocal[i] > 0.0f);
                     }
                 }
                 if (sign)
@@ -1566,24 +1566,24 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                     {
                         // Pushes the point out past the face by 1.1 times the ship radius.
                         // Example: extent 10 and radius 4 give 14.4.
-                        hitPoint1Local[indexForSmallestDistance] = ext[indexForSmallestDistance] + ops.radius * 1.1f;
+                        hitPointLocal[indexForSmallestDistance] = ext[indexForSmallestDistance] + ops.radius * 1.1f;
                     }
                     else
                     {
                         // Fighters clear the obstacle by the squadron radius, so the whole
                         // squadron passes and not just the one ship.
-                        hitPoint1Local[indexForSmallestDistance] = ext[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
+                        hitPointLocal[indexForSmallestDistance] = ext[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
                     }
                 }
                 else
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[indexForSmallestDistance] = -(ext[indexForSmallestDistance] + ops.radius * 1.1f);
+                        hitPointLocal[indexForSmallestDistance] = -(ext[indexForSmallestDistance] + ops.radius * 1.1f);
                     }
                     else
                     {
-                        hitPoint1Local[indexForSmallestDistance] = -(ext[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
+                        hitPointLocal[indexForSmallestDistance] = -(ext[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
                     }
                 }
 
@@ -1594,14 +1594,14 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 remainingAxes.Remove(indexForSmallestDistance);
                 int edgeIndex = 0;
                 distanceFromExtent = -1;
-                Vector3 destinationLocal = ops1.transform.InverseTransformPoint(destination);
+                Vector3 destinationLocal = nearestObstacle.transform.InverseTransformPoint(destination);
                 for (int i = 0; i < remainingAxes.Count; i++)
                 {
                     int axis = remainingAxes[i];
                     Vector3 edgePoint = Vector3.zero;
                     // The edge test point keeps the pushed-out face coordinate; only the candidate
                     // axis is set to the extent on the destination's side.
-                    edgePoint[indexForSmallestDistance] = hitPoint1Local[indexForSmallestDistance];
+                    edgePoint[indexForSmallestDistance] = hitPointLocal[indexForSmallestDistance];
                     if (destinationLocal[axis] < 0)
                     {
                         edgePoint[axis] = -ext[axis];
@@ -1619,38 +1619,38 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                         // edge axis, not the hit side from the face search.
                         sign = (destinationLocal[axis] > 0.0f);
                     }
-                    GizmoDisplayer.gizmoPoint(ops1.transform.TransformPoint(edgePoint), ops.GetHashCode().ToString() + "pfedgetest" + i.ToString());
+                    GizmoDisplayer.gizmoPoint(nearestObstacle.transform.TransformPoint(edgePoint), ops.GetHashCode().ToString() + "pfedgetest" + i.ToString());
                 }
                 if (sign)
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[edgeIndex] = ext[edgeIndex] + ops.radius * 1.1f;
+                        hitPointLocal[edgeIndex] = ext[edgeIndex] + ops.radius * 1.1f;
                     }
                     else
                     {
-                        hitPoint1Local[edgeIndex] = ext[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
+                        hitPointLocal[edgeIndex] = ext[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
                     }
                 }
                 else
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[edgeIndex] = -(ext[edgeIndex] + ops.radius * 1.1f);
+                        hitPointLocal[edgeIndex] = -(ext[edgeIndex] + ops.radius * 1.1f);
                     }
                     else
                     {
-                        hitPoint1Local[edgeIndex] = -(ext[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
+                        hitPointLocal[edgeIndex] = -(ext[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
                     }
                 }
                 if (ops.hasDebugOutput())
                 {
-                    Debug.Log(hitPoint1Local);
+                    Debug.Log(hitPointLocal);
                 }
 
                 // The result is in world space; the two axis pushes put it off a corner of the
                 // bounds, outside both the hit face and the chosen edge.
-                Vector3 finalPosition = ops1.transform.TransformPoint(hitPoint1Local);
+                Vector3 finalPosition = nearestObstacle.transform.TransformPoint(hitPointLocal);
                 Vector3 finalPositionRelative = ops.shipControl.rotationMarker.transform.InverseTransformPoint(finalPosition);
                 // The point is not clamped when it lies behind the ship; it is returned unchanged.
                 if (finalPositionRelative.z < 0) //the avoidance point is behind us
@@ -1668,8 +1668,8 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 Vector3 boundsExtents = (boundPositions[1] - boundPositions[0]) * 0.5f;
                 GizmoDisplayer.gizmoCube(boundsCentre, boundsExtents * 2);
                 // The hit is expressed relative to the combined bounds centre in world axes, not
-                // in ops1's local space.
-                hitPoint1Local = hitPoint1Fixed - boundsCentre;
+                // in nearestObstacle's local space.
+                hitPointLocal = hitPointFixed - boundsCentre;
 
                 int indexForSmallestDistance = 0;
                 bool sign = false;
@@ -1678,34 +1678,34 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 //work out which face of the combined bounds the hit is closest to
                 for (int i = 0; i < 3; i++)
                 {
-                    float dist = Mathf.Abs(Mathf.Abs(boundsExtents[i]) - Mathf.Abs(hitPoint1Local[i]));
+                    float dist = Mathf.Abs(Mathf.Abs(boundsExtents[i]) - Mathf.Abs(hitPointLocal[i]));
                     if (distanceFromExtent > dist || distanceFromExtent < 0)
                     {
                         distanceFromExtent = dist;
                         indexForSmallestDistance = i;
-                        sign = (hitPoint1Local[i] > 0.0f);
+                        sign = (hitPointLocal[i] > 0.0f);
                     }
                 }
                 if (sign)
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[indexForSmallestDistance] = boundsExtents[indexForSmallestDistance] + ops.radius * 1.1f;
+                        hitPointLocal[indexForSmallestDistance] = boundsExtents[indexForSmallestDistance] + ops.radius * 1.1f;
                     }
                     else
                     {
-                        hitPoint1Local[indexForSmallestDistance] = boundsExtents[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
+                        hitPointLocal[indexForSmallestDistance] = boundsExtents[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
                     }
                 }
                 else
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[indexForSmallestDistance] = -(boundsExtents[indexForSmallestDistance] + ops.radius * 1.1f);
+                        hitPointLocal[indexForSmallestDistance] = -(boundsExtents[indexForSmallestDistance] + ops.radius * 1.1f);
                     }
                     else
                     {
-                        hitPoint1Local[indexForSmallestDistance] = -(boundsExtents[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
+                        hitPointLocal[indexForSmallestDistance] = -(boundsExtents[indexForSmallestDistance] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
                     }
                 }
 
@@ -1714,20 +1714,20 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 remainingAxes.Remove(indexForSmallestDistance);
                 int edgeIndex = 0;
                 distanceFromExtent = -1;
-                // destinationLocal is taken in ops1's local space and the edge extents come from
-                // ops1.extents, while the hit uses the world-axis combined bounds.
-                Vector3 destinationLocal = ops1.transform.InverseTransformPoint(destination);
+                // destinationLocal is taken in nearestObstacle's local space and the edge extents
+                // come from nearestObstacle.extents, while the hit uses the world-axis combined bounds.
+                Vector3 destinationLocal = nearestObstacle.transform.InverseTransformPoint(destination);
                 for (int i = 0; i < remainingAxes.Count; i++)
                 {
                     int axis = remainingAxes[i];
                     Vector3 edgePoint = Vector3.zero;
                     if (destinationLocal[axis] < 0)
                     {
-                        edgePoint[axis] = -ops1.extents[axis];
+                        edgePoint[axis] = -nearestObstacle.extents[axis];
                     }
                     else
                     {
-                        edgePoint[axis] = ops1.extents[axis];
+                        edgePoint[axis] = nearestObstacle.extents[axis];
                     }
                     float dist = Vector3.Distance(destinationLocal, boundsCentre + edgePoint);
                     if (distanceFromExtent > dist || distanceFromExtent < 0)
@@ -1741,30 +1741,30 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[edgeIndex] = boundsExtents[edgeIndex] + ops.radius * 1.1f;
+                        hitPointLocal[edgeIndex] = boundsExtents[edgeIndex] + ops.radius * 1.1f;
                     }
                     else
                     {
-                        hitPoint1Local[edgeIndex] = boundsExtents[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
+                        hitPointLocal[edgeIndex] = boundsExtents[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f;
                     }
                 }
                 else
                 {
                     if (ops.shipData.flightMode != FlightModes.Fighter)
                     {
-                        hitPoint1Local[edgeIndex] = -(boundsExtents[edgeIndex] + ops.radius * 1.1f);
+                        hitPointLocal[edgeIndex] = -(boundsExtents[edgeIndex] + ops.radius * 1.1f);
                     }
                     else
                     {
-                        hitPoint1Local[edgeIndex] = -(boundsExtents[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
+                        hitPointLocal[edgeIndex] = -(boundsExtents[edgeIndex] + ops.formationNode.getAssignedFormation(FormationType.Squadron).squadronRadius * 1.1f);
                     }
                 }
                 if (ops.hasDebugOutput())
                 {
-                    Debug.Log(hitPoint1Local);
+                    Debug.Log(hitPointLocal);
                 }
                 // Turns the offset from the bounds centre back into a world position.
-                return hitPoint1Local + boundsCentre;
+                return hitPointLocal + boundsCentre;
             }
 
             Debug.Log("No hits found");
