@@ -415,8 +415,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
         public void ClearLoadedShip()
         {
             this.displayingShip.preDestroy(false);
-            DatabaseShip _s = this.displayingShip.databaseShip;
-            _s.shipStock.destroy();
+            this.displayingShip.databaseShip.shipStock.destroy();
             Destroy(this.displayingShip.gameObject);
             this.displayingShip = null;
         }
@@ -437,22 +436,22 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             {
                 GameObject _shipToDisplay = Instantiate(Resources.Load(this.selectedHull.prefabName), Vector3.zero,
                     Quaternion.identity) as GameObject;
-                OperationsControl _o = _shipToDisplay.GetComponent<OperationsControl>();
-                _o.unitPrefabInfo.prefabName = this.selectedHull.prefabName;
+                OperationsControl ops = _shipToDisplay.GetComponent<OperationsControl>();
+                ops.unitPrefabInfo.prefabName = this.selectedHull.prefabName;
                 // The stock must be created before the loadout can configure it and before the
                 // assembler attaches the parts.
-                _o.createFromNothing(false, true);
-                _o.databaseShip.shipStock.configureFromLoadout(this.selectedLoadoutDataEditableCopy);
-                _o.assembler.assemble(_o.databaseShip.shipStock, false);
-                _o.databaseShip.shipStock.setFaction(supervisor.match.state.factionStates.localPlayerFaction);
+                ops.createFromNothing(false, true);
+                ops.databaseShip.shipStock.configureFromLoadout(this.selectedLoadoutDataEditableCopy);
+                ops.assembler.assemble(ops.databaseShip.shipStock, false);
+                ops.databaseShip.shipStock.setFaction(supervisor.match.state.factionStates.localPlayerFaction);
                 Service<ItemViewService>.GetInstance().setItem(_shipToDisplay);
-                _o.setCamera(Service<ItemViewService>.GetInstance().getCamera());
-                this.displayingShip = _o;
+                ops.setCamera(Service<ItemViewService>.GetInstance().getCamera());
+                this.displayingShip = ops;
                 // The port array is cached from this build. It becomes invalid on the next call to
                 // loadShip.
                 this.selectedShipPorts = this.displayingShip.gameObject.GetComponentsInChildren<ReplaceMe>();
 
-                return _o;
+                return ops;
             }
 
             Service<ItemViewService>.GetInstance().setItem(null);
