@@ -342,13 +342,13 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
             spinner.gameObject.SetActive(false);
             // Besides disabling the spinner, its alpha is also set to zero so it stays hidden.
             spinner.color = new Color(1, 1, 1, 0f);
-            Color colorTemp = healthBar.color;
+            Color barColor = healthBar.color;
             // Only alpha is restored, which keeps the hull colour chosen by updateHealth.
-            colorTemp.a = 1;
-            healthBar.color = colorTemp;
-            Color colorTemp2 = healthBarBG.color;
-            colorTemp2.a = 1;
-            healthBarBG.color = colorTemp2;
+            barColor.a = 1;
+            healthBar.color = barColor;
+            Color backgroundColor = healthBarBG.color;
+            backgroundColor.a = 1;
+            healthBarBG.color = backgroundColor;
             picture.color = new Color(1, 1, 1, 1);
         }
 
@@ -359,12 +359,12 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
             spinner.enabled = true;
             spinner.gameObject.SetActive(true);
             spinner.color = new Color(1, 1, 1, 1);
-            Color colorTemp = healthBar.color;
-            colorTemp.a = 0;
-            healthBar.color = colorTemp;
-            Color colorTemp2 = healthBarBG.color;
-            colorTemp2.a = 0;
-            healthBarBG.color = colorTemp2;
+            Color barColor = healthBar.color;
+            barColor.a = 0;
+            healthBar.color = barColor;
+            Color backgroundColor = healthBarBG.color;
+            backgroundColor.a = 0;
+            healthBarBG.color = backgroundColor;
             // While deploying, the health bars become fully transparent and the picture is shown
             // at half opacity.
             picture.color = new Color(1, 1, 1, 0.5f);
