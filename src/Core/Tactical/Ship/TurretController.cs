@@ -697,17 +697,17 @@ namespace JALNERO.Core.Tactical.Ship
                 float step = (strength) * Time.deltaTime;
                 t.rotation = Quaternion.RotateTowards(t.rotation, targ, step);
 
-                Vector3 ler = t.localEulerAngles;
+                Vector3 localEuler = t.localEulerAngles;
                 if (type == "turret")
                 {
-                    float tempYAngle = ler.y;
+                    float tempYAngle = localEuler.y;
                     if (horizontalArc > 0)
                     {
-                        if (ler.y > localYawMiddle && ler.y < minLocalYaw)
+                        if (localEuler.y > localYawMiddle && localEuler.y < minLocalYaw)
                         {
                             tempYAngle = minLocalYaw;
                         }
-                        else if (ler.y <= localYawMiddle && ler.y > maxLocalYaw)
+                        else if (localEuler.y <= localYawMiddle && localEuler.y > maxLocalYaw)
                         {
                             tempYAngle = maxLocalYaw;
                         }
@@ -723,7 +723,7 @@ namespace JALNERO.Core.Tactical.Ship
 
                 else if (type == "barrel")
                 {
-                    float tempXAngle = ler.x;
+                    float tempXAngle = localEuler.x;
 
                     TurretData turData = getTurretData();
 
@@ -735,9 +735,9 @@ namespace JALNERO.Core.Tactical.Ship
                     //Basically when the normal value on the forward vector.
                     if (minAngle > maxAngle)
                     {
-                        if (ler.x > maxAngle && ler.x < minAngle)
+                        if (localEuler.x > maxAngle && localEuler.x < minAngle)
                         {
-                            if (ler.x < limitMiddle)
+                            if (localEuler.x < limitMiddle)
                                 tempXAngle = maxAngle;
                             else
                                 tempXAngle = minAngle;
@@ -746,9 +746,9 @@ namespace JALNERO.Core.Tactical.Ship
                     //Default Code
                     else
                     {
-                        if (ler.x > maxAngle)
+                        if (localEuler.x > maxAngle)
                             tempXAngle = maxAngle;
-                        else if (ler.x < minAngle)
+                        else if (localEuler.x < minAngle)
                             tempXAngle = minAngle;
                     }
 
