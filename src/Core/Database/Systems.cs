@@ -332,7 +332,7 @@ namespace JALNERO.Core.Database
 
 		public float getMagazine(){
 			// This is a multiplier on a base magazine of 1, so a magazineBuff of 0.25 gives 1.25.
-			return (float)1 * (1.0f + getMagazineBuff());
+			return 1f + getMagazineBuff();
 		}
 		
 
@@ -351,7 +351,7 @@ namespace JALNERO.Core.Database
 		}
 		
 		public float getAmmoStorage(){
-			return (float)0 + getAmmoStorageBuff();
+			return getAmmoStorageBuff();
 		}
 		
 		
