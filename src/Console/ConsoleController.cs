@@ -643,11 +643,10 @@ namespace JALNERO.Console
                 // FindObjectsOfType returns only active objects, so disabled lights are not
                 // listed.
                 var lights = GameObject.FindObjectsOfType<Light>();
-                var systemLightPrefix = "SystemLight";
 
                 for (int i = 0; i < lights.Length; i++)
                 {
-                    if (lights[i].gameObject.name.StartsWith(systemLightPrefix))
+                    if (lights[i].gameObject.name.StartsWith(TacticalSceneService.systemLightPrefix))
                     {
                         text += " {\n";
                         text += " \"x\" : " + lights[i].transform.rotation.eulerAngles.x + ", ";
