@@ -15,6 +15,7 @@ using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.DFScript.Campaigns.Commands;
 using JALNERO.Core.DFScript.Missions;
+using JALNERO.UI.CampaignManager.Starmap.Hubs;
 
 namespace JALNERO.Core.DFScript.Campaigns
 {
@@ -245,7 +246,7 @@ namespace JALNERO.Core.DFScript.Campaigns
                     {
                         // Selecting a hub is done by simulating a left click on the hub element,
                         // named starmap/hub/ followed by the hub refName.
-                        Service<SupervisorService>.GetInstance().events.FireTutorialElementForceClick("starmap/hub/" + commandData.parameterData.getValue("hub"), PointerEventData.InputButton.Left);
+                        Service<SupervisorService>.GetInstance().events.FireTutorialElementForceClick(Hub.tutorialTagPrefix + commandData.parameterData.getValue("hub"), PointerEventData.InputButton.Left);
                         break;
                     }
                 case "SetDefaultLoadout":
@@ -378,7 +379,7 @@ namespace JALNERO.Core.DFScript.Campaigns
                                 elementToFind = commandData.parameterData.getValue("elementName");
                                 break;
                             case TutorialElementType.Hub:
-                                elementToFind = "starmap/hub/" + commandData.parameterData.getValue("starSystem");
+                                elementToFind = Hub.tutorialTagPrefix + commandData.parameterData.getValue("starSystem");
                                 break;
                             default:
                                 break;
