@@ -76,7 +76,7 @@ namespace JALNERO.Core {
             //apply the default for this game type (e.g. campaign)
             state.gameOptions.setDefault(gameType);
             // Campaign settings are read after the game-type defaults, so they override them.
-            state.gameOptions.getCampaignSettings(newCampaignData);
+            state.gameOptions.applyCampaignSettings(newCampaignData);
 
             //Override campaign settings for certain game types
             if (gameType == GameType.Skirmish) {

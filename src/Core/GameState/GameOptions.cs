@@ -107,7 +107,7 @@ namespace JALNERO.Core.GameState
 		}
 
 		// A null campaign leaves every value unchanged.
-		internal void getCampaignSettings(CampaignData newCampaignData)
+		internal void applyCampaignSettings(CampaignData newCampaignData)
 		{
 			if(newCampaignData != null)
 			{
