@@ -933,8 +933,8 @@ namespace JALNERO.Core
 
         /// <summary>
         /// Returns ships of the given factions whose screen position lies in the box. start and end
-        /// are screen coordinates; if end is left of or below start the width or height is
-        /// negative, and Rect.Contains still accepts such a box.
+        /// are screen coordinates. Callers pass ordered corners, start the lower-left and end the
+        /// upper-right, so the box has no negative width or height.
         /// </summary>
         public static List<OperationsControl> getBoxItems(Vector3 start, Vector3 end, List<JALNERO.Core.Data.Faction> includeFactions)
         {
