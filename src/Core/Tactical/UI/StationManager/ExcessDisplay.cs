@@ -95,9 +95,8 @@ namespace JALNERO.Core.Tactical.UI.StationManager
                 // the displayed ship count.
                 if ((int) entry.Key.weightClass < 5) //ignore stations, they can't be controlled by the trade
                 {
-                    // Assumes every counted type was present at start; a type missing from
-                    // startingCountsByType throws KeyNotFoundException. Example: 7 now minus 4 at
-                    // start gives 3.
+                    // GetCountsByType lists every registered type (zero when absent), so the
+                    // start counts hold this key. Example: 7 now minus 4 at start gives 3.
                     diff = entry.Value - startingCountsByType[entry.Key];
                     differencesByType.Add(entry.Key, diff);
                     // Existing rows are always updated, so a row hides itself when its difference
