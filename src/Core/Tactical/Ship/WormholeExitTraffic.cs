@@ -173,9 +173,7 @@ namespace JALNERO.Core.Tactical.Ship
         public void addToQueueIfNotPresent(OperationsControl otherOps)
         {
             //Final Check.
-            foreach (OperationsControl gone in jumpOutQueuedUsers.Where(u => u == null).ToList())
-                removeFromLayer(gone);
-            jumpOutQueuedUsers.RemoveAll(item => item == null);
+            dropDestroyedUsers();
 
             if (!jumpOutQueuedUsers.Contains(otherOps))
             {
@@ -187,15 +185,21 @@ namespace JALNERO.Core.Tactical.Ship
         public void removeFromQueue(OperationsControl otherOps)
         {
             //Final Check.
-            foreach (OperationsControl gone in jumpOutQueuedUsers.Where(u => u == null).ToList())
-                removeFromLayer(gone);
-            jumpOutQueuedUsers.RemoveAll(item => item == null);
+            dropDestroyedUsers();
 
             if (jumpOutQueuedUsers.Contains(otherOps))
             {
                 jumpOutQueuedUsers.Remove(otherOps);
                 removeFromLayer(otherOps);
             }
+        }
+
+        // Destroyed ships leave the queue and free their layer slots.
+        void dropDestroyedUsers()
+        {
+            foreach (OperationsControl gone in jumpOutQueuedUsers.Where(u => u == null).ToList())
+                removeFromLayer(gone);
+            jumpOutQueuedUsers.RemoveAll(item => item == null);
         }
 
         public void removeFromLayer(OperationsControl otherOps)
