@@ -105,7 +105,10 @@ namespace DFCore.Tests
             Assert.Equal(Job.Jump, knight.aiControl.state.GetJob());
             Game.play("point Knight", "key Mouse0", "key G", "point recon-frigate", "key Mouse1");
             Assert.Equal(Job.Guard, knight.aiControl.state.GetJob());
-            Game.play("point utility", "key Mouse0", "click MineNearest");
+            // H is hold fire's key alone: it gives the miner no mining order; U does.
+            Game.play("point utility", "key Mouse0", "key H");
+            Assert.NotEqual(Job.Mine, miner.aiControl.state.GetJob());
+            Game.play("key U");
             Assert.Equal(Job.Mine, miner.aiControl.state.GetJob());
             OperationsControl apc = ship("ggapc");
             Game.play("point ggapc", "key Mouse0", "key C", "point bggunship", "key Mouse1");

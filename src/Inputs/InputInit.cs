@@ -37,13 +37,11 @@ namespace JALNERO.Inputs
 			// R alone docks, while Shift+R below docks all; the modifier list is what tells them
 			// apart.
 			GBInputManager.set("OrderDock", KeyCode.R).setCategory("Orders");
-			GBInputManager.set("OrderMineNearest", KeyCode.H).setCategory("Orders");
+			GBInputManager.set("OrderMineNearest", KeyCode.U).setCategory("Orders");
 			GBInputManager.set("OrderDetonate", KeyCode.L).setCategory("Orders");
 			GBInputManager.set("OrderRepair", KeyCode.E).setCategory("Orders");
 			GBInputManager.setHasActiveHoldState("OrderRepair", true);
 			GBInputManager.set("OrderAttackTurrets", KeyCode.Z).setCategory("Orders");
-			// H is also OrderMineNearest; both sit in Orders, so changing either key affects how
-			// the other is reached.
 			GBInputManager.set("OrderHoldFire", KeyCode.H).setCategory("Orders");
 			GBInputManager.set("OrderMaxRange", KeyCode.K).setCategory("Orders");
 			GBInputManager.set("OrderStanceChange", KeyCode.Slash).setCategory("Orders");				//('/' | handled in ShipIcon, equivalent to KeyMaxRange)
