@@ -103,7 +103,13 @@ namespace DFCore.Tests
             Object.FindObjectsOfType<BuildOptionUI>().Single(o => o.shipName.text == "Utility Miner")
                 .OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
             Game.play("wait 30s");
-            Assert.Equal("2", hud.shipListUI.GetComponentsInChildren<ShipButtonStack>().Single(s => s.shipButtonInfo.detailsDesignName.text == "Utility Miner").shipCountAmount.text);
+            ShipButtonStack miners = hud.shipListUI.GetComponentsInChildren<ShipButtonStack>().Single(s => s.shipButtonInfo.detailsDesignName.text == "Utility Miner");
+            Assert.Equal("2", miners.shipCountAmount.text);
+            // Another ship's damage leaves the stack's health bar at its own ships' full hull.
+            ShipButton other = hud.shipListUI.GetComponentsInChildren<ShipButton>().First(b => !miners.ss.Contains(b.ss));
+            other.ss.ops.getHullObject().stockHull.setHull(other.h.getMaxHull() / 4);
+            Game.play("wait 2");
+            Assert.Equal(1f, miners.shipButtonInfo.healthBar.fillAmount, 3);
         }
     }
 }

@@ -612,14 +612,15 @@ namespace JALNERO.UI.Tactical.ShipList
         }
 
         /// <summary>
-        /// Averages the hull fraction over listed buttons, including those animating away. A button
-        /// without h counts as full hull. For example, one ship at 50 of 100 and one without h
-        /// gives (0.5 + 1) / 2 = 0.75.
+        /// Averages the hull fraction over the listed buttons of the given ships. A button without h
+        /// counts as full hull. For example, one ship at 50 of 100 and one without h gives
+        /// (0.5 + 1) / 2 = 0.75.
         /// </summary>
-        public float GetAverageHull()
+        public float GetAverageHull(List<ShipStock> ships)
         {
             float ret = 0;
-            foreach (var item in listedShips)
+            var shipButtons = listedShips.Where(item => ships.Contains(item.Key)).ToList();
+            foreach (var item in shipButtons)
             {
                 if (item.Value.h != null)
                 {
@@ -630,7 +631,7 @@ namespace JALNERO.UI.Tactical.ShipList
                     ret += 1f;
                 }
             }
-            return ret / listedShips.Count;
+            return ret / shipButtons.Count;
         }
     }
 }

@@ -208,8 +208,8 @@ namespace JALNERO.UI.Tactical.ShipList.Ship
                 }
             }
 
-            // The stack health bar shows the list's average hull, refreshed every frame.
-            shipButtonInfo.updateHealth(shipList.GetAverageHull());
+            // The stack health bar shows its own ships' average hull, refreshed every frame.
+            shipButtonInfo.updateHealth(shipList.GetAverageHull(ss));
         }
 
         public void setButtonInactive()
