@@ -48,7 +48,7 @@ namespace Player
         {
             (typeof(HubDataManager), "factionTemplate", new[] { typeof(FactionContainer) }),
             (typeof(FactionContainer), "factionFleetTemplate", new[] { typeof(FactionFleet) }),
-            (typeof(FactionFleet), "fleetItemTemplate", new[] { typeof(FleetItem) }),
+            (typeof(FactionFleet), "fleetItemTemplate", new[] { typeof(FleetItem), typeof(FleetItemDragHandler) }),
             (typeof(FactionContainer), "factionName", new[] { typeof(TextPrinter) }),
             (typeof(MissionRecommendationInfo), "recommendedItemTemplate", new[] { typeof(RecommendedItemInfo) }),
             (typeof(MissionRewardInfo), "rewardItemTemplate", new[] { typeof(RewardItemInfo) }),

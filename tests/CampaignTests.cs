@@ -139,6 +139,17 @@ namespace DFCore.Tests
             Game.play("click fleetName#2", "type Pickets", "click checkBox#2", "rightclick Hub: p-field", "click turnButton", "wait 3s");
             Assert.Equal(new[] { "New fleet", "Pickets" }, fleets.Select(f => f.GetName()));
             Assert.Equal(new[] { system("p-home"), system("p-field") }, fleets.Select(f => f.location));
+
+            // A ship dragged onto the new-fleet zone moves itself, not the first ship of its type.
+            ShipStock first = fleets[0].ships[0];
+            ShipStock twin = new ShipStock(state.loadoutManager.GetDefaultLoadout(first.getPrefabName(), player), player, system("p-home"), state);
+            fleets[0].Add(twin);
+            Game.play("click Hub: p-field", "click Hub: p-home");
+            FleetItemDragHandler dragged = Object.FindObjectsOfType<FleetItem>().Single(i => i.getShip() == twin).fleetItemDragHandler;
+            dragged.OnBeginDrag(null);
+            dragged.fleetDropper.OnDrop(null);
+            Assert.Contains(first, fleets[0].ships);
+            Assert.DoesNotContain(twin, fleets[0].ships);
         }
 
         [Fact]

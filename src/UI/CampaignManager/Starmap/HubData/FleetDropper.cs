@@ -21,10 +21,8 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
 
             var newFleet = new StarFleet(droppedFleetItem.getLocation(), droppedFleetItem.getFaction());
 
-            // The ship is taken from its source fleet by type and by the item's count, not by the
-            // exact ShipStock instance. Since count is always 1 for real ships, one ship of that
-            // type moves.
-            List<ShipStock> ship = droppedFleetItem.factionFleet.fleet.GetByType(droppedFleetItem.getCount(), droppedFleetItem.getShipData());
+            // The dragged ship itself moves, not any ship of its type.
+            List<ShipStock> ship = new List<ShipStock>() { droppedFleetItem.getShip() };
 
 
             newFleet.Add(ship);
