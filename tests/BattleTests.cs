@@ -205,6 +205,21 @@ namespace DFCore.Tests
         {
             battle();
             List<ShipStock> frigates = ships(0).Where(o => o.name.StartsWith("recon-frigate")).Select(o => o.databaseShip.shipStock).ToList();
+
+            // From one far spot, the slower ship is the later to arrive, so its layer comes first in the queue.
+            WormholeExitTraffic queue = MapController.getWormholeByDestination(supervisor.match.state.starMap.findByRefName("s-cross")).wormholeTraffic.exitTraffic;
+            List<OperationsControl> bySpeed = ships(0).OrderBy(o => o.databaseShip.shipData.flightCharacteristics.movementSpeed).ToList();
+            OperationsControl slow = bySpeed.First(), fast = bySpeed.Last();
+            Vector3 slowFrom = slow.myTransform.position, fastFrom = fast.myTransform.position;
+            slow.myTransform.position = fast.myTransform.position = new Vector3(0, 0, 20000);
+            queue.addToQueueIfNotPresent(fast);
+            queue.addToQueueIfNotPresent(slow);
+            Assert.True(queue.getJumpOutPosition(slow).z < queue.getJumpOutPosition(fast).z);
+            queue.removeFromQueue(fast);
+            queue.removeFromQueue(slow);
+            slow.myTransform.position = slowFrom;
+            fast.myTransform.position = fastFrom;
+
             Game.play("click shipListStackItemTemplate(Clone)", "point Crossing", "key Mouse1", "wait 60s");
 
             Assert.Equal(2, frigates.Count);

@@ -120,7 +120,7 @@ namespace JALNERO.Core.Tactical.Ship
 
             for (int i = 0; i < jumpOutLayers.Count; i++)
             {
-                jumpOutLayers[i].updateEta();
+                jumpOutLayers[i].updateEta(ops.myTransform);
             }
 
             // Sorted by descending slowest ETA, so the slowest layer gets index 0. That is the
@@ -308,15 +308,15 @@ namespace JALNERO.Core.Tactical.Ship
             public Vector3 zPosition;
             public float slowestEta;
 
-            public void updateEta()
+            public void updateEta(Transform wormhole)
             {
                 slowestEta = 0.0f;
                 float thisEta;
                 foreach (KeyValuePair<OperationsControl, Vector3> kp in jumpOutPositions)
                 {
-                    // This is distance times speed, so a higher speed gives a larger value. It is
-                    // used only to compare layers.
-                    thisEta = Vector3.Distance(kp.Key.myTransform.position, kp.Value) * kp.Key.databaseShip.shipData.flightCharacteristics.movementSpeed;
+                    // Distance over speed to the ship's slot, which is local to the wormhole, as
+                    // Pather's marker is translated.
+                    thisEta = Vector3.Distance(kp.Key.myTransform.position, wormhole.position + wormhole.rotation * (kp.Value + zPosition)) / kp.Key.databaseShip.shipData.flightCharacteristics.movementSpeed;
 
                     if (thisEta > slowestEta)
                     {
